@@ -1,0 +1,31 @@
+using System;
+using AI;
+
+namespace AI.Conditions
+{
+    /// <summary>
+    /// True when the current faction's AI is not at war.
+    /// </summary>
+    [Serializable]
+    public class AtPeace : BaseCondition
+    {
+        public AtPeace()
+        {
+            this.Type = ConditionType.AtPeace;
+            this.Title = this.Type.ToString();
+        }
+
+        /// <summary>
+        /// base.Execute runs only when the condition holds.
+        /// </summary>
+        public override bool Execute(DecisionGraphResult result)
+        {
+            this.res = !WorldTurnManager.currentFaction.AIStats.AtWar;
+            if (this.res)
+            {
+                base.Execute(result);
+            }
+            return this.res;
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AI;
+
+namespace AI.Conditions
+{
+    /// <summary>
+    /// True when at least half of some warring enemy's army units can fly.
+    /// </summary>
+    [Serializable]
+    public class AtWarFlying50 : BaseCondition
+    {
+        public AtWarFlying50()
+        {
+            this.Type = ConditionType.AtWarFlying50;
+            this.Title = this.Type.ToString();
+        }
+
+        public override bool Execute(DecisionGraphResult result)
+        {
+            // base.Execute runs before any check, so it runs even when the method returns false,
+            // and a second time on a match.
+            base.Execute(result);
+            if ((WorldTurnManager.currentFaction as WorldSorcererLord).capital == null)
+                return false;
+            var enemies = (WorldTurnManager.currentFaction as WorldSorcererLord).AIStats.diplomacyStats.Values.Where(a => a.AtWar).Select(b => b.owner).ToList();
+            if (enemies.Count == 0)
+                return false;
+            var myTeam = WorldTurnManager.currentFaction as WorldSorcererLord;
+            foreach (var enemy in enemies)
+            {
+                if (enemy == myTeam) continue;
+                var enemyUnits = new List<WorldUnitData>();
+                foreach (var army in enemy.armies)
+                    enemyUnits.AddRange(army.units);
+                // An enemy with no units matches, since 0 >= 0.
+                if (enemyUnits.Count(a => a.stats.HasAbility(SpecialAbility.Flying)) / 2.0f >= enemyUnits.Count / 2.0f)
+                {
+                    base.Execute(result);
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+public class AIDiplomacyUnitsManagementEntry : AIDiplomacyManagementEntry
+{
+	public WorldUnitData unitToDismiss;
+
+	public AIDiplomacyUnitsManagementEntry(WorldUnitData unitToDismiss)
+	{
+		this.unitToDismiss = unitToDismiss;
+	}
+
+	/// <summary>
+	/// A null unit is ignored; otherwise it is removed with the dismiss cause and its node checked.
+	/// </summary>
+	public override void Execute()
+	{
+		base.Execute();
+		if (unitToDismiss != null)
+		{
+			Singleton<WorldArmyManager>.Me.RemoveUnit(unitToDismiss, UnitRemoveCause.DISSMISS, checkNode: true);
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Collections;
+
+/// <summary>
+/// Adds a bleeding die to a unit that fails to resist.
+/// </summary>
+[Serializable]
+public class AddBleedingEffect : SpellEffect
+{
+	public BleedingDie damageDies;
+
+	public override IEnumerator Apply(BattleTile targetTile)
+	{
+		if (targetTile.unit != null && SpellManager.CheckResolution(targetTile.unit, targetTile.resolutionResults, savedBehaviour))
+		{
+			// A successful save halves the die count using integer division, so 3 dice become 1
+			// and 1 die becomes 0. When saves only halve damage, the full die is added.
+			if (targetTile.resolutionResults.Saved && savedBehaviour != SavingThrowEffect.HalfDamage)
+			{
+				BleedingDie newDie = new BleedingDie();
+				newDie.duration = BattleGlobal.currentSpell.duration;
+				newDie.damageDie.count = (damageDies.damageDie.count / 2);
+				newDie.damageDie.dieType = damageDies.damageDie.dieType;
+				newDie.damageDie.damageType = damageDies.damageDie.damageType;
+				targetTile.unit.Stats.bleedingDice.Add(newDie);
+			}
+			else
+			{
+				// The configured die object is added itself, so every target shares that single
+				// instance.
+				targetTile.unit.Stats.bleedingDice.Add(damageDies);
+			}
+		}
+		FinishApplying();
+		yield break;
+	}
+
+	public override MultiKeyContainer DefaultEffectInfo()
+	{
+		effectDescription.key = "effectAddBleeding";
+		effectDescription.args.Clear();
+		string s = string.Empty;
+		s += damageDies.damageDie.count.ToString();
+		effectDescription.args.Add(s);
+		effectDescription.args.Add(damageDies.duration.ToString());
+		return effectDescription;
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AdvancedAttackDieTemplate : MonoBehaviour {
+	public UILabel dmgLabel;
+	public UISprite dmgSprite;
+}

@@ -1,0 +1,10 @@
+namespace AssemblyCSharp
+{
+	/// <summary>
+	/// An empty type.
+	/// </summary>
+	public class GeneralReport
+	{
+
+	}
+}

@@ -1,0 +1,6 @@
+	/// <summary>
+	/// Declares no members beyond those of GenericBattleFeature.
+	/// </summary>
+	public class BCChest : GenericBattleFeature
+	{
+	}

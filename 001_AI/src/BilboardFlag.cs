@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class BilboardFlag : MonoBehaviour
+{
+    public Vector3 rot;
+
+	// Use this for initialization
+	void Start () 
+    {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () 
+    {
+        // The result is a direction, yet LookAt treats it as a world point.
+        Vector3 targetPos = Camera.main.transform.position - transform.position;
+        transform.LookAt(targetPos);  
+	}
+}

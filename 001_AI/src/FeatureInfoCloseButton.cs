@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class FeatureInfoCloseButton : MonoBehaviour 
+{
+    private void OnClick()
+    {
+        WorldGUI.featureInfo.CloseWindow();
+        
+    }  
+}

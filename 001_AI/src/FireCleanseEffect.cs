@@ -1,0 +1,57 @@
+using System;
+using System.Collections;
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.Xml.Serialization;
+using UnityEngine;
+using System.Collections.Generic;
+
+[GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+[System.Diagnostics.DebuggerStepThroughAttribute()]
+[System.ComponentModel.DesignerCategoryAttribute("code")]
+[System.SerializableAttribute()]
+public class FireCleanseEffect : SpellEffect {
+
+    [XmlIgnoreAttribute()]
+    public EffectTargetEnum effectTarget = EffectTargetEnum.unit;
+
+    public FireCleanseEffect() {
+    }
+
+    public override IEnumerator Apply(BattleTile targetTile)
+    {
+
+        if (targetTile.unit != null)
+        {
+            if (targetTile.unit.Stats.HasDamageImmunity(DamageType.Fire))
+            {
+                FinishApplying();
+                yield break;
+            }
+
+            for (int i = targetTile.unit.currentStrategicSpells.Count - 1; i >= 0; i--)
+            {
+                if (targetTile.unit.currentStrategicSpells[i].character >= 0 || targetTile.unit.currentStrategicSpells[i].isDisabled)
+                    continue;
+
+                targetTile.unit.currentStrategicSpells[i].DisableSpell();
+            }
+            for (int i = targetTile.unit.currentTacticalSpells.Count - 1; i >= 0; i--)
+            {
+                targetTile.unit.currentTacticalSpells[i].RemoveSpell(targetTile);
+                targetTile.unit.currentTacticalSpells.RemoveAt(i);
+            }
+        }
+        FinishApplying();
+
+        yield break;
+    }        
+
+    public override MultiKeyContainer DefaultEffectInfo()
+    {
+        effectDescription.key = "effectFireCleanse";
+        effectDescription.args.Clear();
+
+        return effectDescription;
+    }
+}

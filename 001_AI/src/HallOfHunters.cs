@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class HallOfHunters : WFCityBuilding {
+
+    public HallOfHunters()
+    {
+    }
+
+    /// <summary>
+    /// Food income fills {0}.
+    /// </summary>
+    public override string GetTooltipText()
+    {
+        try
+        {
+            return string.Format(base.GetTooltipText(), foodIncome);
+        }
+        catch (System.FormatException)
+        {
+            return base.GetTooltipText();
+        }
+    }
+}

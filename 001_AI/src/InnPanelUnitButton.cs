@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class InnPanelUnitButton : MonoBehaviour {
+
+	public WorldUnitData unit;
+	public UISprite frame;
+
+	void Awake() {
+		frame = transform.FindChild("Sprite (frame)").GetComponent<UISprite>();
+	}
+
+	/// <summary>
+	/// Clicking the already selected button does nothing, so the panel is not rebuilt.
+	/// </summary>
+	public void OnClick() {
+		if (WorldGUI.armiesRoster.currentMode == 0) {
+			if (WorldGUI.armiesRoster.currentUnitButton != null && WorldGUI.armiesRoster.currentUnitButton.unit == unit)
+				return;
+
+			// The previous selection's frame is reset to the normal sprite of its tab before this
+			// one glows.
+			if (WorldGUI.armiesRoster.currentUnitButton != null)
+				WorldGUI.armiesRoster.currentUnitButton.frame.spriteName = "frame";
+			frame.spriteName = "frame_glow";
+			WorldGUI.innGUI.currentUnitButton = this;
+		} else {
+			if (WorldGUI.armiesRoster.currentHeroButton != null && WorldGUI.armiesRoster.currentHeroButton.unit == unit)
+				return;
+
+			if (WorldGUI.armiesRoster.currentHeroButton != null)
+				WorldGUI.armiesRoster.currentHeroButton.frame.spriteName = "frame_heros";
+			frame.spriteName = "frame_heros_glow";
+			WorldGUI.innGUI.currentHeroButton = this;
+		}
+
+		WorldGUI.armiesRoster.currentUnit = unit;
+		WorldGUI.armiesRoster.ShowUnit(unit);
+	}
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class Library : WFCityBuilding {
+
+    public Library()
+    {
+    }
+
+    /// <summary>
+    /// Research income fills {0}.
+    /// </summary>
+    public override string GetTooltipText()
+    {
+
+        try
+        {
+            return string.Format(base.GetTooltipText(), researchIncome);
+        }
+        catch (System.FormatException)
+        {
+            return base.GetTooltipText();
+        }
+    }
+}

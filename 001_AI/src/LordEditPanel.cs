@@ -1,0 +1,6 @@
+/// <summary>
+/// Behaviour comes entirely from MainGUITopMenuPanel.
+/// </summary>
+public class LordEditPanel : MainGUITopMenuPanel
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+public class LvlUpIcon : MonoBehaviour
+{
+	public UISprite icon;
+	public UILabel label;
+}

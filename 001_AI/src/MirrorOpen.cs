@@ -1,0 +1,11 @@
+public class MirrorOpen : MainGUIGenericButton
+{
+	private void OnClick()
+	{
+		// CheckWindows decides whether the mirror window may open given the windows already open.
+		if (CheckWindows(WorldGUI.mirrorManager.gameObject.GetComponent<GenericGUIWindow>()))
+		{
+			WorldGUI.mirrorManager.OpenWindow();
+		}
+	}
+}

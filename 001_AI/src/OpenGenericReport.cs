@@ -1,0 +1,7 @@
+public class OpenGenericReport : UnityEngine.MonoBehaviour
+{
+	private void OnClick()
+	{
+		WorldGlobal.gui.reportsPanel.OpenGenericReports();
+	}
+}

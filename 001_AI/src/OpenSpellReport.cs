@@ -1,0 +1,7 @@
+public class OpenSpellReport : UnityEngine.MonoBehaviour
+{
+	private void OnClick()
+	{
+		WorldGlobal.gui.reportsPanel.OpenSpellReports();
+	}
+}

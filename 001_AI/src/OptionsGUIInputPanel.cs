@@ -1,0 +1,9 @@
+/// <summary>
+/// Panel hosting the input options.
+/// </summary>
+public class OptionsGUIInputPanel : MainGUIGenericPanel
+{
+	public OptionsGUIInputPanel()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+public class PBEMAccountPanel : MainGUIGenericPanel
+{
+	public PBEMAccountPanel()
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PBEMPanel : MainGUITopMenuPanel {
+	void Start () {
+	    
+	}
+	
+	void Update () {
+	    
+	}
+}

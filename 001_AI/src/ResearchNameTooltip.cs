@@ -1,0 +1,8 @@
+using UnityEngine;
+using HOMMFileFormatsApi;
+
+/// <summary>
+/// Empty component with no tooltip behaviour.
+/// </summary>
+public class ResearchNameTooltip : MonoBehaviour {
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class SagesGuild : WFCityBuilding {
+
+    public SagesGuild()
+    {
+    }
+
+    /// <summary>
+    /// Research income fills {0}.
+    /// </summary>
+    public override string GetTooltipText()
+    {
+        try
+        {
+            return string.Format(base.GetTooltipText(), researchIncome);
+        }
+        catch (System.FormatException)
+        {
+            return base.GetTooltipText();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections;
+
+public abstract class TutorialBase : MonoBehaviour
+{
+    public abstract IEnumerator Begin();
+}

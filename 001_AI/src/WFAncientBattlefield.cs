@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker feature with no behaviour of its own.
+/// </summary>
+public class WFAncientBattlefield : WorldFeature
+{
+   
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Feature with no behaviour of its own beyond the base class.
+/// </summary>
+public class WFRunestone : WorldFeature 
+{
+}

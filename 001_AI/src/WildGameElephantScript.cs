@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// At least 3 seconds between idles, then a 5% chance each frame. Eating or looking around, chosen
+/// 50/50.
+/// </summary>
+public class WildGameElephantScript : MonoBehaviour
+{
+    float t = 0;
+    Animation myAnimation;
+
+    public Animation MyAnimation
+    {
+        get
+        {
+            if(myAnimation == null)
+                myAnimation = GetComponent<Animation>();
+            return myAnimation;
+        }
+    }
+
+    void Start()
+    {
+        t = Time.time;
+    }
+    void Update()
+    {
+        if(Time.time - t > 3f && Random.value < 0.05f)
+        {
+            float rnd = Random.value;
+
+            if(rnd < 0.50f)
+            {
+                MyAnimation.CrossFade("idleEat");
+            }
+            else
+            {
+                MyAnimation.CrossFade("idleLookAround");
+            }
+
+            t = Time.time;
+        }
+    }
+}
