@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AODL;
-using AODL.Document.Content;
-using AODL.Document.Styles;
-using AODL.Document.TextDocuments;
 using Ionic.Zip;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Code.ModelMapping;
 
 /// <summary>
 /// Food breakdown for a non-UNHALLOWED city; an UNHALLOWED city shows only the general text.

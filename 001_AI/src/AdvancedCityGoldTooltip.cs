@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Code.ModelMapping;
 
 /// <summary>
 /// Same layout as the food tooltip, but the gold values are not rounded.

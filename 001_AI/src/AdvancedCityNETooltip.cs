@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Code.ModelMapping;
 
 /// <summary>
 /// Essence breakdown, shown only for UNHALLOWED cities, the opposite of the food and gold tooltips.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Code.ModelMapping;
 
 /// <summary>
 /// Power applies to every race. Every line is a flat amount and none uses a multiplier.

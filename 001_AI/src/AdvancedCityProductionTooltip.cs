@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Code.ModelMapping;
 
 /// <summary>
 /// Production applies to every race. Each multiplier row is shown as multiplier × base income, plus

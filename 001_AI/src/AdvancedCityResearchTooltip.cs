@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Code.ModelMapping;
 
 /// <summary>
 /// Research breakdown for every race. Each multiplier is applied to the base income only, except

@@ -1,4 +1,3 @@
-using Assets.Code;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -94,7 +94,7 @@ public class ArmyActionButton : MonoBehaviour
 			// Every action except GOTO deselects the army at once; GOTO keeps it selected while a
 			// city is chosen.
 			if(actionEnum != WorldArmyAction.GOTO)
-				AOD.Singleton<WorldArmyManager>.Me.DeselectArmy();
+				Singleton<WorldArmyManager>.Me.DeselectArmy();
 		}
 	}
 	

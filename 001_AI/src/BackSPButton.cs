@@ -1,6 +1,4 @@
 using UnityEngine;
-using Arcane;
-using Wintermute;
 
 /// <summary>
 /// Hides the save panel, but only after the world is initialized.

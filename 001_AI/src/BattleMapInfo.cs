@@ -1,5 +1,4 @@
 using System;
-using Assets.Classes;
 
 /// <summary>
 /// Serializable so Unity can store and edit these maps; fields stay public for that.

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using GNF;
 using UnityEngine;
 
 [System.Serializable]

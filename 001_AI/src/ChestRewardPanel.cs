@@ -1,4 +1,3 @@
-using BattleCore;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Assets.Scripts.Model;
-using Assets.Code.ModelMapping;
 
 public class CityKeyboardInput : MonoBehaviour
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Model;
-using Assets.Code.ModelMapping;
 using System.Collections.Generic;
 
 /// <summary>

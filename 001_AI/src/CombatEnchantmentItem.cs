@@ -1,4 +1,3 @@
-using BattleCore;
 using UnityEngine;
 
 public class CombatEnchantmentItem : MonoBehaviour {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using System.Linq;
-using Constants;
 
 /// <summary>
 /// Static combat resolution. Besides returning results, the main Attack path changes unit state:

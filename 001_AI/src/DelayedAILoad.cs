@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using WIServices.AI;
-using WIServices.AI.Slider;
-using WIServices.AI.Slider.Base;
-using WIServices.AI.Slider.Diplomacy;
 
 /// <summary>
 /// Holds AI state read from a save so it can be applied later. The per-faction lists share one

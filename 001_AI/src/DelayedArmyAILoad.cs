@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using WIServices.Armies;
 
 /// <summary>
 /// Army AI stats held for applying later.

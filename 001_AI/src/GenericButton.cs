@@ -1,8 +1,5 @@
-using BattleCore;
-using Common;
 using JsonFx.Json;
 using UnityEngine;
-using World.Save;
 
 public class GenericButton : MonoBehaviour {
 

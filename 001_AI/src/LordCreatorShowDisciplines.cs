@@ -1,5 +1,4 @@
 using UnityEngine;
-using AsmodeeNet.Utils;
 
 /// <summary>
 /// Animation callbacks that resize the discipline panel's clip area and the bio box.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HOMMFileFormatsApi;
 
 /// <summary>
 /// Tooltip for a spell's research circle; "right" picks the second circle slot, the left one always

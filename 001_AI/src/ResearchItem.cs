@@ -1,5 +1,4 @@
 using UnityEngine;
-using HOMMFileFormatsApi;
 
 /// <summary>
 /// Research list entry; Select and Deselect swap the description for a progress bar showing spent

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HOMMFileFormatsApi;
 
 /// <summary>
 /// Empty component with no tooltip behaviour.

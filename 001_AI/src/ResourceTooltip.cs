@@ -1,6 +1,4 @@
 using UnityEngine;
-using Arcane;
-using Wintermute;
 
 /// <summary>
 /// Holds the sprite and label references for a resource tooltip.

@@ -1,8 +1,6 @@
 using System;
 using JsonFx.Json;
 using UnityEngine;
-using Arcane;
-using Wintermute;
 
 /// <summary>
 /// Window that shows a resource's preview, localized title and bonus text.

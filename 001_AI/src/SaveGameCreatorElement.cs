@@ -1,6 +1,4 @@
 using UnityEngine;
-using Arcane;
-using Wintermute;
 
 /// <summary>
 /// Holds the references for the new-save entry: lord icon and two info labels.

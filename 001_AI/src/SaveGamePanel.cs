@@ -1,4 +1,3 @@
-using Arcane;
 using JsonFx.Json;
 using System;
 using System.Collections;
@@ -6,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using Wintermute;
 
 /// <summary>
 /// Paged save dialog showing six saves per page, with confirm pop-ups for overwriting and deleting.

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Arcane;
 using System.Collections;
-using Wintermute;
 
 /// <summary>
 /// Pop-up that holds the chosen action until a button is clicked, then destroys itself.

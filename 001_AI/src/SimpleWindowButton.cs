@@ -1,4 +1,3 @@
-using Arcane;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Assets.Classes;
 
 /// <summary>
 /// Plain record of one fight between two sorcerers; not marked Serializable.

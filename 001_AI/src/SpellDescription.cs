@@ -1,5 +1,4 @@
 using UnityEngine;
-using HOMMFileFormatsApi;
 
 /// <summary>
 /// Holds the labels of a spell detail view; each property has a caption, separator and value label,

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using HOMMFileFormatsApi;
 
 /// <summary>
 /// Prompt shown after a world spell is picked: it asks for a target or for confirmation. States run

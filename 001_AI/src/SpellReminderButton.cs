@@ -1,5 +1,4 @@
 using UnityEngine;
-using HOMMFileFormatsApi;
 
 /// <summary>
 /// Button on the reminder panel; "store" only hides the panel and leaves the spell and state

@@ -1,9 +1,7 @@
-using Arcane;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Wintermute;
 
 /// <summary>
 /// Lists active enchantments in three side-by-side columns, each filtered by its own popup choice.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HOMMFileFormatsApi;
 
 /// <summary>
 /// Base view of a spellbook slot; spell and tacticalSpell are set at runtime and are not saved with

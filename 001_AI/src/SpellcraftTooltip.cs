@@ -1,5 +1,4 @@
 using UnityEngine;
-using HOMMFileFormatsApi;
 
 public class SpellcraftTooltip : MonoBehaviour
 {

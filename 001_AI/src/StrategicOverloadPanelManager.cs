@@ -1,5 +1,4 @@
 using UnityEngine;
-using HOMMFileFormatsApi;
 
 /// <summary>
 /// Dialog for adding overload to a strategic spell; each step adds increaseManaCost to the casting

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SimpleSASBackend;
 
 /// <summary>
 /// Shows up to two heroes, two mercenaries and two items from the current inn, with the stats of

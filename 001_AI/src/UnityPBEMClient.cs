@@ -5,11 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using JsonFx.Json;
 using ZenleNo;
-using WIServices.AI;
-using WIServices.Armies;
-using WIServices.AI.Slider;
-using WIServices.AI.Slider.Base;
-using WIServices.AI.Slider.Diplomacy;
 using PBEMClient = ZenleNo.PBEMClient;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AOD;
 using System.Linq;
-using AOD.Graphical;
 
 public class WorldGUIArmiesRoster : GenericGUIWindow
 {

@@ -4,11 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Xml.Serialization;
-using Assets.Scripts.Abstract;
-using Assets.Scripts.Generation;
-using Assets.Scripts.Strategy.City;
-using Assets.Scripts.Strategy.Data;
-using AssetsLazyLoad.Data;
 using UnityEngine;
 
 public class WorldGlobal : MonoBehaviour

@@ -1,10 +1,8 @@
 using AI.Actions;
 using AI.Evaluators;
-using Assets.Code;
 using System;
 using System.Linq;
 using UnityEngine;
-using Assets.main.Code.Util;
 
 namespace AI.Conditions
 {

@@ -1,6 +1,5 @@
 using AI.Actions;
 using AI.Evaluators;
-using Assets.Code;
 using System;
 using System.Linq;
 
