@@ -452,6 +452,11 @@ public class D20Stats : ICloneable
         return value;
     }
 
+    public float TheEvrilorFormulaVariable(List<AttackType> types)
+    {
+        return TheNehanFormulaVariable(types);
+    }
+
     public float TankValue
     {
         get

@@ -1,5 +1,3 @@
-using AI.Actions;
-using AI.Evaluators;
 using System;
 using System.Linq;
 

@@ -1,0 +1,25 @@
+/// <summary>
+/// Orders the AI gives its armies; saved by name.
+/// </summary>
+public enum AIArmyOrderType
+{
+	WAIT,
+	EXPLORE,
+	EXPLORE_FEATURE,
+	ATTACK_ARMY,
+	ATTACK_CITY,
+	PATROL_AROUND,
+	STAY_IN_CITY,
+	FOUND_CITY,
+	BUILD_ROAD,
+	BUILD_SIPHON,
+	CORRUPT,
+	PURIFY,
+	MERGE,
+	MERGE_HERE,
+	TRY_MERGE,
+	WAIT_FOR_MERGE,
+	NEED_BACKUP,
+	SHIP,
+	WAIT_FOR_LANDING
+}

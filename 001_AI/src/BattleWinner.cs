@@ -1,0 +1,9 @@
+/// <summary>
+/// Outcome of a battle; saved by name.
+/// </summary>
+public enum BattleWinner
+{
+	ATTACKER,
+	DEFENDER,
+	DRAW
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// What a battle chest drops.
+/// </summary>
+public enum ChestRewardEnum
+{
+	gold,
+	scroll
+}

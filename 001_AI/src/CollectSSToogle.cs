@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// A checkbox of the feedback window; collectData follows its state (NGUI sends OnActivate when
+/// it is ticked or cleared).
+/// </summary>
+public class CollectSSToogle : MonoBehaviour
+{
+	public bool collectData = false;
+
+	void Start()
+	{
+		UICheckbox checkbox = GetComponent<UICheckbox>();
+		if (checkbox != null)
+		{
+			collectData = checkbox.isChecked;
+		}
+	}
+
+	void OnActivate(bool isChecked)
+	{
+		collectData = isChecked;
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// How much the battle log shows.
+/// </summary>
+public enum CombatLogSettings
+{
+	STANDARD,
+	DETAILED
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// One of a sorcerer lord's twelve favourite-spell slots.
+/// </summary>
+[System.Serializable]
+public class FavouriteSpell
+{
+}

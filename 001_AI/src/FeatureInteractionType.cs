@@ -1,0 +1,11 @@
+/// <summary>
+/// Who may interact with a world feature.
+/// </summary>
+public enum FeatureInteractionType
+{
+	None,
+	NoInteraction,
+	AnyPlayerInteraction,
+	SamePlayerInteraction,
+	ArmyInteraction
+}

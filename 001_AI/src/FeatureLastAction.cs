@@ -1,0 +1,11 @@
+/// <summary>
+/// What the last interaction with a world feature ended in.
+/// </summary>
+public enum FeatureLastAction
+{
+	ERROR,
+	Interacted,
+	Captured,
+	FoughtGuardians,
+	NotEnoughMP
+}

@@ -1,0 +1,41 @@
+/// <summary>
+/// Item subtypes: weapons, shields and armours; NONE for items without one. Saved and read from data
+/// by name.
+/// </summary>
+public enum ItemSubType
+{
+	NONE,
+	DAGGER,
+	HANDAXE,
+	LONGSWORD,
+	SHORTSWORD,
+	RAPIER,
+	MORNINGSTAR,
+	WARHAMMER,
+	BATTLEAXE,
+	GREATAXE,
+	GREATSWORD,
+	SCYTHE,
+	PIKE,
+	SPEAR,
+	QUARTERSTAFF,
+	WAND,
+	SHORTBOW,
+	LONGBOW,
+	CROSSBOW,
+	HEAVYCROSSBOW,
+	SMALLSHI,
+	LARGESHI,
+	TOWERSHI,
+	PADDEDARM,
+	LEATHERARM,
+	STUDDEDARM,
+	HIDEARM,
+	SCALEARM,
+	CHAINARM,
+	CHAINMAILARM,
+	BREASTPLATEARM,
+	BANDEDARM,
+	PLATEARM,
+	FULLPLATEARM
+}

@@ -1,0 +1,50 @@
+/// <summary>
+/// Element names of a tactical ability's effects (the XML choice of TacticalAbility.Items), one
+/// member for each element that the list may hold.
+/// </summary>
+[System.Xml.Serialization.XmlType(IncludeInSchema = false)]
+public enum ItemsChoiceType
+{
+	Confusion,
+	UnitLocalFlagSetValue,
+	WallScaling,
+	WrackCE,
+	CreateUnitOnKill,
+	Damage,
+	DamageBonus,
+	Swap,
+	AttackNearestEffect,
+	ChainDamage,
+	AttackItself,
+	AddBleeding,
+	Summoning,
+	Stun,
+	SneakAbility,
+	ResetLevel,
+	Reflect,
+	RandomBuff,
+	OngoingDamage,
+	DamageMultiplier,
+	AddAbility,
+	CharmPerson,
+	BuildRoad,
+	CastSpell,
+	UnitLocalFlagChangeValue,
+	AttackNearest,
+	BuffAttributes,
+	MovementPointsMultiplier,
+	MovementPointSet,
+	MovementPointModifier,
+	MoveBack,
+	Kill,
+	Immobilize,
+	HypnoticFlame,
+	FoundCity,
+	DamageOverTime,
+	Daze,
+	ExtraAttack,
+	EnchantedWeapon,
+	DrainLife,
+	DoubleCriticalChance,
+	DisableAbility
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// An equipment slot shown in an item panel (army roster, inn, forge hero popup).
+/// </summary>
+public class ItemsDragableSlot : MonoBehaviour
+{
+	public ItemSlot slot;
+
+	void OnTooltip(bool show)
+	{
+		if (show && slot != null && slot.item != null)
+			UITooltip.ShowText(slot.item.GenericItemInfo());
+		else
+			UITooltip.ShowText(null);
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// How much room a land detail takes on a tile.
+/// </summary>
+public enum LandDetailSize
+{
+	SMALL,
+	MEDIUM,
+	LARGE
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Output format of a Logger log file.
+/// </summary>
+public enum LoggerType
+{
+	CSV,
+	HTML
+}

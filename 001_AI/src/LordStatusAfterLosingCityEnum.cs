@@ -1,0 +1,9 @@
+/// <summary>
+/// What losing a city means for its lord.
+/// </summary>
+public enum LordStatusAfterLosingCityEnum
+{
+	NOCHANGE,
+	LOSS,
+	BANISHMENT
+}

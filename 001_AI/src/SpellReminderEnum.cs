@@ -1,0 +1,10 @@
+/// <summary>
+/// Stages of the world spell prompt: INITIAL, then WAITING or CONFIRM, then DONE.
+/// </summary>
+public enum SpellReminderEnum
+{
+	INITIAL,
+	WAITING,
+	CONFIRM,
+	DONE
+}

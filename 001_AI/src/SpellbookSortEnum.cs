@@ -1,0 +1,10 @@
+/// <summary>
+/// Orders of the spellbook pages; normal keeps the book's own order.
+/// </summary>
+public enum SpellbookSortEnum
+{
+	normal,
+	alphabetical,
+	cost,
+	tier
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// The marker a path tile shows; the name is the sprite's name.
+/// </summary>
+public enum TilePathEnum
+{
+	start,
+	step,
+	stepEnd,
+	end,
+	attack,
+	interact,
+	unreachable
+}

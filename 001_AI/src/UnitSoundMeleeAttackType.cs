@@ -1,0 +1,11 @@
+/// <summary>
+/// What a unit strikes with; appended to the melee attack sound name.
+/// </summary>
+public enum UnitSoundMeleeAttackType
+{
+	Blade,
+	Blunt,
+	Claw,
+	Bite,
+	Magic
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// What a unit shoots with; appended to the ranged attack sound name.
+/// </summary>
+public enum UnitSoundRangedAttackType
+{
+	Bow,
+	Crossbow,
+	Thrown,
+	Magic,
+	Breath
+}

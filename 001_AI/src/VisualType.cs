@@ -1,0 +1,12 @@
+/// <summary>
+/// Where and how a spell's visual is shown.
+/// </summary>
+public enum VisualType
+{
+	None,
+	Instant,
+	Projectile,
+	ExplodingProjectile,
+	OnEachTarget,
+	Global
+}

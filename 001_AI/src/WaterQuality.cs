@@ -1,0 +1,9 @@
+/// <summary>
+/// How the water of a plane is drawn.
+/// </summary>
+public enum WaterQuality
+{
+	LOW,
+	MEDIUM,
+	HIGH
+}

@@ -1,0 +1,194 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Does what the engine does when it loads a scene file: the objects are made (inactive, so
+/// nothing wakes early), every serialized field of their scripts gets the value a scene gives it
+/// (strings "", arrays and lists empty, [Serializable] classes made, references to objects real
+/// objects), then the roots are switched on, which runs Awake and OnEnable. The scene's own
+/// choices (names, extra scripts on an object, what starts switched off) come from the builder.
+/// </summary>
+public class SceneLoader
+{
+	/// <summary>How far references are followed from the objects the builder placed.</summary>
+	const int MaxDepth = 3;
+
+	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+	readonly List<GameObject> roots = new List<GameObject>();
+	readonly List<KeyValuePair<Component, int>> placed = new List<KeyValuePair<Component, int>>();
+	readonly List<Component> all = new List<Component>();
+	readonly List<GameObject> startOff = new List<GameObject>();
+	GameObject prefabs;
+
+	/// <summary>Scripts that the scene puts on the object of a field, beside the field's own type ("Owner.field").</summary>
+	public readonly Dictionary<string, Type[]> extras = new Dictionary<string, Type[]>();
+
+	/// <summary>Fields ("Owner.field") whose object the scene holds switched off until the game shows it.</summary>
+	public readonly HashSet<string> off = new HashSet<string>();
+
+	/// <summary>A root object of the scene.</summary>
+	public GameObject Root(string name, params Type[] scripts)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		roots.Add(go);
+		Add(go, scripts);
+		return go;
+	}
+
+	/// <summary>An object under another one.</summary>
+	public GameObject Child(GameObject parent, string name, params Type[] scripts)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		Add(go, scripts);
+		return go;
+	}
+
+	public T Get<T>(GameObject go) where T : Component
+	{
+		T c = go.GetComponent<T>();
+		return c != null ? c : (T)Add(go, new[] { typeof(T) })[0];
+	}
+
+	Component[] Add(GameObject go, Type[] scripts)
+	{
+		Component[] result = new Component[scripts.Length];
+		for (int i = 0; i < scripts.Length; i++)
+		{
+			result[i] = go.GetComponent(scripts[i]) ?? go.AddComponent(scripts[i]);
+			if (result[i] != null) Placed(result[i], 0);
+		}
+		return result;
+	}
+
+	void Placed(Component c, int depth)
+	{
+		if (all.Contains(c)) return;
+		all.Add(c);
+		placed.Add(new KeyValuePair<Component, int>(c, depth));
+	}
+
+	/// <summary>The object stays switched off when the scene starts.</summary>
+	public void StartOff(GameObject go) { startOff.Add(go); }
+
+	/// <summary>Fills the fields, switches the roots on (Awake, OnEnable); Start comes with the next frame.</summary>
+	public void Load()
+	{
+		for (int i = 0; i < placed.Count; i++)
+		{
+			Component c = placed[i].Key;
+			int depth = placed[i].Value;
+			for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Fields))
+					if (Serialized(f)) FillField(c, c, f, depth);
+		}
+		foreach (GameObject go in startOff) go.SetActive(false);
+		foreach (GameObject root in roots)
+			if (root != prefabs && !startOff.Contains(root)) root.SetActive(true);
+	}
+
+	static bool Serialized(FieldInfo f)
+	{
+		if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+		return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+	}
+
+	/// <summary>Scripts of the UI kit and the other libraries: the scene leaves their references as they are.</summary>
+	static bool IsLibrary(Type t)
+	{
+		if (t.Assembly == typeof(Object).Assembly) return true;
+		string ns = t.Namespace;
+		if (ns != null && ns != "AI" && !ns.StartsWith("AI.") && ns != "ZenleNo") return true;
+		return t.Name.StartsWith("UI") || t.Name.StartsWith("Tween") || t.Name.StartsWith("NGUI");
+	}
+
+	void FillField(Component owner, object target, FieldInfo f, int depth)
+	{
+		Type type = f.FieldType;
+		object value = f.GetValue(target);
+		if (value != null) return;
+		object made = Make(owner, f.Name, f.DeclaringType.Name + "." + f.Name, type, depth, IsLibrary(f.DeclaringType));
+		if (made != null) f.SetValue(target, made);
+	}
+
+	object Make(Component owner, string name, string key, Type type, int depth, bool library)
+	{
+		if (type == typeof(string)) return string.Empty;
+		if (type.IsArray && type.GetArrayRank() == 1 && Storable(type.GetElementType())) return Array.CreateInstance(type.GetElementType(), 0);
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && Storable(type.GetGenericArguments()[0])) return Activator.CreateInstance(type);
+		if (typeof(Object).IsAssignableFrom(type))
+		{
+			if (library || depth >= MaxDepth) return null;
+			return MakeObject(owner, name, key, type, depth);
+		}
+		if (type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null
+			&& !typeof(Delegate).IsAssignableFrom(type) && !typeof(IEnumerable).IsAssignableFrom(type))
+		{
+			if (depth >= MaxDepth) return null;
+			object o = Activator.CreateInstance(type);
+			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Fields))
+					if (Serialized(f)) FillField(owner, o, f, depth + 1);
+			return o;
+		}
+		return null;
+	}
+
+	static bool Storable(Type t)
+	{
+		return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsDefined(typeof(SerializableAttribute), false);
+	}
+
+	/// <summary>
+	/// A reference to an object of the scene: a script of the game that the scene already holds is
+	/// the one meant; otherwise a new object under the owner, named after the field. Fields that
+	/// name a prefab or template get an object that is not in the scene (its copies are).
+	/// </summary>
+	object MakeObject(Component owner, string name, string key, Type type, int depth)
+	{
+		bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("template", StringComparison.OrdinalIgnoreCase) >= 0;
+		bool component = typeof(Component).IsAssignableFrom(type);
+		if (!component && type != typeof(GameObject)) return null;   // assets: materials, textures, meshes...
+		if (component && !prefab && !IsLibrary(type))
+		{
+			foreach (Component c in all)
+				if (type.IsInstanceOfType(c) && c != owner) return c;
+		}
+		if (component && (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))) return null;
+		GameObject go;
+		if (prefab)
+		{
+			if (prefabs == null) prefabs = Root("(prefabs)");
+			go = new GameObject(name);
+			go.transform.parent = prefabs.transform;
+		}
+		else
+		{
+			go = new GameObject(name);
+			go.transform.parent = owner.transform;
+		}
+		Component made = null;
+		if (component)
+		{
+			made = type == typeof(Transform) ? go.transform : go.AddComponent(type);
+			if (made == null) return null;
+			if (!(made is Transform)) Placed(made, depth + 1);
+		}
+		Type[] more;
+		if (extras.TryGetValue(key, out more))
+			foreach (Type t in more)
+			{
+				Component c = go.GetComponent(t) ?? go.AddComponent(t);
+				if (c != null) Placed(c, depth + 1);
+			}
+		if (off.Contains(key) && !prefab) startOff.Add(go);
+		if (!component) return go;
+		return made;
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for the Unity engine: UnityEngine.CombineInstance.
+namespace UnityEngine
+{
+	public struct CombineInstance
+	{
+		public Mesh mesh { get; set; }
+		public int subMeshIndex { get; set; }
+		public Matrix4x4 transform { get; set; }
+	}
+}

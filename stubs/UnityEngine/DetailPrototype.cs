@@ -1,0 +1,9 @@
+// Stands in for the Unity engine: UnityEngine.DetailPrototype (a kind of grass or small object on a terrain).
+namespace UnityEngine
+{
+	public sealed class DetailPrototype
+	{
+		public GameObject prototype { get; set; }
+		public Texture2D prototypeTexture { get; set; }
+	}
+}

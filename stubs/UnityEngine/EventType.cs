@@ -1,0 +1,17 @@
+// Stands in for the Unity engine: UnityEngine.EventType.
+namespace UnityEngine
+{
+	public enum EventType
+	{
+		MouseDown = 0,
+		MouseUp = 1,
+		MouseMove = 2,
+		MouseDrag = 3,
+		KeyDown = 4,
+		KeyUp = 5,
+		ScrollWheel = 6,
+		Repaint = 7,
+		Layout = 8,
+		Used = 12
+	}
+}

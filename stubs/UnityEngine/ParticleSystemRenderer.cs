@@ -1,0 +1,7 @@
+// Stands in for the Unity engine: UnityEngine.ParticleSystemRenderer.
+namespace UnityEngine
+{
+	public class ParticleSystemRenderer : Renderer
+	{
+	}
+}

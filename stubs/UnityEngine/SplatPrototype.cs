@@ -1,0 +1,9 @@
+// Stands in for the Unity engine: UnityEngine.SplatPrototype (a texture painted on a terrain).
+namespace UnityEngine
+{
+	public sealed class SplatPrototype
+	{
+		public Texture2D texture { get; set; }
+		public Vector2 tileSize { get; set; } = new Vector2(15f, 15f);
+	}
+}

@@ -1,0 +1,14 @@
+// Stands in for the Unity engine: UnityEngine.SpriteRenderer.
+namespace UnityEngine
+{
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+
+		public Color color { get; set; } = Color.white;
+
+		public bool flipX { get; set; }
+
+		public bool flipY { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+// Stands in for the Unity engine: UnityEngine.YieldInstruction, what a coroutine yields to wait.
+namespace UnityEngine
+{
+	public class YieldInstruction
+	{
+	}
+}
