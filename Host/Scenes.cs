@@ -82,6 +82,17 @@ public static class Scenes
 		GameObject planes = s.Child(hs, "planesChooser", typeof(PlanesChooserPanel));
 		gui.planesChooser = planes.GetComponent<PlanesChooserPanel>();
 		s.StartOff(planes);
+		// A button per plane type ("PlaneAIR", ...): a click selects or drops that plane.
+		foreach (PlaneType type in Enum.GetValues(typeof(PlaneType)))
+		{
+			GameObject go = s.Child(planes, "Plane" + type, typeof(PlanesChooserChooseButton), typeof(BoxCollider));
+			PlanesChooserChooseButton button = go.GetComponent<PlanesChooserChooseButton>();
+			button.planeType = type;
+			s.Child(go, "Icon", typeof(UISprite));
+			s.Child(go, "NameLabel", typeof(UILabel));
+			button.tick = s.Child(go, "tick", typeof(UISprite)).GetComponent<UISprite>();
+			gui.planesChooser.planeButtons.Add(button);
+		}
 		GameObject lords = s.Child(hs, "lordsChooserPanel", typeof(LordsChooserPanel));
 		gui.lordsChooserPanel = lords.GetComponent<LordsChooserPanel>();
 		s.StartOff(lords);

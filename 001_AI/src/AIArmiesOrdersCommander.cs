@@ -11,7 +11,7 @@ public class AIArmiesOrdersCommander
 	/// armies that appeared while pass 0 ran. Each army is prepared, then optionally merged, then
 	/// given orders and resolved, one coroutine at a time.
 	/// </summary>
-	public IEnumerator ManageArmies(WorldFaction faction, bool consolidateArmies)
+	public IEnumerator ManageArmies(WorldFaction faction, bool consolidateArmies = false)
 	{
 		List<WorldArmyData> armies = null;
 		int phase = 0;

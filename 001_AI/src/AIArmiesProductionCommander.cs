@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 
 public class AIArmiesProductionCommander {
-  public void UnitsProduction(WorldFaction faction, List<AIPickUnitInfo> puis) {
+  public void UnitsProduction(WorldFaction faction, List<AIPickUnitInfo> puis = null) {
     bool hireEnabled = true;
     List<AIArmyType> armyTypesToAvoid = new List<AIArmyType>();
     if (faction.IsSorcerer) {
       var s = faction as WorldSorcererLord;
-      WorldGlobal.turnMenager.RefreshATSResources(s, checkAnyway: true);
+      WorldGlobal.turnMenager.RefreshATSResources(s, includeBuildingQueue: true);
       var landingArmies = faction.armies.Count(a => a.AIStats.Type == AIArmyType.LANDING);
       var waitForLandingArmies = faction.armies.Count(a => a.AIStats.ContainsOrder(AIArmyOrderType.WAIT_FOR_LANDING));
       // A landing unit is made only while fewer than 10 exist and fewer exist than armies waiting
@@ -34,10 +34,10 @@ public class AIArmiesProductionCommander {
         if (s.cities.Count > 1 && s.armies.Count == 0) {
           SorcererProductionLoop(s, puis, true, s.AIStats.AtWar ? AIArmyType.FIELD : AIArmyType.PATROL);
         }
-        if (s.cities.Count >= 2 && s.cities.Count > Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.BUILDERS, faction, playerArmiesToo: false) * 3) {
+        if (s.cities.Count >= 2 && s.cities.Count > Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.BUILDERS, faction, includeQueue: false) * 3) {
           SorcererProductionLoop(s, puis, true, AIArmyType.BUILDERS);
         }
-        if (s.cities.Count <= AIConstants.CheatConsts.freeScoutCitiesCount && Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SCOUT, faction, playerArmiesToo: false) <= AIConstants.CheatConsts.freeScoutScoutCount) {
+        if (s.cities.Count <= AIConstants.CheatConsts.freeScoutCitiesCount && Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SCOUT, faction, includeQueue: false) <= AIConstants.CheatConsts.freeScoutScoutCount) {
           SorcererProductionLoop(s, puis, true, AIArmyType.SCOUT);
         }
         int turnNeedToResupply = 150;
@@ -52,11 +52,11 @@ public class AIArmiesProductionCommander {
           SorcererProductionLoop(s, puis, true, AIArmyType.SETTLERS);
         }
         if (AIConstants.currentAILevel > 2) {
-          if (s.cities.Count < (int)WorldTurnManager.SorcerersAll.Average(sl => sl.cities.Count) && Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SETTLERS, s, playerArmiesToo: true) == 0) {
+          if (s.cities.Count < (int)WorldTurnManager.SorcerersAll.Average(sl => sl.cities.Count) && Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SETTLERS, s, includeQueue: true) == 0) {
             SorcererProductionLoop(s, puis, true, AIArmyType.SETTLERS);
           }
         }
-        if (Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SIPHON, s, playerArmiesToo: true) == 0) {
+        if (Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SIPHON, s, includeQueue: true) == 0) {
           List<WFNode> nodes = new List<WFNode>();
           foreach (var city in s.cities) {
             nodes.AddRange(Singleton<WorldFeaturesManager>.Me.GetFeaturesInRangeOfType<WFNode>(city.tile, s.AIStats.GetScoutAttackFeaturesRange()).Where(n => n.guardians == null));
@@ -195,7 +195,7 @@ public class AIArmiesProductionCommander {
       float newArmyStr = avgArmyStr * s.AIStats.GetNewArmyRatio(pickedArmyType);
       Logger.Log("calculate new army strength: " + newArmyStr, WorldGlobal.ai, 1);
       var army = new WorldArmyData();
-      WorldGlobal.turnMenager.RefreshATSResources(s, checkAnyway: true);
+      WorldGlobal.turnMenager.RefreshATSResources(s, includeBuildingQueue: true);
       // Only half of each turn's resource surplus is budgeted for one army, and it is spent down
       // as units are picked.
       float freeGold = s.GoldATS * 0.5f;
@@ -360,7 +360,7 @@ public class AIArmiesProductionCommander {
       // Clearing instantProduction means the next loop pass falls back to the HireUnit check.
       if (instantProduction) {
         foreach (var unit in army.units) {
-          Singleton<WorldArmyManager>.Me.CreateUnit(unit.template.id, armyDest, s, false, newArmyId, customType, instantly: true);
+          Singleton<WorldArmyManager>.Me.CreateUnit(unit.template.id, armyDest, s, false, newArmyId, customType, true);
         }
         hireEnabled = false;
         instantProduction = false;

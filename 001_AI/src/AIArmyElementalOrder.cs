@@ -76,7 +76,7 @@ public class AIArmyElementalOrder
     /// </summary>
     /// <param name="type"></param>
     /// <param name="target"></param>
-    public AIArmyElementalOrder(AIArmyElementalOrderType type, WorldTileData target, WorldArmyData targetArmy)
+    public AIArmyElementalOrder(AIArmyElementalOrderType type, WorldTileData target, WorldArmyData targetArmy = null)
     {
         // With no tile given, the target army's current tile is kept as the fallback target.
         if (target == null && targetArmy != null)
@@ -311,7 +311,7 @@ public class AIArmyElementalOrder
                 // none did.
                 foreach (var n in army.Tile.Neighbours8)
                 {
-                    if (Singleton<WorldArmyManager>.Me.SplitArmy(army, n, army.AIStats.aIIDToSplit) != null)
+                    if (Singleton<WorldArmyManager>.Me.SplitArmy(army, n, army.AIStats.aIIDToSplit, true) != null)
                         break;
                 }
                 resolved = true;

@@ -21,7 +21,7 @@ public class AIAutoBattle {
 				addGarrison;
 	public static bool flushChanges = false;
 
-	public AIAutoBattle(WorldArmyData attacker, WorldArmyData defender, WFCity defendedCity, bool wallsBreached, bool defenderCanFlee, bool ships, bool addGarrison) {
+	public AIAutoBattle(WorldArmyData attacker, WorldArmyData defender, WFCity defendedCity, bool wallsBreached, bool defenderCanFlee, bool ships, bool addGarrison = false) {
 		if(attacker != null)
 			attackers.Add(attacker);
 		if(defender != null)

@@ -179,11 +179,11 @@ public class AIAutoBattleResult
 		// Without an escape tile the fleeing units stay listed but are not moved.
 		if (BattleGlobal.attackerEscapeTile != null)
 		{
-			Singleton<WorldArmyManager>.Me.Transfer(BattleGlobal.attackersToEscape, WorldCombatManager.attacker.faction, BattleGlobal.attackerEscapeTile, connect: true);
+			Singleton<WorldArmyManager>.Me.Transfer(BattleGlobal.attackersToEscape, WorldCombatManager.attacker.faction, BattleGlobal.attackerEscapeTile, false);
 		}
 		if (BattleGlobal.defenderEscapeTile != null)
 		{
-			Singleton<WorldArmyManager>.Me.Transfer(BattleGlobal.defendersToEscape, WorldCombatManager.defender.faction, BattleGlobal.defenderEscapeTile, connect: true);
+			Singleton<WorldArmyManager>.Me.Transfer(BattleGlobal.defendersToEscape, WorldCombatManager.defender.faction, BattleGlobal.defenderEscapeTile, false);
 		}
 		foreach (AIAutoBattleUnit battleUnit in AllUnits)
 		{

@@ -57,7 +57,7 @@ public class AIAutoBattleUnit
 		// Units from the battle board are never removed here, even at zero HP.
 		if (unit.stats.hitPoints <= 0 && !fromBattleBoard)
 		{
-			Singleton<WorldArmyManager>.Me.RemoveUnit(unit, UnitRemoveCause.DAMAGE, checkNode: true);
+			Singleton<WorldArmyManager>.Me.RemoveUnit(unit, UnitRemoveCause.DAMAGE, true);
 		}
 		else
 		{

@@ -489,7 +489,7 @@ public class AIDiplomacySubject
                         }
 
                     }
-                    else if (request.state == AIDiplomacyRequestState.REJECTED && request.mainKey == AIDiplomacySubjectType.STATE_CHANGE)	// potrzeba AI vassalem ...
+                    else if (request.state == AIDiplomacyRequestState.REJECTED && subject == AIDiplomacySubjectType.STATE_CHANGE)	// potrzeba AI vassalem ...
                     {
                         // nie chce na poczatku i dostaje po rece z powodu wojny i uderza w reputacje
                         request.sender.AIStats.diplomacyStats[request.recipient].EndTurnBasedRequest(false, false, AIDiplomacySide.GIVE, (sub) => sub.subject == AIDiplomacySubjectType.STATE_CHANGE && sub.stateChange == AIRelationsState.DEFENSE_ALLIANCE, request.sender);
@@ -644,6 +644,9 @@ public class AIDiplomacySubject
                 break;
             case AIDiplomacySubjectType.WORLD_RESOURCE:
                 hist.ints.AddRange(worldResources.Select(w => (int)w));
+                break;
+            case AIDiplomacySubjectType.THREAT:
+                hist.ints.Add((int)threat);
                 break;
         }
         return hist;

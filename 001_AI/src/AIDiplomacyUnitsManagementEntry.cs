@@ -8,14 +8,14 @@ public class AIDiplomacyUnitsManagementEntry : AIDiplomacyManagementEntry
 	}
 
 	/// <summary>
-	/// A null unit is ignored; otherwise it is removed with the dismiss cause and its node checked.
+	/// A null unit is ignored; otherwise it is removed with the dismiss cause.
 	/// </summary>
 	public override void Execute()
 	{
 		base.Execute();
 		if (unitToDismiss != null)
 		{
-			Singleton<WorldArmyManager>.Me.RemoveUnit(unitToDismiss, UnitRemoveCause.DISSMISS, checkNode: true);
+			Singleton<WorldArmyManager>.Me.RemoveUnit(unitToDismiss, UnitRemoveCause.DISSMISS, true);
 		}
 	}
 }

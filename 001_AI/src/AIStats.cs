@@ -48,7 +48,7 @@ public class AIBaseSlider : ICloneable
 		}
 	}
 
-	public float GetCustomNormalizationValue(float min, float max, bool reverted)
+	public float GetCustomNormalizationValue(float min, float max, bool reverted = false)
 	{
 		// Linearly maps the normalized value into [min, max], e.g. 0.75 into 0.7..1.3 gives 1.15.
 		return ((reverted ? NormalizedRevertValue : NormalizedValue) * (max - min)) + min;

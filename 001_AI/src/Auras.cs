@@ -161,7 +161,7 @@ public class Aura
 
 		foreach (var spellEffect in temp)
 		{
-			result = result + String.Format(Localization.instance.Get(spellEffect.key), spellEffect.args.Cast<string>().ToArray()) + "\n";
+			result = result + String.Format(Localization.instance.Get(spellEffect.key), spellEffect.args.Cast<object>().ToArray()) + "\n";
 		}
 		
 		return result;

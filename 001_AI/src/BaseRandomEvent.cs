@@ -143,7 +143,7 @@ public class BaseRandomEvent
                     break;
                 case ItemChoiceType.randomNumberOfTurns:
                     durationType = EventDurationRandomnessEnum.Value;
-                    finalDuration = Random.Range(((eventRandomValue)eventDuration.Item).min, ((eventRandomValue)eventDuration.Item).min);
+                    finalDuration = Random.Range(((eventRandomValue)eventDuration.Item).min, ((eventRandomValue)eventDuration.Item).max);
                     break;
                 case ItemChoiceType.xTurns:
                     durationType = EventDurationRandomnessEnum.Value;

@@ -325,7 +325,7 @@ public class BattleAI : MonoBehaviour
                 var temp5 =
                     temp4.Where(a => a.isInvisible && me.Stats.CanSeeInvisible || !a.isInvisible)
                         .OrderBy(o => Vector3.Distance(o.transform.position, me.transform.position)).ToList();
-                target = temp4[0];
+                target = temp5[0];
                 return true;
         }
         return targetFound;
@@ -391,7 +391,7 @@ public class BattleAI : MonoBehaviour
         {
             foreach (var spell in possibleSpells)
             {
-                if (spell.tacticalSpellAOE == TacticalSpellAOE.Single)
+                if (spell.tacticalSpellAOE == SpellAreaOfEffect.SINGLE)
                 {
                     if (!spell.GetTargetLegality(unit))
                         continue;
@@ -674,7 +674,7 @@ public class BattleAI : MonoBehaviour
         {
             foreach (var spell in possibleSpells)
             {
-                if (spell.tacticalSpellAOE == TacticalSpellAOE.Single)
+                if (spell.tacticalSpellAOE == SpellAreaOfEffect.SINGLE)
                 {
                     if (!spell.GetTargetLegality(unit))
                         continue;
@@ -701,7 +701,7 @@ public class BattleAI : MonoBehaviour
         {
             foreach (var spell in possibleSpells)
             {
-                if (spell.tacticalSpellAOE == TacticalSpellAOE.Single)
+                if (spell.tacticalSpellAOE == SpellAreaOfEffect.SINGLE)
                 {
                     if (!spell.GetTargetLegality(unit))
                         continue;

@@ -764,7 +764,7 @@ public class BattleGlobal : MonoBehaviour
 			false, false, out result, out battle);
 		result.MakeResultAlive(true);
 		battle.CollectDeadBodies();
-		List<BattleUnit> toRemove = BattleUnitsMenager.AllUnits.Except(BattleUnitsMenager.attackerDefeatedUnits).Except(BattleUnitsMenager.attackerDefeatedUnits).ToList();
+		List<BattleUnit> toRemove = BattleUnitsMenager.AllUnits.Except(BattleUnitsMenager.attackerDefeatedUnits).Except(BattleUnitsMenager.defenderDefeatedUnits).ToList();
 		foreach (BattleUnit u in toRemove.Where(uu => uu.Stats.hitPoints <= 0))
 		{
 			yield return StartCoroutine(unitsMenager.RemoveUnitCoroutine(u, UnitRemoveCause.DAMAGE));
@@ -1150,7 +1150,7 @@ public class BattleGlobal : MonoBehaviour
 		{
 			foreach (BattleUnit u4 in BattleUnitsMenager.attackerDefeatedUnits)
 			{
-				experienceReward += u4.worldUnit.expYield * u4.Stats.level * (u4.Stats.startingSquadCount / Mathf.Max(u4.Stats.maxSquadCount, 1));
+				experienceReward += (int)(u4.worldUnit.expYield * u4.Stats.level * ((float)u4.Stats.startingSquadCount / Mathf.Max(u4.Stats.maxSquadCount, 1)));
 			}
 			lastFameGained = experienceReward / 1500;
 			if (BattleTurnControl.defenderFaction.IsSorcerer && (BattleTurnControl.defenderFaction as WorldSorcererLord).disciplines.Contains(DisciplineEnum.Enlightened))
@@ -1323,7 +1323,7 @@ public class BattleGlobal : MonoBehaviour
 			}
 			else
 			{
-				battleResults = BattleWinner.ATTACKER;
+				battleResults = BattleWinner.DEFENDER;
 			}
 		}
 		else

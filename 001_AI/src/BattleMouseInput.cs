@@ -318,7 +318,7 @@ public class BattleMouseInput : MonoBehaviour
 		// of this class.
 		if(BattleGlobal.currentSpell != null && BattleGlobal.spellReadyToCast && BattleTurnControl.IsPlayerTurn) {
 			BattleTile [] battletiles = SpellManager.GetSpellTargets(currentTile, 
-				BattleGlobal.currentSpell.tacticalSpellAOE, false, BattleGlobal.currentSpell);
+				BattleGlobal.currentSpell.tacticalSpellAOE, false, BattleGlobal.currentSpell).ToArray();
 			for (int i = 0; i < battletiles.Length; i++) {
 				if(battletiles [i] != null) {
                     battletiles [i].tileFog.SetActive(true);
@@ -329,7 +329,7 @@ public class BattleMouseInput : MonoBehaviour
 		}
         if(BattleGlobal.currentAbility != null) {
             BattleTile [] battletiles = SpellManager.GetSpellTargets(currentTile, 
-                BattleGlobal.currentAbility.tacticalSpellAOE, false, BattleGlobal.currentSpell);
+                BattleGlobal.currentAbility.tacticalSpellAOE, false, BattleGlobal.currentSpell).ToArray();
             for (int i = 0; i < battletiles.Length; i++) {
                 if(battletiles [i] != null) {
                     battletiles [i].tileFog.SetActive(true);

@@ -2458,7 +2458,7 @@ public class BattleUnit : MonoBehaviour
 		attackEnd++;
 	}
 	
-	public IEnumerator PlayMembersDodge(float waitTime, bool flyMiss)
+	public IEnumerator PlayMembersDodge(float waitTime = 0f, bool flyMiss = false)
 	{
 		yield return new WaitForSeconds(waitTime);
 		
@@ -2525,7 +2525,7 @@ public class BattleUnit : MonoBehaviour
 		yield break;
 	}
 	
-	public IEnumerator PlayMembersHit(float waitTime, int stonedCount, AttackResults ar=null, UnitSpeedInfo rusi=null)
+	public IEnumerator PlayMembersHit(float waitTime = 0f, int stonedCount = 0, AttackResults ar=null, UnitSpeedInfo rusi=null)
 	{
 		yield return new WaitForSeconds(waitTime);
 		
@@ -2749,7 +2749,7 @@ public class BattleUnit : MonoBehaviour
 	/// left passable, and the target can be opened so a path can end next to it. Flyers ignore
 	/// terrain penalties. For a 2x2 unit every tile is treated as a footprint anchor.
 	/// </summary>
-	public void UpdateGraphForMe(bool walkableInvisible, bool walkableTarget)
+	public void UpdateGraphForMe(bool walkableInvisible = true, bool walkableTarget = true)
 	{
         List<BattleUnit> opp = BattleUnitsMenager.GetOppositeUnits(this, true);
 		List<BattleUnit> team = BattleUnitsMenager.GetFactionUnits(worldUnit.army.faction, true);

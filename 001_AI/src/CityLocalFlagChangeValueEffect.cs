@@ -37,7 +37,7 @@ public class CityLocalFlagChangeValueEffect : SpellEffect
 
     public override void Remove(WFCity target)
     {
-        if (resetWhenEnds && appliedOnce)
+        if (resetWhenEnds && added)
         {
             target.localFlags[flagID] -= flagValue;
         }

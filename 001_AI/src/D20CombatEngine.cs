@@ -556,7 +556,7 @@ public class D20CombatEngine
 				}
 				
                 if(attacker.HasAbility(SpecialAbility.DarkwoodBonus))
-                    modifiedAttackRoll += ResourcesConsts.darkwoodBonus;
+                    modifiedAttackRoll += Constants.ResourcesConsts.darkwoodBonus;
                 
 				// Each Sniper tier adds 2. The range penalty is subtracted here.
 				modifiedAttackRoll += attack.attackBonus + attacker.AbTier(SpecialAbility.Sniper) * 2 - missilePenalty;

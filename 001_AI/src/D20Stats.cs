@@ -581,7 +581,7 @@ public class D20Stats : ICloneable
         return cloned;
     }
 
-    public void Initialize(int level, int id, WorldUnitData unit)
+    public void Initialize(int level, int id = 0, WorldUnitData unit = null)
     {
         worldUnit = unit;
         this.level = level;

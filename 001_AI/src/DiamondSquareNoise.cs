@@ -319,6 +319,22 @@ public class DiamondSquareNoise : MonoBehaviour
         return Do();
     }
     /// <summary>
+    /// Feature ratios for GenerateNoise, powers of two; the value is the ratio.
+    /// </summary>
+    public enum Size
+    {
+        x1 = 1,
+        x2 = 2,
+        x4 = 4,
+        x8 = 8,
+        x16 = 16,
+        x32 = 32
+    }
+    public double[] GenerateNoise(int size, Size featureRatio)
+    {
+        return GenerateNoise(size, (int)featureRatio);
+    }
+    /// <summary>
     /// Clamps featureRatio to size/2 so the seed spacing stays at least 2 cells.
     /// </summary>
     public double[] GenerateNoise(int size, int featureRatio)

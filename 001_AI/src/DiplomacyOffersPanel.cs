@@ -180,8 +180,7 @@ public class DiplomacyOffersPanel : DiplomacyTabPanel
             && e.HasThreat(AIDiplomacySide.GIVE, AIDiplomacyThreat.BREAK_NONAGGRESION) && e.turn + AIConstants.Diplomacy.threatBreakNonAggresionTurnCount > WorldTurnManager.turnCounter) == 0)
             threatsPopUp.items.Add(AIDiplomacyThreat.BREAK_NONAGGRESION.ToString());
 
-        // Both sides of this || run the same test.
-        if (stats.turnBasedRequests.Any(tb => tb.HasSubjectWithSide(AIDiplomacySide.GIVE, AIDiplomacySubjectType.WORLD_RESOURCE) || tb.HasSubjectWithSide(AIDiplomacySide.GIVE, AIDiplomacySubjectType.WORLD_RESOURCE))
+        if (stats.turnBasedRequests.Any(tb => tb.HasSubjectWithSide(AIDiplomacySide.GIVE, AIDiplomacySubjectType.WORLD_RESOURCE) || tb.HasSubjectWithSide(AIDiplomacySide.EXCHANGE_FOR, AIDiplomacySubjectType.WORLD_RESOURCE))
             && aLord.AIStats.GetHistoryEntries(e => e.recipientID == bLord.factionID
             && e.HasThreat(AIDiplomacySide.GIVE, AIDiplomacyThreat.BREAK_TRADE) && e.turn + AIConstants.Diplomacy.threatBreakTradeTurnCount > WorldTurnManager.turnCounter) == 0)
             threatsPopUp.items.Add(AIDiplomacyThreat.BREAK_TRADE.ToString());

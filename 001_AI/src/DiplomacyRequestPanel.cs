@@ -29,7 +29,7 @@ public class DiplomacyRequestPanel : MonoBehaviour
         gameObject.SetActive(true);
         // On a player's turn the current faction is the a-side; during an AI turn the local
         // player's faction is used instead.
-        aLord = WorldTurnManager.currentFaction.isControledByPlayer ? WorldTurnManager.currentFaction : WorldGlobal.currentPlayerFaction;
+        aLord = WorldTurnManager.currentFaction.isControledByPlayer ? WorldTurnManager.currentFaction as WorldSorcererLord : WorldGlobal.currentPlayerFaction;
         // The b-side is whichever party of the request is not the a-side, so the same panel works
         // whether the player sent or received it.
         bLord = WorldGUI.diplomacy.request.sender == aLord ? WorldGUI.diplomacy.request.recipient : WorldGUI.diplomacy.request.sender;

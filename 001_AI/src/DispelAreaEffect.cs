@@ -74,7 +74,7 @@ public class DispelAreaEffect : SpellEffect
 				}
 			}
 
-			Singleton<WorldArmyManager>.Me.CheckArmyWalkable(targetTile.army);
+			Singleton<WorldArmyManager>.Me.CheckArmyWalkable(targetTile.army, true);
 		}
 		// remove strategic buffs
 		for (int i = targetTile.activeSpells.Count; i > 0; --i)

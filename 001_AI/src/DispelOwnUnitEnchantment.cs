@@ -24,7 +24,7 @@ public class DispelOwnUnitEnchantment : MonoBehaviour {
 	{
 		// Waits for the confirm window to close before reading which button was pressed.
 		yield return StartCoroutine(SimpleWindowsSpawner.SpawnSimpleWindow(0, Vector2.one / 2,"dispelConfirm", null, "sw_YES", "sw_NO"));
-		if (SimpleWindowsSpawner.lastAction == SimpleWindowsSpawner.SPECIFIED_BUTTON_PRESSED.YES)
+		if (SimpleWindowsSpawner.lastAction == SimpleWindowAction.YES)
 		{
 			gec.Remove();
 			(WorldTurnManager.currentFaction as WorldSorcererLord).RefreshGEs();

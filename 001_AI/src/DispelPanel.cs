@@ -182,7 +182,7 @@ public class DispelPanel : MonoBehaviour
         gameObject.SetActive(true);
         Utils.DestroyChildrenImmidiate(grid.transform);
 
-        if (targetUnit.Stats.localFlags[UnitProperty.spellLock] > 0)
+        if (targetUnit.Stats.localFlags[(int)StatsLocalFlags.SpellLock] > 0)
         {
             // Takes the first strategic spell carrying a SpellLockEffect.
             var spell = targetUnit.currentStrategicSpells.Find(a => a.effects.Find(b => b.GetType() == typeof(SpellLockEffect)) != null);

@@ -299,7 +299,8 @@ public enum worldTargetEnum
     EnemyCityNotCapital,
     AOEArmies,
     Gateway,
-    SolidTerrain
+    SolidTerrain,
+    Any
 }
 
 [Serializable]

@@ -81,7 +81,7 @@ public class FoundCityEffect : SpellEffect
 			}
 			if (targetTile.tileGO != null && targetTile.IsVisibleByCurrentPlayer)
 			{
-				WorldGlobal.mapControl.RefreshPatchesGO(instant: true);
+				WorldGlobal.mapControl.RefreshPatchesGO(true);
 			}
 		}
 	}

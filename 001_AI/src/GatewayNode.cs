@@ -134,10 +134,9 @@ public class GatewayNode : Node
     /// </summary>
     public bool GetTraverseCost(WorldTileData a, WorldTileData b, WorldArmyData army, out int cost)
     {
-        // The cost is the tile distance truncated to an integer and then multiplied by 1000,
-        // matching the thousandths used for movement. Example: a distance of 3.7 gives 3000. It
-        // always succeeds.
-        cost = (int)WorldTileData.Distance(a, b) * 1000;
+        // The cost is the tile distance in thousandths, as used for movement. Example: a distance
+        // of 3.7 gives 3700. It always succeeds.
+        cost = (int)(WorldTileData.Distance(a, b) * 1000);
         return true;
     }
 }

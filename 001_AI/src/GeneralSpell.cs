@@ -213,7 +213,7 @@ public class GeneralSpell{
 			spellInfo += "\n Duration: " + duration + "\n";
 		}
 		foreach(var s in stuff){		
-			spellInfo+= "\n" + string.Format(Localization.instance.Get(s.key), s.args.Cast<string>().ToArray()); 
+			spellInfo+= "\n" + string.Format(Localization.instance.Get(s.key), s.args.Cast<object>().ToArray()); 
 		}
 	
 		return spellInfo;	
@@ -227,7 +227,7 @@ public class GeneralSpell{
 			stuff.Add(effect.DefaultEffectInfo());
 		}
 		foreach(var s in stuff){
-			spellInfo+= "\n" + string.Format(Localization.instance.Get(s.key), s.args.Cast<string>().ToArray()); 
+			spellInfo+= "\n" + string.Format(Localization.instance.Get(s.key), s.args.Cast<object>().ToArray()); 
 		}
 		return spellInfo;
 	}
@@ -240,7 +240,7 @@ public class GeneralSpell{
 			stuff.Add(effect.DefaultEffectInfo());
 		}
 		foreach(var s in stuff){
-			spellInfo+= "\n" + string.Format(Localization.instance.Get(s.key), s.args.Cast<string>().ToArray()); 
+			spellInfo+= "\n" + string.Format(Localization.instance.Get(s.key), s.args.Cast<object>().ToArray()); 
 		}
 		return spellInfo;
 	}

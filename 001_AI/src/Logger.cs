@@ -44,7 +44,7 @@ public class LoggerAutoRow
 	
 	private string lastValue;
 	
-	public LoggerAutoRow(Type type, string field, object instance, bool changeBG = false) {
+	public LoggerAutoRow(Type type, string field, object instance = null, bool changeBG = false) {
 		this.type = type;
 		this.field = field;
 		this.instance = instance;
@@ -119,7 +119,7 @@ public class Logger : Singleton<Logger>, IManager
 		outputs.Add(owner, new LoggerLog(stream, autoRows, customRows, LoggerType.HTML));
 	}
 	
-	public static void RegisterCSVLogger (Component owner, List<LoggerAutoRow> autoRows, int customRows) {
+	public static void RegisterCSVLogger (Component owner, List<LoggerAutoRow> autoRows, int customRows = 0) {
 		if(outputs.ContainsKey(owner)) { return ; }
 		
 		// CSV files get no header row.

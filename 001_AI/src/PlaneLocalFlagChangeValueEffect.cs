@@ -33,7 +33,7 @@ public class PlaneLocalFlagChangeValueEffect : SpellEffect
     {
         if (resetWhenEnds && added)
         {
-            WorldUniverse.planes.Find((WorldPlaneData a) => a.id == selectedPlaneID).planeFlags[flagID]--;
+            WorldUniverse.planes.Find((WorldPlaneData a) => a.id == selectedPlaneID).planeFlags[flagID] -= flagValue;
         }
         appliedOnce = false;
     }

@@ -259,7 +259,7 @@ public class PlaneSaver : SaverLoaderTemplate
 		contents.Add(this.Tabs(4) + "Name=" + (tile.worldFeature as WFCity).name);
 		contents.Add(this.Tabs(4) + "CapturedBy=" + (tile.worldFeature as WFCity).CapturedBy.factionID);
 		contents.Add(this.Tabs(4) + "Capital=" + (tile.worldFeature as WFCity).IsCapital);
-		contents.Add(this.Tabs(4) + "SummoningTo=" + (tile.worldFeature as WFCity).IsCapital);
+		contents.Add(this.Tabs(4) + "SummoningTo=" + (tile.worldFeature as WFCity).IsSummonedTo);
 		contents.Add(this.Tabs(4) + "Race=" + (tile.worldFeature as WFCity).race);
 		contents.Add(this.Tabs(4) + "Population=" + (tile.worldFeature as WFCity).CurrentPopulation);
 		contents.Add(this.Tabs(4) + "DefaultWorker=" + (tile.worldFeature as WFCity).defaultWorkerMode);

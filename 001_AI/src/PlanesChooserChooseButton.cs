@@ -51,7 +51,7 @@ public class PlanesChooserChooseButton : MonoBehaviour
         // Items are "landCoverage_" plus each available value. The second item is selected by
         // default, so there must be at least two values.
         this.landCov.items = new List<string>();
-        foreach (int key in Other.availableLandCoverages)
+        foreach (int key in Constants.Other.availableLandCoverages)
         {
             this.landCov.items.Add("landCoverage_" + key);
         }

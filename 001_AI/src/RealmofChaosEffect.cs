@@ -31,10 +31,10 @@ public class RealmofChaosEffect : SpellEffect {
             bool mine = targetTile.unit.currentTacticalSpells[targetTile.unit.currentTacticalSpells.Count- 1].spellOwner == targetTile.unit.worldUnit.army.faction;
             List<TacticalSpell> potentialSpells = new List<TacticalSpell>();
             if (mine)
-                potentialSpells.AddRange(SpellManager.tacticalSpellDictionary.Values.Where(a => a.character > 0 && a.tacticalSpellAOE == TacticalSpellAOE.single && a.spellCircles.Contains(SpellCircle.FIRE) 
+                potentialSpells.AddRange(SpellManager.tacticalSpellDictionary.Values.Where(a => a.character > 0 && a.tacticalSpellAOE == SpellAreaOfEffect.SINGLE && a.spellCircles.Contains(SpellCircle.FIRE) 
                     && a.descriptors.Contains(descriptorType.Enchant)).ToList());
             else
-                potentialSpells.AddRange(SpellManager.tacticalSpellDictionary.Values.Where(a => a.character < 0 && a.tacticalSpellAOE == TacticalSpellAOE.single && a.spellCircles.Contains(SpellCircle.FIRE)
+                potentialSpells.AddRange(SpellManager.tacticalSpellDictionary.Values.Where(a => a.character < 0 && a.tacticalSpellAOE == SpellAreaOfEffect.SINGLE && a.spellCircles.Contains(SpellCircle.FIRE)
                     && a.descriptors.Contains(descriptorType.Enchant)));
             if (potentialSpells.Count > 0) {
                 potentialSpells = potentialSpells.Where(a => a.GetSingleTargetLegality(targetTile.unit)).ToList();

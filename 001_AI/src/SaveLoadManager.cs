@@ -343,7 +343,7 @@ public class SaveLoadManager : Singleton<SaveLoadManager>, IManager
         yield return StartCoroutine(PrepareLoad(loadBigContents, loadSmallContents, loadSmallWithoutActions));
     }
 
-    public IEnumerator LoadGame(FileInfo saveInfo, bool loadSmallWithoutActions)
+    public IEnumerator LoadGame(FileInfo saveInfo, bool loadSmallWithoutActions = false)
     {
         checksumMismatched = false;
         loadBigInfo = true;

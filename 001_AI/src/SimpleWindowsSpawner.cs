@@ -111,7 +111,7 @@ public class SimpleWindowsSpawner : Singleton<SimpleWindowsSpawner>, IManager
 			WorldGlobal.mouseInput.AllowInput = input;
 		}
 	}
-	public static IEnumerator SpawnSimpleWindow(int gui, Vector2 pos, string labelKey, string okKey, string yesKey, string noKey, string cancelKey, params string[] labelFormat)
+	public static IEnumerator SpawnSimpleWindow(int gui, Vector2 pos, string labelKey, string okKey, string yesKey = null, string noKey = null, string cancelKey = null, params string[] labelFormat)
 	{
 		SimpleWindowType createType = SimpleWindowType.OK;
 		// A yes key without a cancel key gives yes/no; a cancel key gives yes/no/cancel even
@@ -215,6 +215,39 @@ public class SimpleWindowsSpawner : Singleton<SimpleWindowsSpawner>, IManager
 		{
 			WorldGlobal.mouseInput.AllowInput = input;
 		}
+	}
+
+	/// <summary>
+	/// Overload for the world GUI (gui 0) with the window type named: each key given relabels the
+	/// button of its action; with no key at all the buttons get the default labels.
+	/// </summary>
+	public static IEnumerator SpawnSimpleWindow(SimpleWindowType type, Vector2 pos, string labelKey, string okKey = null, string yesKey = null, string noKey = null, string cancelKey = null, params string[] labelFormat)
+	{
+		if (okKey == null && yesKey == null && noKey == null && cancelKey == null)
+		{
+			okKey = "sw_OK";
+			yesKey = "sw_YES";
+			noKey = "sw_NO";
+			cancelKey = "sw_CANCEL";
+		}
+		bool input = WorldGlobal.mouseInput.AllowInput;
+		WorldGlobal.mouseInput.AllowInput = true;
+		SimpleWindow w = CreateWindow(0, type, pos, labelKey, labelFormat);
+		foreach (SimpleWindowButton button in w.GetComponentsInChildren<SimpleWindowButton>())
+		{
+			string key = button.action == SimpleWindowAction.CONFIRM ? okKey
+				: button.action == SimpleWindowAction.YES ? yesKey
+				: button.action == SimpleWindowAction.NO ? noKey
+				: button.action == SimpleWindowAction.CANCEL ? cancelKey : null;
+			if (!string.IsNullOrEmpty(key))
+			{
+				button.label.text = Localization.Localize(key);
+			}
+		}
+
+		yield return w.StartCoroutine(w.WaitForAction());
+		lastAction = w.action;
+		WorldGlobal.mouseInput.AllowInput = input;
 	}
 
 	private static SimpleWindow CreateWindow(int gui, SimpleWindowType type, Vector2 pos, string labelKey, params string[] labelFormat)

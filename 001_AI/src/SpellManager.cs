@@ -399,7 +399,7 @@ public class SpellManager : Singleton<SpellManager>, IManager
     /// <returns>The targets.</returns>
     /// <param name="target">Target.</param>
     /// <param name="area">Area.</param>
-    public static List<BattleTile> GetSpellTargets(BattleTile target, SpellAreaOfEffect area, bool uniqueUnits, TacticalSpell spell)
+    public static List<BattleTile> GetSpellTargets(BattleTile target, SpellAreaOfEffect area, bool uniqueUnits = true, TacticalSpell spell = null)
     {
         // Automatic battles resolve on their own tile grid, so the clicked tile is mapped to the
         // autoTiles cell with the same x,y before neighbours are read.

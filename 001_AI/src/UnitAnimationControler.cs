@@ -157,7 +157,7 @@ public class UnitAnimationControler : MonoBehaviour
         return false;
     }
 
-    public bool IsPlaying(UnitAnimationType type, int number)
+    public bool IsPlaying(UnitAnimationType type, int number = 1)
     {
         // Variant numbers are appended directly, so for example WALK_NORMAL with 1 gives
         // "walk011".
@@ -173,7 +173,7 @@ public class UnitAnimationControler : MonoBehaviour
         return false;
     }
 
-    public float GetLength(UnitAnimationType type, int number)
+    public float GetLength(UnitAnimationType type, int number = 1)
     {
         string name = UnitAnimationControler.GetAnimationName(type) + number.ToString();
         if (this.animations[(int) type].anims.Contains(name))
@@ -221,7 +221,7 @@ public class UnitAnimationControler : MonoBehaviour
         return this.animations[(int) type].anims.Contains(name);
     }
 
-    public void Play(UnitAnimationType type, int number)
+    public void Play(UnitAnimationType type, int number = 1)
     {
         string name = UnitAnimationControler.GetAnimationName(type) + number.ToString();
         if (!this.animations[(int) type].anims.Contains(name))
@@ -290,7 +290,7 @@ public class UnitAnimationControler : MonoBehaviour
             child.GetComponent<Animation>()[name].speed = 0.0f;
     }
 
-    public void CrossFade(UnitAnimationType type, int number)
+    public void CrossFade(UnitAnimationType type, int number = 1)
     {
         string name = UnitAnimationControler.GetAnimationName(type) + number.ToString();
         // Only logs which object lacks built animations; the lookup below still runs and will
@@ -307,7 +307,7 @@ public class UnitAnimationControler : MonoBehaviour
             child.GetComponent<Animation>().CrossFade(name);
     }
 
-    public void CrossFadeQueued(UnitAnimationType type, int number)
+    public void CrossFadeQueued(UnitAnimationType type, int number = 1)
     {
         string name = UnitAnimationControler.GetAnimationName(type) + number.ToString();
         if (!this.animations[(int) type].anims.Contains(name))

@@ -3196,7 +3196,7 @@ public class WFCity : WorldFeature
         }
 	}
 	
-	public void RefreshAvaliableUnits (bool withoutQueue)
+	public void RefreshAvaliableUnits (bool withoutQueue = false)
 	{
 		if (WorldGlobal.me == null) {
 			return;

@@ -354,7 +354,7 @@ public class WFNode : WorldFeature
             if(tile.workFollowTarget != null)
             {
                 tile.workFollowTarget.Clear();
-                Destroy(tile.workFollowTarget);
+                Destroy(tile.workFollowTarget.gameObject);
             }
             return;
         }
@@ -363,7 +363,7 @@ public class WFNode : WorldFeature
             if (tile.workFollowTarget != null)
             {
                 tile.workFollowTarget.Clear();
-                Destroy(tile.workFollowTarget);
+                Destroy(tile.workFollowTarget.gameObject);
             }
             return;
         }
@@ -384,7 +384,7 @@ public class WFNode : WorldFeature
         else if (tile.workFollowTarget != null)
         {
             tile.workFollowTarget.Clear();
-            Destroy(tile.workFollowTarget);
+            Destroy(tile.workFollowTarget.gameObject);
         }
     }
 

@@ -714,7 +714,7 @@ public class WorldArmyData
 	/// When units are picked in the army panel, only they split off and move. infinityPoints
 	/// ignores movement points.
 	/// </summary>
-	public IEnumerator Move (WorldTileData tile, bool infinityPoints)
+	public IEnumerator Move (WorldTileData tile, bool infinityPoints = false)
 	{
 		if (isMoving || (WorldCombatManager.attackingSomeone && !infinityPoints)) {
 			yield break;
@@ -778,7 +778,7 @@ public class WorldArmyData
 					yield break;
 				}
 			} else {
-				yield return WorldGUI.me.StartCoroutine (SimpleWindowsSpawner.SpawnSimpleWindow (SimpleWindowType.YESNO, Vector2.one / 2f, "wbu_MoveSplit?", null, "wbu_Split", "wbu_Move", "wbu_Cancel"));
+				yield return WorldGUI.me.StartCoroutine (SimpleWindowsSpawner.SpawnSimpleWindow (SimpleWindowType.YES_NO_CANCEL, Vector2.one / 2f, "wbu_MoveSplit?", null, "wbu_Split", "wbu_Move", "wbu_Cancel"));
 				// YES here means "Split": only idle units leave, and the busy ones keep working.
 				if (SimpleWindowsSpawner.lastAction == SimpleWindowAction.YES) {
 					yield return WorldGlobal.me.StartCoroutine (FindPath (tile, false));

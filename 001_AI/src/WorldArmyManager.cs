@@ -1192,7 +1192,7 @@ public class WorldArmyManager : Singleton<WorldArmyManager>, IManager {
     /// Start a new army with all units that can stand on target.
     /// Returns false if there is no space for new armies, or some units can not stand on target..
     /// </summary>
-    public bool Transfer(WorldArmyData army, WorldFaction newOwner, WorldTileData target, bool targetOnly) {
+    public bool Transfer(WorldArmyData army, WorldFaction newOwner, WorldTileData target, bool targetOnly = false) {
 
         return Transfer(army.units, newOwner, target, targetOnly);
     }
@@ -1325,7 +1325,7 @@ public class WorldArmyManager : Singleton<WorldArmyManager>, IManager {
         return true;
     }
 
-    public bool Transfer(WorldUnitData unit, WorldFaction newOwner, WorldTileData target, bool targetOnly) {
+    public bool Transfer(WorldUnitData unit, WorldFaction newOwner, WorldTileData target, bool targetOnly = false) {
 
         return Transfer(new List<WorldUnitData> { unit }, newOwner, target, targetOnly);
     }
@@ -1750,7 +1750,7 @@ public class WorldArmyManager : Singleton<WorldArmyManager>, IManager {
     /// <summary>
     /// Do not forget to realize GetArmyGOSpawn(army) after RemoveArmyGO(army);
     /// </summary>
-    public void RemoveArmyGO(WorldArmyData army, bool leaveSpawnIfVisible, bool tryToDeselect = true) {
+    public void RemoveArmyGO(WorldArmyData army, bool leaveSpawnIfVisible = false, bool tryToDeselect = true) {
 
         // Without a spawned object there is nothing to remove, and the selection is left as it is.
         if (army.armyGO != null) {
@@ -2197,7 +2197,7 @@ public class WorldArmyManager : Singleton<WorldArmyManager>, IManager {
         yield break;
     }
 
-    public bool CheckUnitsUpkeep(WorldFaction f, bool all, bool heroes, bool ships) {
+    public bool CheckUnitsUpkeep(WorldFaction f, bool all, bool heroes = false, bool ships = false) {
 
         if (f.IsSorcerer && (f as WorldSorcererLord).payUpkeep) {
 
@@ -2689,7 +2689,7 @@ public class WorldArmyManager : Singleton<WorldArmyManager>, IManager {
         return result;
     }
 
-    public int GetAIUnitsWithDestOfTypeCount(WorldTileData target, WorldFaction faction, AIArmyType type, bool includeQueue) {
+    public int GetAIUnitsWithDestOfTypeCount(WorldTileData target, WorldFaction faction, AIArmyType type, bool includeQueue = false) {
 
         int result = 0;
 

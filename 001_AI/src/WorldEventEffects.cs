@@ -299,6 +299,7 @@ public class GiveRandomItem : BaseEventEffect
         {
             it = ItemManager.CreateRandomItem();
             (target.CapturedBy as WorldSorcererLord).items.Add(it);
+            appliedOnce = true;
         }
         yield break;
     }

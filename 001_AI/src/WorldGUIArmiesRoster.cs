@@ -56,7 +56,7 @@ public class WorldGUIArmiesRoster : GenericGUIWindow
 	/// Mode 0 opens the armies tab, any other value the heroes tab. Paging and button selection
 	/// reset on every open.
 	/// </summary>
-	public void Show(int mode)
+	public void Show(int mode = 0)
 	{
 		// The window registers itself once in the active list, so repeated Show calls add no
 		// duplicates.
@@ -238,7 +238,7 @@ public class WorldGUIArmiesRoster : GenericGUIWindow
 		FillUnitsGrid(0);
 	}
 
-	public void FillUnitsGrid(int startIndex)
+	public void FillUnitsGrid(int startIndex = 0)
 	{
 		// Sixteen unit slots per page, named "00" to "15"; an empty list leaves every slot hidden.
 		int truncatedIndex = Mathf.Clamp(startIndex, 0, units.Count - 1);
@@ -267,7 +267,7 @@ public class WorldGUIArmiesRoster : GenericGUIWindow
 		}
 	}
 
-	public void FillHeroes(int startIndex)
+	public void FillHeroes(int startIndex = 0)
 	{
 		// Eight hero slots per page, named "00" to "07"; colliders are toggled with the slots so
 		// empty ones take no clicks.

@@ -649,7 +649,7 @@ public class WorldGlobal : MonoBehaviour
 	/// <summary>
 	/// The asynchronous form of CloseWorldMap. Both clear state before the menu scene loads.
 	/// </summary>
-	public static IEnumerator CloseWorldMapCoroutine(bool stopSingletonsCoroutines)
+	public static IEnumerator CloseWorldMapCoroutine(bool stopSingletonsCoroutines = false)
 	{
 		WorldGlobal.CloseWorldMapInternal(stopSingletonsCoroutines);
 		yield return Application.LoadLevelAsync("MainMenu");
@@ -929,6 +929,12 @@ public class WorldGlobal : MonoBehaviour
 	public static WorldUnitData abilityCaster;
 
 	public static bool devMode;
+
+	/// <summary>
+	/// Taken off the thresholds of the random event rolls (WorldRandomEventManager): a positive
+	/// bonus makes events rarer.
+	/// </summary>
+	public static float eventChanceBonus;
 
 	/// <summary>
 	/// Sized again in Awake, so the flags start from zero in each world scene.

@@ -5,7 +5,8 @@
 /// indexes by GlobalKeyboardKeyType: G toggles the grid, N next city, V the view, the arrows move
 /// the map, S the surveyor, X previous city, P next plane, T next turn, F12 screenshot, Escape
 /// cancels, A/Z next/previous army, Space skips the army, M the mirror, F1 units, F2 cities, F5/F9
-/// quick save/load, F11 strategic view, F6 magic, F8 research and C the capital.
+/// quick save/load, F11 strategic view, F6 magic, F8 research and C the capital; F7 and F4 are bound
+/// to the last two, which no action reads.
 /// </summary>
 public enum WorldKeyboardInputType
 {
@@ -33,5 +34,7 @@ public enum WorldKeyboardInputType
 	TOGGLE_STRATEGIC_VIEW,
 	MAGIC_PANEL,
 	RESEARCH,
-	CAPITAL
+	CAPITAL,
+	KEYPAD8,
+	KEYPAD9
 }

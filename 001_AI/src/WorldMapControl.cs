@@ -1123,7 +1123,7 @@ public class WorldMapControl : MonoBehaviour {
 				UnityEngine.Object.DestroyImmediate(testHightParent);
 
 			if(testHightParentShore)
-				UnityEngine.Object.DestroyImmediate(testHightParent);
+				UnityEngine.Object.DestroyImmediate(testHightParentShore);
 
 			// Every collider created below is parented here, so destroying this root removes the
 			// whole previous set.

@@ -331,7 +331,7 @@ public class WorldMapCreator : MonoBehaviour {
 	/// Same encoding as SetMapInfoTextures, for one tile. Pass skipApply to batch many tiles and
 	/// call Apply once.
 	/// </summary>
-	public void RefreshInfoTexturesForTile(WorldTileData tile, bool skipApply) {
+	public void RefreshInfoTexturesForTile(WorldTileData tile, bool skipApply = false) {
 		bool gpvpbp2 = tile.plane.type == PlaneType.SHADOW ? tile.Type == WorldTileType.SEA || tile.Type == WorldTileType.SHORE ? false : ! tile.Corrupted : tile.Corrupted;
 				
 		Color c1 = new Color (

@@ -2250,7 +2250,7 @@ public class WorldSorcererLord : WorldFaction
     /// Strength of queued units plus armies, filtered by AI army type. The type filter is dropped
     /// for player lords. The cached value is rebuilt on every call.
     /// </summary>
-    public float GetSorcererStrength(List<AIArmyType> armiesTypes, bool withBuildQueue, bool fullQueue)
+    public float GetSorcererStrength(List<AIArmyType> armiesTypes, bool withBuildQueue, bool fullQueue = false)
     {
         if (this.isControledByPlayer)
         {

@@ -54,7 +54,7 @@ public class WorldTile : MonoBehaviour {
         }
     }
 
-    public void Refresh(bool skipTextureApply) {
+    public void Refresh(bool skipTextureApply = false) {
 
         Refresh(data.IsVisibleByCurrentPlayer, data.IsExploredByCurrentPlayer, skipTextureApply);
     }

@@ -771,58 +771,82 @@ public class WorldTileData
 	}
 
 	/// <summary>
-	/// The eight tiles around: left, upLeft, up, upRight, right, downRight, down, downLeft. Map
-	/// edges that link back to the tile itself are left out.
+	/// The eight links in a fixed order: left, upLeft, up, upRight, right, downRight, down,
+	/// downLeft. Where the map does not wrap, a link that would leave it is the tile itself, so there
+	/// are always eight and callers read them by position.
 	/// </summary>
-	public List<WorldTileData> Neighbours8
+	public WorldTileData[] Neighbours8
 	{
 		get
 		{
-			List<WorldTileData> list = new List<WorldTileData>(8);
-			AddLinked(list, left);
-			AddLinked(list, upLeft);
-			AddLinked(list, up);
-			AddLinked(list, upRight);
-			AddLinked(list, right);
-			AddLinked(list, downRight);
-			AddLinked(list, down);
-			AddLinked(list, downLeft);
-			return list;
+			return new WorldTileData[] { left, upLeft, up, upRight, right, downRight, down, downLeft };
 		}
+	}
+
+	/// <summary>
+	/// The 5x5 block around the tile without the tile, in a fixed order: the eight links, the outer
+	/// ring clockwise from upLeft.up without its corners, then the four corners. Always 24 entries:
+	/// near an edge that does not wrap some are the tile itself or repeat a nearer tile.
+	/// </summary>
+	public WorldTileData[] Neighbours24
+	{
+		get
+		{
+			return new WorldTileData[]
+			{
+				left, upLeft, up, upRight, right, downRight, down, downLeft,
+				Step(upLeft, t => t.up),
+				Step(up, t => t.up),
+				Step(upRight, t => t.up),
+				Step(right, t => t.upRight),
+				Step(right, t => t.right),
+				Step(right, t => t.downRight),
+				Step(downRight, t => t.down),
+				Step(down, t => t.down),
+				Step(down, t => t.downLeft),
+				Step(left, t => t.downLeft),
+				Step(left, t => t.left),
+				Step(left, t => t.upLeft),
+				Step(upLeft, t => t.upLeft),
+				Step(upRight, t => t.upRight),
+				Step(downRight, t => t.downRight),
+				Step(downLeft, t => t.downLeft)
+			};
+		}
+	}
+
+	/// <summary>
+	/// The tiles among the first count links, without this tile, missing links and repeats.
+	/// </summary>
+	private List<WorldTileData> DistinctNeighbours(WorldTileData[] links, int count)
+	{
+		List<WorldTileData> list = new List<WorldTileData>(count + 1);
+		for (int i = 0; i < count; i++)
+		{
+			AddLinked(list, links[i]);
+		}
+		return list;
 	}
 
 	public List<WorldTileData> Neighbours8AndI
 	{
 		get
 		{
-			List<WorldTileData> list = Neighbours8;
+			List<WorldTileData> list = DistinctNeighbours(Neighbours8, 8);
 			list.Add(this);
 			return list;
 		}
 	}
 
 	/// <summary>
-	/// The 5x5 block around the tile without its four far corners and without the tile: the eight
-	/// around it, then the outer ring clockwise from upLeft.up.
+	/// The 5x5 block around the tile without its four far corners and without the tile, each tile
+	/// once: the first 20 entries of Neighbours24.
 	/// </summary>
 	public List<WorldTileData> Neighbours20
 	{
 		get
 		{
-			List<WorldTileData> list = Neighbours8;
-			AddLinked(list, Step(upLeft, t => t.up));
-			AddLinked(list, Step(up, t => t.up));
-			AddLinked(list, Step(upRight, t => t.up));
-			AddLinked(list, Step(right, t => t.upRight));
-			AddLinked(list, Step(right, t => t.right));
-			AddLinked(list, Step(right, t => t.downRight));
-			AddLinked(list, Step(downRight, t => t.down));
-			AddLinked(list, Step(down, t => t.down));
-			AddLinked(list, Step(down, t => t.downLeft));
-			AddLinked(list, Step(left, t => t.downLeft));
-			AddLinked(list, Step(left, t => t.left));
-			AddLinked(list, Step(left, t => t.upLeft));
-			return list;
+			return DistinctNeighbours(Neighbours24, 20);
 		}
 	}
 
@@ -839,27 +863,11 @@ public class WorldTileData
 		}
 	}
 
-	/// <summary>
-	/// The 5x5 block around the tile, without the tile.
-	/// </summary>
-	public List<WorldTileData> Neighbours24
-	{
-		get
-		{
-			List<WorldTileData> list = Neighbours20;
-			AddLinked(list, Step(upLeft, t => t.upLeft));
-			AddLinked(list, Step(upRight, t => t.upRight));
-			AddLinked(list, Step(downRight, t => t.downRight));
-			AddLinked(list, Step(downLeft, t => t.downLeft));
-			return list;
-		}
-	}
-
 	public List<WorldTileData> Neighbours24AndI
 	{
 		get
 		{
-			List<WorldTileData> list = Neighbours24;
+			List<WorldTileData> list = DistinctNeighbours(Neighbours24, 24);
 			list.Add(this);
 			return list;
 		}
@@ -867,7 +875,7 @@ public class WorldTileData
 
 	private List<WorldTileData> GetNeighbours(NeighbourCount count)
 	{
-		return count == NeighbourCount.N24 ? Neighbours24 : Neighbours8;
+		return count == NeighbourCount.N24 ? DistinctNeighbours(Neighbours24, 24) : DistinctNeighbours(Neighbours8, 8);
 	}
 
 	public bool IsNeighbour(WorldTileData tile)

@@ -597,8 +597,7 @@ public class WorldUnitData : ICloneable
 
             if(rB.Contains(WorldTileResources.HEARTSTONE) && stats.HasAbility(SpecialAbility.HeartstoneBonus))
             {
-                // This sets the mundane weapon resistance rather than adding to it.
-                stats.SetWeaponResistance(WeaponType.Mundane, Constants.ResourcesConsts.heartstoneMundaneResistanceBonus);
+                stats.SetWeaponResistance(WeaponType.Mundane, Constants.ResourcesConsts.heartstoneMundaneResistanceBonus, false);
             }
 
             if (rB.Contains(WorldTileResources.OBSIDIAN) && stats.HasAbility(SpecialAbility.ObsidianBonus))

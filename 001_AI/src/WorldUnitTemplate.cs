@@ -118,7 +118,7 @@ public class WorldUnitTemplate
         // The Expansionist discount is taken from the base cost and replaces the result rather
         // than stacking with other adjustments.
         int result = productionCost;
-        if(battleStats.strategicAbilities.Contains(SpecialAbility.Settler) && city.CapturedBy.IsSorcerer
+        if(battleStats.strategicAbilities.Contains(0) && city.CapturedBy.IsSorcerer
             && (city.CapturedBy as WorldSorcererLord).disciplines.Contains(DisciplineEnum.Expansionist))
         {
             // Example: a cost of 100 with a 0.25 discount gives 75. The cast truncates the result.

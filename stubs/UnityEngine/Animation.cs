@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: UnityEngine.Animation, the legacy animation player; clips play for their length on the game clock, nothing moves.
+// Stands in for the Unity engine: UnityEngine.Animation, the legacy animation player; clips run for their length on the game clock, nothing moves.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -7,9 +7,10 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		readonly List<AnimationState> m_States = new List<AnimationState>();
-		AnimationClip m_Clip;
 		readonly List<string> m_Queue = new List<string>();
+		AnimationClip m_Clip;
 
+		/// <summary>The default clip (added as a state of its own name).</summary>
 		public AnimationClip clip
 		{
 			get { return m_Clip; }
@@ -19,8 +20,6 @@ namespace UnityEngine
 				if (value != null && this[value.name] == null) AddClip(value, value.name);
 			}
 		}
-
-		public bool playAutomatically { get; set; } = true;
 
 		public WrapMode wrapMode { get; set; }
 
@@ -34,8 +33,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int GetClipCount() { return m_States.Count; }
-
 		public AnimationClip GetClip(string name)
 		{
 			AnimationState s = this[name];
@@ -44,13 +41,8 @@ namespace UnityEngine
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
-			RemoveClip(newName);
+			m_States.RemoveAll(s => s.name == newName);
 			m_States.Add(new AnimationState(newName, clip));
-		}
-
-		public void RemoveClip(string clipName)
-		{
-			m_States.RemoveAll(s => s.name == clipName);
 		}
 
 		public bool isPlaying
@@ -73,19 +65,15 @@ namespace UnityEngine
 
 		public bool Play() { return m_Clip != null && Play(m_Clip.name); }
 
-		public bool Play(PlayMode mode) { return Play(); }
-
-		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
-
-		public bool Play(string animation, PlayMode mode)
+		/// <summary>Plays the clip from where its state stands (the start, once stopped), stopping the others.</summary>
+		public bool Play(string animation)
 		{
 			AnimationState s = this[animation];
 			if (s == null) return false;
-			foreach (AnimationState other in m_States)
-				if (other != s && (mode == PlayMode.StopAll || other.layer == s.layer)) other.m_Playing = false;
 			m_Queue.Clear();
-			s.m_Playing = true;
-			s.m_StartTime = Time.time;
+			foreach (AnimationState other in m_States)
+				if (other != s) other.m_Playing = false;
+			s.Start(wrapMode);
 			return true;
 		}
 
@@ -93,28 +81,19 @@ namespace UnityEngine
 
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
+		/// <summary>Plays the clip once the ones playing now have run out.</summary>
+		public AnimationState CrossFadeQueued(string animation) { return CrossFadeQueued(animation, 0.3f); }
 
-		/// <summary>Plays the clip once the ones playing now have ended.</summary>
-		public AnimationState CrossFadeQueued(string animation) { return PlayQueued(animation); }
-
-		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return PlayQueued(animation); }
-
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { return PlayQueued(animation); }
-
-		public AnimationState PlayQueued(string animation)
+		public AnimationState CrossFadeQueued(string animation, float fadeLength)
 		{
 			AnimationState s = this[animation];
 			if (s == null) return null;
-			Advance();
-			bool any = false;
-			foreach (AnimationState other in m_States) if (other.IsRunning(wrapMode)) any = true;
-			if (!any) Play(animation);
+			if (!isPlaying) Play(animation);
 			else m_Queue.Add(animation);
 			return s;
 		}
 
-		/// <summary>Starts the next queued clip when the playing ones have ended.</summary>
+		/// <summary>Starts the queued clips whose turn has come (each when the one before ran out).</summary>
 		void Advance()
 		{
 			while (m_Queue.Count > 0)
@@ -124,32 +103,27 @@ namespace UnityEngine
 				{
 					if (!s.m_Playing) continue;
 					if (s.IsRunning(wrapMode)) return;
-					float e = s.m_StartTime + (s.speed != 0f ? s.length / System.Math.Abs(s.speed) : 0f);
-					if (e > end) end = e;
+					if (s.EndsAt() > end) end = s.EndsAt();
 				}
-				string next = m_Queue[0];
+				AnimationState next = this[m_Queue[0]];
 				m_Queue.RemoveAt(0);
-				AnimationState ns = this[next];
-				if (ns == null) continue;
+				if (next == null) continue;
 				foreach (AnimationState other in m_States) other.m_Playing = false;
-				ns.m_Playing = true;
-				ns.m_StartTime = end > float.NegativeInfinity ? end : Time.time;
+				next.StartAt(end > float.NegativeInfinity ? end : Time.time);
 			}
 		}
 
 		public void Stop()
 		{
 			m_Queue.Clear();
-			foreach (AnimationState s in m_States) s.m_Playing = false;
+			foreach (AnimationState s in m_States) s.Stop();
 		}
 
 		public void Stop(string name)
 		{
 			AnimationState s = this[name];
-			if (s != null) s.m_Playing = false;
+			if (s != null) s.Stop();
 		}
-
-		public void Sample() { }
 
 		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
 	}

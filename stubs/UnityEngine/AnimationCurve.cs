@@ -27,33 +27,12 @@ namespace UnityEngine
 
 		public Keyframe this[int index] { get { return m_Keys[index]; } }
 
-		public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
-		public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-		public int AddKey(Keyframe key)
-		{
-			for (int i = 0; i < m_Keys.Count; i++)
-			{
-				if (m_Keys[i].time == key.time) return -1;
-				if (m_Keys[i].time > key.time)
-				{
-					m_Keys.Insert(i, key);
-					return i;
-				}
-			}
-			m_Keys.Add(key);
-			return m_Keys.Count - 1;
-		}
-
 		public float Evaluate(float time)
 		{
 			int n = m_Keys.Count;
 			if (n == 0) return 0f;
 			if (n == 1) return m_Keys[0].value;
 			float start = m_Keys[0].time, end = m_Keys[n - 1].time;
-			time = Wrap(time, start, end, time < start ? preWrapMode : postWrapMode);
 			if (time <= start) return m_Keys[0].value;
 			if (time >= end) return m_Keys[n - 1].value;
 			int i = 0;
@@ -66,26 +45,6 @@ namespace UnityEngine
 			float t2 = t * t, t3 = t2 * t;
 			float h00 = 2f * t3 - 3f * t2 + 1f, h10 = t3 - 2f * t2 + t, h01 = -2f * t3 + 3f * t2, h11 = t3 - t2;
 			return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
-		}
-
-		static float Wrap(float time, float start, float end, WrapMode mode)
-		{
-			float len = end - start;
-			if (len <= 0f) return start;
-			if (mode == WrapMode.Loop) return start + Mathf.Repeat(time - start, len);
-			if (mode == WrapMode.PingPong) return start + Mathf.PingPong(time - start, len);
-			return time;
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

@@ -1,10 +1,11 @@
-// Stands in for the Unity engine: UnityEngine.AnimationState, one clip of an Animation and its playing state.
+// Stands in for the Unity engine: UnityEngine.AnimationState, one clip of an Animation and where it is, on the game clock.
 namespace UnityEngine
 {
 	public sealed class AnimationState : TrackedReference
 	{
-		internal float m_StartTime;
 		internal bool m_Playing;
+		float m_ClockAt;
+		float m_TimeAt;
 
 		internal AnimationState(string name, AnimationClip clip)
 		{
@@ -15,33 +16,62 @@ namespace UnityEngine
 		public string name { get; set; }
 		public AnimationClip clip { get; private set; }
 		public float speed { get; set; } = 1f;
-		public float weight { get; set; } = 1f;
-		public bool enabled { get { return m_Playing; } set { m_Playing = value; } }
 		public WrapMode wrapMode { get; set; }
-		public int layer { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
-		/// <summary>Seconds into the clip, on the game clock.</summary>
+		/// <summary>Seconds into the clip; moves with the game clock times speed while playing.</summary>
 		public float time
 		{
-			get { return m_Playing ? (Time.time - m_StartTime) * speed : 0f; }
-			set { m_StartTime = Time.time - (speed != 0f ? value / speed : 0f); }
+			get { return m_Playing ? m_TimeAt + (Time.time - m_ClockAt) * speed : m_TimeAt; }
+			set { m_TimeAt = value; m_ClockAt = Time.time; }
 		}
 
-		public float normalizedTime
+		WrapMode Wrap(WrapMode animationWrap)
 		{
-			get { return length > 0f ? time / length : 1f; }
-			set { time = value * length; }
+			if (wrapMode != WrapMode.Default) return wrapMode;
+			if (clip != null && clip.wrapMode != WrapMode.Default) return clip.wrapMode;
+			return animationWrap;
 		}
 
-		/// <summary>Still running: a looping clip until stopped, another until its length has passed.</summary>
+		/// <summary>Still running: a looping clip until stopped, another until its time leaves the clip.</summary>
 		internal bool IsRunning(WrapMode animationWrap)
 		{
 			if (!m_Playing) return false;
-			WrapMode w = wrapMode != WrapMode.Default ? wrapMode : clip != null && clip.wrapMode != WrapMode.Default ? clip.wrapMode : animationWrap;
+			WrapMode w = Wrap(animationWrap);
 			if (w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever) return true;
-			if (speed == 0f) return true;
-			return Time.time < m_StartTime + length / System.Math.Abs(speed);
+			float t = time;
+			if (speed > 0f) return t < length;
+			if (speed < 0f) return t > 0f;
+			return true;
+		}
+
+		/// <summary>The game-clock time at which the clip runs out.</summary>
+		internal float EndsAt()
+		{
+			if (speed > 0f) return m_ClockAt + (length - m_TimeAt) / speed;
+			if (speed < 0f) return m_ClockAt + m_TimeAt / -speed;
+			return float.PositiveInfinity;
+		}
+
+		internal void Start(WrapMode animationWrap)
+		{
+			if (m_Playing && !IsRunning(animationWrap)) m_TimeAt = speed < 0f ? length : 0f;
+			else if (m_Playing) m_TimeAt = time;
+			m_ClockAt = Time.time;
+			m_Playing = true;
+		}
+
+		internal void StartAt(float clock)
+		{
+			m_TimeAt = speed < 0f ? length : 0f;
+			m_ClockAt = clock;
+			m_Playing = true;
+		}
+
+		internal void Stop()
+		{
+			m_Playing = false;
+			m_TimeAt = 0f;
 		}
 	}
 }

@@ -51,10 +51,7 @@ namespace UnityEngine
 
 		public static void Quit() { quitRequested = true; }
 
-		/// <summary>No browser is opened; the last address asked for is kept.</summary>
-		public static string lastOpenedURL { get; private set; }
-
-		public static void OpenURL(string url) { lastOpenedURL = url; }
+		public static void OpenURL(string url) { }
 
 		/// <summary>Web-page script: there is no page, nothing runs.</summary>
 		public static void ExternalEval(string script) { }
@@ -71,7 +68,6 @@ namespace UnityEngine
 		internal static void SetLoadedLevel(string name)
 		{
 			s_LoadedLevelName = name;
-			Time.LevelLoaded();
 		}
 
 		public static void LoadLevel(string name) { EngineLoop.RequestLevel(name, false); }
@@ -81,17 +77,5 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(string levelName) { return EngineLoop.RequestLevel(levelName, false); }
 
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return EngineLoop.RequestLevel(levelName, true); }
-
-		// ---- log ----
-
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-		public static event LogCallback logMessageReceived;
-
-		internal static void RaiseLog(string condition, string stackTrace, LogType type)
-		{
-			LogCallback handler = logMessageReceived;
-			if (handler != null) handler(condition, stackTrace, type);
-		}
 	}
 }

@@ -10,10 +10,6 @@ namespace UnityEngine
 
 		public float progress { get { return m_Done ? 1f : m_Progress; } }
 
-		public int priority { get; set; }
-
-		public bool allowSceneActivation { get; set; } = true;
-
 		internal void Complete() { m_Progress = 1f; m_Done = true; }
 	}
 }

@@ -10,10 +10,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
-		public float spatialBlend { get; set; }
-		public int priority { get; set; } = 128;
 
 		public bool isPlaying
 		{
@@ -41,13 +37,5 @@ namespace UnityEngine
 		public void Stop() { m_Playing = false; }
 
 		public void Pause() { m_Playing = false; }
-
-		public void PlayOneShot(AudioClip clip) { }
-
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public RenderTexture targetTexture { get; set; }
 		public TransparencySortMode transparencySortMode { get; set; }
 
 		/// <summary>The part of the screen drawn to, as fractions (0..1).</summary>
@@ -26,14 +24,14 @@ namespace UnityEngine
 			get
 			{
 				Rect r = rect;
-				float w = targetTexture != null ? targetTexture.width : Screen.width;
-				float h = targetTexture != null ? targetTexture.height : Screen.height;
+				float w = Screen.width;
+				float h = Screen.height;
 				return new Rect(r.x * w, r.y * h, r.width * w, r.height * h);
 			}
 			set
 			{
-				float w = targetTexture != null ? targetTexture.width : Screen.width;
-				float h = targetTexture != null ? targetTexture.height : Screen.height;
+				float w = Screen.width;
+				float h = Screen.height;
 				rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
 			}
 		}
@@ -54,8 +52,6 @@ namespace UnityEngine
 			set { m_Aspect = value; }
 		}
 
-		public void ResetAspect() { m_Aspect = -1f; }
-
 		/// <summary>The first enabled camera of an active object tagged "MainCamera".</summary>
 		public static Camera main
 		{
@@ -64,28 +60,11 @@ namespace UnityEngine
 				foreach (Object o in EngineLoop.FindObjects(typeof(Camera), false))
 				{
 					Camera c = (Camera)o;
-					if (c.enabled && c.CompareTag("MainCamera")) return c;
+					if (c.enabled && c.gameObject.tag == "MainCamera") return c;
 				}
 				return null;
 			}
 		}
-
-		public static Camera current { get { return null; } }
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> list = new List<Camera>();
-				foreach (Object o in EngineLoop.FindObjects(typeof(Camera), false))
-					if (((Camera)o).enabled) list.Add((Camera)o);
-				return list.ToArray();
-			}
-		}
-
-		public static int allCamerasCount { get { return allCameras.Length; } }
-
-		public void Render() { }
 
 		// ---- projection ----
 

@@ -7,8 +7,6 @@ namespace UnityEngine
 
 		public bool isTrigger { get; set; }
 
-		public Rigidbody attachedRigidbody { get { return (object)m_GameObject == null ? null : m_GameObject.GetComponentInParent<Rigidbody>(); } }
-
 		/// <summary>The shape's box in the object's own space.</summary>
 		internal virtual Bounds LocalBounds() { return new Bounds(Vector3.zero, Vector3.zero); }
 

@@ -3,10 +3,6 @@ namespace UnityEngine
 {
 	public class Cursor
 	{
-		public static bool visible { get; set; } = true;
-
-		public static CursorLockMode lockState { get; set; }
-
 		public static Texture2D texture { get; private set; }
 
 		public static Vector2 hotspot { get; private set; }

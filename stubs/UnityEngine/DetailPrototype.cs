@@ -4,6 +4,5 @@ namespace UnityEngine
 	public sealed class DetailPrototype
 	{
 		public GameObject prototype { get; set; }
-		public Texture2D prototypeTexture { get; set; }
 	}
 }

@@ -8,7 +8,5 @@ namespace UnityEngine
 		public Font(string name) { m_Name = name; }
 
 		public Material material { get; set; }
-
-		public int fontSize { get; set; }
 	}
 }

@@ -15,11 +15,7 @@ namespace UnityEngine
 
 		public static Color color { get; set; } = Color.white;
 		public static Color backgroundColor { get; set; } = Color.white;
-		public static Color contentColor { get; set; } = Color.white;
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
-		public static bool enabled { get; set; } = true;
-		public static bool changed { get; set; }
-		public static int depth { get; set; }
 		public static string tooltip { get; set; } = "";
 
 		public static void Label(Rect position, string text) { }
@@ -28,13 +24,7 @@ namespace UnityEngine
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { }
 		public static void Label(Rect position, Texture image) { }
 
-		public static void Box(Rect position, string text) { }
-
-		public static bool Button(Rect position, string text) { return false; }
-
 		public static void DrawTexture(Rect position, Texture image) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
 
 		/// <summary>The window's place (its contents are drawn by nobody).</summary>
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public GUIStyle box { get { return GetStyle("box"); } }
 		public GUIStyle window { get { return GetStyle("window"); } }
 		public GUIStyle textField { get { return GetStyle("textfield"); } }
-		public GUIStyle textArea { get { return GetStyle("textarea"); } }
 		public GUIStyle toggle { get { return GetStyle("toggle"); } }
 
 		public GUIStyle GetStyle(string styleName)

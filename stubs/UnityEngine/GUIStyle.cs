@@ -13,20 +13,12 @@ namespace UnityEngine
 			name = other.name;
 			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
 			alignment = other.alignment;
-			fontSize = other.fontSize;
-			fontStyle = other.fontStyle;
-			wordWrap = other.wordWrap;
-			richText = other.richText;
 			font = other.font;
 		}
 
 		public string name { get; set; } = "";
 		public GUIStyleState normal { get; set; }
 		public TextAnchor alignment { get; set; }
-		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
-		public bool wordWrap { get; set; }
-		public bool richText { get; set; }
 		public Font font { get; set; }
 	}
 }

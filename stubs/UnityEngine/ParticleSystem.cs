@@ -11,24 +11,13 @@ namespace UnityEngine
 		public float duration { get; set; } = 5f;
 		public bool playOnAwake { get; set; } = true;
 		public bool enableEmission { get; set; } = true;
-		public float emissionRate { get; set; } = 10f;
 		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public float startRotation { get; set; }
-		public float startDelay { get; set; }
-		public Color startColor { get; set; } = Color.white;
-		public float gravityModifier { get; set; }
-		public float playbackSpeed { get; set; } = 1f;
-		public int maxParticles { get; set; } = 1000;
 		public uint randomSeed { get; set; }
 		public float time { get { return m_Playing ? Time.time - m_StartTime : 0f; } set { m_StartTime = Time.time - value; } }
-		public int particleCount { get { return 0; } }
 
 		/// <summary>Playing: looping until stopped, else until its duration and the last particles' lifetime have passed.</summary>
-		public bool isPlaying { get { return m_Playing && !m_Paused && (loop || Time.time < m_StartTime + startDelay + duration + startLifetime); } }
+		public bool isPlaying { get { return m_Playing && !m_Paused && (loop || Time.time < m_StartTime + duration + startLifetime); } }
 		public bool isStopped { get { return !isPlaying && !m_Paused; } }
-		public bool isPaused { get { return m_Paused; } }
 		public bool IsAlive() { return isPlaying; }
 		public bool IsAlive(bool withChildren) { return isPlaying; }
 

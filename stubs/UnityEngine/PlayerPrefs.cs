@@ -40,16 +40,6 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Values[key] = value; }
 
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			object v;
-			return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-		}
-
-		public static void SetFloat(string key, float value) { Values[key] = value; }
-
 		public static string GetString(string key) { return GetString(key, ""); }
 
 		public static string GetString(string key, string defaultValue)
@@ -59,12 +49,6 @@ namespace UnityEngine
 		}
 
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-		public static void DeleteKey(string key) { Values.Remove(key); }
-
-		public static void DeleteAll() { Values.Clear(); }
 
 		/// <summary>Writes the values to the file: one a line, "kind key value" (tab-separated, escaped).</summary>
 		public static void Save()

@@ -22,7 +22,5 @@ namespace UnityEngine
 		public static int antiAliasing { get; set; }
 		public static int vSyncCount { get; set; } = 1;
 		public static float shadowDistance { get; set; } = 40f;
-		public static int pixelLightCount { get; set; } = 2;
-		public static int masterTextureLimit { get; set; }
 	}
 }

@@ -18,6 +18,5 @@ namespace UnityEngine
 		public Vector3 point { get { return m_Point; } set { m_Point = value; } }
 		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 		public Transform transform { get { return (object)m_Collider == null ? null : m_Collider.transform; } }
-		public Rigidbody rigidbody { get { return (object)m_Collider == null ? null : m_Collider.attachedRigidbody; } }
 	}
 }

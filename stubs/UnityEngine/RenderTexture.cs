@@ -14,18 +14,10 @@ namespace UnityEngine
 
 		public static RenderTexture active { get; set; }
 
-		public bool IsCreated() { return m_Created; }
-
 		bool m_Created;
 
 		public bool Create() { m_Created = true; return true; }
 
 		public void Release() { m_Created = false; }
-
-		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
-
-		public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
 	}
 }

@@ -10,13 +10,7 @@ namespace UnityEngine
 
 		public bool isVisible { get { return enabled && (object)m_GameObject != null && m_GameObject.activeInHierarchy; } }
 
-		public bool castShadows { get; set; } = true;
-
-		public bool receiveShadows { get; set; } = true;
-
 		public int sortingOrder { get; set; }
-
-		public string sortingLayerName { get; set; } = "Default";
 
 		public Material sharedMaterial
 		{

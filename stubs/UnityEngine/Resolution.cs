@@ -5,8 +5,7 @@ namespace UnityEngine
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
 
-		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
+		public override string ToString() { return width + " x " + height; }
 	}
 }

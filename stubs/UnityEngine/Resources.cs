@@ -53,10 +53,7 @@ namespace UnityEngine
 
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
-			Object[] all = LoadAll(path, typeof(T));
-			T[] result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
-			return result;
+			return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
 		}
 
 		/// <summary>Loaded assets are kept for the next Load; this lets them go.</summary>
@@ -76,10 +73,7 @@ namespace UnityEngine
 
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object
 		{
-			Object[] all = EngineLoop.FindObjects(typeof(T), true);
-			T[] result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
-			return result;
+			return Array.ConvertAll(FindObjectsOfTypeAll(typeof(T)), o => (T)o);
 		}
 
 		static string FindFile(string path)

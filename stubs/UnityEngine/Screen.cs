@@ -12,13 +12,6 @@ namespace UnityEngine
 
 		public static bool fullScreen { get; set; }
 
-		public static float dpi { get { return 96f; } }
-
-		public static Resolution currentResolution
-		{
-			get { Resolution r = new Resolution(); r.width = s_Width; r.height = s_Height; r.refreshRate = 60; return r; }
-		}
-
 		/// <summary>The sizes offered (common display modes, smallest first).</summary>
 		public static Resolution[] resolutions
 		{
@@ -30,7 +23,6 @@ namespace UnityEngine
 				{
 					result[i].width = sizes[i, 0];
 					result[i].height = sizes[i, 1];
-					result[i].refreshRate = 60;
 				}
 				return result;
 			}

@@ -24,15 +24,5 @@ namespace UnityEngine
 		}
 
 		public static void SetGlobalVector(string propertyName, Vector4 vec) { s_Globals[propertyName] = vec; }
-
-		public static Vector4 GetGlobalVector(string propertyName)
-		{
-			object v;
-			return s_Globals.TryGetValue(propertyName, out v) && v is Vector4 ? (Vector4)v : Vector4.zero;
-		}
-
-		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
-
-		public static void SetGlobalColor(string propertyName, Color color) { s_Globals[propertyName] = color; }
 	}
 }

@@ -4,6 +4,5 @@ namespace UnityEngine
 	public sealed class SplatPrototype
 	{
 		public Texture2D texture { get; set; }
-		public Vector2 tileSize { get; set; } = new Vector2(15f, 15f);
 	}
 }

@@ -6,9 +6,5 @@ namespace UnityEngine
 		public Sprite sprite { get; set; }
 
 		public Color color { get; set; } = Color.white;
-
-		public bool flipX { get; set; }
-
-		public bool flipY { get; set; }
 	}
 }

@@ -16,8 +16,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 GetPosition() { return transform.position; }
-
 		/// <summary>The terrain's height (from its own position's height) under a world point.</summary>
 		public float SampleHeight(Vector3 worldPosition)
 		{

@@ -21,19 +21,6 @@ namespace UnityEngine
 			set { m_Heights = new float[value, value]; }
 		}
 
-		public int heightmapWidth { get { return m_Heights.GetLength(1); } }
-		public int heightmapHeight { get { return m_Heights.GetLength(0); } }
-
-		/// <summary>Heights as fractions of size.y, [y, x].</summary>
-		public float[,] GetHeights(int xBase, int yBase, int width, int height)
-		{
-			float[,] r = new float[height, width];
-			for (int y = 0; y < height; y++)
-				for (int x = 0; x < width; x++)
-					r[y, x] = m_Heights[yBase + y, xBase + x];
-			return r;
-		}
-
 		public void SetHeights(int xBase, int yBase, float[,] heights)
 		{
 			for (int y = 0; y < heights.GetLength(0); y++)
@@ -71,7 +58,6 @@ namespace UnityEngine
 
 		public int detailWidth { get { return m_DetailResolution; } }
 		public int detailHeight { get { return m_DetailResolution; } }
-		public int detailResolution { get { return m_DetailResolution; } }
 
 		public void SetDetailResolution(int detailResolution, int resolutionPerPatch)
 		{
@@ -130,7 +116,6 @@ namespace UnityEngine
 
 		public int alphamapWidth { get { return m_Alphamaps.GetLength(1); } }
 		public int alphamapHeight { get { return m_Alphamaps.GetLength(0); } }
-		public int alphamapLayers { get { return m_Alphamaps.GetLength(2); } }
 
 		/// <summary>The splat weights, [y, x, layer].</summary>
 		public float[,,] GetAlphamaps(int x, int y, int width, int height)

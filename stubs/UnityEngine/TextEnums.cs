@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: the text enums UnityEngine.TextAnchor, TextAlignment and FontStyle.
+// Stands in for the Unity engine: UnityEngine.TextAnchor.
 namespace UnityEngine
 {
 	public enum TextAnchor
@@ -12,20 +12,5 @@ namespace UnityEngine
 		LowerLeft = 6,
 		LowerCenter = 7,
 		LowerRight = 8
-	}
-
-	public enum TextAlignment
-	{
-		Left = 0,
-		Center = 1,
-		Right = 2
-	}
-
-	public enum FontStyle
-	{
-		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3
 	}
 }

@@ -6,10 +6,6 @@ namespace UnityEngine
 		public string text { get; set; } = "";
 		public Color color { get; set; } = Color.white;
 		public Font font { get; set; }
-		public int fontSize { get; set; }
-		public float characterSize { get; set; } = 1f;
-		public FontStyle fontStyle { get; set; }
 		public TextAnchor anchor { get; set; }
-		public TextAlignment alignment { get; set; }
 	}
 }

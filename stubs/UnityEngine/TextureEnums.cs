@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: the texture enums UnityEngine.FilterMode, TextureWrapMode and TextureFormat.
+// Stands in for the Unity engine: the texture enums UnityEngine.FilterMode and TextureFormat.
 namespace UnityEngine
 {
 	public enum FilterMode
@@ -6,12 +6,6 @@ namespace UnityEngine
 		Point = 0,
 		Bilinear = 1,
 		Trilinear = 2
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
 	}
 
 	public enum TextureFormat

@@ -8,19 +8,11 @@ namespace UnityEngine
 		static float s_Unscaled;
 		static float s_UnscaledDelta;
 		static int s_FrameCount;
-		static float s_LevelLoadTime;
 
 		public static float time { get { return s_Time; } }
 		public static float deltaTime { get { return s_DeltaTime; } }
-		public static float unscaledTime { get { return s_Unscaled; } }
-		public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
-		public static float smoothDeltaTime { get { return s_DeltaTime; } }
-		public static float fixedTime { get { return s_Time; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get { return s_FrameCount; } }
-		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
 
 		/// <summary>Seconds since start on the unscaled frame clock (the stand-in has no other clock, so runs repeat).</summary>
 		public static float realtimeSinceStartup { get { return s_Unscaled; } }
@@ -33,7 +25,5 @@ namespace UnityEngine
 			s_DeltaTime = step * timeScale;
 			s_Time += s_DeltaTime;
 		}
-
-		internal static void LevelLoaded() { s_LevelLoadTime = s_Time; }
 	}
 }

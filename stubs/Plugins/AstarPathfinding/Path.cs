@@ -17,6 +17,8 @@ namespace Pathfinding {
 
 		/// <summary>Runs the search over the active graphs, fills the result, then calls callback.</summary>
 		internal void Run(AstarPath astar) {
+			error = false;
+			errorLog = "";
 			Search(astar);
 			completed = true;
 			if (callback != null) {

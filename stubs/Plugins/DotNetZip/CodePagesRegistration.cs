@@ -2,6 +2,9 @@
 using System.Runtime.CompilerServices;
 using System.Text;
 
+// The game's assembly is where its start-up code lives, so registering here is intended.
+#pragma warning disable CA2255
+
 namespace Ionic.Zip
 {
 	static class CodePagesRegistration
