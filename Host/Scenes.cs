@@ -218,12 +218,12 @@ public static class Scenes
 		s.Load();
 	}
 
-	/// <summary>The game's managers (scripts deriving from Singleton&lt;T&gt;), MainGlobal first.</summary>
+	/// <summary>The game's managers (scripts deriving from Singleton&lt;T&gt;): MainGlobal, then XMLParser (the others read its data as they start).</summary>
 	static IEnumerable<Type> SingletonTypes()
 	{
 		return typeof(MainGlobal).Assembly.GetTypes()
 			.Where(t => !t.IsAbstract && IsSingleton(t))
-			.OrderBy(t => t == typeof(MainGlobal) ? 0 : 1).ThenBy(t => t.Name, StringComparer.Ordinal);
+			.OrderBy(t => t == typeof(MainGlobal) ? 0 : t == typeof(XMLParser) ? 1 : 2).ThenBy(t => t.Name, StringComparer.Ordinal);
 	}
 
 	static bool IsSingleton(Type t)

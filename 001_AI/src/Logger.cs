@@ -67,7 +67,7 @@ public class LoggerAutoRow
 		get {
 			// The field must be a public instance field found by Type.GetField, and must hold a
 			// non-null value when read.
-			lastValue = type.GetField(field).GetValue(instance).ToString();
+			lastValue = type.GetField(this.field).GetValue(instance).ToString();
 			return lastValue;
 		}
 	}
