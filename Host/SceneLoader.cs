@@ -31,6 +31,9 @@ public class SceneLoader
 	/// <summary>Fields ("Owner.field") whose object the scene holds switched off until the game shows it.</summary>
 	public readonly HashSet<string> off = new HashSet<string>();
 
+	/// <summary>Fields ("Owner.field") that name a prefab without saying so in their name.</summary>
+	public readonly HashSet<string> prefab = new HashSet<string>();
+
 	/// <summary>A root object of the scene.</summary>
 	public GameObject Root(string name, params Type[] scripts)
 	{
@@ -152,7 +155,7 @@ public class SceneLoader
 	/// </summary>
 	object MakeObject(Component owner, string name, string key, Type type, int depth)
 	{
-		bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("template", StringComparison.OrdinalIgnoreCase) >= 0;
+		bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("template", StringComparison.OrdinalIgnoreCase) >= 0 || this.prefab.Contains(key);
 		bool component = typeof(Component).IsAssignableFrom(type);
 		if (!component && type != typeof(GameObject)) return null;   // assets: materials, textures, meshes...
 		if (component && !prefab && !IsLibrary(type))
@@ -179,6 +182,9 @@ public class SceneLoader
 			made = type == typeof(Transform) ? go.transform : go.AddComponent(type);
 			if (made == null) return null;
 			if (!(made is Transform)) Placed(made, depth + 1);
+			// A renderer of a scene draws with a material.
+			Renderer renderer = made as Renderer;
+			if (renderer != null) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
 		}
 		Type[] more;
 		if (extras.TryGetValue(key, out more))

@@ -28,6 +28,8 @@ public static class Scenes
 		GameObject singletons = s.Root("Singletons");
 		singletons.tag = "Singleton";
 		foreach (Type t in SingletonTypes()) s.Child(singletons, t.Name, t);
+		// What the cities copy onto the map: prefabs, not objects of the scene.
+		foreach (string f in new[] { "rangeRegular", "rangeExtended", "fCaptureRange", "cityHUDObject" }) s.prefab.Add("WorldFeaturesManager." + f);
 		WorldCombatManager combat = singletons.GetComponentInChildren<WorldCombatManager>(true);
 		// One battle map that serves every kind of tile on every plane.
 		combat.battleMaps = new BattleMapInfo[]

@@ -1,21 +1,9 @@
 /// <summary>
-/// Character traits of an AI lord, one for each end of the personality scales of AIBaseSliderType;
-/// their slider and diplomacy influences come from the AI constants. Saved by name.
+/// Character traits of an AI lord; their slider and diplomacy influences come from the AI
+/// constants. Saved by name. The code names no trait; the one member is there because the AI
+/// constants' XmlSerializer cannot read an enum that has none.
 /// </summary>
 public enum AICharacteristic
 {
-	AGGRESIVE,
-	PASSIVE,
-	CONSERVATIVE,
-	HASTY,
-	EXPLORATION,
-	ISOLATION,
-	VARIABLE,
-	SOLID,
-	CONSIDERED,
-	UNCONSIDERED,
-	ENCHANTMENTS,
-	INSTANTS,
-	WEAK_TARGET,
-	STRONG_TARGET
+	AGGRESIVE
 }

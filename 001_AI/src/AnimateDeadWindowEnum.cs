@@ -3,6 +3,5 @@
 /// </summary>
 public enum AnimateDeadWindowEnum
 {
-	Use,
-	Cancel
+	Use
 }

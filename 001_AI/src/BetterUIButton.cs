@@ -12,14 +12,6 @@ public class BetterUIButton : MonoBehaviour
 	public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 	public bool isEnabled = true;
 
-	void Awake()
-	{
-		if (target == null)
-		{
-			target = GetComponentInChildren<UIWidget>();
-		}
-	}
-
 	public void SwitchSpellbookState(bool disable)
 	{
 		isEnabled = !disable;

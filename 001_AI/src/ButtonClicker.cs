@@ -1,17 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Click sound of a GUI button: while enabled, a click plays the sound through MasterAudio.
+/// A script of a GUI button that ArmyInfoAbilityButton switches on and off with the button's
+/// clickability; the code asks nothing more of it.
 /// </summary>
 public class ButtonClicker : MonoBehaviour
 {
-	public string sound = string.Empty;
-
-	void OnClick()
-	{
-		if (enabled && !string.IsNullOrEmpty(sound))
-		{
-			MasterAudio.PlaySoundAndForget(sound);
-		}
-	}
 }

@@ -11,19 +11,6 @@ public class ChatManager : MonoBehaviour
 
 	private List<ChatParticipant> participants = new List<ChatParticipant>();
 
-	void Awake()
-	{
-		instance = this;
-	}
-
-	void OnDestroy()
-	{
-		if (instance == this)
-		{
-			instance = null;
-		}
-	}
-
 	public void AddParticipant(ChatParticipant participant)
 	{
 		if (participant != null && !participants.Contains(participant))

@@ -17,19 +17,6 @@ public class CityHUDFollowTarget : MonoBehaviour
 		mTrans = transform;
 	}
 
-	private void Start()
-	{
-		if (target != null)
-		{
-			if (gameCamera == null) gameCamera = NGUITools.FindCameraForLayer(target.gameObject.layer);
-
-			if (uiCamera == null)
-			{
-				uiCamera = GameObject.FindGameObjectWithTag("UICamera").GetComponent<Camera>();
-			}
-		}
-	}
-
 	private void Update()
 	{
 		if (target == null || gameCamera == null || uiCamera == null)

@@ -8,15 +8,6 @@ public class CollectSSToogle : MonoBehaviour
 {
 	public bool collectData = false;
 
-	void Start()
-	{
-		UICheckbox checkbox = GetComponent<UICheckbox>();
-		if (checkbox != null)
-		{
-			collectData = checkbox.isChecked;
-		}
-	}
-
 	void OnActivate(bool isChecked)
 	{
 		collectData = isChecked;

@@ -26,14 +26,6 @@ public class CombatLogText : MonoBehaviour
 		CombatLog.consoleText = this;
 	}
 
-	void OnDestroy()
-	{
-		if (CombatLog.consoleText == this)
-		{
-			CombatLog.consoleText = null;
-		}
-	}
-
 	public void UpdateVisibleText()
 	{
 		bool detailed = Settings.combatLogDetailLevel == CombatLogSettings.DETAILED;

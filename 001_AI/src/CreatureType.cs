@@ -1,14 +1,9 @@
 /// <summary>
 /// Kind of creature, for spell target restrictions and type changes read from the spell data. The
-/// names other than Living match the special abilities that mark these kinds on a unit.
+/// code names no kind; the one member is there because the spells' XmlSerializer cannot read an
+/// enum that has none.
 /// </summary>
 public enum CreatureType
 {
-	Living,
-	Undead,
-	Construct,
-	Elemental,
-	Ethereal,
-	Illusionary,
-	SummonedCreature
+	Living
 }

@@ -38,6 +38,7 @@ public class D20CombatEngine
 		attackResults.totalDamage += singleAttackResult.totalDamage;
 		
 		attackResults.results.Add (singleAttackResult);  
+		attackResults.SortDamages ();
 		
 		// Apply damage resistances by weapon and damage type as appropriate
 		foreach (WeaponResistance weaponResistance in currentDefender.weaponResistances)

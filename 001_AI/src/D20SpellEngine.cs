@@ -95,11 +95,6 @@ public class D20SpellEngine
                 else
                 {
                     calculatedDamageRoll = RollDamage(Target, TheDamageDieList[i], castingResults);
-                    if (castingResults.Saved)
-                    {
-                        // CeilToInt rounds the half up for positive rolls, so 7 becomes 4.
-                        calculatedDamageRoll.damageRoll = Mathf.CeilToInt(calculatedDamageRoll.damageRoll * .5f);
-                    }
                 }
 
 
@@ -118,11 +113,6 @@ public class D20SpellEngine
                 else
                 {
                     calculatedDamageRoll = RollDamage(Target, TheDamageDieList[i], castingResults);
-                    if (castingResults.Saved)
-                    {
-                        // The half is floored before it is negated, so 7 becomes -3.
-                        calculatedDamageRoll.damageRoll = -Mathf.FloorToInt(calculatedDamageRoll.damageRoll * .5f);
-                    }
                 }
 
             }
@@ -140,7 +130,7 @@ public class D20SpellEngine
                         (calculatedDamageRoll.damageRoll *
                          (1f + 0.25f * BattleGlobal.abilityCaster.Stats.AbTier(SpecialAbility.Evoker)));
 
-            // This halving comes after the Evoker scaling. FloorToInt rounds negatives down, so -7
+            // A made save halves every die, energy included, after the Evoker scaling. FloorToInt rounds negatives down, so -7
             // becomes -4.
             if (castingResults.Saved)
             {

@@ -3,6 +3,5 @@
 /// </summary>
 public enum DispelWindowEnum
 {
-	dispel,
-	cancel
+	dispel
 }

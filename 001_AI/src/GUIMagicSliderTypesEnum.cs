@@ -1,9 +1,6 @@
 /// <summary>
-/// Which share of the lord's power a magic slider sets: mana, research or spellcraft.
+/// Which share of the lord's power a magic slider sets.
 /// </summary>
 public enum GUIMagicSliderTypesEnum
 {
-	mana,
-	research,
-	spellcraft
 }

@@ -176,22 +176,6 @@ public class GlobalCityEnchantmentContainer : GlobalEnchantmentContainer {
 		yield break;
 	}
 	
-	public class SavedCityEnchantmentContainer
-	{
-		public int spellID;
-		public int infusionCount;
-		public int DC;
-		public bool isTemporary;
-		public List<WorldUnitData> failedTargets = new List<WorldUnitData>();
-		public List<SingleManagedUnitEnchantment> managedSpells = new List<SingleManagedUnitEnchantment>();
-	}
-	public class SingleManagedUnitEnchantment
-	{
-		public WorldUnitData unit;
-		public int spellPositionOnUnit;
-		public List<EfectLocalID_SavedEffectPair> savedSpells = new List<EfectLocalID_SavedEffectPair>();
-	}
-	
 	public override void Remove()
 	{
 		// Effects are removed before the entry leaves the city's activeSpells.

@@ -10,12 +10,4 @@ public class ItemsDragableItem : MonoBehaviour
 	public UISprite glowSprite;
 	public bool blockDrag;
 	public Item item;
-
-	void OnTooltip(bool show)
-	{
-		if (show && item != null)
-			UITooltip.ShowText(item.GenericItemInfo());
-		else
-			UITooltip.ShowText(null);
-	}
 }

@@ -6,12 +6,4 @@ using UnityEngine;
 public class ItemsDragableSlot : MonoBehaviour
 {
 	public ItemSlot slot;
-
-	void OnTooltip(bool show)
-	{
-		if (show && slot != null && slot.item != null)
-			UITooltip.ShowText(slot.item.GenericItemInfo());
-		else
-			UITooltip.ShowText(null);
-	}
 }

@@ -7,12 +7,4 @@ public class ItemsQueueEntry : MonoBehaviour
 {
 	public UISprite icon;
 	public Item item;
-
-	void OnTooltip(bool show)
-	{
-		if (show && item != null)
-			UITooltip.ShowText(item.GenericItemInfo());
-		else
-			UITooltip.ShowText(null);
-	}
 }

@@ -3,7 +3,4 @@
 /// </summary>
 public enum LandDetailSize
 {
-	SMALL,
-	MEDIUM,
-	LARGE
 }

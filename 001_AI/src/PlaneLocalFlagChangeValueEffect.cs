@@ -35,7 +35,7 @@ public class PlaneLocalFlagChangeValueEffect : SpellEffect
         {
             WorldUniverse.planes.Find((WorldPlaneData a) => a.id == selectedPlaneID).planeFlags[flagID] -= flagValue;
         }
-        appliedOnce = false;
+        added = false;
     }
 
     public override bool AppliedEffectInfo()

@@ -16,14 +16,6 @@ public class ProjectorSpriteAnimator : MonoBehaviour
 	private float time;
 	private int currentFrame;
 
-	void Awake()
-	{
-		if (projector == null)
-		{
-			projector = GetComponent<Projector>();
-		}
-	}
-
 	void Update()
 	{
 		if (frames <= 1)

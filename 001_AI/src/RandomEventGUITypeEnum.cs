@@ -1,9 +1,6 @@
 /// <summary>
-/// Layout of the event window: an acknowledgement, or two or three choices.
+/// Layout of the event window.
 /// </summary>
 public enum RandomEventGUITypeEnum
 {
-    SingleAction,
-    TwoChoices,
-    ThreeChoices
 }

@@ -3,6 +3,5 @@
 /// </summary>
 public enum SpellBindingWindowEnum
 {
-	dispel,
-	cancel
+	dispel
 }

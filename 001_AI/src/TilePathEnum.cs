@@ -3,11 +3,4 @@
 /// </summary>
 public enum TilePathEnum
 {
-	start,
-	step,
-	stepEnd,
-	end,
-	attack,
-	interact,
-	unreachable
 }

@@ -3,9 +3,4 @@
 /// </summary>
 public enum UnitSoundMeleeAttackType
 {
-	Blade,
-	Blunt,
-	Claw,
-	Bite,
-	Magic
 }

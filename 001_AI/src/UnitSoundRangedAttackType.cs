@@ -3,9 +3,4 @@
 /// </summary>
 public enum UnitSoundRangedAttackType
 {
-	Bow,
-	Crossbow,
-	Thrown,
-	Magic,
-	Breath
 }

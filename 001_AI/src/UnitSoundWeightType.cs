@@ -3,8 +3,4 @@
 /// </summary>
 public enum UnitSoundWeightType
 {
-	Light,
-	Medium,
-	Heavy,
-	Huge
 }

@@ -3,7 +3,5 @@
 /// </summary>
 public enum WaterQuality
 {
-	LOW,
-	MEDIUM,
 	HIGH
 }

@@ -21,11 +21,24 @@ public class XMLParser : Singleton<XMLParser>, IManager
 	public string terrainGenerationResource = "XML/TerrainTypesGeneration";
 	/// <summary>Root "Buildings": WFCityBuildingTemplate elements.</summary>
 	public string buildingsResource = "XML/Buildings";
+	/// <summary>Root "Constants": the game's constants (Constants.LoadConstants).</summary>
+	public string constantsResource = "XML/Constants";
+	/// <summary>Root "AIConstants": the AI's constants (AIConstants.LoadConstants).</summary>
+	public string aiConstantsResource = "XML/AIConstants";
 
 	/// <summary>
 	/// The units file, read once for both the unit and the wall templates.
 	/// </summary>
 	private WorldUnitTemplatesContainer unitsContainer;
+
+	/// <summary>
+	/// Reads the constants first, as the other managers read them when they start.
+	/// </summary>
+	public override void Init()
+	{
+		Constants.LoadConstants(Load<Constants>(constantsResource, null));
+		AIConstants.LoadConstants(Load<AIConstants>(aiConstantsResource, null));
+	}
 
 	public void SingletonClean()
 	{

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Battle
+{
+    [Collection("Game")]
+    public class OutcomeTests
+    {
+        static BattleGlobal battle;
+
+        public OutcomeTests()
+        {
+            if (battle == null)
+            {
+                new GameObject("BGUI");
+                battle = new GameObject("battle").AddComponent<BattleGlobal>();
+            }
+            BattleGlobal.isBattleNow = false;
+            BattleGlobal.isCustomBattle = true;
+            BattleTurnControl.attackerFaction = Make.Faction();
+            BattleTurnControl.defenderFaction = Make.Faction();
+            BattleTurnControl.playerFaction = null;
+            BattleUnitsMenager.attackerUnits = new List<BattleUnit>();
+            BattleUnitsMenager.defenderUnits = new List<BattleUnit>();
+            BattleUnitsMenager.attackerDefeatedUnits = new List<BattleUnit>();
+            BattleUnitsMenager.defenderDefeatedUnits = new List<BattleUnit>();
+        }
+
+        static BattleUnit Unit(bool alive = true, int level = 1)
+        {
+            BattleUnit u = new GameObject("unit").AddComponent<BattleUnit>();
+            u.worldUnit = Make.Unit();
+            u.Stats.level = level;
+            if (!alive) u.Stats.hitPoints = 0;
+            return u;
+        }
+
+        static BattleUnit Fallen(int expYield, int level, int startingSquad, int maxSquad)
+        {
+            BattleUnit u = Unit(false, level);
+            u.worldUnit.expYield = expYield;
+            u.Stats.startingSquadCount = startingSquad;
+            u.Stats.maxSquadCount = maxSquad;
+            return u;
+        }
+
+        [Fact]
+        public void TheSideStillStandingWinsAndNoneStandingIsADraw()
+        {
+            BattleUnitsMenager.attackerUnits.Add(Unit());
+            BattleUnitsMenager.defenderUnits.Add(Unit(alive: false));
+            battle.FindWinner(false);
+            Assert.Equal(BattleWinner.ATTACKER, BattleGlobal.battleResults);
+
+            BattleUnitsMenager.defenderUnits.Add(Unit());
+            battle.FindWinner(false);
+            Assert.Equal(BattleWinner.DEFENDER, BattleGlobal.battleResults);
+
+            BattleUnitsMenager.attackerUnits[0].Stats.hitPoints = 0;
+            BattleUnitsMenager.defenderUnits[1].Stats.hitPoints = 0;
+            battle.FindWinner(false);
+            Assert.Equal(BattleWinner.DRAW, BattleGlobal.battleResults);
+        }
+
+        [Fact]
+        public void AForcedWinGoesToThePlayersSide()
+        {
+            BattleUnitsMenager.attackerUnits.Add(Unit());
+            BattleTurnControl.playerFaction = BattleTurnControl.defenderFaction;
+            battle.FindWinner(true);
+            Assert.Equal(BattleWinner.DEFENDER, BattleGlobal.battleResults);
+
+            BattleTurnControl.playerFaction = BattleTurnControl.attackerFaction;
+            battle.FindWinner(true);
+            Assert.Equal(BattleWinner.ATTACKER, BattleGlobal.battleResults);
+        }
+
+        [Fact]
+        public void DefendersShareTheFallensYieldScaledByTheSquadThatStarted()
+        {
+            BattleUnitsMenager.attackerDefeatedUnits.Add(Fallen(100, 2, 3, 4));
+            BattleUnit a = Unit(), b = Unit();
+            BattleUnitsMenager.defenderUnits.AddRange(new[] { a, b });
+            BattleGlobal.battleResults = BattleWinner.DEFENDER;
+
+            battle.CalculateExperience();
+
+            Assert.Equal(75f, BattleGlobal.lastExperienceGained);
+            Assert.Equal(75, a.Stats.experience);
+            Assert.Equal(75, b.Stats.experience);
+        }
+
+        [Fact]
+        public void OnlyAttackersThatCanStillLevelShareTheReward()
+        {
+            BattleUnitsMenager.defenderDefeatedUnits.Add(Fallen(1000, 1, 1, 1));
+            BattleUnit capped = Unit(level: 6), fresh = Unit();
+            BattleUnitsMenager.attackerUnits.AddRange(new[] { capped, fresh });
+            BattleGlobal.battleResults = BattleWinner.ATTACKER;
+
+            battle.CalculateExperience();
+
+            Assert.Equal(1000f, BattleGlobal.lastExperienceGained);
+            Assert.Equal(2, fresh.Stats.level);
+            Assert.Equal(0, capped.Stats.totalExperience);
+        }
+
+        [Fact]
+        public void ExperienceLevelsUpAtLevelTimesAThousandUpToFiveLevelsAboveTheStart()
+        {
+            D20Stats s = Make.Unit().stats;
+            s.ReceiveExperience(3500, null);
+            Assert.Equal(3, s.level);
+            Assert.Equal(500, s.experience);
+
+            D20Stats veteran = Make.Unit().stats;
+            veteran.ReceiveExperience(1000000, null);
+            Assert.Equal(6, veteran.level);
+        }
+    }
+}

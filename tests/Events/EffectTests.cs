@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.Linq;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Events
+{
+    [Collection("Game")]
+    public class EffectTests
+    {
+        static WFCity City()
+        {
+            WFCity city = new GameObject("city").AddComponent<WFCity>();
+            city.localFlags = new int[10];
+            city.activeSpells.Add(new StrategicSpell { effects = new List<SpellEffect>() });
+            return city;
+        }
+
+        static void Run(System.Collections.IEnumerator routine)
+        {
+            while (routine.MoveNext()) { }
+        }
+
+        [Fact]
+        public void CityFlagEffectAddsOnceAndRemoveGivesTheFlagBackExactly()
+        {
+            WFCity city = City();
+            city.localFlags[2] = 1;
+            CityLocalFlagChangeValueEffect effect = new CityLocalFlagChangeValueEffect { flagID = 2, flagValue = 3, resetWhenEnds = true };
+
+            Run(effect.Apply(city, null));
+            Run(effect.Apply(city, null));
+            Assert.Equal(4, city.localFlags[2]);
+            effect.Remove(city);
+            Assert.Equal(1, city.localFlags[2]);
+
+            CityLocalFlagChangeValueEffect lasting = new CityLocalFlagChangeValueEffect { flagID = 2, flagValue = 3 };
+            Run(lasting.Apply(city, null));
+            lasting.Remove(city);
+            Assert.Equal(4, city.localFlags[2]);
+        }
+
+        [Fact]
+        public void PlaneFlagEffectRemoveGivesTheControlledPlanesFlagBackExactly()
+        {
+            WorldPlaneData plane = new WorldPlaneData { id = 7 };
+            plane.planeFlags[0] = 1;
+            WorldUniverse.planes.Clear();
+            WorldUniverse.planes.Add(new WorldPlaneData { id = 6 });
+            WorldUniverse.planes.Add(plane);
+            WorldMapControl.controledPlane = plane;
+            WorldSorcererLord lord = Make.Lord();
+            lord.spellsAffectingLord.Add(new StrategicSpell { effects = new List<SpellEffect>() });
+            PlaneLocalFlagChangeValueEffect effect = new PlaneLocalFlagChangeValueEffect { flagID = 0, flagValue = 3, resetWhenEnds = true };
+
+            Run(effect.Apply(lord));
+            Assert.Equal(4, plane.planeFlags[0]);
+            WorldMapControl.controledPlane = WorldUniverse.planes[0];
+            effect.Remove(lord);
+            effect.Remove(lord);
+
+            Assert.Equal(1, plane.planeFlags[0]);
+            Assert.Equal(0, WorldUniverse.planes[0].planeFlags[0]);
+        }
+
+        [Fact]
+        public void EventDurationIsDrawnBetweenMinAndMaxOrFixedOrEndsByChance()
+        {
+            Random.InitState(11);
+            BaseRandomEvent ev = new BaseRandomEvent { eventDuration = new DurationRandomness { ItemElementName = ItemChoiceType.randomNumberOfTurns, Item = new eventRandomValue { min = 2, max = 5 } } };
+            HashSet<int> drawn = new HashSet<int>();
+            for (int i = 0; i < 100; i++)
+            {
+                ev.GetEventDuration();
+                drawn.Add(ev.finalDuration);
+            }
+            Assert.Equal(new[] { 2, 3, 4 }, drawn.OrderBy(d => d));
+            Assert.Equal(EventDurationRandomnessEnum.Value, ev.durationType);
+
+            ev.eventDuration = new DurationRandomness { ItemElementName = ItemChoiceType.xTurns, Item = 6 };
+            ev.GetEventDuration();
+            Assert.Equal(6, ev.finalDuration);
+
+            ev.eventDuration = new DurationRandomness { ItemElementName = ItemChoiceType.chanceToEnd, Item = 30 };
+            ev.GetEventDuration();
+            Assert.Equal(EventDurationRandomnessEnum.Infinite, ev.durationType);
+            Assert.Equal(30, ev.interruptChance);
+        }
+    }
+}
