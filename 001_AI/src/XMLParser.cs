@@ -25,6 +25,10 @@ public class XMLParser : Singleton<XMLParser>, IManager
 	public string constantsResource = "XML/Constants";
 	/// <summary>Root "AIConstants": the AI's constants (AIConstants.LoadConstants).</summary>
 	public string aiConstantsResource = "XML/AIConstants";
+	/// <summary>Root "HiddenXMLContainer": aiCheats, the AI's constants per level (AIConstants.cheatConsts).</summary>
+	public string hiddenResource = "XML/HiddenXMLContainer";
+	/// <summary>Root "globalSpellbook": the spells and abilities (SpellManager.spellsAndAbilities).</summary>
+	public string spellbookResource = "XML/Spellbook";
 
 	/// <summary>
 	/// The units file, read once for both the unit and the wall templates.
@@ -32,12 +36,28 @@ public class XMLParser : Singleton<XMLParser>, IManager
 	private WorldUnitTemplatesContainer unitsContainer;
 
 	/// <summary>
-	/// Reads the constants first, as the other managers read them when they start.
+	/// Reads the constants first, as the other managers read them when they start; then the AI's
+	/// constants per level (keyed by level) and the spellbook, which SpellManager's dictionaries
+	/// clone by id.
 	/// </summary>
 	public override void Init()
 	{
 		Constants.LoadConstants(Load<Constants>(constantsResource, null));
 		AIConstants.LoadConstants(Load<AIConstants>(aiConstantsResource, null));
+		HiddenXMLContainer hidden = Load<HiddenXMLContainer>(hiddenResource, null);
+		AIConstants.cheatConsts = new Dictionary<int, AICheatConsts>();
+		if (hidden != null && hidden.aiCheats != null)
+		{
+			foreach (AICheatConsts cheats in hidden.aiCheats)
+			{
+				AIConstants.cheatConsts[cheats.level] = cheats;
+			}
+		}
+		SpellManager.spellsAndAbilities = Load<globalSpellbook>(spellbookResource, null) ?? new globalSpellbook();
+		SpellManager.tacticalSpellDictionary = SpellManager.GetTacticalSpells();
+		SpellManager.strategicSpellDictionary = SpellManager.GetStrategicSpells();
+		SpellManager.tacticalAbilities = SpellManager.GetTacticalAbilities();
+		SpellManager.strategicAbilities = SpellManager.GetStrategicAbilities();
 	}
 
 	public void SingletonClean()
