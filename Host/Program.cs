@@ -14,6 +14,9 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		// The game keeps its options and saves in the user's documents folder (Environment's
+		// Personal folder), which the platform it was made for always has.
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
 		EngineLoop.levelRequested += Scenes.OnLevel;
 		Scenes.MainMenu();
 		Frames(2);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -31,6 +32,9 @@ public class SceneLoader
 	/// <summary>Fields ("Owner.field") whose object the scene holds switched off until the game shows it.</summary>
 	public readonly HashSet<string> off = new HashSet<string>();
 
+	/// <summary>Types of objects that the game makes as it plays (the scene holds none): such fields stay empty.</summary>
+	public readonly List<Type> none = new List<Type>();
+
 	/// <summary>Fields ("Owner.field") that name a prefab without saying so in their name.</summary>
 	public readonly HashSet<string> prefab = new HashSet<string>();
 
@@ -51,6 +55,13 @@ public class SceneLoader
 		go.transform.parent = parent.transform;
 		Add(go, scripts);
 		return go;
+	}
+
+	/// <summary>A prefab: an object outside the scene (switched off), whose copies the game makes.</summary>
+	public GameObject Prefab(string name, params Type[] scripts)
+	{
+		if (prefabs == null) prefabs = Root("(prefabs)");
+		return Child(prefabs, name, scripts);
 	}
 
 	public T Get<T>(GameObject go) where T : Component
@@ -77,6 +88,12 @@ public class SceneLoader
 		placed.Add(new KeyValuePair<Component, int>(c, depth));
 	}
 
+	/// <summary>
+	/// Scripts that the project's execution order wakes with the others but starts after them: they
+	/// stay disabled while the roots switch on, so their Start is queued last.
+	/// </summary>
+	public readonly List<Behaviour> startLast = new List<Behaviour>();
+
 	/// <summary>The object stays switched off when the scene starts.</summary>
 	public void StartOff(GameObject go) { startOff.Add(go); }
 
@@ -92,8 +109,10 @@ public class SceneLoader
 					if (Serialized(f)) FillField(c, c, f, depth);
 		}
 		foreach (GameObject go in startOff) go.SetActive(false);
+		foreach (Behaviour b in startLast) b.enabled = false;
 		foreach (GameObject root in roots)
 			if (root != prefabs && !startOff.Contains(root)) root.SetActive(true);
+		foreach (Behaviour b in startLast) b.enabled = true;
 	}
 
 	static bool Serialized(FieldInfo f)
@@ -157,12 +176,17 @@ public class SceneLoader
 	{
 		bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("template", StringComparison.OrdinalIgnoreCase) >= 0 || this.prefab.Contains(key);
 		bool component = typeof(Component).IsAssignableFrom(type);
-		if (!component && type != typeof(GameObject)) return null;   // assets: materials, textures, meshes...
+		// Assets: a plain one of the field's kind (a material, a mesh, a texture); others stay empty.
+		if (type == typeof(Material)) return new Material(Shader.Find("Standard")) { name = name };
+		if (type == typeof(Mesh)) return new Mesh { name = name };
+		if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(32, 32) { name = name };
+		if (!component && type != typeof(GameObject)) return null;
 		if (component && !prefab && !IsLibrary(type))
 		{
 			foreach (Component c in all)
 				if (type.IsInstanceOfType(c) && c != owner) return c;
 		}
+		if (!prefab && none.Any(t => t.IsAssignableFrom(type))) return null;
 		if (component && (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))) return null;
 		GameObject go;
 		if (prefab)
@@ -182,9 +206,11 @@ public class SceneLoader
 			made = type == typeof(Transform) ? go.transform : go.AddComponent(type);
 			if (made == null) return null;
 			if (!(made is Transform)) Placed(made, depth + 1);
-			// A renderer of a scene draws with a material.
+			// A renderer or a projector of a scene draws with a material.
 			Renderer renderer = made as Renderer;
 			if (renderer != null) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+			Projector projector = made as Projector;
+			if (projector != null) projector.material = new Material(Shader.Find("Standard"));
 		}
 		Type[] more;
 		if (extras.TryGetValue(key, out more))

@@ -22,6 +22,7 @@ public static class Scenes
 	public static void MainMenu()
 	{
 		SceneLoader s = new SceneLoader();
+		s.none.Add(typeof(WorldFeature));
 
 		// The managers: one object each; their Awake keeps them across scenes (a second copy, from
 		// loading the menu again, calls ReInit and goes).
@@ -30,6 +31,32 @@ public static class Scenes
 		foreach (Type t in SingletonTypes()) s.Child(singletons, t.Name, t);
 		// What the cities copy onto the map: prefabs, not objects of the scene.
 		foreach (string f in new[] { "rangeRegular", "rangeExtended", "fCaptureRange", "cityHUDObject" }) s.prefab.Add("WorldFeaturesManager." + f);
+		s.extras["WorldFeaturesManager.cityHUDObject"] = new[] { typeof(CityHUD), typeof(CityHUDFollowTarget) };
+		WorldFeaturesManager features = singletons.GetComponentInChildren<WorldFeaturesManager>(true);
+		GameObject city = s.Prefab("City", typeof(WFCity));
+		s.Child(city, "displayParent");
+		s.Child(city, "scriptsParent");
+		features.cityFeatureTemplate = city.GetComponent<WFCity>();
+		// The nodes and the gateways, one of each per plane: Prime, Fire, Water, Paradise, Shadow, Earth, Air.
+		PlaneType[] featurePlanes = { PlaneType.PRIME, PlaneType.FIRE, PlaneType.WATER, PlaneType.PARADISE, PlaneType.SHADOW, PlaneType.EARTH, PlaneType.AIR };
+		features.nodeTemplates = featurePlanes.Select(t => Node(s, t)).ToArray();
+		features.gatewayTemplates = featurePlanes.Select(t => s.Prefab("Gateway" + t, typeof(WFGateway)).GetComponent<WFGateway>()).ToArray();
+		// The cities' models (the High Men's serve every race): by growth, walls and the capital's tower.
+		CityLevelsContainer models = s.Prefab("CityModels", typeof(CityLevelsContainer)).GetComponent<CityLevelsContainer>();
+		models.race = FactionRace.HIGH_MEN;
+		foreach (string f in new[] { "level1", "level2", "level3", "palisade", "wall", "tower" }) s.prefab.Add("CityLevelsContainer." + f);
+		features.cityObjects.Add(models);
+		// What the cities show of their buildings: a model per race, built and under construction.
+		FactionRace[] races = (FactionRace[])Enum.GetValues(typeof(FactionRace));
+		features.defaultBuildingSpawn = races.Select(r => s.Prefab("Building" + r)).ToArray();
+		features.underConstructionSpawn = races.Select(r => s.Prefab("Construction" + r)).ToArray();
+		// The units' models, one per spawn id (indexed by it, named "<id>_"): a world and a battle variant.
+		WorldArmyManager armies = singletons.GetComponentInChildren<WorldArmyManager>(true);
+		armies.spawns = Enumerable.Range(0, UnitSpawns).Select(i => UnitModel(s, i)).ToArray();
+		// The armies' flags: a material per race, and one (the 14th) for the neutrals.
+		s.extras["WorldArmyManager.flagPrefab"] = new[] { typeof(MeshRenderer) };
+		s.extras["WorldArmyManager.unitSpawnTemplate"] = new[] { typeof(WorldArmy) };
+		armies.flagsMaterials = Enumerable.Range(0, 14).Select(i => new Material(Shader.Find("Standard"))).ToArray();
 		WorldCombatManager combat = singletons.GetComponentInChildren<WorldCombatManager>(true);
 		// One battle map that serves every kind of tile on every plane.
 		combat.battleMaps = new BattleMapInfo[]
@@ -120,9 +147,62 @@ public static class Scenes
 			slot.templateSelection = s.Child(slot.enabledContent, "LordsSlot" + i + "Template", typeof(LordsChooserTemplateSelection), typeof(UIPopupList)).GetComponent<LordsChooserTemplateSelection>();
 			slot.templateSelection.slot = slot;
 			slot.picker = s.Child(slot.enabledContent, "LordsSlot" + i + "Color", typeof(LordsChooserColorPicker)).GetComponent<LordsChooserColorPicker>();
+			// The slot's swatch opens the picker; the picker's swatches hold the lords' colours.
+			LordsChooserColorChoose own = s.Child(slot.enabledContent, "LordsSlot" + i + "Swatch", typeof(LordsChooserColorChoose), typeof(BoxCollider)).GetComponent<LordsChooserColorChoose>();
+			own.slot = slot;
+			own.picker = slot.picker;
+			slot.picker.choose = own;
+			for (int k = 0; k < LordColors.Length; k++)
+			{
+				LordsChooserColorChoose swatch = s.Child(slot.picker.gameObject, "LordsSlot" + i + "Color" + (k + 1), typeof(LordsChooserColorChoose), typeof(BoxCollider)).GetComponent<LordsChooserColorChoose>();
+				swatch.fromPicker = true;
+				swatch.colorValue = LordColors[k];
+				swatch.picker = slot.picker;
+			}
+			s.StartOff(slot.picker.gameObject);
 			gui.lordsChooserPanel.slots.Add(slot);
 		}
 	}
+
+	/// <summary>A node of a plane, with its siphon (switched off until a hero builds it).</summary>
+	static WFNode Node(SceneLoader s, PlaneType type)
+	{
+		WFNode node = s.Prefab("Node" + type, typeof(WFNode)).GetComponent<WFNode>();
+		node.nodeType = type;
+		GameObject siphon = s.Child(node.gameObject, "siphon", typeof(Siphon));
+		node.siphon = siphon.GetComponent<Siphon>();
+		node.siphon.node = node;
+		s.StartOff(siphon);
+		return node;
+	}
+
+	/// <summary>Spawn ids of the units' models (the units' data names ids below this).</summary>
+	const int UnitSpawns = 512;
+
+	static GameObject UnitModel(SceneLoader s, int id)
+	{
+		GameObject unit = s.Prefab(id + "_Unit", typeof(UnitSpawnInfo), typeof(UnitSpeedInfo));
+		UnitSpawnInfo info = unit.GetComponent<UnitSpawnInfo>();
+		info.spawns = new[] { UnitVariant(s, unit, "W_Model"), UnitVariant(s, unit, "B_Model") };
+		info.worldScale = new[] { Vector3.one, Vector3.one };
+		info.battleScale = new[] { Vector3.one, Vector3.one };
+		return unit;
+	}
+
+	/// <summary>A model of a unit, with its animations (none ship) listed as the editor lists them.</summary>
+	static GameObject UnitVariant(SceneLoader s, GameObject unit, string name)
+	{
+		GameObject variant = s.Child(unit, name, typeof(Animation), typeof(UnitAnimationControler), typeof(UnitRenderers));
+		variant.GetComponent<UnitAnimationControler>().BuildAnimations();
+		return variant;
+	}
+
+	/// <summary>The colours a lord can take (white and cyan are the neutral factions').</summary>
+	static readonly Color32[] LordColors =
+	{
+		new Color32(200, 30, 30, 255), new Color32(30, 60, 200, 255), new Color32(30, 160, 40, 255), new Color32(220, 200, 30, 255),
+		new Color32(150, 40, 170, 255), new Color32(230, 120, 20, 255), new Color32(120, 70, 30, 255), new Color32(60, 60, 60, 255),
+	};
 
 	static MainGUITopMenuButton Tab(SceneLoader s, MainGUITopMenuPanel panel, string name, Type type, MainGUIGenericPanel opens)
 	{
@@ -138,32 +218,89 @@ public static class Scenes
 	public static void World()
 	{
 		SceneLoader s = new SceneLoader();
-		GameObject generators = s.Root("WGenerators", typeof(WorldMapGenerator), typeof(WorldPathGenerator), typeof(WorldMapCreator), typeof(WorldMapControl), typeof(DiamondSquareNoise));
-		GameObject other = s.Root("WOther", typeof(CSVParser), typeof(WorldTurnManager), typeof(WorldAI), typeof(ShoreCreator), typeof(WorldRandomEventManager),
-			typeof(ItemManager), typeof(CityNameManager), typeof(HeroesManager), typeof(SpellcastingAI), typeof(StrategicViewGlobal), typeof(AmbientController));
-		GameObject input = s.Root("WInput", typeof(WorldMouseInput), typeof(WorldKeyboardInput));
-		// How each plane is made (indexed by PlaneType): one object per plane type.
-		WorldMapGenerator mapGenerator = generators.GetComponent<WorldMapGenerator>();
-		mapGenerator.creationInfos = ((PlaneType[])Enum.GetValues(typeof(PlaneType)))
-			.Select(t => { PlaneCreationInfo info = s.Child(generators, t.ToString(), typeof(PlaneCreationInfo)).GetComponent<PlaneCreationInfo>(); info.planeType = t; return info; })
-			.OrderBy(info => (int)info.planeType).ToArray();
-
+		// The world's features (cities, ...) are made by the game as it builds the world.
+		s.none.Add(typeof(WorldFeature));
+		s.none.Add(typeof(Gamelogic.Grids.CellLogic));
 		GameObject camera = s.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
+		// The path finder of the A* library, one per scene.
+		s.Root("AstarPath", typeof(AstarPath));
+		// WorldGlobal wakes first: its Awake sets the statics that the others' Awake read; it starts
+		// last: its Start builds the world from what the others' Start load (ItemManager's items).
+		GameObject global = s.Root("WGlobal", typeof(WorldGlobal));
+		s.startLast.Add(global.GetComponent<WorldGlobal>());
+		GameObject generators = s.Root("WGenerators", typeof(WorldMapGenerator), typeof(WorldPathGenerator), typeof(WorldMapCreator), typeof(WorldMapControl), typeof(DiamondSquareNoise));
+		GameObject other = s.Root("WOther", typeof(CSVParser), typeof(WorldTurnManager), typeof(WorldAI), typeof(ShoreCreator), typeof(WorldRandomEventManager),
+			typeof(ItemManager), typeof(CityNameManager), typeof(HeroesManager), typeof(SpellcastingAI), typeof(StrategicViewGlobal), typeof(AmbientController));
+		StrategicView(s, other.GetComponent<StrategicViewGlobal>());
+		GameObject input = s.Root("WInput", typeof(WorldMouseInput), typeof(WorldKeyboardInput));
+		// The cursors, in the order WorldMouseInput.SetCursor indexes them.
+		WorldMouseInput mouse = input.GetComponent<WorldMouseInput>();
+		mouse.cursors = Enumerable.Range(0, 9).Select(i => new Texture2D(32, 32)).ToArray();
+		mouse.hotSpots = new Vector2[9];
+		// How each plane is made (indexed by PlaneType): one object per plane type.
+		WorldMapGenerator mapGenerator = generators.GetComponent<WorldMapGenerator>();
+		mapGenerator.creationInfos = ((PlaneType[])Enum.GetValues(typeof(PlaneType)))
+			.Select(t => { PlaneCreationInfo info = s.Child(generators, t.ToString(), typeof(PlaneCreationInfo)).GetComponent<PlaneCreationInfo>(); info.planeType = t; info.fowMaterial = new[] { new Material(Shader.Find("Standard")) }; return info; })
+			.OrderBy(info => (int)info.planeType).ToArray();
+		// The map is drawn by a few patches of 8x8 tiles that move with the camera.
+		WorldMapCreator mapCreator = generators.GetComponent<WorldMapCreator>();
+		mapCreator.patchSizeX = mapCreator.patchSizeY = 8;
+		mapCreator.patchGOCountX = 4;
+		mapCreator.patchGOCountY = 3;
+		mapCreator.patchGOTemplate = Patch(s);
+		// The meshes that the ground and the coasts are made of: a tile of 5x5 vertices, and quads.
+		mapCreator.plainMesh = Grid(5);
+		mapCreator.plainMesh1x1 = Grid(2);
+		mapCreator.cloudMesh = Grid(2);
+		mapCreator.coastSingleLineMeshes = new[] { Grid(2) };
+		mapCreator.coastInsideSingleCornerMeshes = new[] { Grid(2) };
+		mapCreator.coastInsideDoubleCornerMeshes = new[] { Grid(2) };
+		mapCreator.coastOutsideCornerMeshes = new[] { Grid(2) };
+
 		generators.GetComponent<WorldMapControl>().camera = camera.GetComponent<Camera>();
 
 		GameObject guiGO = s.Root("WGUI", typeof(UIRoot), typeof(WorldGUI));
+		WorldGUI gui = guiGO.GetComponent<WorldGUI>();
 		GameObject guiCamera = s.Child(guiGO, "Camera", typeof(Camera), typeof(UICamera));
 		guiCamera.tag = "UICamera";
+		Tutorials(s, guiCamera);
 		s.Child(guiGO, "HUD root");
+		// What the map's HUD copies per tile: an icon of its resource and a counter of turns.
+		foreach (string f in new[] { "emptyHUDContainer", "resourceIcon", "turnIcon" }) s.prefab.Add("WorldGUI." + f);
+		s.extras["WorldGUI.resourceIcon"] = new[] { typeof(ResourceUIFollowTarget) };
+		s.extras["WorldGUI.turnIcon"] = new[] { typeof(TurnCounterUIFollowTarget) };
+		// The main panel (switched on once the world is made) holds the army switcher and a button per plane.
+		GameObject main = s.Child(guiGO, "mainPanel", typeof(UIPanel), typeof(WorldGUIMain));
+		gui.mainPanel = main.GetComponent<UIPanel>();
+		s.StartOff(main);
+		gui.unitSwitcherObject = s.Child(main, "unitSwitcherObject", typeof(UnitSwitcher));
+		s.extras["UnitSwitcher.previous"] = s.extras["UnitSwitcher.next"] = new[] { typeof(BoxCollider) };
+		// The minimap (clipped by its panel) and the nine marks of the camera's view on it.
+		WorldGUIMain bar = main.GetComponent<WorldGUIMain>();
+		GameObject miniMap = s.Child(s.Child(main, "miniMapPanel", typeof(UIPanel)), "miniMap", typeof(UITexture), typeof(BoxCollider));
+		bar.miniMap = miniMap.GetComponent<UITexture>();
+		bar.cameraIcon = s.Child(miniMap, "cameraIcon").transform;
+		for (int i = 0; i < 9; i++) s.Child(bar.cameraIcon.gameObject, "view" + i, typeof(UISprite));
+		GameObject planes = s.Child(main, "planesButtons", typeof(UIGrid));
+		gui.planesButtons = ((PlaneType[])Enum.GetValues(typeof(PlaneType)))
+			.Select(t => { WorldGUIPlanesButton b = s.Child(planes, "Plane" + t, typeof(WorldGUIPlanesButton), typeof(BoxCollider)).GetComponent<WorldGUIPlanesButton>(); b.type = t; return b; })
+			.ToArray();
+		// The panel of the selected army: a slot per unit (copies of a prefab) and the leader's slot.
+		GameObject armyPanel = s.Child(guiGO, "armyInfoPanel", typeof(UIPanel), typeof(ArmyInfo));
+		gui.armyInfoPanel = armyPanel.GetComponent<UIPanel>();
+		s.StartOff(armyPanel);
+		ArmyInfo armyInfo = armyPanel.GetComponent<ArmyInfo>();
+		armyInfo.armyIconPrefab = UnitSlot(s, s.Prefab("armyIconPrefab")).gameObject;
+		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
-			{ "mainPanel", typeof(WorldGUIMain) }, { "itemsPanel", typeof(WorldGUIItems) }, { "armyInfoPanel", typeof(ArmyInfo) },
+			{ "itemsPanel", typeof(WorldGUIItems) },
 			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
 			{ "citiesListPanel", typeof(CLCityListPanel) }, { "magicPanel", typeof(PowerSplitManager) }, { "mirrorPanel", typeof(MirrorPanel) },
-			{ "unitSwitcherObject", typeof(UnitSwitcher) }, { "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
+			{ "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
 			{ "surveyorPanel", typeof(SurveyorPanel) }, { "innPanel", typeof(TavernPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
 			{ "folPanel", typeof(FountainOfLifePanel) }, { "spellReminderPanel", typeof(SpellReminder) }, { "lvlPanel", typeof(LvlUpPanel) },
 			{ "infoMessagesPanel", typeof(InfoMessagesManager) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) }, { "resInfoPanel", typeof(ResourcesInfoPanel) },
@@ -172,18 +309,24 @@ public static class Scenes
 			{ "menuPanel", typeof(GenericGUIWindow) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
-		// The windows wait, switched off, until the game opens them (the main panel too: the game
-		// switches it on once the world is made).
+		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())
 			if (!f.IsStatic && (typeof(UIPanel).IsAssignableFrom(f.FieldType) || f.Name == "optionsPanel" || f.Name == "loadGamePanel" || f.Name == "saveGamePanel"
 				|| f.Name == "winLoseOB" || f.Name == "simpleDispelPanel" || f.Name.StartsWith("pbem")))
 				s.off.Add("WorldGUI." + f.Name);
 
+		// Popups inside the windows, shown when the game has something to ask.
+		s.off.Add("DiplomacyMainPanel.offers");
+
 		// The roots that the game finds by name.
-		foreach (string name in new[] { "WSpotMark", "WCraftingPlace", "WEndOfWorldFog", "FinalPathAnimation", "WUnitPlace", "WWater" }) s.Root(name);
+		foreach (string name in new[] { "WSpotMark", "WCraftingPlace", "WEndOfWorldFog", "FinalPathAnimation", "WUnitPlace" }) s.Root(name);
+		// The water (switched off on planes of clouds), the clouds, and the seabed.
+		GameObject water = s.Child(s.Root("WWater"), "Water4Example (Advanced)", typeof(WaterBase), typeof(SetFakeMVPMatrix), typeof(MeshRenderer));
+		mapCreator.waterGO = water.transform;
+		mapCreator.cloudsGO = s.Root("WClouds", typeof(MeshRenderer));
+		generators.GetComponent<WorldMapControl>().seabedGO = s.Root("WSeabed", typeof(MeshRenderer));
 		s.Root("WLight", typeof(Light));
 
-		GameObject global = s.Root("WGlobal", typeof(WorldGlobal));
 		WorldGlobal world = global.GetComponent<WorldGlobal>();
 		world.gridGO = s.Root("WGrid");
 		world.gridGO2 = s.Root("WGrid2");
@@ -192,6 +335,84 @@ public static class Scenes
 		world.guiGO = guiGO;
 		world.inputGO = input;
 		s.Load();
+	}
+
+	/// <summary>
+	/// The strategic view's pictures (one sprite per table: a table per frame, that is per kind of
+	/// tile and the shores of three planes; four of shore edges) and the prefab of its cells.
+	/// </summary>
+	static void StrategicView(SceneLoader s, StrategicViewGlobal view)
+	{
+		view.sprites = Enumerable.Range(0, 12).Select(i => new SpriteTable { sprites = new[] { Picture() } }).ToArray();
+		view.shoreSprites = Enumerable.Range(0, 4).Select(i => new SpriteTable { sprites = new[] { Picture() } }).ToArray();
+		view.expShadow = Picture();
+		view.armyIcon = Picture();
+		view.destinationIcon = Picture();
+		GameObject cell = s.Prefab("Cell", typeof(Gamelogic.Grids.CellLogic), typeof(SpriteRenderer), typeof(CellController));
+		view.cellPrefab = cell.GetComponent<Gamelogic.Grids.CellLogic>();
+		view.cellPrefab.myRenderer = cell.GetComponent<SpriteRenderer>();
+		view.cellPrefab.myRenderer.sprite = Picture();
+		view.cellPrefab.myController = cell.GetComponent<CellController>();
+	}
+
+	/// <summary>A square of one unit in the x-y plane, of n x n vertices.</summary>
+	static Mesh Grid(int n)
+	{
+		Vector3[] vertices = new Vector3[n * n];
+		Vector2[] uv = new Vector2[n * n];
+		List<int> triangles = new List<int>();
+		for (int j = 0; j < n; j++)
+			for (int i = 0; i < n; i++)
+			{
+				uv[j * n + i] = new Vector2(i / (n - 1f), j / (n - 1f));
+				vertices[j * n + i] = new Vector3(uv[j * n + i].x - 0.5f, uv[j * n + i].y - 0.5f, 0f);
+				if (i < n - 1 && j < n - 1) triangles.AddRange(new[] { j * n + i, (j + 1) * n + i, j * n + i + 1, j * n + i + 1, (j + 1) * n + i, (j + 1) * n + i + 1 });
+			}
+		Mesh mesh = new Mesh { name = "Grid" + n, vertices = vertices, uv = uv, colors = Enumerable.Repeat(Color.white, n * n).ToArray(), triangles = triangles.ToArray() };
+		mesh.RecalculateBounds();
+		return mesh;
+	}
+
+	/// <summary>A sprite one unit wide.</summary>
+	static Sprite Picture()
+	{
+		return Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+	}
+
+	/// <summary>A unit's slot in the army panel: its icon, frame and bar of hit points (found by name).</summary>
+	static ArmyInfoUnit UnitSlot(SceneLoader s, GameObject go)
+	{
+		ArmyInfoUnit slot = s.Get<ArmyInfoUnit>(go);
+		s.Child(go, "icon", typeof(UISprite));
+		s.Child(go, "frame", typeof(UISprite));
+		s.Child(go, "HpBar", typeof(UISlider));
+		return slot;
+	}
+
+	/// <summary>Where TutorialManager shows its windows: one anchor per side of the screen.</summary>
+	static void Tutorials(SceneLoader s, GameObject camera)
+	{
+		GameObject panel = s.Child(camera, "TutorialPanel", typeof(UIPanel));
+		foreach (UIAnchor.Side side in Enum.GetValues(typeof(UIAnchor.Side))) s.Child(panel, side.ToString(), typeof(UIAnchor));
+	}
+
+	/// <summary>
+	/// The patch prefab: the ground, coast and foam meshes, and the holder of its tiles (copies of
+	/// the tile prefab, which WorldPatch's Awake makes).
+	/// </summary>
+	static GameObject Patch(SceneLoader s)
+	{
+		GameObject patch = s.Prefab("Patch", typeof(WorldPatch));
+		foreach (string part in new[] { "ground", "coast", "foam" }) s.Child(patch, part, typeof(MeshRenderer), typeof(MeshFilter));
+		s.Get<WaveAnimation>(patch.transform.FindChild("foam").gameObject);
+		s.Child(patch, "tiles");
+		// One layer of fog of war (each plane has a material for it).
+		GameObject fow = s.Child(patch, "fow", typeof(MeshRenderer), typeof(MeshFilter));
+		WorldPatch script = patch.GetComponent<WorldPatch>();
+		script.fowChildRE = new Renderer[] { fow.GetComponent<MeshRenderer>() };
+		script.fowChildMF = new[] { fow.GetComponent<MeshFilter>() };
+		patch.GetComponent<WorldPatch>().tileGOTemplate = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider));
+		return patch;
 	}
 
 	/// <summary>A battle, loaded beside the world: PreLoader switches its parts on in turn.</summary>

@@ -544,6 +544,9 @@ public class SaveLoadManager : Singleton<SaveLoadManager>, IManager
         }
         else
         {
+            // First start: the default key bindings, then an options file that holds them.
+            Settings.LoadDefaultWorldInput();
+            Settings.LoadDefaultCombatInput();
             SaveOptions();
         }
     }

@@ -135,7 +135,7 @@ public class WorldDetail : MonoBehaviour
 		temp.RemoveAll(r => (r is ParticleSystemRenderer) || (r is ParticleRenderer));
 
 		renderers = temp.ToArray();
-		additionalRenderers = transform.GetComponentsInChildren<ParticleSystemRenderer>(true);
+		additionalRenderers = Array.ConvertAll(transform.GetComponentsInChildren<ParticleSystemRenderer>(true), r => (Renderer)r);
 		var old = transform.GetComponentsInChildren<ParticleRenderer>(true);
 		int oldLength = additionalRenderers.Length;
 		// Appends legacy particle renderers after the ParticleSystem ones into one array.
