@@ -60,8 +60,18 @@ public class SceneLoader
 	/// <summary>A prefab: an object outside the scene (switched off), whose copies the game makes.</summary>
 	public GameObject Prefab(string name, params Type[] scripts)
 	{
-		if (prefabs == null) prefabs = Root("(prefabs)");
-		return Child(prefabs, name, scripts);
+		return Child(Prefabs(), name, scripts);
+	}
+
+	/// <summary>The holder of the prefabs: assets, so they outlive the scene.</summary>
+	GameObject Prefabs()
+	{
+		if (prefabs == null)
+		{
+			prefabs = Root("(prefabs)");
+			Object.DontDestroyOnLoad(prefabs);
+		}
+		return prefabs;
 	}
 
 	public T Get<T>(GameObject go) where T : Component
@@ -162,6 +172,15 @@ public class SceneLoader
 		return null;
 	}
 
+	/// <summary>The prefab that the component is part of (null for the scene's objects).</summary>
+	Transform PrefabOf(Component c)
+	{
+		if (prefabs == null) return null;
+		for (Transform t = c.transform; t.parent != null; t = t.parent)
+			if (t.parent == prefabs.transform) return t;
+		return null;
+	}
+
 	static bool Storable(Type t)
 	{
 		return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsDefined(typeof(SerializableAttribute), false);
@@ -183,17 +202,18 @@ public class SceneLoader
 		if (!component && type != typeof(GameObject)) return null;
 		if (component && !prefab && !IsLibrary(type))
 		{
+			// Within one prefab, or within the scene: neither points into the other.
+			Transform home = PrefabOf(owner);
 			foreach (Component c in all)
-				if (type.IsInstanceOfType(c) && c != owner) return c;
+				if (type.IsInstanceOfType(c) && c != owner && PrefabOf(c) == home) return c;
 		}
 		if (!prefab && none.Any(t => t.IsAssignableFrom(type))) return null;
 		if (component && (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))) return null;
 		GameObject go;
 		if (prefab)
 		{
-			if (prefabs == null) prefabs = Root("(prefabs)");
 			go = new GameObject(name);
-			go.transform.parent = prefabs.transform;
+			go.transform.parent = Prefabs().transform;
 		}
 		else
 		{

@@ -23,6 +23,9 @@ public static class Scenes
 	{
 		SceneLoader s = new SceneLoader();
 		s.none.Add(typeof(WorldFeature));
+		s.none.Add(typeof(UnitAnimationControler));
+
+		s.Root("MAudioListener", typeof(AudioListener));
 
 		// The managers: one object each; their Awake keeps them across scenes (a second copy, from
 		// loading the menu again, calls ReInit and goes).
@@ -64,11 +67,9 @@ public static class Scenes
 			new BattleMapInfo { name = "Battle", tileTypes = (WorldTileType[])Enum.GetValues(typeof(WorldTileType)), planesTypes = (PlaneType[])Enum.GetValues(typeof(PlaneType)) }
 		};
 
-		s.Root("MAudioListener", typeof(AudioListener));
-
 		GameObject root = s.Root("MainGUI", typeof(UIRoot));
 		MainGUI gui = s.Get<MainGUI>(root);
-		s.Child(root, "Camera", typeof(Camera), typeof(UICamera));
+		Tutorials(s, GuiCamera(s, root));
 
 		// The menu: its two parts that Show/Hide switch, and the buttons.
 		GameObject main = s.Child(root, "mainPanel", typeof(MainGUIMainPanel));
@@ -221,9 +222,11 @@ public static class Scenes
 		// The world's features (cities, ...) are made by the game as it builds the world.
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(Gamelogic.Grids.CellLogic));
+		s.none.Add(typeof(WorldPatch));
 		GameObject camera = s.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
+		camera.GetComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
 		// The path finder of the A* library, one per scene.
 		s.Root("AstarPath", typeof(AstarPath));
 		// WorldGlobal wakes first: its Awake sets the statics that the others' Awake read; it starts
@@ -263,7 +266,7 @@ public static class Scenes
 
 		GameObject guiGO = s.Root("WGUI", typeof(UIRoot), typeof(WorldGUI));
 		WorldGUI gui = guiGO.GetComponent<WorldGUI>();
-		GameObject guiCamera = s.Child(guiGO, "Camera", typeof(Camera), typeof(UICamera));
+		GameObject guiCamera = GuiCamera(s, guiGO);
 		guiCamera.tag = "UICamera";
 		Tutorials(s, guiCamera);
 		s.Child(guiGO, "HUD root");
@@ -377,6 +380,15 @@ public static class Scenes
 	static Sprite Picture()
 	{
 		return Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+	}
+
+	/// <summary>The camera of a GUI: it draws the "UI" layer only.</summary>
+	static GameObject GuiCamera(SceneLoader s, GameObject root)
+	{
+		GameObject camera = s.Child(root, "Camera", typeof(Camera), typeof(UICamera));
+		camera.layer = LayerMask.NameToLayer("UI");
+		camera.GetComponent<Camera>().cullingMask = 1 << camera.layer;
+		return camera;
 	}
 
 	/// <summary>A unit's slot in the army panel: its icon, frame and bar of hit points (found by name).</summary>
