@@ -1,8 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Xml.Serialization;
-using UnityEngine;
 
 /// <summary>
 /// Raises (or lowers) the healing of armies in each affected city by the rolled power, in percent,
@@ -10,106 +6,10 @@ using UnityEngine;
 /// </summary>
 [Serializable]
 [System.ComponentModel.DesignerCategory("code")]
-public class AddHealingRate : BaseEventEffect
+public class AddHealingRate : CityEventMultiplier
 {
-    /// <remarks/>
-    public ValueRandomness power;
-
-    [XmlIgnore]
-    public int finalBonus;
-
-    // What each city received, so that Remove takes back exactly that.
-    [XmlIgnore]
-    Dictionary<WFCity, int> applied = new Dictionary<WFCity, int>();
-
-    public AddHealingRate()
+    protected override void Change(WFCity target, int power)
     {
-    }
-
-    public override IEnumerator Apply(WFCity target)
-    {
-        finalBonus = WorldRandomEventManager.GetEventPower(power);
-        AddTo(target, finalBonus);
-        WorldGlobal.eventManager.canContinue = true;
-        yield break;
-    }
-
-    void AddTo(WFCity target, int value)
-    {
-        int previous;
-        if (applied.TryGetValue(target, out previous))
-        {
-            target.localFlags[(int)CityLocalFlagsEnum.NATURAL_HEALING_MODIFIER] -= previous;
-        }
-        target.localFlags[(int)CityLocalFlagsEnum.NATURAL_HEALING_MODIFIER] += value;
-        applied[target] = value;
-    }
-
-    public override void Remove(WFCity target)
-    {
-        int value;
-        if (applied.TryGetValue(target, out value))
-        {
-            target.localFlags[(int)CityLocalFlagsEnum.NATURAL_HEALING_MODIFIER] -= value;
-            applied.Remove(target);
-        }
-        WorldGlobal.eventManager.canContinue = true;
-    }
-
-    public override void EventInfo(MultiKeyLabelManager manager, BaseRandomEvent ev = null)
-    {
-        if (ev == null)
-        {
-            ev = WorldGlobal.eventManager.currentEvent;
-        }
-
-        string key = "event_" + ToString();
-
-        if (finalBonus < 0)
-            key += "_negative";
-
-        if (ev.affectedCities.Count > 1)
-            key += "_all";
-
-        key += "_desc";
-        MultiKeyContainer container = new MultiKeyContainer();
-        container.key = key;
-        container.args.Add(Mathf.Abs(finalBonus).ToString());
-
-        if (ev.affectedCities.Count == 1)
-        {
-            container.args.Add(ev.affectedCities[0].name);
-        }
-
-        manager.descriptions.Add(container);
-    }
-
-    public override string EffectInfo()
-    {
-        string key = "event_" + ToString();
-
-        if (finalBonus < 0)
-            key += "_negative";
-
-        if (WorldGlobal.eventManager.currentEvent.affectedCities.Count > 1)
-            key += "_all_desc";
-        else
-            key += "_desc_applied";
-
-        return string.Format(Localization.instance.Get(key), Mathf.Abs(finalBonus).ToString());
-    }
-
-    public override string Save()
-    {
-        return finalBonus.ToString();
-    }
-
-    public override void Load(string[] saveData, WFCity target)
-    {
-        if (saveData.Length > 0)
-        {
-            finalBonus = Convert.ToInt32(saveData[0]);
-        }
-        AddTo(target, finalBonus);
+        target.localFlags[(int)CityLocalFlagsEnum.NATURAL_HEALING_MODIFIER] += power;
     }
 }

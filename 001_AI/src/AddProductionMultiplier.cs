@@ -8,8 +8,8 @@ using System;
 [System.ComponentModel.DesignerCategory("code")]
 public class AddProductionMultiplier : CityEventMultiplier
 {
-    protected override ref float Value(WFCity target)
+    protected override void Change(WFCity target, int power)
     {
-        return ref target.productionMultiplierEvents;
+        target.productionMultiplierEvents += (float)power / 100f;
     }
 }

@@ -8,8 +8,8 @@ using System;
 [System.ComponentModel.DesignerCategory("code")]
 public class AddReligiousBuildingMultiplier : CityEventMultiplier
 {
-    protected override ref float Value(WFCity target)
+    protected override void Change(WFCity target, int power)
     {
-        return ref target.religiousBuildingMultiplier;
+        target.religiousBuildingMultiplier += (float)power / 100f;
     }
 }

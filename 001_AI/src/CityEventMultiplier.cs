@@ -5,8 +5,8 @@ using System.Xml.Serialization;
 using UnityEngine;
 
 /// <summary>
-/// Raises (or lowers) one value of each affected city by the rolled power, in percent, while the
-/// event lasts; each event effect that does so names the value.
+/// Raises (or lowers) one value of each affected city by the rolled power while the event lasts;
+/// each event effect that does so changes its own value (most take the power in percent).
 /// </summary>
 [Serializable]
 [System.ComponentModel.DesignerCategory("code")]
@@ -20,36 +20,36 @@ public abstract class CityEventMultiplier : BaseEventEffect
 
     // What each city received, so that Remove takes back exactly that.
     [XmlIgnore]
-    Dictionary<WFCity, float> applied = new Dictionary<WFCity, float>();
+    Dictionary<WFCity, int> applied = new Dictionary<WFCity, int>();
 
-    /// <summary>The value of the city that this effect changes.</summary>
-    protected abstract ref float Value(WFCity target);
+    /// <summary>Changes the city's value by the power given, in percent (negative to take it back).</summary>
+    protected abstract void Change(WFCity target, int power);
 
     public override IEnumerator Apply(WFCity target)
     {
         finalBonus = WorldRandomEventManager.GetEventPower(power);
-        AddTo(target, (float)finalBonus / 100f);
+        AddTo(target, finalBonus);
         WorldGlobal.eventManager.canContinue = true;
         yield break;
     }
 
-    void AddTo(WFCity target, float value)
+    void AddTo(WFCity target, int value)
     {
-        float previous;
+        int previous;
         if (applied.TryGetValue(target, out previous))
         {
-            Value(target) -= previous;
+            Change(target, -previous);
         }
-        Value(target) += value;
+        Change(target, value);
         applied[target] = value;
     }
 
     public override void Remove(WFCity target)
     {
-        float value;
+        int value;
         if (applied.TryGetValue(target, out value))
         {
-            Value(target) -= value;
+            Change(target, -value);
             applied.Remove(target);
         }
         WorldGlobal.eventManager.canContinue = true;
@@ -109,6 +109,6 @@ public abstract class CityEventMultiplier : BaseEventEffect
         {
             finalBonus = Convert.ToInt32(saveData[0]);
         }
-        AddTo(target, (float)finalBonus / 100f);
+        AddTo(target, finalBonus);
     }
 }
