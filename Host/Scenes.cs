@@ -7,7 +7,7 @@ using UnityEngine;
 /// What the game's scenes hold: the objects that its code finds by name, the managers, and the
 /// scripts whose fields the code reads. Everything else a field points to is made by SceneLoader.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
 	/// <summary>The scene Application.LoadLevel* asked for, built at the end of that frame.</summary>
 	public static void OnLevel(string name, bool additive)

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The host in its own process: commands go to its standard input; what it prints is kept.
+    /// HOME is a new temporary folder, removed at the end.
+    /// </summary>
+    sealed class HostRun : IDisposable
+    {
+        static readonly TimeSpan Patience = TimeSpan.FromMinutes(5);
+
+        /// <summary>Where the host's program and its data are (the tests' folder: Host is referenced).</summary>
+        public static string Folder
+        {
+            get { return Path.GetDirectoryName(typeof(Program).Assembly.Location); }
+        }
+
+        readonly Process process;
+        readonly StringBuilder output = new StringBuilder();
+        readonly string home = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
+        DateTime lastSave = DateTime.MinValue;
+
+        public HostRun()
+        {
+            Directory.CreateDirectory(home);
+            string program = typeof(Program).Assembly.Location;
+            string config = Path.ChangeExtension(program, ".runtimeconfig.json");
+            if (!File.Exists(config)) config = Path.ChangeExtension(typeof(HostRun).Assembly.Location, ".runtimeconfig.json");
+            ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                WorkingDirectory = home,
+            };
+            foreach (string arg in new[] { "exec", "--runtimeconfig", config, program }) start.ArgumentList.Add(arg);
+            start.Environment["HOME"] = home;
+            process = new Process { StartInfo = start };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
+            process.ErrorDataReceived += (s, e) => { };
+            process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+        }
+
+        public string Output
+        {
+            get { lock (output) return output.ToString(); }
+        }
+
+        public void Send(string commands)
+        {
+            process.StandardInput.Write(commands);
+            process.StandardInput.Flush();
+        }
+
+        public void WaitForExit()
+        {
+            Assert.True(process.WaitForExit((int)Patience.TotalMilliseconds), "the host did not end");
+        }
+
+        /// <summary>Waits until the text has been printed count times.</summary>
+        public void WaitFor(string text, int count)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (Occurrences(Output, text) < count)
+            {
+                Assert.False(process.HasExited, "the host ended before printing '" + text + "':\n" + Output);
+                Assert.True(watch.Elapsed < Patience, "the host did not print '" + text + "':\n" + Output);
+                Thread.Sleep(200);
+            }
+        }
+
+        /// <summary>Presses the quick-save key (the count-th save of the run) and reads the save back: the game's lines, trimmed.</summary>
+        public List<string> QuickSave(int count)
+        {
+            Send("key F5\n");
+            WaitFor("Trying to save: QuickSave", count);
+            string file = Path.Combine(home, "Documents", "DorvoNor", "Worlds of Magic", "Saves", "Autosave", "QuickSave.WoMSaveFile");
+            Stopwatch watch = Stopwatch.StartNew();
+            while (true)
+            {
+                try
+                {
+                    if (File.Exists(file) && File.GetLastWriteTimeUtc(file) > lastSave)
+                    {
+                        using (ZipArchive zip = ZipFile.OpenRead(file))
+                        using (StreamReader reader = new StreamReader(zip.GetEntry("SaveGame").Open()))
+                        {
+                            List<string> lines = reader.ReadToEnd().Split('\n').Select(l => l.Trim()).ToList();
+                            lastSave = File.GetLastWriteTimeUtc(file);
+                            return lines;
+                        }
+                    }
+                }
+                catch (IOException) { }
+                catch (InvalidDataException) { }
+                Assert.True(watch.Elapsed < Patience, "no quick save was written");
+                Thread.Sleep(200);
+            }
+        }
+
+        static int Occurrences(string text, string part)
+        {
+            int n = 0;
+            for (int i = text.IndexOf(part, StringComparison.Ordinal); i >= 0; i = text.IndexOf(part, i + part.Length, StringComparison.Ordinal)) n++;
+            return n;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                if (!process.HasExited)
+                {
+                    Send("quit\n");
+                    if (!process.WaitForExit(20000)) process.Kill(true);
+                }
+            }
+            catch (Exception) { }
+            process.Dispose();
+            try { Directory.Delete(home, true); } catch (Exception) { }
+        }
+    }
+}
