@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using Gamelogic.Grids;
 using UnityEngine;
 
 /// <summary>
@@ -10,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-	const string Usage = "commands: click NAME | type NAME TEXT | key KEY | frames N | labels | quit";
+	const string Usage = "commands: click NAME | type NAME TEXT | key KEY | frames N | labels | tile X Y [right|double] | select NAME ITEM | slide NAME VALUE | drag NAME TARGET | quit";
 
 	public static int Main(string[] args)
 	{
@@ -40,11 +42,13 @@ public static class Program
 		{
 			case "click":
 				if (words.Length < 2) break;
-				GameObject target = Find(words[1]);
+				// The name may hold spaces ("Tile [3, 4]"), or be a path ("a/b/c").
+				string name = words.Length > 2 ? words[1] + " " + words[2] : words[1];
+				GameObject target = Find(name);
 				if (target == null) return true;
 				UICamera camera = CameraFor(target);
 				if (camera == null || !camera.Click(target, -1, Vector2.zero))
-					Console.Error.WriteLine("host: no UI camera takes the click on '" + words[1] + "'");
+					Console.Error.WriteLine("host: no UI camera takes the click on '" + name + "'");
 				Frames(1);
 				return true;
 			case "type":
@@ -71,11 +75,130 @@ public static class Program
 			case "labels":
 				Labels();
 				return true;
+			case "tile":
+				string[] place = Args(words);
+				int x, y;
+				if (place.Length < 2 || place.Length > 3 || !int.TryParse(place[0], out x) || !int.TryParse(place[1], out y)
+					|| (place.Length == 3 && place[2] != "right" && place[2] != "double")) break;
+				int touch = place.Length == 3 && place[2] == "right" ? -2 : -1;
+				bool twice = place.Length == 3 && place[2] == "double";
+				// A battle's tile click goes here, before the world map's (while a battle is shown).
+				WorldTileData tile = MapTile(x, y);
+				if (tile == null) return true;
+				if (StrategicViewGlobal.me != null && StrategicViewGlobal.IsStrategicView) CellClick(tile, touch, twice);
+				else TileClick(tile, touch, twice);
+				return true;
+			case "select":
+				if (words.Length < 3) break;
+				GameObject listObject = Find(words[1]);
+				if (listObject == null) return true;
+				UIPopupList list = listObject.GetComponent<UIPopupList>();
+				if (list == null) { Console.Error.WriteLine("host: '" + words[1] + "' has no UIPopupList"); return true; }
+				// The item as the list holds it (a localization key), or as it shows it.
+				string item = list.items.FirstOrDefault(i => i == words[2]) ?? list.items.FirstOrDefault(i => Localization.Localize(i) == words[2]);
+				if (item == null) { Console.Error.WriteLine("host: '" + words[1] + "' has no item '" + words[2] + "' (items: " + string.Join(", ", list.items) + ")"); return true; }
+				list.selection = item;
+				Frames(1);
+				return true;
+			case "slide":
+				float value;
+				if (words.Length < 3 || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value)) break;
+				if (value < 0f || value > 1f) { Console.Error.WriteLine("host: a slider runs from 0 to 1"); return true; }
+				GameObject sliderObject = Find(words[1]);
+				if (sliderObject == null) return true;
+				UISlider slider = sliderObject.GetComponent<UISlider>();
+				if (slider == null) { Console.Error.WriteLine("host: '" + words[1] + "' has no UISlider"); return true; }
+				slider.sliderValue = value;
+				Frames(1);
+				return true;
+			case "drag":
+				string[] ends = Args(words);
+				if (ends.Length != 2) break;
+				GameObject dragged = Find(ends[0]), drop = Find(ends[1]);
+				if (dragged == null || drop == null) return true;
+				UICamera dragCamera = CameraFor(dragged);
+				if (dragCamera == null || !dragCamera.Drag(dragged, drop, -1, ScreenPoint(dragCamera, dragged), ScreenPoint(dragCamera, drop)))
+					Console.Error.WriteLine("host: no UI camera takes the drag of '" + ends[0] + "'");
+				Frames(1);
+				return true;
 			case "quit":
 				return false;
 		}
 		Console.Error.WriteLine("host: " + Usage);
 		return true;
+	}
+
+	/// <summary>The command's words after its name, split at every space.</summary>
+	static string[] Args(string[] words)
+	{
+		return string.Join(" ", words.Skip(1)).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+	}
+
+	/// <summary>The tile at X,Y of the plane the map shows.</summary>
+	static WorldTileData MapTile(int x, int y)
+	{
+		WorldPlaneData plane = WorldMapControl.controledPlane;
+		if (!WorldGlobal.isInitialized || plane == null) { Console.Error.WriteLine("host: no map is shown"); return null; }
+		if (x < 0 || y < 0 || x >= plane.width || y >= plane.height)
+		{
+			Console.Error.WriteLine("host: the tile " + x + "," + y + " is off the map (" + plane.width + "x" + plane.height + ")");
+			return null;
+		}
+		return plane.tiles[x, y];
+	}
+
+	/// <summary>
+	/// A click on the map's tile, as the UI kit's camera of the map sends it to the tile's object
+	/// (the map is centred on the tile first when no object shows it).
+	/// </summary>
+	static void TileClick(WorldTileData tile, int touch, bool twice)
+	{
+		if (tile.tileGO == null || tile.tileGO.Data != tile)
+		{
+			WorldGlobal.mapControl.CenterAt(tile, true);
+			Frames(1);
+		}
+		UICamera camera = Camera.main != null ? Camera.main.GetComponent<UICamera>() : null;
+		if (tile.tileGO == null || tile.tileGO.Data != tile || camera == null)
+		{
+			Console.Error.WriteLine("host: no object of the map shows the tile " + tile.x + "," + tile.y);
+			return;
+		}
+		Input.mousePosition = Camera.main.WorldToScreenPoint(tile.tileGO.transform.position);
+		Press(camera, tile.tileGO.gameObject, touch, twice);
+	}
+
+	/// <summary>
+	/// A click on the tile's cell of the strategic view: the view's object takes it and finds the
+	/// cell under the mouse through the view's camera, so the mouse goes where that camera shows
+	/// the cell.
+	/// </summary>
+	static void CellClick(WorldTileData tile, int touch, bool twice)
+	{
+		StrategicViewGlobal view = StrategicViewGlobal.me;
+		CellLogic cell = StrategicViewGlobal.FindCell(tile);
+		Camera svCamera = view.svMapControl != null ? view.svMapControl.SVCamera : null;
+		if (cell == null || svCamera == null) { Console.Error.WriteLine("host: the strategic view shows no cell of the tile " + tile.x + "," + tile.y); return; }
+		UICamera camera = svCamera.GetComponent<UICamera>() ?? (Camera.main != null ? Camera.main.GetComponent<UICamera>() : null);
+		if (camera == null) { Console.Error.WriteLine("host: no UI camera takes the click on the strategic view"); return; }
+		Input.mousePosition = svCamera.WorldToScreenPoint(cell.transform.position);
+		Press(camera, view.gameObject, touch, twice);
+	}
+
+	/// <summary>A click (two for a double click) where the mouse is, then a frame (the game waits for the release).</summary>
+	static void Press(UICamera camera, GameObject go, int touch, bool twice)
+	{
+		Vector2 point = Input.mousePosition;
+		for (int i = 0; i < (twice ? 2 : 1); i++)
+		{
+			if (!camera.Click(go, touch, point)) Console.Error.WriteLine("host: no UI camera takes the click on '" + go.name + "'");
+			Frames(1);
+		}
+	}
+
+	static Vector2 ScreenPoint(UICamera camera, GameObject go)
+	{
+		return camera.GetComponent<Camera>().WorldToScreenPoint(go.transform.position);
 	}
 
 	static void Frames(int count)

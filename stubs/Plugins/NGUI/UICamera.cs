@@ -130,4 +130,32 @@ public class UICamera : MonoBehaviour
 		currentTouch = null;
 		return true;
 	}
+
+	/// <summary>
+	/// Drags the object from one screen position to another and lets go over the target, as the
+	/// kit does for a drag and drop: OnPress(true) and OnSelect on the object, OnDrag(delta) on it,
+	/// OnPress(false) on it, then OnDrop(object) on the target. False when that input is off.
+	/// </summary>
+	public bool Drag(GameObject source, GameObject target, int touchID, Vector2 from, Vector2 to)
+	{
+		if (!Accepts(touchID)) return false;
+		currentCamera = GetComponent<Camera>();
+		currentTouchID = touchID;
+		currentTouch = new MouseOrTouch();
+		currentTouch.pos = from;
+		currentTouch.current = source;
+		currentTouch.pressed = source;
+		if (touchID < 0) hoveredObject = source;
+
+		Notify(source, "OnPress", true);
+		selectedObject = source;
+		currentTouch.pos = to;
+		currentTouch.current = target;
+		Notify(source, "OnDrag", to - from);
+		if (touchID < 0) hoveredObject = target;
+		Notify(source, "OnPress", false);
+		if (target != source) Notify(target, "OnDrop", source);
+		currentTouch = null;
+		return true;
+	}
 }
