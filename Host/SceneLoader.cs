@@ -35,6 +35,9 @@ public class SceneLoader
 	/// <summary>Types of objects that the game makes as it plays (the scene holds none): such fields stay empty.</summary>
 	public readonly List<Type> none = new List<Type>();
 
+	/// <summary>Fields ("Owner.field") that the scene leaves unset (the game sets them as it plays): they stay null.</summary>
+	public readonly HashSet<string> unset = new HashSet<string>();
+
 	/// <summary>Fields ("Owner.field") that name a prefab without saying so in their name.</summary>
 	public readonly HashSet<string> prefab = new HashSet<string>();
 
@@ -144,7 +147,7 @@ public class SceneLoader
 	{
 		Type type = f.FieldType;
 		object value = f.GetValue(target);
-		if (value != null) return;
+		if (value != null || unset.Contains(f.DeclaringType.Name + "." + f.Name)) return;
 		object made = Make(owner, f.Name, f.DeclaringType.Name + "." + f.Name, type, depth, IsLibrary(f.DeclaringType));
 		if (made != null) f.SetValue(target, made);
 	}
@@ -172,24 +175,16 @@ public class SceneLoader
 		return null;
 	}
 
-	/// <summary>The prefab that the component is part of (null for the scene's objects).</summary>
-	Transform PrefabOf(Component c)
-	{
-		if (prefabs == null) return null;
-		for (Transform t = c.transform; t.parent != null; t = t.parent)
-			if (t.parent == prefabs.transform) return t;
-		return null;
-	}
-
 	static bool Storable(Type t)
 	{
 		return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsDefined(typeof(SerializableAttribute), false);
 	}
 
 	/// <summary>
-	/// A reference to an object of the scene: a script of the game that the scene already holds is
-	/// the one meant; otherwise a new object under the owner, named after the field. Fields that
-	/// name a prefab or template get an object that is not in the scene (its copies are).
+	/// A reference to an object of the scene that the builder left unset: its own new object under
+	/// the owner, named after the field, with the field's script (a builder sets the fields that
+	/// point at another object of the scene). Fields that name a prefab or template get an object
+	/// that is not in the scene (its copies are).
 	/// </summary>
 	object MakeObject(Component owner, string name, string key, Type type, int depth)
 	{
@@ -200,13 +195,6 @@ public class SceneLoader
 		if (type == typeof(Mesh)) return new Mesh { name = name };
 		if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(32, 32) { name = name };
 		if (!component && type != typeof(GameObject)) return null;
-		if (component && !prefab && !IsLibrary(type))
-		{
-			// Within one prefab, or within the scene: neither points into the other.
-			Transform home = PrefabOf(owner);
-			foreach (Component c in all)
-				if (type.IsInstanceOfType(c) && c != owner && PrefabOf(c) == home) return c;
-		}
 		if (!prefab && none.Any(t => t.IsAssignableFrom(type))) return null;
 		if (component && (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))) return null;
 		GameObject go;

@@ -88,6 +88,9 @@ public static partial class Scenes
 		s.StartOff(loader);
 
 		HotSeat(s, root, gui);
+		// The button of a menu's last good click is the game's to set.
+		s.unset.Add("MainGUITopMenuPanel.lastGoodClickButton");
+		FollowTargets(s);
 
 		// Every other panel and popup of the menu waits, switched off, until the game shows it.
 		foreach (System.Reflection.FieldInfo f in typeof(MainGUI).GetFields())
@@ -134,6 +137,8 @@ public static partial class Scenes
 		panel.buttons = new[] { planesTab, lordsTab, done };
 		panel.panels = new MainGUIGenericPanel[] { gui.planesChooser, gui.lordsChooserPanel };
 
+		// The picker's swatches belong to no slot: the slot's own swatch takes their colour.
+		s.unset.Add("LordsChooserColorChoose.slot");
 		// Four slots: the first is the player's, the others are switched on by a click.
 		gui.lordsChooserPanel.slots = new List<LordsChooserSlot>();
 		for (int i = 1; i <= 4; i++)
@@ -223,6 +228,7 @@ public static partial class Scenes
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(Gamelogic.Grids.CellLogic));
 		s.none.Add(typeof(WorldPatch));
+		FollowTargets(s);
 		GameObject camera = s.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
@@ -391,6 +397,16 @@ public static partial class Scenes
 		return camera;
 	}
 
+	/// <summary>
+	/// The HUD's followers (of a city, a tile's resource, work and turns): the game gives them their
+	/// target, and they find the cameras as they start, so the scene leaves these unset.
+	/// </summary>
+	static void FollowTargets(SceneLoader s)
+	{
+		foreach (Type t in new[] { typeof(CityHUDFollowTarget), typeof(WorkProgressFollowTarget), typeof(ResourceUIFollowTarget), typeof(TurnCounterUIFollowTarget) })
+			foreach (string f in new[] { "target", "gameCamera", "uiCamera" }) s.unset.Add(t.Name + "." + f);
+	}
+
 	/// <summary>A unit's slot in the army panel: its icon, frame and bar of hit points (found by name).</summary>
 	static ArmyInfoUnit UnitSlot(SceneLoader s, GameObject go)
 	{
@@ -423,7 +439,11 @@ public static partial class Scenes
 		WorldPatch script = patch.GetComponent<WorldPatch>();
 		script.fowChildRE = new Renderer[] { fow.GetComponent<MeshRenderer>() };
 		script.fowChildMF = new[] { fow.GetComponent<MeshFilter>() };
-		patch.GetComponent<WorldPatch>().tileGOTemplate = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider));
+		GameObject tile = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider), typeof(WorldTileTooltip));
+		WorldTile tileScript = tile.GetComponent<WorldTile>();
+		tileScript.tileTooltip = tile.GetComponent<WorldTileTooltip>();
+		tileScript.tileTooltip.tile = tileScript;
+		patch.GetComponent<WorldPatch>().tileGOTemplate = tile;
 		return patch;
 	}
 
