@@ -44,6 +44,7 @@ public static partial class Scenes
 		PlaneType[] featurePlanes = { PlaneType.PRIME, PlaneType.FIRE, PlaneType.WATER, PlaneType.PARADISE, PlaneType.SHADOW, PlaneType.EARTH, PlaneType.AIR };
 		features.nodeTemplates = featurePlanes.Select(t => Node(s, t)).ToArray();
 		features.gatewayTemplates = featurePlanes.Select(t => s.Prefab("Gateway" + t, typeof(WFGateway)).GetComponent<WFGateway>()).ToArray();
+		WorldMapFeatures(s, features);
 		// The cities' models (the High Men's serve every race): by growth, walls and the capital's tower.
 		CityLevelsContainer models = s.Prefab("CityModels", typeof(CityLevelsContainer)).GetComponent<CityLevelsContainer>();
 		models.race = FactionRace.HIGH_MEN;
@@ -56,6 +57,7 @@ public static partial class Scenes
 		// The units' models, one per spawn id (indexed by it, named "<id>_"): a world and a battle variant.
 		WorldArmyManager armies = singletons.GetComponentInChildren<WorldArmyManager>(true);
 		armies.spawns = Enumerable.Range(0, UnitSpawns).Select(i => UnitModel(s, i)).ToArray();
+		WorldMapArmies(s, armies);
 		// The armies' flags: a material per race, and one (the 14th) for the neutrals.
 		s.extras["WorldArmyManager.flagPrefab"] = new[] { typeof(MeshRenderer) };
 		s.extras["WorldArmyManager.unitSpawnTemplate"] = new[] { typeof(WorldArmy) };
@@ -306,7 +308,7 @@ public static partial class Scenes
 			{ "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
 			{ "surveyorPanel", typeof(SurveyorPanel) }, { "innPanel", typeof(TavernPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
 			{ "folPanel", typeof(FountainOfLifePanel) }, { "spellReminderPanel", typeof(SpellReminder) }, { "lvlPanel", typeof(LvlUpPanel) },
-			{ "infoMessagesPanel", typeof(InfoMessagesManager) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) }, { "resInfoPanel", typeof(ResourcesInfoPanel) },
+			{ "chooseTargetLordPanel", typeof(TargetLordPanel) }, { "resInfoPanel", typeof(ResourcesInfoPanel) },
 			{ "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "dispel", typeof(DispelPanel) },
 			{ "spellbinding", typeof(SpellBindingPanel) }, { "lordStatusPanel", typeof(LordStatusPanel) }, { "optionsPanel", typeof(GenericGUIWindow) },
 			{ "menuPanel", typeof(GenericGUIWindow) },
@@ -320,6 +322,8 @@ public static partial class Scenes
 
 		// Popups inside the windows, shown when the game has something to ask.
 		s.off.Add("DiplomacyMainPanel.offers");
+
+		WorldMap(s, guiGO, gui, mapGenerator, mapCreator, other.GetComponent<StrategicViewGlobal>());
 
 		// The roots that the game finds by name.
 		foreach (string name in new[] { "WSpotMark", "WCraftingPlace", "WEndOfWorldFog", "FinalPathAnimation", "WUnitPlace" }) s.Root(name);

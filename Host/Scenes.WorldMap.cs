@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The world map's prefabs and details: the features that the generator places, the flag of an
+/// army's destination, the info messages, the tiles' resources, the details that roads,
+/// corruption and purification show while they are built, and the strategic view's camera.
+/// </summary>
+public static partial class Scenes
+{
+	/// <summary>The land a feature or a resource stands on.</summary>
+	static readonly WorldTileType[] Land =
+	{
+		WorldTileType.PLAIN, WorldTileType.GRASS, WorldTileType.SWAMP, WorldTileType.FOREST, WorldTileType.HILL, WorldTileType.DESERT,
+		WorldTileType.LAVA, WorldTileType.QUICKSAND,
+	};
+
+	static readonly WorldTileType[] Sea = { WorldTileType.SEA, WorldTileType.SHORE };
+
+	/// <summary>
+	/// The features' templates, one per feature script: every plane, the land (the ships and the
+	/// maelstrom the sea), as rare as each other. The stones come in pairs; the volcano, the haunt and
+	/// the rift are made by spells and events only (rarity 0). The inn waits (rarity 0) for the items'
+	/// models that its stock is made of (ItemManager.spawns): without them it throws as it stocks up.
+	/// </summary>
+	static void WorldMapFeatures(SceneLoader s, WorldFeaturesManager features)
+	{
+		Type[] sea = { typeof(WFGhostShip), typeof(WFShipwreck), typeof(WFMaelstrom) };
+		Type[] made = { typeof(WFVolcano), typeof(WFHaunt), typeof(WFRift), typeof(WFInn) };
+		Type[] pairs = { typeof(WFTeleportationStone) };
+		Type[] types =
+		{
+			typeof(WFAltarOfTheTitans), typeof(WFAltarTitans), typeof(WFAncientBattlefield), typeof(WFAncientMine), typeof(WFAncientRuin),
+			typeof(WFArena), typeof(WFBanditCamp), typeof(WFCave), typeof(WFDarkHenge), typeof(WFDen), typeof(WFDragonsLair), typeof(WFDruidHenge),
+			typeof(WFDungeon), typeof(WFForgottenCamp), typeof(WFFountainOfLife), typeof(WFFountainOfYouth), typeof(WFGatewayToTheHells),
+			typeof(WFGhostShip), typeof(WFGreatFortress), typeof(WFGreatLibrary), typeof(WFGreatOracle), typeof(WFHaunt), typeof(WFHauntedMine),
+			typeof(WFHowlingMine), typeof(WFImprisoningCircle), typeof(WFInn), typeof(WFIvoryTower), typeof(WFKeep), typeof(WFLostCaravan),
+			typeof(WFLostTribe), typeof(WFMadProphet), typeof(WFMaelstrom), typeof(WFNecromancersTower), typeof(WFObelisk), typeof(WFOldLibrary),
+			typeof(WFRift), typeof(WFRuinedCastle), typeof(WFRunestone), typeof(WFShipwreck), typeof(WFShrine), typeof(WFStatueGarden),
+			typeof(WFTeleportationStone), typeof(WFTombOfForgottenSorcererLord), typeof(WFVampireCrypt), typeof(WFVolcanicRuins), typeof(WFVolcano),
+			typeof(WFWatchtower), typeof(WFWitchHut), typeof(WFWolvesSpawner),
+		};
+		features.featuresTemplates = new List<WorldFeature>();
+		foreach (Type t in types)
+		{
+			WorldFeature f = (WorldFeature)s.Prefab(t.Name, t).GetComponent(t);
+			f.planes = (PlaneType[])Enum.GetValues(typeof(PlaneType));
+			f.tiles = sea.Contains(t) ? Sea : Land;
+			f.rarity = made.Contains(t) ? 0 : 1;
+			f.generationType = pairs.Contains(t) ? FeatureGenerationType.TwoFeaturesOnePlane : FeatureGenerationType.OneFeatureOnePlane;
+			f.interactionType = FeatureInteractionType.ArmyInteraction;
+			features.featuresTemplates.Add(f);
+		}
+	}
+
+	/// <summary>The flag on an army's destination: a detail with the projector that marks the tile.</summary>
+	static void WorldMapArmies(SceneLoader s, WorldArmyManager armies)
+	{
+		WorldDetail flag = s.Prefab("destFlag", typeof(WorldDetail)).GetComponent<WorldDetail>();
+		s.Child(flag.gameObject, "projector", typeof(Projector));
+		armies.destFlags = new[] { flag };
+	}
+
+	/// <summary>
+	/// The world scene's part: the panel of the info messages and the prefab of a message, the
+	/// tiles' resources, the detail of a work in progress on a tile, and the strategic view's camera.
+	/// </summary>
+	static void WorldMap(SceneLoader s, GameObject guiGO, WorldGUI gui, WorldMapGenerator generator, WorldMapCreator creator, StrategicViewGlobal view)
+	{
+		// The messages: a grid for the current lord's, one for those that wait for their lord's turn.
+		GameObject panel = s.Child(guiGO, "infoMessagesPanel", typeof(UIPanel), typeof(InfoMessagesManager));
+		gui.infoMessagesPanel = panel.GetComponent<UIPanel>();
+		InfoMessagesManager messages = panel.GetComponent<InfoMessagesManager>();
+		messages.grid = s.Child(panel, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
+		messages.waitGrid = s.Child(panel, "waitGrid", typeof(UIGrid)).GetComponent<UIGrid>();
+		messages.messageTemplate = s.Prefab("messageTemplate", typeof(InfoMessage), typeof(BoxCollider));
+		InfoMessage message = messages.messageTemplate.GetComponent<InfoMessage>();
+		foreach (string f in new[] { "spellSprite", "unitSprite", "defaultSprite", "secondarySprite", "spellFrame", "unitFrame", "defaultFrame", "secondaryFrame" })
+			typeof(InfoMessage).GetField(f).SetValue(message, s.Child(message.gameObject, f, typeof(UISprite)).GetComponent<UISprite>());
+		s.StartOff(panel);
+
+		// One resource of each kind: the sea's fish on the sea, the others on land, on every plane.
+		WorldTileResources[] seaResources = { WorldTileResources.FISH, WorldTileResources.OYSTERS, WorldTileResources.WHALES };
+		generator.resources = ((WorldTileResources[])Enum.GetValues(typeof(WorldTileResources))).Where(r => r != WorldTileResources.NONE).Distinct()
+			.Select(r =>
+			{
+				WorldResource res = s.Prefab("Resource" + r, typeof(WorldResource)).GetComponent<WorldResource>();
+				res.resource = r;
+				res.planes = (PlaneType[])Enum.GetValues(typeof(PlaneType));
+				res.tiles = seaResources.Contains(r) ? Sea : Land;
+				res.nearTiles = new WorldTileType[0];
+				res.rarity = 20;
+				return res;
+			}).ToArray();
+
+		// What a tile shows while a road is built on it, or it is corrupted or purified: placed by name only.
+		WorldDetail road = s.Prefab("buildRoad_1", typeof(WorldDetail)).GetComponent<WorldDetail>();
+		road.planes = new PlaneType[0];
+		road.tiles = new WorldTileType[0];
+		creator.details = new[] { road };
+
+		// The strategic view's camera: orthographic, looking down on the cells (or at an angle in ISO).
+		GameObject control = s.Child(view.gameObject, "svMapControl", typeof(SVMapControl));
+		SVMapControl sv = control.GetComponent<SVMapControl>();
+		view.svMapControl = sv;
+		GameObject camera = s.Child(control, "SVCamera", typeof(Camera));
+		sv.SVCamera = camera.GetComponent<Camera>();
+		sv.SVCamera.orthographic = true;
+		sv.SVCamera.orthographicSize = sv.zoom = 3f;
+		sv.SVCamera.enabled = false;
+		sv.cameraRotTD = new Vector3(90f, 0f, 0f);
+		sv.cameraRotISO = new Vector3(60f, 45f, 0f);
+		camera.transform.localRotation = Quaternion.Euler(sv.cameraRotTD);
+		sv.zoomMin = 3f;
+		sv.zoomMax = 11f;
+		sv.scrollSpeed = sv.smoothScrollSpeed = sv.dragScrollSpeed = 10f;
+		sv.scrollAcc = sv.smoothScrollAcc = sv.dragScrollAcc = 20f;
+		sv.scrollSlowing = sv.smoothScrollSlowing = sv.dragScrollSlowing = 20f;
+	}
+}
