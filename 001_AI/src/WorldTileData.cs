@@ -1195,7 +1195,8 @@ public class WorldTileData
 	/// <summary>
 	/// Tells the tile something happened on it. With visibilityChanged only the army standing here
 	/// updates whether it is drawn; otherwise the feature hears of the army (armyEntered true when
-	/// one arrived) and, when one arrived, so do the objects listening on ssoNotifier.
+	/// one arrived) and, when one arrived, so do the objects listening on ssoNotifier; when it left,
+	/// the tile no longer holds it once the feature has heard.
 	/// </summary>
 	public void Inform(bool armyEntered = false, bool visibilityChanged = false)
 	{
@@ -1216,6 +1217,11 @@ public class WorldTileData
 		if (armyEntered && army != null && ssoNotifier != null)
 		{
 			ssoNotifier(army);
+		}
+
+		if (!armyEntered)
+		{
+			army = null;
 		}
 	}
 
