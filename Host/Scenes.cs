@@ -88,6 +88,8 @@ public static partial class Scenes
 		s.StartOff(loader);
 
 		HotSeat(s, root, gui);
+		Options(s, root, gui);
+		TutorialHints(s, singletons.GetComponentInChildren<TutorialManager>(true));
 
 		// Every other panel and popup of the menu waits, switched off, until the game shows it.
 		foreach (System.Reflection.FieldInfo f in typeof(MainGUI).GetFields())
@@ -308,10 +310,10 @@ public static partial class Scenes
 			{ "folPanel", typeof(FountainOfLifePanel) }, { "spellReminderPanel", typeof(SpellReminder) }, { "lvlPanel", typeof(LvlUpPanel) },
 			{ "infoMessagesPanel", typeof(InfoMessagesManager) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) }, { "resInfoPanel", typeof(ResourcesInfoPanel) },
 			{ "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "dispel", typeof(DispelPanel) },
-			{ "spellbinding", typeof(SpellBindingPanel) }, { "lordStatusPanel", typeof(LordStatusPanel) }, { "optionsPanel", typeof(GenericGUIWindow) },
-			{ "menuPanel", typeof(GenericGUIWindow) },
+			{ "spellbinding", typeof(SpellBindingPanel) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
+		WorldOptions(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())
 			if (!f.IsStatic && (typeof(UIPanel).IsAssignableFrom(f.FieldType) || f.Name == "optionsPanel" || f.Name == "loadGamePanel" || f.Name == "saveGamePanel"

@@ -663,11 +663,12 @@ public class WorldGlobal : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Clearing happens in this order: hide the map, stop coroutines, drop the factions and planes,
+	/// Clearing happens in this order: close the hints, hide the map, stop coroutines, drop the factions and planes,
 	/// then set the statics to null. Coroutines are stopped before the data they use is cleared.
 	/// </summary>
 	private static void CloseWorldMapInternal(bool stopSingletonsCoroutines)
 	{
+		TutorialManager.CloseAllTutorials(true);
 		WorldGlobal.HideWorldMap();
 		Singleton<WorldCombatManager>.Me.createdAutoTiles = false;
 		Utils.DestroyChildrenImmidiate(Singleton<WorldCombatManager>.Me.autoTilesParent);
