@@ -88,6 +88,7 @@ public static partial class Scenes
 		s.StartOff(loader);
 
 		HotSeat(s, root, gui);
+		NewGame(s, root, gui);
 
 		// Every other panel and popup of the menu waits, switched off, until the game shows it.
 		foreach (System.Reflection.FieldInfo f in typeof(MainGUI).GetFields())
@@ -109,7 +110,7 @@ public static partial class Scenes
 		panel.menuParent = s.Child(hs, "Menu").transform;
 		panel.start = s.Child(hs, "start").transform;
 
-		GameObject planes = s.Child(hs, "planesChooser", typeof(PlanesChooserPanel));
+		GameObject planes = s.Child(root, "planesChooser", typeof(PlanesChooserPanel));
 		gui.planesChooser = planes.GetComponent<PlanesChooserPanel>();
 		s.StartOff(planes);
 		// A button per plane type ("PlaneAIR", ...): a click selects or drops that plane.
@@ -121,9 +122,10 @@ public static partial class Scenes
 			s.Child(go, "Icon", typeof(UISprite));
 			s.Child(go, "NameLabel", typeof(UILabel));
 			button.tick = s.Child(go, "tick", typeof(UISprite)).GetComponent<UISprite>();
+			PlaneLists(s, button);
 			gui.planesChooser.planeButtons.Add(button);
 		}
-		GameObject lords = s.Child(hs, "lordsChooserPanel", typeof(LordsChooserPanel));
+		GameObject lords = s.Child(root, "lordsChooserPanel", typeof(LordsChooserPanel));
 		gui.lordsChooserPanel = lords.GetComponent<LordsChooserPanel>();
 		s.StartOff(lords);
 
@@ -161,6 +163,7 @@ public static partial class Scenes
 				swatch.picker = slot.picker;
 			}
 			s.StartOff(slot.picker.gameObject);
+			SlotParts(s, slot, i);
 			gui.lordsChooserPanel.slots.Add(slot);
 		}
 	}

@@ -7,7 +7,7 @@ using UnityEngine;
 /// circle it has, one spell of each tier that the circle's level reaches. The picks are kept per
 /// tier as (spell id, circle) pairs and written to the edited lord's parameters.
 /// </summary>
-public class StartSpellsPanel : MonoBehaviour
+public class StartSpellsPanel : MainGUIGenericPanel
 {
 	public const int TierCount = 3;
 
