@@ -14,6 +14,7 @@ public static partial class Scenes
 	{
 		if (name == "MainMenu") MainMenu();
 		else if (name == "WorldMap") World();
+		else if (name.StartsWith("cityScreen_")) City();
 		else if (Singleton<WorldCombatManager>.Me != null && Singleton<WorldCombatManager>.Me.battleMaps.Any(m => m.name == name)) Battle();
 		else Console.Error.WriteLine("host: the scene '" + name + "' is not built by the host");
 	}
@@ -297,12 +298,13 @@ public static partial class Scenes
 		ArmyInfo armyInfo = armyPanel.GetComponent<ArmyInfo>();
 		armyInfo.armyIconPrefab = UnitSlot(s, s.Prefab("armyIconPrefab")).gameObject;
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
+		CitiesList(s, gui, guiGO, main);
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
 			{ "itemsPanel", typeof(WorldGUIItems) },
 			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
-			{ "citiesListPanel", typeof(CLCityListPanel) }, { "magicPanel", typeof(PowerSplitManager) }, { "mirrorPanel", typeof(MirrorPanel) },
+			{ "magicPanel", typeof(PowerSplitManager) }, { "mirrorPanel", typeof(MirrorPanel) },
 			{ "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
 			{ "surveyorPanel", typeof(SurveyorPanel) }, { "innPanel", typeof(TavernPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
 			{ "folPanel", typeof(FountainOfLifePanel) }, { "spellReminderPanel", typeof(SpellReminder) }, { "lvlPanel", typeof(LvlUpPanel) },
