@@ -297,18 +297,19 @@ public static partial class Scenes
 		ArmyInfo armyInfo = armyPanel.GetComponent<ArmyInfo>();
 		armyInfo.armyIconPrefab = UnitSlot(s, s.Prefab("armyIconPrefab")).gameObject;
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
+		Magic(s, guiGO, gui, main);
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
 			{ "itemsPanel", typeof(WorldGUIItems) },
 			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
-			{ "citiesListPanel", typeof(CLCityListPanel) }, { "magicPanel", typeof(PowerSplitManager) }, { "mirrorPanel", typeof(MirrorPanel) },
+			{ "citiesListPanel", typeof(CLCityListPanel) }, { "mirrorPanel", typeof(MirrorPanel) },
 			{ "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
 			{ "surveyorPanel", typeof(SurveyorPanel) }, { "innPanel", typeof(TavernPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
-			{ "folPanel", typeof(FountainOfLifePanel) }, { "spellReminderPanel", typeof(SpellReminder) }, { "lvlPanel", typeof(LvlUpPanel) },
+			{ "folPanel", typeof(FountainOfLifePanel) }, { "lvlPanel", typeof(LvlUpPanel) },
 			{ "infoMessagesPanel", typeof(InfoMessagesManager) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) }, { "resInfoPanel", typeof(ResourcesInfoPanel) },
-			{ "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "dispel", typeof(DispelPanel) },
-			{ "spellbinding", typeof(SpellBindingPanel) }, { "lordStatusPanel", typeof(LordStatusPanel) }, { "optionsPanel", typeof(GenericGUIWindow) },
+			{ "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) },
+			{ "lordStatusPanel", typeof(LordStatusPanel) }, { "optionsPanel", typeof(GenericGUIWindow) },
 			{ "menuPanel", typeof(GenericGUIWindow) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };

@@ -1,6 +1,6 @@
 public class MirrorOpen : MainGUIGenericButton
 {
-	private void OnClick()
+	public override void OnClick()
 	{
 		// CheckWindows decides whether the mirror window may open given the windows already open.
 		if (CheckWindows(WorldGUI.mirrorManager.gameObject.GetComponent<GenericGUIWindow>()))

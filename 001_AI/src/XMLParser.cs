@@ -54,6 +54,9 @@ public class XMLParser : Singleton<XMLParser>, IManager
 			}
 		}
 		SpellManager.spellsAndAbilities = Load<globalSpellbook>(spellbookResource, null) ?? new globalSpellbook();
+		// A spell's effects are read as its Items (one element per effect kind); the game uses them as effects.
+		foreach (TacticalSpell spell in SpellManager.spellsAndAbilities.tacticalSpells) spell.effects = new List<SpellEffect>(spell.Items ?? new SpellEffect[0]);
+		foreach (StrategicSpell spell in SpellManager.spellsAndAbilities.strategicSpells) spell.effects = new List<SpellEffect>(spell.Items ?? new SpellEffect[0]);
 		SpellManager.tacticalSpellDictionary = SpellManager.GetTacticalSpells();
 		SpellManager.strategicSpellDictionary = SpellManager.GetStrategicSpells();
 		SpellManager.tacticalAbilities = SpellManager.GetTacticalAbilities();

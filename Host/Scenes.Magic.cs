@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The world GUI's magic: the buttons of the main bar that open the magic windows, the magic panel
+/// (the power split, its sliders and counters, the enchantments tab), the research and casting
+/// spellbooks, the spell reminder, and the dispel and spell binding windows.
+/// </summary>
+public static partial class Scenes
+{
+	/// <summary>Slots of a spellbook: four on each of its two pages.</summary>
+	const int SpellbookSlots = 8;
+
+	/// <summary>The spellbook's tabs, one per spell circle (SpellCircle LIFE to ARCANE).</summary>
+	const int CircleTabs = 13;
+
+	static void Magic(SceneLoader s, GameObject guiGO, WorldGUI gui, GameObject main)
+	{
+		// The main bar's buttons (F6, F8, the mirror's and the armies' keys click them too).
+		gui.magicPanelButton = s.Child(main, "magicPanelButton", typeof(WorldGUISpellbookButton), typeof(UIImageButton), typeof(BoxCollider)).GetComponent<WorldGUISpellbookButton>();
+		gui.researchButton = s.Child(main, "researchButton", typeof(MagicResearchButton), typeof(BoxCollider)).GetComponent<MagicResearchButton>();
+		gui.mirrorButton = s.Child(main, "mirrorButton", typeof(MirrorOpen), typeof(BoxCollider)).GetComponent<MirrorOpen>();
+		gui.armiesRosterButton = s.Child(main, "armiesRosterButton", typeof(WorldGUIArmiesButton), typeof(BoxCollider)).GetComponent<WorldGUIArmiesButton>();
+
+		GameObject magic = s.Child(guiGO, "magicPanel", typeof(UIPanel), typeof(PowerSplitManager));
+		gui.magicPanel = magic.GetComponent<UIPanel>();
+		s.StartOff(magic);
+		PowerSplitManager split = magic.GetComponent<PowerSplitManager>();
+		// The three sliders of the power split tell the panel of each move.
+		split.manaBall = MagicSlider(s, magic, "manaBall", "SetMana");
+		split.researchBall = MagicSlider(s, magic, "researchBall", "SetResearch");
+		split.spellCraftBall = MagicSlider(s, magic, "spellCraftBall", "SetSpellcraft");
+		GameObject alchemy = s.Child(magic, "alchemyPanel", typeof(AlchemyPanel));
+		split.alchemyPanel = alchemy.GetComponent<AlchemyPanel>();
+		s.StartOff(alchemy);
+
+		// Two tabs: the wizardry (the split, shown on opening) and the enchantments.
+		GameObject wizardry = s.Child(magic, "wizardryPanel");
+		GameObject enchantments = s.Child(magic, "enchantmentsPanel", typeof(MagicGUIEnchantmentPanel));
+		s.StartOff(enchantments);
+		split.wizardryButton = MagicTab(s, magic, "MagicWizardryTab", wizardry, enchantments);
+		MagicTab(s, magic, "MagicEnchantmentsTab", enchantments, wizardry);
+		split.enchantmentManager = Enchantments(s, enchantments);
+		s.Child(wizardry, "MagicCastingButton", typeof(MagicCastingButton), typeof(BoxCollider));
+		s.Child(wizardry, "MagicResearchButton", typeof(MagicResearchButton), typeof(BoxCollider));
+		s.Child(magic, "MagicCloseButton", typeof(MagicCloseButton), typeof(BoxCollider));
+		foreach (Type lockButton in new[] { typeof(LockManaButton), typeof(LockResearchButton), typeof(LockSpellcraftButton) })
+			s.Child(wizardry, lockButton.Name, lockButton, typeof(BoxCollider));
+
+		// The research spellbook: a click on a slot picks the spell to research.
+		GameObject research = s.Child(guiGO, "researchPanel", typeof(UIPanel), typeof(ResearchPanel));
+		gui.researchPanel = research.GetComponent<UIPanel>();
+		s.StartOff(research);
+		ResearchPanel book = research.GetComponent<ResearchPanel>();
+		split.researchItems = Spellbook<ResearchItem>(s, research, "ResearchItem", out book.left, out book.right);
+		s.Child(research, "MagicResearchCloseButton", typeof(MagicResearchCloseButton), typeof(BoxCollider));
+
+		// The casting spellbook: its slots, a tab per circle and the tab of all, the stored spells' tab and the pages.
+		GameObject casting = s.Child(guiGO, "castingPanel", typeof(UIPanel), typeof(WorldCastingPanel));
+		gui.castingPanel = casting.GetComponent<UIPanel>();
+		s.StartOff(casting);
+		SpellbookSide left, right;
+		split.castItems = Spellbook<CastItem>(s, casting, "CastItem", out left, out right);
+		foreach (CastItem item in split.castItems)
+		{
+			item.castingMiniPanel = s.Child(item.gameObject, "castingMiniPanel", typeof(CastingMiniPanel)).GetComponent<CastingMiniPanel>();
+			item.castingMiniPanel.normal = s.Child(item.castingMiniPanel.gameObject, "normal");
+			item.castingMiniPanel.infuse = s.Child(item.castingMiniPanel.gameObject, "infuse");
+			s.Child(item.castingMiniPanel.normal, "MagicCastingCastButton", typeof(MagicCastingCastButton), typeof(BoxCollider));
+			s.Child(item.castingMiniPanel.infuse, "MagicCastingCastButton", typeof(MagicCastingCastButton), typeof(BoxCollider));
+			// The infusion slider tells the casting panel of each step.
+			item.castingMiniPanel.infusionSlider = s.Child(item.castingMiniPanel.infuse, "infusionSlider", typeof(UISlider), typeof(BoxCollider)).GetComponent<UISlider>();
+			item.castingMiniPanel.infusionSlider.eventReceiver = casting;
+			item.castingMiniPanel.infusionSlider.functionName = "OnInfusionChange";
+			s.StartOff(item.castingMiniPanel.normal);
+			s.StartOff(item.castingMiniPanel.infuse);
+		}
+		GameObject tabs = s.Child(casting, "tabs");
+		split.castTabs = Enumerable.Range(0, CircleTabs).Select(i => CastingTab(s, tabs, "CastingTab" + (SpellCircle)i, (SpellCircle)i, false).gameObject).ToArray();
+		split.allTab = CastingTab(s, tabs, "CastingTabALL", SpellCircle.ALL, true);
+		split.storedTab = s.Child(casting, "storedTab", typeof(MagicStoredSpellsButton), typeof(BoxCollider));
+		split.previousSpellbookPage = s.Child(casting, "previousSpellbookPage", typeof(MagicCastingPrevButton), typeof(BoxCollider));
+		split.nextSpellbookPage = s.Child(casting, "nextSpellbookPage", typeof(MagicCastingNextButton), typeof(BoxCollider));
+		s.Child(casting, "MagicCastingCloseButton", typeof(MagicCastingCloseButton), typeof(BoxCollider));
+
+		GameObject spells = s.Child(guiGO, "spellPanel", typeof(UIPanel), typeof(GenericGUIWindow));
+		gui.spellPanel = spells.GetComponent<UIPanel>();
+		s.StartOff(spells);
+
+		// The reminder of a stored spell: its cast button asks for the target (or casts at once).
+		GameObject reminder = s.Child(guiGO, "spellReminderPanel", typeof(UIPanel), typeof(SpellReminder));
+		gui.spellReminderPanel = reminder.GetComponent<UIPanel>();
+		s.StartOff(reminder);
+		SpellReminder remind = reminder.GetComponent<SpellReminder>();
+		remind.castButton = SpellReminderButton(s, reminder, "SpellReminderCast", remind, false);
+		SpellReminderButton(s, reminder, "SpellReminderStore", remind, true);
+
+		// The window that dispels a lord's own enchantment (opened from the enchantments tab).
+		GameObject simpleDispel = s.Child(guiGO, "simpleDispelPanel", typeof(UIPanel), typeof(DispelOwnGEWindow));
+		gui.simpleDispelPanel = simpleDispel;
+		s.StartOff(simpleDispel);
+		foreach (bool yes in new[] { true, false })
+		{
+			DispelOwnGEButton button = s.Child(simpleDispel, yes ? "DispelOwnGEYes" : "DispelOwnGENo", typeof(DispelOwnGEButton), typeof(BoxCollider)).GetComponent<DispelOwnGEButton>();
+			button.state = yes;
+			button.window = simpleDispel.GetComponent<DispelOwnGEWindow>();
+		}
+
+		// The dispel and spell binding windows: a grid of rows (copies of a template) and the button that acts on the picked one.
+		GameObject dispel = s.Child(guiGO, "dispel", typeof(UIPanel), typeof(DispelPanel), typeof(UIDraggablePanel));
+		gui.dispel = dispel.GetComponent<UIPanel>();
+		s.StartOff(dispel);
+		DispelPanel dispelPanel = dispel.GetComponent<DispelPanel>();
+		dispelPanel.grid = s.Child(dispel, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
+		dispelPanel.dispelButton = s.Child(dispel, "dispelButton", typeof(DispelActionButton), typeof(BoxCollider));
+		GameObject dispelRow = s.Prefab("dispelTemplate", typeof(DispelTemplate), typeof(UIDragPanelContents), typeof(BoxCollider));
+		dispelPanel.dispelTemplate = dispelRow.GetComponent<DispelTemplate>();
+		dispelPanel.dispelTemplate.dragContents = dispelRow.GetComponent<UIDragPanelContents>();
+
+		GameObject binding = s.Child(guiGO, "spellbinding", typeof(UIPanel), typeof(SpellBindingPanel), typeof(UIDraggablePanel));
+		gui.spellbinding = binding.GetComponent<UIPanel>();
+		s.StartOff(binding);
+		SpellBindingPanel bindingPanel = binding.GetComponent<SpellBindingPanel>();
+		bindingPanel.grid = s.Child(binding, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
+		bindingPanel.dispelButton = s.Child(binding, "dispelButton", typeof(SpellBindingActionButton), typeof(BoxCollider));
+		GameObject bindingRow = s.Prefab("spellBindingTemplate", typeof(SpellBindingTemplate), typeof(UIDragPanelContents), typeof(BoxCollider));
+		bindingPanel.dispelTemplate = bindingRow.GetComponent<SpellBindingTemplate>();
+		bindingPanel.dispelTemplate.dragContents = bindingRow.GetComponent<UIDragPanelContents>();
+	}
+
+	static GUIMagicSlider MagicSlider(SceneLoader s, GameObject panel, string name, string function)
+	{
+		GUIMagicSlider slider = s.Child(panel, name, typeof(GUIMagicSlider), typeof(BoxCollider)).GetComponent<GUIMagicSlider>();
+		slider.eventReceiver = panel;
+		slider.functionName = function;
+		return slider;
+	}
+
+	/// <summary>A tab of the magic panel: it shows its own part and hides the other.</summary>
+	static UnitPanelTabButton MagicTab(SceneLoader s, GameObject panel, string name, GameObject shows, GameObject hides)
+	{
+		UnitPanelTabButton tab = s.Child(panel, name, typeof(UnitPanelTabButton), typeof(BoxCollider)).GetComponent<UnitPanelTabButton>();
+		tab.panelToAtivate = shows;
+		tab.panelsToDeactivate = new List<GameObject> { hides };
+		tab.myLabel = s.Child(tab.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
+		tab.myLabel.text = name;
+		tab.glow = s.Child(tab.gameObject, "glow", typeof(UISprite)).GetComponent<UISprite>();
+		return tab;
+	}
+
+	/// <summary>
+	/// The enchantments tab: the lord's own enchantments and those of the lords met (rows copied
+	/// from templates into grids that scroll), the planes, and the list that picks a rival.
+	/// </summary>
+	static MagicGUIEnchantmentPanel Enchantments(SceneLoader s, GameObject go)
+	{
+		MagicGUIEnchantmentPanel panel = go.GetComponent<MagicGUIEnchantmentPanel>();
+		panel.playerDragPanel = EnchantmentsList(s, go, "playerDragPanel", out panel.playerGrid);
+		panel.aiDragPanel = EnchantmentsList(s, go, "aiDragPanel", out panel.aiGrid);
+		panel.planesGrid = s.Child(go, "planesGrid", typeof(UIGrid)).GetComponent<UIGrid>();
+		panel.playerEnchantmentItemTemplate = EnchantmentRow(s, "playerEnchantmentItemTemplate");
+		panel.aiEnchantmentItemTemplate = EnchantmentRow(s, "aiEnchantmentItemTemplate");
+		GameObject plane = s.Prefab("planeTemplate", typeof(EnchantmentsSortByPlaneButton), typeof(BoxCollider));
+		panel.planeTemplate = plane.GetComponent<EnchantmentsSortByPlaneButton>();
+		panel.planeTemplate.sprite = s.Child(plane, "sprite", typeof(UISprite)).GetComponent<UISprite>();
+		// The list of rivals shows its pick on its label and tells the panel of it.
+		GameObject sort = s.Child(go, "sortByLord", typeof(UIPopupList), typeof(BoxCollider));
+		panel.sortByLord = sort.GetComponent<UIPopupList>();
+		panel.sortByLord.textLabel = s.Child(sort, "Label", typeof(UILabel)).GetComponent<UILabel>();
+		panel.sortByLord.eventReceiver = go;
+		panel.sortByLord.functionName = "OnAISort";
+		return panel;
+	}
+
+	static UIDraggablePanel EnchantmentsList(SceneLoader s, GameObject parent, string name, out UIGrid grid)
+	{
+		GameObject go = s.Child(parent, name, typeof(UIPanel), typeof(UIDraggablePanel));
+		UIDraggablePanel drag = go.GetComponent<UIDraggablePanel>();
+		drag.verticalScrollBar = s.Child(go, "verticalScrollBar", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+		grid = s.Child(go, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
+		return drag;
+	}
+
+	/// <summary>A row of the enchantments' lists: the spell (a click on it offers to dispel it), its owner, its target and its upkeep.</summary>
+	static GlobalEnchantmentItemPlayers EnchantmentRow(SceneLoader s, string name)
+	{
+		GameObject go = s.Prefab(name, typeof(GlobalEnchantmentItemPlayers), typeof(UIDragPanelContents), typeof(BoxCollider));
+		GlobalEnchantmentItemPlayers row = go.GetComponent<GlobalEnchantmentItemPlayers>();
+		row.spell = s.Child(go, "spell", typeof(GlobalEnchantmentSpell), typeof(BoxCollider)).GetComponent<GlobalEnchantmentSpell>();
+		row.spell.icon = s.Child(row.spell.gameObject, "icon", typeof(UISprite)).GetComponent<UISprite>();
+		row.owner = s.Child(go, "owner", typeof(GlobalEnchantmentOwner), typeof(BoxCollider)).GetComponent<GlobalEnchantmentOwner>();
+		row.owner.portrait = s.Child(row.owner.gameObject, "portrait", typeof(UISprite)).GetComponent<UISprite>();
+		row.target = s.Child(go, "target", typeof(EnchantmentTarget), typeof(BoxCollider)).GetComponent<EnchantmentTarget>();
+		row.target.icon = s.Child(row.target.gameObject, "icon", typeof(UISprite)).GetComponent<UISprite>();
+		row.lordName = s.Child(go, "lordName", typeof(UILabel)).GetComponent<UILabel>();
+		row.spellName = s.Child(go, "spellName", typeof(UILabel)).GetComponent<UILabel>();
+		row.upkeepCost = s.Child(go, "upkeepCost", typeof(UILabel)).GetComponent<UILabel>();
+		return row;
+	}
+
+	/// <summary>
+	/// A spellbook of two pages of four slots ("&lt;prefix&gt;1" to "&lt;prefix&gt;8"); each page shows a
+	/// spell's description in place of the other page's slots.
+	/// </summary>
+	static T[] Spellbook<T>(SceneLoader s, GameObject panel, string prefix, out SpellbookSide left, out SpellbookSide right) where T : SpellbookContent
+	{
+		left = s.Child(panel, "left", typeof(SpellbookSide)).GetComponent<SpellbookSide>();
+		right = s.Child(panel, "right", typeof(SpellbookSide)).GetComponent<SpellbookSide>();
+		left.other = right;
+		right.other = left;
+		List<T> all = new List<T>();
+		foreach (SpellbookSide side in new[] { left, right })
+		{
+			side.description = s.Child(side.gameObject, "description", typeof(SpellDescription), typeof(UIGrid)).GetComponent<SpellDescription>();
+			s.StartOff(side.description.gameObject);
+			side.closeInfoButton = s.Child(side.gameObject, "closeInfoButton", typeof(BoxCollider));
+			s.StartOff(side.closeInfoButton);
+			List<T> items = new List<T>();
+			for (int i = 0; i < SpellbookSlots / 2; i++)
+			{
+				T item = s.Child(side.gameObject, prefix + (all.Count + 1), typeof(T), typeof(BoxCollider), typeof(SphereCollider)).GetComponent<T>();
+				item.side = side;
+				items.Add(item);
+				all.Add(item);
+			}
+			side.items = items.ToArray();
+		}
+		return all.ToArray();
+	}
+
+	static MagicCastingTabButton CastingTab(SceneLoader s, GameObject parent, string name, SpellCircle circle, bool all)
+	{
+		MagicCastingTabButton tab = s.Child(parent, name, typeof(MagicCastingTabButton), typeof(BoxCollider)).GetComponent<MagicCastingTabButton>();
+		tab.circle = circle;
+		tab.all = all;
+		tab.glowSprite = s.Child(tab.gameObject, "glowSprite", typeof(UISprite)).GetComponent<UISprite>();
+		return tab;
+	}
+
+	static GameObject SpellReminderButton(SceneLoader s, GameObject panel, string name, SpellReminder reminder, bool store)
+	{
+		SpellReminderButton button = s.Child(panel, name, typeof(SpellReminderButton), typeof(BoxCollider)).GetComponent<SpellReminderButton>();
+		button.panel = reminder;
+		button.store = store;
+		return button.gameObject;
+	}
+}
