@@ -306,18 +306,17 @@ public static partial class Scenes
 		armyInfo.armyIconPrefab = UnitSlot(s, s.Prefab("armyIconPrefab")).gameObject;
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
 		CitiesList(s, gui, guiGO, main);
+		Magic(s, guiGO, gui, main);
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
 			{ "itemsPanel", typeof(WorldGUIItems) },
 			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
-			{ "magicPanel", typeof(PowerSplitManager) }, { "mirrorPanel", typeof(MirrorPanel) },
-			{ "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
+			{ "mirrorPanel", typeof(MirrorPanel) }, { "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
 			{ "surveyorPanel", typeof(SurveyorPanel) }, { "innPanel", typeof(TavernPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
-			{ "folPanel", typeof(FountainOfLifePanel) }, { "spellReminderPanel", typeof(SpellReminder) }, { "lvlPanel", typeof(LvlUpPanel) },
-			{ "chooseTargetLordPanel", typeof(TargetLordPanel) }, { "resInfoPanel", typeof(ResourcesInfoPanel) },
-			{ "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "dispel", typeof(DispelPanel) },
-			{ "spellbinding", typeof(SpellBindingPanel) }, { "lordStatusPanel", typeof(LordStatusPanel) },
+			{ "folPanel", typeof(FountainOfLifePanel) }, { "lvlPanel", typeof(LvlUpPanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
+			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) },
+			{ "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
 		WorldOptions(s, guiGO, gui);
