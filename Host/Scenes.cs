@@ -300,14 +300,13 @@ public static partial class Scenes
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
-			{ "itemsPanel", typeof(WorldGUIItems) },
 			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
 			{ "citiesListPanel", typeof(CLCityListPanel) }, { "magicPanel", typeof(PowerSplitManager) }, { "mirrorPanel", typeof(MirrorPanel) },
-			{ "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
-			{ "surveyorPanel", typeof(SurveyorPanel) }, { "innPanel", typeof(TavernPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
-			{ "folPanel", typeof(FountainOfLifePanel) }, { "spellReminderPanel", typeof(SpellReminder) }, { "lvlPanel", typeof(LvlUpPanel) },
+			{ "featureInfoPanel", typeof(FeatureInfoPanel) },
+			{ "surveyorPanel", typeof(SurveyorPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
+			{ "folPanel", typeof(FountainOfLifePanel) }, { "spellReminderPanel", typeof(SpellReminder) },
 			{ "infoMessagesPanel", typeof(InfoMessagesManager) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) }, { "resInfoPanel", typeof(ResourcesInfoPanel) },
-			{ "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "dispel", typeof(DispelPanel) },
+			{ "winLoseOB", typeof(WinLoseManager) }, { "dispel", typeof(DispelPanel) },
 			{ "spellbinding", typeof(SpellBindingPanel) }, { "lordStatusPanel", typeof(LordStatusPanel) }, { "optionsPanel", typeof(GenericGUIWindow) },
 			{ "menuPanel", typeof(GenericGUIWindow) },
 		};
@@ -318,11 +317,9 @@ public static partial class Scenes
 				|| f.Name == "winLoseOB" || f.Name == "simpleDispelPanel" || f.Name.StartsWith("pbem")))
 				s.off.Add("WorldGUI." + f.Name);
 
-		// Popups inside the windows, shown when the game has something to ask.
-		s.off.Add("DiplomacyMainPanel.offers");
-
 		// The roots that the game finds by name.
-		foreach (string name in new[] { "WSpotMark", "WCraftingPlace", "WEndOfWorldFog", "FinalPathAnimation", "WUnitPlace" }) s.Root(name);
+		foreach (string name in new[] { "WSpotMark", "WEndOfWorldFog", "FinalPathAnimation" }) s.Root(name);
+		Heroes(s, guiGO, gui, main, other);
 		// The water (switched off on planes of clouds), the clouds, and the seabed.
 		GameObject water = s.Child(s.Root("WWater"), "Water4Example (Advanced)", typeof(WaterBase), typeof(SetFakeMVPMatrix), typeof(MeshRenderer));
 		mapCreator.waterGO = water.transform;

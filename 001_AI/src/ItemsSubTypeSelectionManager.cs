@@ -21,9 +21,11 @@ public class ItemsSubTypeSelectionManager : MonoBehaviour
 	/// <summary>
 	/// Shows the current subtype.
 	/// </summary>
+	/// <summary>Shows the chosen subtype, and the summary of the item it makes (its type, subtype and cost).</summary>
 	public void Refresh()
 	{
 		if (WorldGUI.items.itemSubtypeSprite != null)
 			WorldGUI.items.itemSubtypeSprite.spriteName = WorldGUI.items.currentItemSubtype.ToString();
+		WorldGUI.items.FillSummaryLabel();
 	}
 }

@@ -1,0 +1,301 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The world's heroes, inns and items: the items' models, the forge (its window, its crafting
+/// place and the hero's equipment), the inn's panel, the level-up panel and diplomacy between lords.
+/// </summary>
+public static partial class Scenes
+{
+	/// <summary>The forge's equipment grid: 8 rows of 13 cells (5 of them in hero mode).</summary>
+	const int ForgeRows = 8, ForgeColumns = 13;
+
+	/// <summary>The hero's slots of the forge, in the order ForgeEQPanel.ShowUnitEQ fills them.</summary>
+	static readonly ItemSlotType[] ForgeSlots = { ItemSlotType.MAIN_HAND, ItemSlotType.OFF_HAND, ItemSlotType.HEAD, ItemSlotType.CHEST, ItemSlotType.CLOAK, ItemSlotType.RING_1, ItemSlotType.RING_2 };
+
+	static void Heroes(SceneLoader s, GameObject guiGO, WorldGUI gui, GameObject main, GameObject other)
+	{
+		// The bar's buttons of the forge and of diplomacy.
+		gui.forgeButton = s.Child(main, "forgeButton", typeof(WorldGUIItemsButton), typeof(BoxCollider)).GetComponent<WorldGUIItemsButton>();
+		gui.diplomacyButton = s.Child(main, "diplomacyButton", typeof(DiplomacyShowButton), typeof(BoxCollider)).GetComponent<DiplomacyShowButton>();
+
+		// The items' models: one per type, named with its 3-digit id; a NONE subtype serves every subtype.
+		ItemManager items = other.GetComponent<ItemManager>();
+		items.spawns = ((ItemType[])Enum.GetValues(typeof(ItemType)))
+			.Select(t => { ItemSpawn spawn = s.Prefab(((int)t).ToString("D3") + "_" + t, typeof(ItemSpawn)).GetComponent<ItemSpawn>(); spawn.type = t; spawn.subTypes = new[] { ItemSubType.NONE }; return spawn; })
+			.ToArray();
+
+		// Where the forge shows the item it makes, and where the equipment panel shows the hero.
+		GameObject crafting = s.Root("WCraftingPlace");
+		s.Child(crafting, "CraftingCamera", typeof(Camera), typeof(Glow11.Glow11));
+		items.spawnPoint = s.Child(crafting, "spawnPoint").transform;
+		GameObject unitPlace = s.Root("WUnitPlace");
+		s.Child(unitPlace, "UnitSpawnPoint");
+		s.Child(unitPlace, "UnitSpawnCamera", typeof(Camera));
+
+		Forge(s, guiGO, gui);
+		Diplomacy(s, guiGO, gui);
+		Tavern(s, guiGO, gui);
+		LevelUp(s, guiGO, gui);
+	}
+
+	/// <summary>The forge's window: the enhancement buttons, the button that crafts, the name, the cost, and the hero's equipment.</summary>
+	static void Forge(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	{
+		GameObject window = s.Child(guiGO, "itemsPanel", typeof(UIPanel), typeof(WorldGUIItems));
+		gui.itemsPanel = window.GetComponent<UIPanel>();
+		s.StartOff(window);
+		WorldGUIItems forge = window.GetComponent<WorldGUIItems>();
+		// An enhancement button per step (+1 ... +5).
+		for (int i = 1; i <= 5; i++)
+		{
+			GameObject go = s.Child(window, "ItemsPlus" + i, typeof(ItemsPlusButton), typeof(BoxCollider));
+			ItemsPlusButton plus = go.GetComponent<ItemsPlusButton>();
+			plus.val = i;
+			plus.fill = s.Child(go, "fill", typeof(UISprite)).GetComponent<UISprite>();
+			forge.plusButtons.Add(plus);
+		}
+		s.Child(window, "ItemsCreateButton", typeof(ItemsCreateButton), typeof(BoxCollider));
+		forge.nameInput = s.Child(window, "nameInput", typeof(UIInput), typeof(BoxCollider)).GetComponent<UIInput>();
+		forge.nameInput.label = s.Child(forge.nameInput.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
+		forge.costLabel = s.Child(window, "costLabel", typeof(UILabel)).GetComponent<UILabel>();
+		// The chosen abilities: rows copied from a template.
+		GameObject ability = s.Prefab("itemAbilityTemplate", typeof(ItemsAbilityTemplate), typeof(BoxCollider));
+		ItemsAbilityTemplate row = ability.GetComponent<ItemsAbilityTemplate>();
+		row.label = s.Child(ability, "label", typeof(UILabel)).GetComponent<UILabel>();
+		row.frame = s.Child(ability, "frame", typeof(UISprite)).GetComponent<UISprite>();
+		row.dot = s.Child(ability, "dot", typeof(UISprite)).GetComponent<UISprite>();
+		row.materialDot = s.Child(ability, "materialDot", typeof(UISprite)).GetComponent<UISprite>();
+		forge.itemAbilityTemplate = row;
+
+		// The equipment: the grid of the lord's items (cells "<row><col:D2>"), the hero's slots, the heroes' buttons.
+		GameObject eqGO = s.Child(window, "forgeEqPanel", typeof(UIPanel), typeof(ForgeEQPanel));
+		gui.forgeEqPanel = eqGO.GetComponent<UIPanel>();
+		ForgeEQPanel eq = eqGO.GetComponent<ForgeEQPanel>();
+		eq.eqCollider = s.Child(eqGO, "eqCollider", typeof(BoxCollider)).GetComponent<BoxCollider>();
+		GameObject catcherGO = s.Child(eqGO, "itemsCatcher", typeof(ForgeItemsCacher), typeof(BoxCollider));
+		ForgeItemsCacher catcher = catcherGO.GetComponent<ForgeItemsCacher>();
+		eq.itemsGrid = s.Child(eqGO, "itemsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
+		eq.framesGrid = s.Child(eqGO, "framesGrid", typeof(UIGrid)).GetComponent<UIGrid>();
+		catcher.itemsGrid = eq.itemsGrid;
+		for (int r = 0; r < ForgeRows; r++)
+			for (int c = 0; c < ForgeColumns; c++)
+			{
+				string name = r.ToString() + c.ToString("D2");
+				GameObject cell = s.Child(eq.itemsGrid.gameObject, name, typeof(ItemsDragableItemForge), typeof(BoxCollider));
+				ItemsDragableItemForge item = cell.GetComponent<ItemsDragableItemForge>();
+				item.itemSprite = s.Child(cell, "itemSprite", typeof(UISprite)).GetComponent<UISprite>();
+				item.glowSprite = s.Child(cell, "glowSprite", typeof(UISprite)).GetComponent<UISprite>();
+				s.Child(s.Child(eq.framesGrid.gameObject, name), "frame", typeof(UISprite));
+			}
+		eq.slots = ForgeSlots.Select(t =>
+		{
+			GameObject go = s.Child(eqGO, "Slot" + t, typeof(ItemsDragableSlotForge), typeof(UISprite), typeof(BoxCollider));
+			ItemsDragableSlotForge slot = go.GetComponent<ItemsDragableSlotForge>();
+			slot.slotBg = s.Child(go, "slotBg", typeof(UISprite)).GetComponent<UISprite>();
+			slot.normal = "slot_normal";
+			slot.lit = "slot_lit";
+			slot.tooltipKey = "empty_" + t;
+			return slot;
+		}).ToArray();
+		// The sort buttons: all items, then one per type.
+		eq.allButton = SortButton(s, eqGO, "ItemsSortAll", (ItemType[])Enum.GetValues(typeof(ItemType)), catcher);
+		eq.sortButtons = ((ItemType[])Enum.GetValues(typeof(ItemType))).Select(t => SortButton(s, eqGO, "ItemsSort" + t, new[] { t }, catcher)).ToArray();
+		eq.nextButton = s.Child(eqGO, "nextButton", typeof(BoxCollider));
+		eq.prevButton = s.Child(eqGO, "prevButton", typeof(BoxCollider));
+		GameObject show = s.Child(eqGO, "heroButton", typeof(ForgeShowHeroButton), typeof(BoxCollider));
+		eq.heroButton = show.GetComponent<ForgeShowHeroButton>();
+		eq.heroButton.itemCatcher = catcher;
+		eq.heroPanel = s.Child(eqGO, "heroPanel");
+		eq.heroNameLabel = s.Child(eq.heroPanel, "heroNameLabel", typeof(UILabel)).GetComponent<UILabel>();
+		eq.heroButtons = Enumerable.Range(1, 4).Select(i =>
+		{
+			GameObject go = s.Child(eq.heroPanel, "ForgeHero" + i, typeof(ForgeHeroButton), typeof(BoxCollider));
+			ForgeHeroButton hero = go.GetComponent<ForgeHeroButton>();
+			hero.sprite = s.Child(go, "sprite", typeof(UISprite)).GetComponent<UISprite>();
+			hero.glow = s.Child(go, "glow", typeof(UISprite)).GetComponent<UISprite>();
+			return hero;
+		}).ToArray();
+		s.StartOff(eq.heroPanel);
+	}
+
+	static ItemsSortButtonForge SortButton(SceneLoader s, GameObject parent, string name, ItemType[] types, ForgeItemsCacher catcher)
+	{
+		GameObject go = s.Child(parent, name, typeof(ItemsSortButtonForge), typeof(BoxCollider));
+		ItemsSortButtonForge button = go.GetComponent<ItemsSortButtonForge>();
+		button.types = types;
+		button.glow = s.Child(go, "glow", typeof(UISprite)).GetComponent<UISprite>();
+		button.itemCatcher = catcher;
+		return button;
+	}
+
+	/// <summary>
+	/// The diplomacy window: its tabs; the offers to another lord (the actions of each side, the
+	/// subjects they add, the lords and threats to choose, the proceed button); the yes/no buttons of a request.
+	/// </summary>
+	static void Diplomacy(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	{
+		GameObject window = s.Child(guiGO, "diplomacyPanel", typeof(UIPanel), typeof(DiplomacyMainPanel));
+		gui.diplomacyPanel = window.GetComponent<UIPanel>();
+		s.StartOff(window);
+		DiplomacyMainPanel diplomacy = window.GetComponent<DiplomacyMainPanel>();
+		diplomacy.tabs = s.Child(window, "tabs");
+
+		GameObject offersGO = s.Child(window, "offers", typeof(DiplomacyOffersPanel));
+		DiplomacyOffersPanel offers = offersGO.GetComponent<DiplomacyOffersPanel>();
+		diplomacy.offers = offers;
+		s.StartOff(offersGO);
+		offers.content = s.Child(offersGO, "content");
+		offers.infoLabel = s.Child(offersGO, "infoLabel", typeof(UILabel)).GetComponent<UILabel>();
+		offers.aSideContent = s.Child(offers.content, "aSideContent");
+		offers.bSideContent = s.Child(offers.content, "bSideContent");
+		offers.aSidePlayerNameLabel = s.Child(offers.aSideContent, "aSidePlayerNameLabel", typeof(UILabel)).GetComponent<UILabel>();
+		offers.bSidePlayerNameLabel = s.Child(offers.bSideContent, "bSidePlayerNameLabel", typeof(UILabel)).GetComponent<UILabel>();
+		offers.aFrame = s.Child(offers.aSideContent, "aFrame", typeof(UISprite)).GetComponent<UISprite>();
+		offers.aIcon = s.Child(offers.aFrame.gameObject, "aIcon", typeof(UISprite)).GetComponent<UISprite>();
+		offers.bFrame = s.Child(offers.bSideContent, "bFrame", typeof(UISprite)).GetComponent<UISprite>();
+		offers.bIcon = s.Child(offers.bFrame.gameObject, "bIcon", typeof(UISprite)).GetComponent<UISprite>();
+		offers.lordsPopUp = s.Child(offers.bSideContent, "lordsPopUp", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
+		offers.threatsPopUp = s.Child(s.Child(offers.content, "threats"), "threatsPopUp", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
+		offers.aSideSubjects = s.Child(offers.aSideContent, "aSideSubjects", typeof(UIGrid)).GetComponent<UIGrid>();
+		offers.bSideSubjects = s.Child(offers.bSideContent, "bSideSubjects", typeof(UIGrid)).GetComponent<UIGrid>();
+		offers.aSideActions = s.Child(offers.aSideContent, "aSideActions", typeof(UIGrid)).GetComponent<UIGrid>();
+		offers.bSideActions = s.Child(offers.bSideContent, "bSideActions", typeof(UIGrid)).GetComponent<UIGrid>();
+		// What each side can put in: "Give..." is the player's side, "Ask..." the other lord's.
+		DiplomacyActions(s, offers.aSideActions.gameObject, "Give");
+		DiplomacyActions(s, offers.bSideActions.gameObject, "Ask");
+		// The template of an action that an expanded one lists, and the subjects the actions add.
+		offers.actionTemplate = Action(s, s.Prefab("actionTemplate"));
+		offers.goldTemplate = Subject(s, "goldTemplate", 1);
+		offers.goldTurnTemplate = Subject(s, "goldTurnTemplate", 2);
+		offers.manaTemplate = Subject(s, "manaTemplate", 1);
+		offers.manaTurnTemplate = Subject(s, "manaTurnTemplate", 2);
+		offers.worldResTemplate = Subject(s, "worldResTemplate", 0);
+		offers.worldResTurnTemplate = Subject(s, "worldResTurnTemplate", 2);
+		offers.simpleTemplate = Subject(s, "simpleTemplate", 0);
+		// The button that sends the offer, labelled with its kind (gift, proposal ...).
+		GameObject proceed = s.Child(offers.content, "DiplomacyProceedButton", typeof(DiplomacyProceedButton), typeof(BoxCollider));
+		offers.proccedLabel = s.Child(proceed, "proccedLabel", typeof(UILabel)).GetComponent<UILabel>();
+
+		// A request of another lord to the player: answered yes or no.
+		GameObject request = s.Child(window, "requestPanel", typeof(DiplomacyRequestPanel));
+		diplomacy.requestPanel = request.GetComponent<DiplomacyRequestPanel>();
+		GameObject war = s.Child(window, "requestWar", typeof(DiplomacyRequestWarPanel));
+		diplomacy.requestWar = war.GetComponent<DiplomacyRequestWarPanel>();
+		foreach (bool yes in new[] { true, false })
+			s.Child(request, yes ? "DiplomacyYes" : "DiplomacyNo", typeof(DiplomacyYesNoButton), typeof(BoxCollider)).GetComponent<DiplomacyYesNoButton>().yes = yes;
+		s.Child(war, "DiplomacyWarOk", typeof(DiplomacyYesNoButton), typeof(BoxCollider)).GetComponent<DiplomacyYesNoButton>().yes = true;
+	}
+
+	/// <summary>The actions of one side, by what they offer: the state of the relations, gold, mana, cities.</summary>
+	static void DiplomacyActions(SceneLoader s, GameObject grid, string side)
+	{
+		foreach (Type t in new[] { typeof(DiplomacyStateAction), typeof(DiplomacyGoldAction), typeof(DiplomacyManaAction), typeof(DiplomacyCitiesAction) })
+		{
+			GameObject go = Action(s, s.Child(grid, side + t.Name.Substring("Diplomacy".Length, t.Name.Length - "DiplomacyAction".Length), t));
+			DiplomacyActionButton action = go.GetComponent<DiplomacyActionButton>();
+			action.expandable = true;
+			action.useExpandIcon = true;
+			s.Child(go, "expand", typeof(UISprite));
+		}
+	}
+
+	/// <summary>An action's button: its collider, its hover and its label.</summary>
+	static GameObject Action(SceneLoader s, GameObject go)
+	{
+		s.Get<BoxCollider>(go);
+		s.Child(go, "hover", typeof(UISprite));
+		s.Child(go, "label", typeof(UILabel));
+		return go;
+	}
+
+	/// <summary>A subject of an offer: a label, and the inputs of its amount ("Input0") and turns ("Input1").</summary>
+	static DiplomacySubjectButton Subject(SceneLoader s, string name, int inputs)
+	{
+		GameObject go = s.Prefab(name, typeof(DiplomacySubjectButton), typeof(BoxCollider));
+		s.Child(go, "label", typeof(UILabel));
+		for (int i = 0; i < inputs; i++)
+		{
+			GameObject input = s.Child(go, "Input" + i, typeof(UIInput), typeof(BoxCollider));
+			input.GetComponent<UIInput>().label = s.Child(input, "Label", typeof(UILabel)).GetComponent<UILabel>();
+		}
+		return go.GetComponent<DiplomacySubjectButton>();
+	}
+
+	/// <summary>The inn's panel: two heroes, two mercenaries and two items to buy, and the 14 rows each of a unit's abilities and perks.</summary>
+	static void Tavern(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	{
+		GameObject window = s.Child(guiGO, "innPanel", typeof(UIPanel), typeof(TavernPanel));
+		gui.innPanel = window.GetComponent<UIPanel>();
+		s.StartOff(window);
+		TavernPanel tavern = window.GetComponent<TavernPanel>();
+		tavern.hero1 = TavernUnit(s, window, "hero1", true);
+		tavern.hero2 = TavernUnit(s, window, "hero2", true);
+		tavern.unit1 = TavernUnit(s, window, "unit1", false);
+		tavern.unit2 = TavernUnit(s, window, "unit2", false);
+		tavern.item1 = TavernItem(s, window, "item1");
+		tavern.item2 = TavernItem(s, window, "item2");
+		tavern.abilitiesGrid = s.Child(window, "abilitiesGrid", typeof(UIGrid)).transform;
+		tavern.perksGrid = s.Child(window, "perksGrid", typeof(UIGrid)).transform;
+		for (int i = 0; i < 14; i++)
+		{
+			tavern.abilitiesLabels.Add(AbilityRow(s, tavern.abilitiesGrid.gameObject, "ability" + i.ToString("D2")));
+			tavern.perksLabels.Add(AbilityRow(s, tavern.perksGrid.gameObject, "perk" + i.ToString("D2")));
+		}
+	}
+
+	static TavernUnitTemplate TavernUnit(SceneLoader s, GameObject parent, string name, bool hero)
+	{
+		GameObject go = s.Child(parent, name, typeof(TavernUnitTemplate), typeof(BoxCollider));
+		TavernUnitTemplate button = go.GetComponent<TavernUnitTemplate>();
+		button.isHero = hero;
+		button.unitIcon = s.Child(go, name + "Icon", typeof(UISprite)).GetComponent<UISprite>();
+		button.unitGlow = s.Child(go, name + "Glow", typeof(UISprite)).GetComponent<UISprite>();
+		button.costLabel = s.Child(go, name + "Cost", typeof(UILabel)).GetComponent<UILabel>();
+		return button;
+	}
+
+	static TavernItemTemplate TavernItem(SceneLoader s, GameObject parent, string name)
+	{
+		GameObject go = s.Child(parent, name, typeof(TavernItemTemplate), typeof(BoxCollider));
+		TavernItemTemplate button = go.GetComponent<TavernItemTemplate>();
+		button.unitIcon = s.Child(go, name + "Icon", typeof(UISprite)).GetComponent<UISprite>();
+		button.unitGlow = s.Child(go, name + "Glow", typeof(UISprite)).GetComponent<UISprite>();
+		button.costLabel = s.Child(go, name + "Cost", typeof(UILabel)).GetComponent<UILabel>();
+		return button;
+	}
+
+	static AbilityPerkItem AbilityRow(SceneLoader s, GameObject grid, string name)
+	{
+		GameObject go = s.Child(grid, name, typeof(AbilityPerkItem), typeof(BoxCollider));
+		AbilityPerkItem row = go.GetComponent<AbilityPerkItem>();
+		row.nameLabel = s.Child(go, "nameLabel", typeof(UILabel)).GetComponent<UILabel>();
+		return row;
+	}
+
+	/// <summary>The level-up panel: the abilities to choose from (copies of a template) and the button that takes the choice.</summary>
+	static void LevelUp(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	{
+		GameObject window = s.Child(guiGO, "lvlPanel", typeof(UIPanel), typeof(LvlUpPanel));
+		gui.lvlPanel = window.GetComponent<UIPanel>();
+		LvlUpPanel lvl = window.GetComponent<LvlUpPanel>();
+		lvl.container = s.Child(window, "container");
+		lvl.panel = s.Child(lvl.container, "panel");
+		lvl.abilitiesPanel = s.Child(lvl.panel, "abilitiesPanel");
+		lvl.grid = s.Child(lvl.abilitiesPanel, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
+		lvl.statsGrid = s.Child(lvl.panel, "statsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
+		lvl.closeButton = s.Child(lvl.panel, "LvlUpCloseButton", typeof(LvlUpCloseButton), typeof(BoxCollider)).GetComponent<LvlUpCloseButton>();
+		GameObject item = s.Prefab("itemTemplate", typeof(LvlUpItem), typeof(BoxCollider));
+		lvl.itemTemplate = item.GetComponent<LvlUpItem>();
+		lvl.itemTemplate.label = s.Child(item, "label", typeof(UILabel)).GetComponent<UILabel>();
+		lvl.itemTemplate.sprite = s.Child(item, "sprite", typeof(UISprite)).GetComponent<UISprite>();
+		lvl.itemTemplate.selectedGlow = s.Child(item, "selectedGlow", typeof(UISprite)).GetComponent<UISprite>();
+		GameObject icon = s.Prefab("iconTemplate", typeof(LvlUpIcon));
+		lvl.iconTemplate = icon.GetComponent<LvlUpIcon>();
+		lvl.iconTemplate.icon = s.Child(icon, "icon", typeof(UISprite)).GetComponent<UISprite>();
+		lvl.iconTemplate.label = s.Child(icon, "label", typeof(UILabel)).GetComponent<UILabel>();
+		s.StartOff(lvl.container);
+	}
+}
