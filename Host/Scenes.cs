@@ -310,13 +310,10 @@ public static partial class Scenes
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
-			{ "itemsPanel", typeof(WorldGUIItems) },
 			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
-			{ "mirrorPanel", typeof(MirrorPanel) }, { "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
-			{ "surveyorPanel", typeof(SurveyorPanel) }, { "innPanel", typeof(TavernPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
-			{ "folPanel", typeof(FountainOfLifePanel) }, { "lvlPanel", typeof(LvlUpPanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
-			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) },
-			{ "lordStatusPanel", typeof(LordStatusPanel) },
+			{ "mirrorPanel", typeof(MirrorPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
+			{ "titansAltarPanel", typeof(AltarOfTitansPanel) }, { "folPanel", typeof(FountainOfLifePanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
+			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
 		WorldOptions(s, guiGO, gui);
@@ -332,7 +329,8 @@ public static partial class Scenes
 		WorldMap(s, guiGO, gui, mapGenerator, mapCreator, other.GetComponent<StrategicViewGlobal>());
 
 		// The roots that the game finds by name.
-		foreach (string name in new[] { "WSpotMark", "WCraftingPlace", "WEndOfWorldFog", "FinalPathAnimation", "WUnitPlace" }) s.Root(name);
+		foreach (string name in new[] { "WSpotMark", "WEndOfWorldFog", "FinalPathAnimation" }) s.Root(name);
+		Heroes(s, guiGO, gui, main, other);
 		// The water (switched off on planes of clouds), the clouds, and the seabed.
 		GameObject water = s.Child(s.Root("WWater"), "Water4Example (Advanced)", typeof(WaterBase), typeof(SetFakeMVPMatrix), typeof(MeshRenderer));
 		mapCreator.waterGO = water.transform;
