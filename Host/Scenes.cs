@@ -69,7 +69,9 @@ public static partial class Scenes
 
 		GameObject root = s.Root("MainGUI", typeof(UIRoot));
 		MainGUI gui = s.Get<MainGUI>(root);
-		Tutorials(s, GuiCamera(s, root));
+		GameObject menuCamera = GuiCamera(s, root);
+		Tutorials(s, menuCamera);
+		SimpleWindows(s, menuCamera, singletons.GetComponentInChildren<SimpleWindowsSpawner>(true));
 
 		// The menu: its two parts that Show/Hide switch, and the buttons.
 		GameObject main = s.Child(root, "mainPanel", typeof(MainGUIMainPanel));
@@ -269,6 +271,7 @@ public static partial class Scenes
 		GameObject guiCamera = GuiCamera(s, guiGO);
 		guiCamera.tag = "UICamera";
 		Tutorials(s, guiCamera);
+		SimpleWindows(s, guiCamera, null);
 		s.Child(guiGO, "HUD root");
 		// What the map's HUD copies per tile: an icon of its resource and a counter of turns.
 		foreach (string f in new[] { "emptyHUDContainer", "resourceIcon", "turnIcon" }) s.prefab.Add("WorldGUI." + f);
