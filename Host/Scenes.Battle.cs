@@ -42,4 +42,237 @@ public static partial class Scenes
 		}
 		return window;
 	}
+
+	/// <summary>
+	/// The menu's arena: a tab for the battle map (one board, preselected) and one for the armies
+	/// (each side's race, its units to pick from, the units picked), Back, and Done that starts the
+	/// battle once both sides have a unit.
+	/// </summary>
+	static void Arena(SceneLoader s, GameObject root, MainGUI gui)
+	{
+		GameObject arena = s.Child(root, "arenaPanel", typeof(ArenaPanel));
+		ArenaPanel panel = arena.GetComponent<ArenaPanel>();
+		gui.arenaPanel = panel;
+		s.StartOff(arena);
+		panel.menuParent = s.Child(arena, "Menu").transform;
+		panel.start = s.Child(arena, "start").transform;
+
+		GameObject boards = s.Child(arena, "boardSelectionPanel", typeof(BoardSelectionPanel), typeof(UIPanel));
+		panel.boardSelectionPanel = boards.GetComponent<UIPanel>();
+		s.StartOff(boards);
+		GameObject boardsGrid = s.Child(boards, "boards", typeof(UIGrid));
+		GameObject board = s.Child(boardsGrid, "Board" + ArenaBoard, typeof(UIButton), typeof(UIButtonScale), typeof(BoardSelectionButton), typeof(BoxCollider));
+		BoardSelectionButton boardButton = board.GetComponent<BoardSelectionButton>();
+		boardButton.boardSceneName = ArenaBoard;
+		boardButton.selected = true;
+		board.GetComponent<UIButton>().tweenTarget = s.Child(board, "picture", typeof(UITexture));
+		boardButton.frame = s.Child(board, "frame", typeof(UITexture)).GetComponent<UITexture>();
+		boards.GetComponent<BoardSelectionPanel>().lastButton = boardButton;
+
+		GameObject armies = s.Child(arena, "armiesSelection", typeof(ArmiesSelectionPanel), typeof(UIPanel));
+		ArmiesSelectionPanel selection = armies.GetComponent<ArmiesSelectionPanel>();
+		gui.armiesSelection = selection;
+		panel.unitsSelectionPanel = armies.GetComponent<UIPanel>();
+		s.StartOff(armies);
+		// The races a side can take: the start races (the panel keeps those the player owns, and adds the animals and the summons).
+		selection.legalRaces = ((FactionRace[])Enum.GetValues(typeof(FactionRace))).Where(r => r != FactionRace.ANIMALS && r != FactionRace.SUMMONS).ToList();
+		// A unit to pick: its icon and name; a picked one: its icon, name and count. Both scroll their list.
+		GameObject unit = s.Prefab("arenaUnitTemplate", typeof(ArenaUnitTemplate), typeof(UIDragPanelContents), typeof(BoxCollider));
+		selection.arenaUnitTemplate = unit.GetComponent<ArenaUnitTemplate>();
+		selection.arenaUnitTemplate.icon = s.Child(unit, "icon", typeof(UISprite)).GetComponent<UISprite>();
+		selection.arenaUnitTemplate.plus = s.Child(unit, "plus", typeof(UISprite)).GetComponent<UISprite>();
+		selection.arenaUnitTemplate.nameLabel = s.Child(unit, "nameLabel", typeof(UILabel)).GetComponent<UILabel>();
+		GameObject picked = s.Prefab("selectedUnitTemplate", typeof(ArenaSelectedUnit), typeof(UIDragPanelContents), typeof(BoxCollider));
+		selection.selectedUnitTemplate = picked.GetComponent<ArenaSelectedUnit>();
+		selection.selectedUnitTemplate.icon = s.Child(picked, "icon", typeof(UISprite)).GetComponent<UISprite>();
+		selection.selectedUnitTemplate.nameLabel = s.Child(picked, "nameLabel", typeof(UILabel)).GetComponent<UILabel>();
+		selection.selectedUnitTemplate.countLabel = s.Child(picked, "countLabel", typeof(UILabel)).GetComponent<UILabel>();
+		foreach (bool left in new[] { true, false })
+		{
+			string side = left ? "left" : "right";
+			GameObject units = s.Child(armies, side + "DragPanel", typeof(UIPanel), typeof(UIDraggablePanel));
+			GameObject unitsGrid = s.Child(units, side + "Grid", typeof(UIGrid));
+			UIScrollBar unitsScroll = s.Child(armies, side + "UnitsScroll", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+			GameObject chosen = s.Child(armies, side + "Clipper", typeof(UIPanel), typeof(UIDraggablePanel));
+			GameObject chosenGrid = s.Child(chosen, side + "SelectedGrid", typeof(UIGrid));
+			UIScrollBar chosenScroll = s.Child(armies, side + "Scroll", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+			UILabel race = s.Child(armies, side + "RaceLabel", typeof(UILabel)).GetComponent<UILabel>();
+			foreach (bool next in new[] { false, true })
+			{
+				ArenaChangeRace change = s.Child(armies, "ArenaChangeRace" + (left ? "Left" : "Right") + (next ? "Next" : "Previous"), typeof(ArenaChangeRace), typeof(BoxCollider)).GetComponent<ArenaChangeRace>();
+				change.isPlayer = left;
+				change.isNext = next;
+			}
+			s.Child(armies, "ArenaClear" + (left ? "Left" : "Right"), typeof(ArenaClear), typeof(BoxCollider)).GetComponent<ArenaClear>().isPlayer = left;
+			if (left)
+			{
+				selection.leftDragPanel = units.GetComponent<UIDraggablePanel>();
+				selection.leftGrid = unitsGrid.GetComponent<UIGrid>();
+				selection.leftUnitsScroll = unitsScroll;
+				selection.leftClipper = chosen.GetComponent<UIDraggablePanel>();
+				selection.leftSelectedGrid = chosenGrid.GetComponent<UIGrid>();
+				selection.leftScroll = chosenScroll;
+				selection.leftRaceLabel = race;
+			}
+			else
+			{
+				selection.rightDragPanel = units.GetComponent<UIDraggablePanel>();
+				selection.rightGrid = unitsGrid.GetComponent<UIGrid>();
+				selection.rightUnitsScroll = unitsScroll;
+				selection.rightClipper = chosen.GetComponent<UIDraggablePanel>();
+				selection.rightSelectedGrid = chosenGrid.GetComponent<UIGrid>();
+				selection.rightScroll = chosenScroll;
+				selection.rightRaceLabel = race;
+			}
+		}
+
+		MainGUITopMenuButton boardTab = Tab(s, panel, "ArenaBoardTab", typeof(MainGUITopMenuButton), boards.GetComponent<BoardSelectionPanel>());
+		MainGUITopMenuButton armiesTab = Tab(s, panel, "ArenaArmiesTab", typeof(MainGUITopMenuButton), selection);
+		MainGUITopMenuButton done = Tab(s, panel, "ArenaDoneButton", typeof(ArenaDoneButton), selection);
+		s.Child(done.gameObject, "Label", typeof(UILabel));
+		panel.buttons = new[] { boardTab, armiesTab, done };
+		panel.panels = new MainGUIGenericPanel[] { boards.GetComponent<BoardSelectionPanel>(), selection };
+		GameObject back = s.Child(panel.menuParent.gameObject, "ArenaBackButton", typeof(ArenaBackButton), typeof(BoxCollider));
+		s.Child(back, "hover", typeof(UISprite));
+	}
+
+	/// <summary>The arena's one board: the battle scene that the host builds.</summary>
+	const string ArenaBoard = "Battle";
+
+	/// <summary>
+	/// A battle, loaded beside the world (or the menu, for the arena): PreLoader switches its parts
+	/// on in turn. A 16x16 field of flat ground, the battle's managers on BGlobal (BattleTurnControl
+	/// first: its Awake sets the sides that BattleGlobal's Awake reads), its GUI and its cameras.
+	/// </summary>
+	public static void Battle()
+	{
+		SceneLoader s = new SceneLoader();
+		s.none.Add(typeof(BattleUnit));
+		// The grid and its fill are projected on the ground.
+		GameObject grid = s.Root("BGrid", typeof(Projector));
+		grid.GetComponent<Projector>().material = new Material(Shader.Find("Standard"));
+		s.Child(grid, "Fill", typeof(Projector)).GetComponent<Projector>().material = new Material(Shader.Find("Standard"));
+
+		GameObject guiGO = BattleGui(s);
+		BattleGUI gui = guiGO.GetComponent<BattleGUI>();
+
+		GameObject global = s.Root("BGlobal", typeof(BattleTurnControl), typeof(BattleGlobal), typeof(BattleMouseInput), typeof(BattleKeyboardInput), typeof(CameraControl),
+			typeof(CombatLog), typeof(DamageHintManager), typeof(BattleUnitsMenager), typeof(BattleAI), typeof(BattleProjector), typeof(BattleFeaturesManager),
+			typeof(DamageHUDController), typeof(Thinksquirrel.Utilities.CameraShake));
+		BattleGlobal battle = global.GetComponent<BattleGlobal>();
+		// The battle's tiles: clickable (tag and layer that BattleMouseInput's ray takes), each with its mist of spells.
+		int clickable = LayerMask.NameToLayer("Default");
+		GameObject tile = s.Prefab("tileTemplate", typeof(BattleTile), typeof(BoxCollider));
+		tile.tag = "BTile";
+		tile.layer = clickable;
+		tile.GetComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f);
+		battle.tileTemplate = tile;
+		battle.spellMist = s.Prefab("spellMist");
+		battle.battleMapMark = s.Prefab("battleMapMark");
+		battle.spawnPointPrefab = s.Prefab("spawnPointPrefab");
+		battle.hudTextTemplate = s.Prefab("hudTextTemplate", typeof(HUDText));
+		battle.groundLayerMask = 1 << clickable;
+		battle.collisionLayerMask = 1 << LayerMask.NameToLayer("Obstacles");
+		global.GetComponent<BattleMouseInput>().battleClickable = 1 << clickable;
+		// A unit: its squad's models come from the units' spawns; a collider (tagged for clicks) under it.
+		GameObject unit = s.Prefab("unitTemplate", typeof(BattleUnit));
+		GameObject collider = s.Child(unit, "collider", typeof(BoxCollider));
+		collider.tag = "BUnit";
+		collider.layer = clickable;
+		global.GetComponent<BattleUnitsMenager>().unitTemplate = unit;
+		// What the projector paints on the tiles: textures of one tile of 64x64 pixels (and of 2x2 tiles), and the grid of the 16x16 field.
+		BattleProjector projector = global.GetComponent<BattleProjector>();
+		foreach (System.Reflection.FieldInfo f in typeof(BattleProjector).GetFields().Where(f => f.FieldType == typeof(Texture2D)))
+			f.SetValue(projector, f.Name == "battleGrid" ? new Texture2D(16 * 64, 16 * 64) : f.Name.Contains("2x2") ? new Texture2D(128, 128) : new Texture2D(64, 64));
+		DamageHUDController damage = global.GetComponent<DamageHUDController>();
+		damage.parentObject = s.Child(guiGO, "damageHUD");
+		damage.damageElementPrefab = s.Prefab("damageElementPrefab", typeof(DamageHUDElement));
+		DamageHintManager hints = global.GetComponent<DamageHintManager>();
+		hints.elementTemplate = s.Prefab("elementTemplate", typeof(DamageHintElement)).GetComponent<DamageHintElement>();
+		hints.subelementTemplate = s.Prefab("subelementTemplate", typeof(DamageHintSubelement)).GetComponent<DamageHintSubelement>();
+
+		// The ground that rays from above hit at height 0.
+		GameObject terrain = s.Root("Terrain", typeof(Terrain), typeof(BoxCollider));
+		terrain.GetComponent<BoxCollider>().center = new Vector3(15.5f, -0.5f, 15.5f);
+		terrain.GetComponent<BoxCollider>().size = new Vector3(64f, 1f, 64f);
+		// The arena's battle has no world whose path finder it could borrow.
+		if (AstarPath.active == null) s.Root("AstarPath", typeof(AstarPath));
+
+		GameObject pre = s.Root("PreLoader", typeof(PreLoader));
+		PreLoader loader = pre.GetComponent<PreLoader>();
+		loader.bGUI = gui;
+		loader.bGlobal = battle;
+		loader.terrain = terrain.GetComponent<Terrain>();
+		loader.enviro = s.Root("CEnviro");
+		loader.spawnPoint = s.Root("UnitSpawnPoint");
+		loader.markSpotlight = s.Root("MarkSpotlight", typeof(Light));
+		// The battle's cameras: the perspective one looks at the field from above its near edge.
+		loader.perspectiveCamera = s.Root("PerspectiveCamera", typeof(Camera), typeof(PerspectiveCamera), typeof(UICamera));
+		loader.perspectiveCamera.tag = "MainCamera";
+		loader.perspectiveCamera.transform.position = new Vector3(7.5f, 14f, -8f);
+		loader.perspectiveCamera.transform.rotation = Quaternion.Euler(50f, 0f, 0f);
+		loader.orthoCamera = s.Root("OrthoCamera", typeof(Camera));
+		loader.orthoCamera.GetComponent<Camera>().orthographic = true;
+		CameraControl cameras = global.GetComponent<CameraControl>();
+		cameras.perspective = loader.perspectiveCamera.GetComponent<Camera>();
+		cameras.orthographic = loader.orthoCamera.GetComponent<Camera>();
+		cameras.pCameraTool = loader.perspectiveCamera.GetComponent<PerspectiveCamera>();
+		loader.weather = s.Root("Weather");
+		loader.grid = s.Root("BattleGridView");
+		// The loader's continue button: the loader switches it on once the battle is ready.
+		PreLoader.continueButton = s.Child(pre, "continueButton", typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>();
+		foreach (GameObject go in new[] { guiGO, global, terrain, loader.enviro, loader.spawnPoint, loader.markSpotlight, loader.perspectiveCamera, loader.orthoCamera, loader.weather, loader.grid })
+			s.StartOff(go);
+		s.Load();
+	}
+
+	/// <summary>
+	/// The battle's GUI: its camera (with the confirmation windows' panel), the HUD root, the main
+	/// panel with the mana bar, the end-of-turn button and the combat log, the deploy panel, and
+	/// the windows that wait switched off.
+	/// </summary>
+	static GameObject BattleGui(SceneLoader s)
+	{
+		GameObject guiGO = s.Root("BGUI", typeof(UIRoot), typeof(BattleGUI));
+		BattleGUI gui = guiGO.GetComponent<BattleGUI>();
+		GameObject camera = GuiCamera(s, guiGO);
+		SimpleWindows(s, camera, null);
+		s.Child(guiGO, "HUD root");
+		GameObject main = s.Child(guiGO, "mainPanel", typeof(UIPanel));
+		gui.mainPanel = main.GetComponent<UIPanel>();
+		gui.manabar = s.Child(main, "manabar", typeof(UISprite)).GetComponent<UISprite>();
+		gui.manabarSpecular = s.Child(main, "manabarSpecular", typeof(UISprite)).GetComponent<UISprite>();
+		gui.manaLabel = s.Child(main, "manaLabel", typeof(UILabel)).GetComponent<UILabel>();
+		gui.eotButton = s.Child(main, "BattleEOT", typeof(BattleEOT), typeof(BoxCollider)).GetComponent<BattleEOT>();
+		// The combat log: its text beside the console's frame, collapsed or expanded.
+		GameObject console = s.Child(main, "console");
+		s.Child(console, "frame", typeof(UISlicedSprite));
+		CombatLogText log = s.Child(console, "consoleText", typeof(CombatLogText), typeof(BoxCollider)).GetComponent<CombatLogText>();
+		gui.consoleText = log;
+		log.label = s.Child(log.gameObject, "label", typeof(UILabel)).GetComponent<UILabel>();
+		log.consoleCollider = log.GetComponent<BoxCollider>();
+		log.colliderCollapsed = s.Child(console, "colliderCollapsed", typeof(BoxCollider)).GetComponent<BoxCollider>();
+		log.colliderExpanded = s.Child(console, "colliderExpanded", typeof(BoxCollider)).GetComponent<BoxCollider>();
+		log.consoleCollapsed = s.Child(console, "consoleCollapsed", typeof(UISprite)).GetComponent<UISprite>();
+		log.consoleExpanded = s.Child(console, "consoleExpanded", typeof(UISprite)).GetComponent<UISprite>();
+		log.toggleCollapsed = s.Child(console, "toggleCollapsed", typeof(BoxCollider));
+		log.toggleExpanded = s.Child(console, "toggleExpanded", typeof(BoxCollider));
+		// The deploy panel: the icons of the units to place, and the button that ends the deployment.
+		GameObject deploy = s.Child(guiGO, "deployPanel", typeof(DeployPanel));
+		DeployPanel deployPanel = deploy.GetComponent<DeployPanel>();
+		gui.deployPanel = deployPanel;
+		deployPanel.unitsGrid = s.Child(deploy, "unitsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
+		deployPanel.bgSprite = s.Child(deploy, "bgSprite", typeof(UISprite)).GetComponent<UISprite>();
+		deployPanel.textLabel = s.Child(deploy, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
+		GameObject icon = s.Prefab("unitIconPrefab", typeof(DeployUnitIcon), typeof(BoxCollider));
+		s.Child(icon, "Icon", typeof(UISprite));
+		s.Child(icon, "Glow", typeof(UISprite));
+		deployPanel.unitIconPrefab = icon;
+		s.Child(deploy, "EndDeployButton", typeof(EndDeployButton), typeof(BoxCollider));
+		s.StartOff(deploy);
+		// The windows wait, switched off, until the game opens them.
+		foreach (string f in new[] { "escMenuPanel", "controlsPanel", "unitPanel", "abilityPanel", "combatSpellbook", "abilitiesSpellbook", "endMenuPanel", "storyEndMenuPanel", "dispelPanel", "animateDead", "overloadManager" })
+			s.off.Add("BattleGUI." + f);
+		return guiGO;
+	}
 }

@@ -14,7 +14,7 @@ public static partial class Scenes
 	{
 		if (name == "MainMenu") MainMenu();
 		else if (name == "WorldMap") World();
-		else if (Singleton<WorldCombatManager>.Me != null && Singleton<WorldCombatManager>.Me.battleMaps.Any(m => m.name == name)) Battle();
+		else if (WorldCombatManager.attacker != null) Battle();
 		else Console.Error.WriteLine("host: the scene '" + name + "' is not built by the host");
 	}
 
@@ -25,7 +25,8 @@ public static partial class Scenes
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(UnitAnimationControler));
 
-		s.Root("MAudioListener", typeof(AudioListener));
+		// The audio listener stays for the whole run, as the managers do (a battle of the arena switches it off).
+		s.Root("MAudioListener", typeof(AudioListener)).tag = "Singleton";
 
 		// The managers: one object each; their Awake keeps them across scenes (a second copy, from
 		// loading the menu again, calls ReInit and goes).
@@ -90,6 +91,7 @@ public static partial class Scenes
 		s.StartOff(loader);
 
 		HotSeat(s, root, gui);
+		Arena(s, root, gui);
 
 		// Every other panel and popup of the menu waits, switched off, until the game shows it.
 		foreach (System.Reflection.FieldInfo f in typeof(MainGUI).GetFields())
@@ -428,32 +430,6 @@ public static partial class Scenes
 		script.fowChildMF = new[] { fow.GetComponent<MeshFilter>() };
 		patch.GetComponent<WorldPatch>().tileGOTemplate = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider));
 		return patch;
-	}
-
-	/// <summary>A battle, loaded beside the world: PreLoader switches its parts on in turn.</summary>
-	public static void Battle()
-	{
-		SceneLoader s = new SceneLoader();
-		GameObject grid = s.Root("BGrid");
-		s.Child(grid, "Fill");
-		GameObject gui = s.Root("BGUI", typeof(BattleGUI));
-		GameObject global = s.Root("BGlobal", typeof(BattleGlobal), typeof(BattleMouseInput), typeof(CameraControl), typeof(CombatLog), typeof(DamageHintManager));
-		GameObject terrain = s.Root("Terrain", typeof(Terrain));
-		GameObject pre = s.Root("PreLoader", typeof(PreLoader));
-		PreLoader loader = pre.GetComponent<PreLoader>();
-		loader.bGUI = gui.GetComponent<BattleGUI>();
-		loader.bGlobal = global.GetComponent<BattleGlobal>();
-		loader.terrain = terrain.GetComponent<Terrain>();
-		loader.enviro = s.Root("CEnviro");
-		loader.spawnPoint = s.Root("UnitSpawnPoint");
-		loader.markSpotlight = s.Root("MarkSpotlight", typeof(Light));
-		loader.perspectiveCamera = s.Root("PerspectiveCamera", typeof(Camera), typeof(UICamera));
-		loader.orthoCamera = s.Root("OrthoCamera", typeof(Camera));
-		loader.weather = s.Root("Weather");
-		loader.grid = s.Root("BattleGridView");
-		foreach (GameObject go in new[] { gui, global, terrain, loader.enviro, loader.spawnPoint, loader.markSpotlight, loader.perspectiveCamera, loader.orthoCamera, loader.weather, loader.grid })
-			s.StartOff(go);
-		s.Load();
 	}
 
 	/// <summary>The game's managers (scripts deriving from Singleton&lt;T&gt;): MainGlobal, then XMLParser (the others read its data as they start).</summary>

@@ -158,13 +158,16 @@ public class WorldTileData
 
 	/// <summary>
 	/// A tile outside any plane's grid, at (x, y), corrupted or not (the arena's and the city
-	/// tester's tiles).
+	/// tester's tiles): open plain of a plane of its own, the Prime one, until the caller says
+	/// otherwise.
 	/// </summary>
 	public WorldTileData(int x, int y, bool corrupted)
 	{
 		this.x = x;
 		this.y = y;
 		this.corrupted = corrupted;
+		plane = new WorldPlaneData();
+		type = WorldTileType.PLAIN;
 	}
 
 	#region Terrain

@@ -172,9 +172,14 @@ namespace UnityEngine
 			return (T)FindObjectOfType(typeof(T));
 		}
 
+		/// <summary>As the engine gives it: an array of the type asked for (so `as GameObject[]` holds).</summary>
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return EngineLoop.FindObjects(type, false);
+			Object[] all = EngineLoop.FindObjects(type, false);
+			if (type == null || !typeof(Object).IsAssignableFrom(type)) return all;
+			Object[] typed = (Object[])Array.CreateInstance(type, all.Length);
+			Array.Copy(all, typed, all.Length);
+			return typed;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object
