@@ -16,6 +16,7 @@ public static partial class Scenes
 		else if (name == "WorldMap") World();
 		else if (name.StartsWith("cityScreen_")) City();
 		else if (Singleton<WorldCombatManager>.Me != null && Singleton<WorldCombatManager>.Me.battleMaps.Any(m => m.name == name)) Battle();
+		else if (WorldCombatManager.attacker != null) Battle();
 		else Console.Error.WriteLine("host: the scene '" + name + "' is not built by the host");
 	}
 
@@ -26,7 +27,8 @@ public static partial class Scenes
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(UnitAnimationControler));
 
-		s.Root("MAudioListener", typeof(AudioListener));
+		// The audio listener stays for the whole run, as the managers do (a battle of the arena switches it off).
+		s.Root("MAudioListener", typeof(AudioListener)).tag = "Singleton";
 
 		// The managers: one object each; their Awake keeps them across scenes (a second copy, from
 		// loading the menu again, calls ReInit and goes).
@@ -72,7 +74,9 @@ public static partial class Scenes
 
 		GameObject root = s.Root("MainGUI", typeof(UIRoot));
 		MainGUI gui = s.Get<MainGUI>(root);
-		Tutorials(s, GuiCamera(s, root));
+		GameObject menuCamera = GuiCamera(s, root);
+		Tutorials(s, menuCamera);
+		SimpleWindows(s, menuCamera, singletons.GetComponentInChildren<SimpleWindowsSpawner>(true));
 
 		// The menu: its two parts that Show/Hide switch, and the buttons.
 		GameObject main = s.Child(root, "mainPanel", typeof(MainGUIMainPanel));
@@ -94,6 +98,7 @@ public static partial class Scenes
 		Options(s, root, gui);
 		TutorialHints(s, singletons.GetComponentInChildren<TutorialManager>(true));
 		NewGame(s, root, gui);
+		Arena(s, root, gui);
 
 		// Every other panel and popup of the menu waits, switched off, until the game shows it.
 		foreach (System.Reflection.FieldInfo f in typeof(MainGUI).GetFields())
@@ -277,6 +282,7 @@ public static partial class Scenes
 		GameObject guiCamera = GuiCamera(s, guiGO);
 		guiCamera.tag = "UICamera";
 		Tutorials(s, guiCamera);
+		SimpleWindows(s, guiCamera, null);
 		s.Child(guiGO, "HUD root");
 		// What the map's HUD copies per tile: an icon of its resource and a counter of turns.
 		foreach (string f in new[] { "emptyHUDContainer", "resourceIcon", "turnIcon" }) s.prefab.Add("WorldGUI." + f);
@@ -433,32 +439,6 @@ public static partial class Scenes
 		script.fowChildMF = new[] { fow.GetComponent<MeshFilter>() };
 		patch.GetComponent<WorldPatch>().tileGOTemplate = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider));
 		return patch;
-	}
-
-	/// <summary>A battle, loaded beside the world: PreLoader switches its parts on in turn.</summary>
-	public static void Battle()
-	{
-		SceneLoader s = new SceneLoader();
-		GameObject grid = s.Root("BGrid");
-		s.Child(grid, "Fill");
-		GameObject gui = s.Root("BGUI", typeof(BattleGUI));
-		GameObject global = s.Root("BGlobal", typeof(BattleGlobal), typeof(BattleMouseInput), typeof(CameraControl), typeof(CombatLog), typeof(DamageHintManager));
-		GameObject terrain = s.Root("Terrain", typeof(Terrain));
-		GameObject pre = s.Root("PreLoader", typeof(PreLoader));
-		PreLoader loader = pre.GetComponent<PreLoader>();
-		loader.bGUI = gui.GetComponent<BattleGUI>();
-		loader.bGlobal = global.GetComponent<BattleGlobal>();
-		loader.terrain = terrain.GetComponent<Terrain>();
-		loader.enviro = s.Root("CEnviro");
-		loader.spawnPoint = s.Root("UnitSpawnPoint");
-		loader.markSpotlight = s.Root("MarkSpotlight", typeof(Light));
-		loader.perspectiveCamera = s.Root("PerspectiveCamera", typeof(Camera), typeof(UICamera));
-		loader.orthoCamera = s.Root("OrthoCamera", typeof(Camera));
-		loader.weather = s.Root("Weather");
-		loader.grid = s.Root("BattleGridView");
-		foreach (GameObject go in new[] { gui, global, terrain, loader.enviro, loader.spawnPoint, loader.markSpotlight, loader.perspectiveCamera, loader.orthoCamera, loader.weather, loader.grid })
-			s.StartOff(go);
-		s.Load();
 	}
 
 	/// <summary>The game's managers (scripts deriving from Singleton&lt;T&gt;): MainGlobal, then XMLParser (the others read its data as they start).</summary>
