@@ -31,6 +31,8 @@ public static class Program
 			if (words.Length == 0 || words[0].StartsWith("#")) continue;
 			if (!Run(words)) break;
 		}
+		// The run ends as the engine ends it: the scripts hear of it, then every object goes.
+		EngineLoop.Quit();
 		return 0;
 	}
 
@@ -169,19 +171,24 @@ public static class Program
 	}
 
 	/// <summary>
-	/// A click on the tile's cell of the strategic view: the view's object takes it and finds the
-	/// cell under the mouse through the view's camera, so the mouse goes where that camera shows
-	/// the cell.
+	/// A click on the tile's cell of the strategic view. The view's object takes it (its collider
+	/// covers the grid) and picks the cell from where the mouse ray meets that collider (x less 20,
+	/// and z, as whole cells): the mouse goes where the view's camera shows that point of the cell.
 	/// </summary>
 	static void CellClick(WorldTileData tile, int touch, bool twice)
 	{
 		StrategicViewGlobal view = StrategicViewGlobal.me;
 		CellLogic cell = StrategicViewGlobal.FindCell(tile);
 		Camera svCamera = view.svMapControl != null ? view.svMapControl.SVCamera : null;
-		if (cell == null || svCamera == null) { Console.Error.WriteLine("host: the strategic view shows no cell of the tile " + tile.x + "," + tile.y); return; }
+		Collider grid = view.GetComponent<Collider>();
+		if (cell == null || svCamera == null || grid == null) { Console.Error.WriteLine("host: the strategic view shows no cell of the tile " + tile.x + "," + tile.y); return; }
 		UICamera camera = svCamera.GetComponent<UICamera>() ?? (Camera.main != null ? Camera.main.GetComponent<UICamera>() : null);
 		if (camera == null) { Console.Error.WriteLine("host: no UI camera takes the click on the strategic view"); return; }
-		Input.mousePosition = svCamera.WorldToScreenPoint(cell.transform.position);
+		Bounds b = grid.bounds;
+		Vector3 point = new Vector3(cell.Position.X + 20.5f, b.max.y, cell.Position.Y + 0.5f);
+		if (b.max.x <= 0f) point.x = -point.x;
+		if (b.max.z <= 0f) point.z = -point.z;
+		Input.mousePosition = svCamera.WorldToScreenPoint(point);
 		Press(camera, view.gameObject, touch, twice);
 	}
 

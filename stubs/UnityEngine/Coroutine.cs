@@ -13,6 +13,8 @@ namespace UnityEngine
 		readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal bool m_Done;
 		internal bool m_Running;
+		/// <summary>The routine threw (or waited on one that did): it ended, and so do the routines waiting on it.</summary>
+		internal bool m_Failed;
 
 		// what the routine waits for
 		object m_Wait;
@@ -49,6 +51,13 @@ namespace UnityEngine
 		internal void Step()
 		{
 			if (m_Done) return;
+			Coroutine awaited = m_Wait as Coroutine;
+			if (awaited != null && awaited.m_Failed)
+			{
+				m_Failed = true;
+				Stop();
+				return;
+			}
 			m_Running = true;
 			try
 			{
@@ -66,6 +75,7 @@ namespace UnityEngine
 					catch (Exception e)
 					{
 						Debug.LogException(e);
+						m_Failed = true;
 						Stop();
 						return;
 					}

@@ -6,8 +6,9 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// The engine's player loop. A host calls <see cref="RunFrame"/> once a frame: Start for the scripts that
-	/// have not started, FixedUpdate, Update, coroutines and invokes, LateUpdate, coroutines waiting for the
-	/// end of the frame, then the destroys and a level load asked for during the frame.
+	/// have not started, FixedUpdate, Update, coroutines and invokes, LateUpdate, OnGUI, coroutines waiting
+	/// for the end of the frame, then the destroys and a level load asked for during the frame; and
+	/// <see cref="Quit"/> at the end of the run.
 	/// </summary>
 	public static class EngineLoop
 	{
@@ -72,9 +73,24 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 				if (Runs(mb)) CallIfPresent(mb, "LateUpdate");
 
+			// The GUI pass: one event a frame, holding the key pressed in it (None when there is none).
+			Event.current = new Event { keyCode = Input.KeyPressed() };
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+				if (Runs(mb)) CallIfPresent(mb, "OnGUI");
+			Event.current = null;
+
 			StepCoroutines(true);
 			ProcessDestroys();
 			ProcessLevels();
+		}
+
+		/// <summary>The end of the run, as the engine ends it: OnApplicationQuit on the scripts of the active objects, then every object destroyed.</summary>
+		public static void Quit()
+		{
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+				if (!mb.m_Destroyed && mb.m_Awoken && mb.m_GameObject.activeInHierarchy) CallIfPresent(mb, "OnApplicationQuit");
+			foreach (GameObject go in s_GameObjects.ToArray())
+				if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null) DestroyNow(go);
 		}
 
 		static bool Runs(MonoBehaviour mb)

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: UnityEngine.Event, the GUI event being handled (a blank one unless a host sets it).
+// Stands in for the Unity engine: UnityEngine.Event, the GUI event being handled (the frame loop sets it for OnGUI: the key pressed in the frame).
 namespace UnityEngine
 {
 	public sealed class Event

@@ -52,6 +52,14 @@ namespace UnityEngine
 			s_PendingString = "";
 		}
 
+		/// <summary>A key (not a mouse button) that went down this frame, or None.</summary>
+		internal static KeyCode KeyPressed()
+		{
+			foreach (KeyCode key in s_Down)
+				if (key < KeyCode.Mouse0 || key > KeyCode.Mouse6) return key;
+			return KeyCode.None;
+		}
+
 		public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }

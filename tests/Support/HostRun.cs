@@ -53,6 +53,12 @@ namespace Tests.Host
             process.BeginErrorReadLine();
         }
 
+        /// <summary>The host's working folder (its HOME too): where the game writes its logs and screenshots.</summary>
+        public string WorkingFolder
+        {
+            get { return home; }
+        }
+
         public string Output
         {
             get { lock (output) return output.ToString(); }
