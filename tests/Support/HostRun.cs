@@ -12,7 +12,7 @@ namespace Tests.Host
 {
     /// <summary>
     /// The host in its own process: commands go to its standard input; what it prints is kept.
-    /// HOME is a new temporary folder, removed at the end.
+    /// HOME is a new temporary folder, removed at the end, or the folder given (kept, for a later start).
     /// </summary>
     sealed class HostRun : IDisposable
     {
@@ -26,11 +26,19 @@ namespace Tests.Host
 
         readonly Process process;
         readonly StringBuilder output = new StringBuilder();
-        readonly string home = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
+        readonly StringBuilder errors = new StringBuilder();
+        readonly string home;
+        readonly bool ownHome;
         DateTime lastSave = DateTime.MinValue;
 
-        public HostRun()
+        public HostRun() : this(null)
         {
+        }
+
+        public HostRun(string folder)
+        {
+            ownHome = folder == null;
+            home = folder ?? Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             string program = typeof(Program).Assembly.Location;
             string config = Path.ChangeExtension(program, ".runtimeconfig.json");
@@ -45,9 +53,11 @@ namespace Tests.Host
             };
             foreach (string arg in new[] { "exec", "--runtimeconfig", config, program }) start.ArgumentList.Add(arg);
             start.Environment["HOME"] = home;
+            // The engine keeps PlayerPrefs (the hints closed for good, ...) in the temporary folder: one of its own too.
+            start.Environment["TMPDIR"] = home;
             process = new Process { StartInfo = start };
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
-            process.ErrorDataReceived += (s, e) => { };
+            process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.Append(e.Data).Append('\n'); };
             process.Start();
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
@@ -56,6 +66,12 @@ namespace Tests.Host
         public string Output
         {
             get { lock (output) return output.ToString(); }
+        }
+
+        /// <summary>What the host says of the commands (on its standard error).</summary>
+        public string Errors
+        {
+            get { lock (errors) return errors.ToString(); }
         }
 
         public void Send(string commands)
@@ -129,7 +145,7 @@ namespace Tests.Host
             }
             catch (Exception) { }
             process.Dispose();
-            try { Directory.Delete(home, true); } catch (Exception) { }
+            if (ownHome) try { Directory.Delete(home, true); } catch (Exception) { }
         }
     }
 }
