@@ -158,13 +158,16 @@ public class WorldTileData
 
 	/// <summary>
 	/// A tile outside any plane's grid, at (x, y), corrupted or not (the arena's and the city
-	/// tester's tiles).
+	/// tester's tiles): open plain of a plane of its own, the Prime one, until the caller says
+	/// otherwise.
 	/// </summary>
 	public WorldTileData(int x, int y, bool corrupted)
 	{
 		this.x = x;
 		this.y = y;
 		this.corrupted = corrupted;
+		plane = new WorldPlaneData();
+		type = WorldTileType.PLAIN;
 	}
 
 	#region Terrain
@@ -1195,7 +1198,8 @@ public class WorldTileData
 	/// <summary>
 	/// Tells the tile something happened on it. With visibilityChanged only the army standing here
 	/// updates whether it is drawn; otherwise the feature hears of the army (armyEntered true when
-	/// one arrived) and, when one arrived, so do the objects listening on ssoNotifier.
+	/// one arrived) and, when one arrived, so do the objects listening on ssoNotifier; when it left,
+	/// the tile no longer holds it once the feature has heard.
 	/// </summary>
 	public void Inform(bool armyEntered = false, bool visibilityChanged = false)
 	{
@@ -1216,6 +1220,11 @@ public class WorldTileData
 		if (armyEntered && army != null && ssoNotifier != null)
 		{
 			ssoNotifier(army);
+		}
+
+		if (!armyEntered)
+		{
+			army = null;
 		}
 	}
 
