@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The new-game setup of the menu, run as a user would: the single-player panel, the lords'
+    /// colours, the planes' lists, the lord creator, and a hot seat between two humans.
+    /// </summary>
+    [Collection("HostNewGame")]
+    public class NewGameTests
+    {
+        /// <summary>The colours the slots' pickers offer, as a save writes a lord's colour ("Color=r g b a").</summary>
+        const string Color2 = "0.11764706\t0.23529412\t0.78431374\t1";
+        const string Color5 = "0.5882353\t0.15686275\t0.6666667\t1";
+
+        /// <summary>Ends a human's turn (each army that can still move is skipped), then a few frames: the next lord's notice still shows.</summary>
+        const string EndTurnQuick = "key T\nkey Space\nkey T\nkey Space\nkey T\nkey Space\nkey T\nframes 30\n";
+
+        [Fact]
+        public void SinglePlayerStartsAGameOfOneHumanLordInTheColoursAndPlanePicked()
+        {
+            using (HostRun host = new HostRun())
+            {
+                // Done does nothing until a second lord is there; two lords on one colour stop it too.
+                host.Send("click MainGUISinglePlayerButton\nclick SinglePlayerDone\n" +
+                    "select PlaneAIRMapType mapType_2C\nselect PlaneAIRLandCov landCoverage_70\n" +
+                    "click SinglePlayerLordsTab\nclick LordsSlot2\n" +
+                    "click LordsSlot1Swatch\nclick LordsSlot1Color2\nclick LordsSlot2Swatch\nclick LordsSlot2Color2\nclick SinglePlayerDone\nframes 5\n" +
+                    "click LordsSlot2Swatch\nclick LordsSlot2Color5\nclick SinglePlayerDone\nframes 300\n");
+                List<string> save = host.QuickSave(1);
+
+                List<List<string>> lords = HostJobsTests.Lords(save);
+                Assert.Equal(2, lords.Count);
+                List<string> player = lords.Single(l => l.Contains("Player=True"));
+                List<string> ai = lords.Single(l => l.Contains("Player=False"));
+                // Slot 2's pick gives it its colour and leaves slot 1's.
+                Assert.Equal(Color2, HostJobsTests.Value(player, "Color"));
+                Assert.Equal(Color5, HostJobsTests.Value(ai, "Color"));
+                // The plane is made as its lists say.
+                Assert.Contains("GenerationType=CONTINENTS2", save);
+                Assert.Contains("LandCoverage=70", save);
+            }
+        }
+
+        [Fact]
+        public void CustomLordsPlayAHotSeatBetweenTwoHumans()
+        {
+            using (HostRun host = new HostRun())
+            {
+                // Slot 1: a custom lord named Vexa; slot 2: a human, a custom lord left without a name.
+                host.Send("click MainGUIHotSeatButton\nclick HotSeatLordsTab\nclick LordsSlot2\nselect LordsSlot2Control mmHs_Human\n" +
+                    "select LordsSlot1Template mmHs_CustomLord\ntype LordCreatorName Vexa\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
+                    "select LordsSlot2Template mmHs_CustomLord\ntype LordCreatorName\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
+                    "click HotSeatDone\nframes 300\n");
+                List<string> start = host.QuickSave(1);
+                host.Send(EndTurnQuick + "labels\n");
+                List<string> second = host.QuickSave(2);
+                host.Send(HostJobsTests.EndTurn);
+                List<string> next = host.QuickSave(3);
+
+                List<List<string>> lords = HostJobsTests.Lords(start);
+                Assert.Equal(2, lords.Count);
+                Assert.All(lords, l => Assert.Contains("Player=True", l));
+                List<string> vexa = lords.Single(l => l.Contains("Name=Vexa"));
+                List<string> other = lords.Single(l => !l.Contains("Name=Vexa"));
+                // The lord without a name gets one of the names the creator draws.
+                Assert.Contains(HostJobsTests.Value(other, "Name"), new[] { "Oxiut", "Igdore", "Camlius", "Melai", "Danfeno", "Chitltian", "Zorgadal", "Ysma", "Tlimoran" });
+                // Vexa (slot 1) plays first; ending the turn gives it to the second human, whose
+                // notice names them; ending that gives turn 2 to Vexa.
+                Assert.Contains("Turn=1", start);
+                Assert.Contains("CurrentFaction=" + HostJobsTests.Value(vexa, "FactionID"), start);
+                Assert.Contains("Turn=1", second);
+                Assert.Contains("CurrentFaction=" + HostJobsTests.Value(other, "FactionID"), second);
+                Assert.Contains("WGUI/mainPanel/worldMainHUDText/UILabel: " + HostJobsTests.Value(other, "Name"), host.Output.Split('\n'));
+                Assert.Contains("Turn=2", next);
+                Assert.Contains("CurrentFaction=" + HostJobsTests.Value(vexa, "FactionID"), next);
+            }
+        }
+    }
+}
