@@ -14,7 +14,9 @@ public static partial class Scenes
 	{
 		if (name == "MainMenu") MainMenu();
 		else if (name == "WorldMap") World();
+		else if (name.StartsWith("cityScreen_")) City();
 		else if (Singleton<WorldCombatManager>.Me != null && Singleton<WorldCombatManager>.Me.battleMaps.Any(m => m.name == name)) Battle();
+		else if (WorldCombatManager.attacker != null) Battle();
 		else Console.Error.WriteLine("host: the scene '" + name + "' is not built by the host");
 	}
 
@@ -25,7 +27,8 @@ public static partial class Scenes
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(UnitAnimationControler));
 
-		s.Root("MAudioListener", typeof(AudioListener));
+		// The audio listener stays for the whole run, as the managers do (a battle of the arena switches it off).
+		s.Root("MAudioListener", typeof(AudioListener)).tag = "Singleton";
 
 		// The managers: one object each; their Awake keeps them across scenes (a second copy, from
 		// loading the menu again, calls ReInit and goes).
@@ -44,6 +47,7 @@ public static partial class Scenes
 		PlaneType[] featurePlanes = { PlaneType.PRIME, PlaneType.FIRE, PlaneType.WATER, PlaneType.PARADISE, PlaneType.SHADOW, PlaneType.EARTH, PlaneType.AIR };
 		features.nodeTemplates = featurePlanes.Select(t => Node(s, t)).ToArray();
 		features.gatewayTemplates = featurePlanes.Select(t => s.Prefab("Gateway" + t, typeof(WFGateway)).GetComponent<WFGateway>()).ToArray();
+		WorldMapFeatures(s, features);
 		// The cities' models (the High Men's serve every race): by growth, walls and the capital's tower.
 		CityLevelsContainer models = s.Prefab("CityModels", typeof(CityLevelsContainer)).GetComponent<CityLevelsContainer>();
 		models.race = FactionRace.HIGH_MEN;
@@ -56,6 +60,7 @@ public static partial class Scenes
 		// The units' models, one per spawn id (indexed by it, named "<id>_"): a world and a battle variant.
 		WorldArmyManager armies = singletons.GetComponentInChildren<WorldArmyManager>(true);
 		armies.spawns = Enumerable.Range(0, UnitSpawns).Select(i => UnitModel(s, i)).ToArray();
+		WorldMapArmies(s, armies);
 		// The armies' flags: a material per race, and one (the 14th) for the neutrals.
 		s.extras["WorldArmyManager.flagPrefab"] = new[] { typeof(MeshRenderer) };
 		s.extras["WorldArmyManager.unitSpawnTemplate"] = new[] { typeof(WorldArmy) };
@@ -69,7 +74,9 @@ public static partial class Scenes
 
 		GameObject root = s.Root("MainGUI", typeof(UIRoot));
 		MainGUI gui = s.Get<MainGUI>(root);
-		Tutorials(s, GuiCamera(s, root));
+		GameObject menuCamera = GuiCamera(s, root);
+		Tutorials(s, menuCamera);
+		SimpleWindows(s, menuCamera, singletons.GetComponentInChildren<SimpleWindowsSpawner>(true));
 
 		// The menu: its two parts that Show/Hide switch, and the buttons.
 		GameObject main = s.Child(root, "mainPanel", typeof(MainGUIMainPanel));
@@ -88,6 +95,10 @@ public static partial class Scenes
 		s.StartOff(loader);
 
 		HotSeat(s, root, gui);
+		Options(s, root, gui);
+		TutorialHints(s, singletons.GetComponentInChildren<TutorialManager>(true));
+		NewGame(s, root, gui);
+		Arena(s, root, gui);
 
 		// Every other panel and popup of the menu waits, switched off, until the game shows it.
 		foreach (System.Reflection.FieldInfo f in typeof(MainGUI).GetFields())
@@ -109,7 +120,7 @@ public static partial class Scenes
 		panel.menuParent = s.Child(hs, "Menu").transform;
 		panel.start = s.Child(hs, "start").transform;
 
-		GameObject planes = s.Child(hs, "planesChooser", typeof(PlanesChooserPanel));
+		GameObject planes = s.Child(root, "planesChooser", typeof(PlanesChooserPanel));
 		gui.planesChooser = planes.GetComponent<PlanesChooserPanel>();
 		s.StartOff(planes);
 		// A button per plane type ("PlaneAIR", ...): a click selects or drops that plane.
@@ -121,9 +132,10 @@ public static partial class Scenes
 			s.Child(go, "Icon", typeof(UISprite));
 			s.Child(go, "NameLabel", typeof(UILabel));
 			button.tick = s.Child(go, "tick", typeof(UISprite)).GetComponent<UISprite>();
+			PlaneLists(s, button);
 			gui.planesChooser.planeButtons.Add(button);
 		}
-		GameObject lords = s.Child(hs, "lordsChooserPanel", typeof(LordsChooserPanel));
+		GameObject lords = s.Child(root, "lordsChooserPanel", typeof(LordsChooserPanel));
 		gui.lordsChooserPanel = lords.GetComponent<LordsChooserPanel>();
 		s.StartOff(lords);
 
@@ -161,6 +173,7 @@ public static partial class Scenes
 				swatch.picker = slot.picker;
 			}
 			s.StartOff(slot.picker.gameObject);
+			SlotParts(s, slot, i);
 			gui.lordsChooserPanel.slots.Add(slot);
 		}
 	}
@@ -269,6 +282,7 @@ public static partial class Scenes
 		GameObject guiCamera = GuiCamera(s, guiGO);
 		guiCamera.tag = "UICamera";
 		Tutorials(s, guiCamera);
+		SimpleWindows(s, guiCamera, null);
 		s.Child(guiGO, "HUD root");
 		// What the map's HUD copies per tile: an icon of its resource and a counter of turns.
 		foreach (string f in new[] { "emptyHUDContainer", "resourceIcon", "turnIcon" }) s.prefab.Add("WorldGUI." + f);
@@ -297,22 +311,18 @@ public static partial class Scenes
 		ArmyInfo armyInfo = armyPanel.GetComponent<ArmyInfo>();
 		armyInfo.armyIconPrefab = UnitSlot(s, s.Prefab("armyIconPrefab")).gameObject;
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
+		CitiesList(s, gui, guiGO, main);
 		Magic(s, guiGO, gui, main);
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
-			{ "itemsPanel", typeof(WorldGUIItems) },
 			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
-			{ "citiesListPanel", typeof(CLCityListPanel) }, { "mirrorPanel", typeof(MirrorPanel) },
-			{ "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
-			{ "surveyorPanel", typeof(SurveyorPanel) }, { "innPanel", typeof(TavernPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
-			{ "folPanel", typeof(FountainOfLifePanel) }, { "lvlPanel", typeof(LvlUpPanel) },
-			{ "infoMessagesPanel", typeof(InfoMessagesManager) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) }, { "resInfoPanel", typeof(ResourcesInfoPanel) },
-			{ "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) },
-			{ "lordStatusPanel", typeof(LordStatusPanel) }, { "optionsPanel", typeof(GenericGUIWindow) },
-			{ "menuPanel", typeof(GenericGUIWindow) },
+			{ "mirrorPanel", typeof(MirrorPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
+			{ "titansAltarPanel", typeof(AltarOfTitansPanel) }, { "folPanel", typeof(FountainOfLifePanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
+			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
+		WorldOptions(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())
 			if (!f.IsStatic && (typeof(UIPanel).IsAssignableFrom(f.FieldType) || f.Name == "optionsPanel" || f.Name == "loadGamePanel" || f.Name == "saveGamePanel"
@@ -322,8 +332,11 @@ public static partial class Scenes
 		// Popups inside the windows, shown when the game has something to ask.
 		s.off.Add("DiplomacyMainPanel.offers");
 
+		WorldMap(s, guiGO, gui, mapGenerator, mapCreator, other.GetComponent<StrategicViewGlobal>());
+
 		// The roots that the game finds by name.
-		foreach (string name in new[] { "WSpotMark", "WCraftingPlace", "WEndOfWorldFog", "FinalPathAnimation", "WUnitPlace" }) s.Root(name);
+		foreach (string name in new[] { "WSpotMark", "WEndOfWorldFog", "FinalPathAnimation" }) s.Root(name);
+		Heroes(s, guiGO, gui, main, other);
 		// The water (switched off on planes of clouds), the clouds, and the seabed.
 		GameObject water = s.Child(s.Root("WWater"), "Water4Example (Advanced)", typeof(WaterBase), typeof(SetFakeMVPMatrix), typeof(MeshRenderer));
 		mapCreator.waterGO = water.transform;
@@ -426,32 +439,6 @@ public static partial class Scenes
 		script.fowChildMF = new[] { fow.GetComponent<MeshFilter>() };
 		patch.GetComponent<WorldPatch>().tileGOTemplate = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider));
 		return patch;
-	}
-
-	/// <summary>A battle, loaded beside the world: PreLoader switches its parts on in turn.</summary>
-	public static void Battle()
-	{
-		SceneLoader s = new SceneLoader();
-		GameObject grid = s.Root("BGrid");
-		s.Child(grid, "Fill");
-		GameObject gui = s.Root("BGUI", typeof(BattleGUI));
-		GameObject global = s.Root("BGlobal", typeof(BattleGlobal), typeof(BattleMouseInput), typeof(CameraControl), typeof(CombatLog), typeof(DamageHintManager));
-		GameObject terrain = s.Root("Terrain", typeof(Terrain));
-		GameObject pre = s.Root("PreLoader", typeof(PreLoader));
-		PreLoader loader = pre.GetComponent<PreLoader>();
-		loader.bGUI = gui.GetComponent<BattleGUI>();
-		loader.bGlobal = global.GetComponent<BattleGlobal>();
-		loader.terrain = terrain.GetComponent<Terrain>();
-		loader.enviro = s.Root("CEnviro");
-		loader.spawnPoint = s.Root("UnitSpawnPoint");
-		loader.markSpotlight = s.Root("MarkSpotlight", typeof(Light));
-		loader.perspectiveCamera = s.Root("PerspectiveCamera", typeof(Camera), typeof(UICamera));
-		loader.orthoCamera = s.Root("OrthoCamera", typeof(Camera));
-		loader.weather = s.Root("Weather");
-		loader.grid = s.Root("BattleGridView");
-		foreach (GameObject go in new[] { gui, global, terrain, loader.enviro, loader.spawnPoint, loader.markSpotlight, loader.perspectiveCamera, loader.orthoCamera, loader.weather, loader.grid })
-			s.StartOff(go);
-		s.Load();
 	}
 
 	/// <summary>The game's managers (scripts deriving from Singleton&lt;T&gt;): MainGlobal, then XMLParser (the others read its data as they start).</summary>
