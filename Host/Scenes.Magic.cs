@@ -18,9 +18,6 @@ public static partial class Scenes
 
 	static void Magic(SceneLoader s, GameObject guiGO, WorldGUI gui, GameObject main)
 	{
-		// A learnt or cast spell is told in a message (issue 19 builds the messages' panel; until then its copies hold their script).
-		s.extras["InfoMessagesManager.messageTemplate"] = new[] { typeof(InfoMessage) };
-
 		// The main bar's buttons (F6, F8, the mirror's and the armies' keys click them too).
 		gui.magicPanelButton = s.Child(main, "magicPanelButton", typeof(WorldGUISpellbookButton), typeof(UIImageButton), typeof(BoxCollider)).GetComponent<WorldGUISpellbookButton>();
 		gui.researchButton = s.Child(main, "researchButton", typeof(MagicResearchButton), typeof(BoxCollider)).GetComponent<MagicResearchButton>();
