@@ -18,6 +18,9 @@ public static partial class Scenes
 
 	static void Magic(SceneLoader s, GameObject guiGO, WorldGUI gui, GameObject main)
 	{
+		// A city's buildings are made by the game as it plays (a message of a cast spell holds none).
+		s.none.Add(typeof(WFCityBuilding));
+
 		// The main bar's buttons (F6, F8, the mirror's and the armies' keys click them too).
 		gui.magicPanelButton = s.Child(main, "magicPanelButton", typeof(WorldGUISpellbookButton), typeof(UIImageButton), typeof(BoxCollider)).GetComponent<WorldGUISpellbookButton>();
 		gui.researchButton = s.Child(main, "researchButton", typeof(MagicResearchButton), typeof(BoxCollider)).GetComponent<MagicResearchButton>();
@@ -128,6 +131,18 @@ public static partial class Scenes
 		GameObject bindingRow = s.Prefab("spellBindingTemplate", typeof(SpellBindingTemplate), typeof(UIDragPanelContents), typeof(BoxCollider));
 		bindingPanel.dispelTemplate = bindingRow.GetComponent<SpellBindingTemplate>();
 		bindingPanel.dispelTemplate.dragContents = bindingRow.GetComponent<UIDragPanelContents>();
+	}
+
+	/// <summary>
+	/// The spells' visual effects: the default one (SpellManager.defaultVisualID), which a spell
+	/// without its own shows where it lands.
+	/// </summary>
+	static void MagicVisuals(SceneLoader s, SpellManager spells)
+	{
+		SpellVisualEffect visual = s.Prefab("SpellVisual" + SpellManager.defaultVisualID, typeof(SpellVisualEffect)).GetComponent<SpellVisualEffect>();
+		visual.effectID = SpellManager.defaultVisualID;
+		visual.spellVisualType = SpellType.instant;
+		spells.spellVisualEffects = new List<SpellVisualEffect> { visual };
 	}
 
 	static GUIMagicSlider MagicSlider(SceneLoader s, GameObject panel, string name, string function)

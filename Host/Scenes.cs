@@ -61,6 +61,7 @@ public static partial class Scenes
 		WorldArmyManager armies = singletons.GetComponentInChildren<WorldArmyManager>(true);
 		armies.spawns = Enumerable.Range(0, UnitSpawns).Select(i => UnitModel(s, i)).ToArray();
 		WorldMapArmies(s, armies);
+		MagicVisuals(s, singletons.GetComponentInChildren<SpellManager>(true));
 		// The armies' flags: a material per race, and one (the 14th) for the neutrals.
 		s.extras["WorldArmyManager.flagPrefab"] = new[] { typeof(MeshRenderer) };
 		s.extras["WorldArmyManager.unitSpawnTemplate"] = new[] { typeof(WorldArmy) };
