@@ -232,10 +232,11 @@ public static partial class Scenes
 	public static void World()
 	{
 		SceneLoader s = new SceneLoader();
-		// The world's features (cities, ...) are made by the game as it builds the world.
+		// The world's features (cities, ...) and the cities' buildings are made by the game as it plays.
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(Gamelogic.Grids.CellLogic));
 		s.none.Add(typeof(WorldPatch));
+		s.none.Add(typeof(WFCityBuilding));
 		GameObject camera = s.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
