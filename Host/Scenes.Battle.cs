@@ -147,7 +147,9 @@ public static partial class Scenes
 	public static void Battle()
 	{
 		SceneLoader s = new SceneLoader();
+		// The units and the tiles of the field are made by the game as the battle starts.
 		s.none.Add(typeof(BattleUnit));
+		s.none.Add(typeof(BattleTile));
 		// The grid and its fill are projected on the ground.
 		GameObject grid = s.Root("BGrid", typeof(Projector));
 		grid.GetComponent<Projector>().material = new Material(Shader.Find("Standard"));
@@ -185,8 +187,20 @@ public static partial class Scenes
 		foreach (System.Reflection.FieldInfo f in typeof(BattleProjector).GetFields().Where(f => f.FieldType == typeof(Texture2D)))
 			f.SetValue(projector, f.Name == "battleGrid" ? new Texture2D(16 * 64, 16 * 64) : f.Name.Contains("2x2") ? new Texture2D(128, 128) : new Texture2D(64, 64));
 		DamageHUDController damage = global.GetComponent<DamageHUDController>();
-		damage.parentObject = s.Child(guiGO, "damageHUD");
-		damage.damageElementPrefab = s.Prefab("damageElementPrefab", typeof(DamageHUDElement));
+		// The numbers of a hit: a holder that follows the unit hit, rises and fades after two seconds; a number (and its damage type's icon) each.
+		GameObject numbers = s.Prefab("parentObject", typeof(UIFollowTarget), typeof(DamageHUDContainer));
+		s.Child(numbers, "numbers");
+		DamageHUDContainer fade = numbers.GetComponent<DamageHUDContainer>();
+		fade.timeToFadeout = 2f;
+		fade.alphaChange = 0.05f;
+		fade.maxYOffset = 20f;
+		fade.yStep = 2f;
+		damage.parentObject = numbers;
+		GameObject number = s.Prefab("damageElementPrefab", typeof(DamageHUDElement));
+		number.GetComponent<DamageHUDElement>().sprite = s.Child(number, "sprite", typeof(UISprite)).GetComponent<UISprite>();
+		number.GetComponent<DamageHUDElement>().label = s.Child(number, "label", typeof(UILabel)).GetComponent<UILabel>();
+		damage.damageElementPrefab = number;
+		damage.maxObjectsPerLine = 3;
 		DamageHintManager hints = global.GetComponent<DamageHintManager>();
 		hints.elementTemplate = s.Prefab("elementTemplate", typeof(DamageHintElement)).GetComponent<DamageHintElement>();
 		hints.subelementTemplate = s.Prefab("subelementTemplate", typeof(DamageHintSubelement)).GetComponent<DamageHintSubelement>();
@@ -244,6 +258,7 @@ public static partial class Scenes
 		gui.manabarSpecular = s.Child(main, "manabarSpecular", typeof(UISprite)).GetComponent<UISprite>();
 		gui.manaLabel = s.Child(main, "manaLabel", typeof(UILabel)).GetComponent<UILabel>();
 		gui.eotButton = s.Child(main, "BattleEOT", typeof(BattleEOT), typeof(BoxCollider)).GetComponent<BattleEOT>();
+		gui.spellbookButton = s.Child(main, "Spellbook", typeof(GenericButton), typeof(BetterUIButton), typeof(SpellbookButton), typeof(BoxCollider));
 		// The combat log: its text beside the console's frame, collapsed or expanded.
 		GameObject console = s.Child(main, "console");
 		s.Child(console, "frame", typeof(UISlicedSprite));

@@ -186,11 +186,14 @@ public static partial class Scenes
 
 	static GameObject UnitModel(SceneLoader s, int id)
 	{
-		GameObject unit = s.Prefab(id + "_Unit", typeof(UnitSpawnInfo), typeof(UnitSpeedInfo));
+		GameObject unit = s.Prefab(id + "_Unit", typeof(UnitSpawnInfo), typeof(UnitSpeedInfo), typeof(UnitSounds));
 		UnitSpawnInfo info = unit.GetComponent<UnitSpawnInfo>();
 		info.spawns = new[] { UnitVariant(s, unit, "W_Model"), UnitVariant(s, unit, "B_Model") };
 		info.worldScale = new[] { Vector3.one, Vector3.one };
 		info.battleScale = new[] { Vector3.one, Vector3.one };
+		// How fast its squad walks and flies over the battle's field (tiles a second, roughly).
+		UnitSpeedInfo speed = unit.GetComponent<UnitSpeedInfo>();
+		speed.moveTranslateSpeed = speed.flyTranslateSpeed = 2f;
 		return unit;
 	}
 
