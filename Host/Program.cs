@@ -83,6 +83,7 @@ public static class Program
 				int touch = place.Length == 3 && place[2] == "right" ? -2 : -1;
 				bool twice = place.Length == 3 && place[2] == "double";
 				// A battle's tile click goes here, before the world map's (while a battle is shown).
+				if (BattleGlobal.me != null && BattleGlobal.tiles != null) { BattleTileClick(x, y, touch, twice); return true; }
 				WorldTileData tile = MapTile(x, y);
 				if (tile == null) return true;
 				if (StrategicViewGlobal.me != null && StrategicViewGlobal.IsStrategicView) CellClick(tile, touch, twice);
@@ -183,6 +184,24 @@ public static class Program
 		if (camera == null) { Console.Error.WriteLine("host: no UI camera takes the click on the strategic view"); return; }
 		Input.mousePosition = svCamera.WorldToScreenPoint(cell.transform.position);
 		Press(camera, view.gameObject, touch, twice);
+	}
+
+	/// <summary>
+	/// A click on the battle's tile: the battle's object takes it (the UI kit's fall-through) and
+	/// finds the tile, or the unit on it, under the mouse through the battle's camera.
+	/// </summary>
+	static void BattleTileClick(int x, int y, int touch, bool twice)
+	{
+		BattleTile[,] tiles = BattleGlobal.tiles;
+		if (x < 0 || y < 0 || x >= tiles.GetLength(0) || y >= tiles.GetLength(1))
+		{
+			Console.Error.WriteLine("host: the tile " + x + "," + y + " is off the battle's field (" + tiles.GetLength(0) + "x" + tiles.GetLength(1) + ")");
+			return;
+		}
+		UICamera camera = Camera.main != null ? Camera.main.GetComponent<UICamera>() : null;
+		if (camera == null) { Console.Error.WriteLine("host: no camera shows the battle"); return; }
+		Input.mousePosition = Camera.main.WorldToScreenPoint(tiles[x, y].transform.position);
+		Press(camera, BattleGlobal.me.gameObject, touch, twice);
 	}
 
 	/// <summary>A click (two for a double click) where the mouse is, then a frame (the game waits for the release).</summary>

@@ -27,6 +27,18 @@ public static partial class Scenes
 		};
 	}
 
+	/// <summary>
+	/// What the managers hold for battles: the tiles of a battle fought out of sight (auto-resolve,
+	/// the threat estimates), and what shows a spell's name over the tile it is cast on.
+	/// </summary>
+	static void BattleManagers(SceneLoader s, WorldCombatManager combat)
+	{
+		s.none.Add(typeof(BattleUnit));
+		combat.tileTemplate = s.Prefab("autoTileTemplate", typeof(BattleTile));
+		combat.autoTilesParent = s.Child(combat.gameObject, "autoTilesParent").transform;
+		s.extras["SpellManager.spellNameHUD"] = new[] { typeof(UIFollowTarget), typeof(HUDText) };
+	}
+
 	/// <summary>A window: its text, and its buttons (named YES, NO, CANCEL, OK) two levels under it, each with its label.</summary>
 	static SimpleWindow SimpleWindowPrefab(SceneLoader s, SimpleWindowType type, params SimpleWindowAction[] actions)
 	{

@@ -71,6 +71,7 @@ public static partial class Scenes
 		{
 			new BattleMapInfo { name = "Battle", tileTypes = (WorldTileType[])Enum.GetValues(typeof(WorldTileType)), planesTypes = (PlaneType[])Enum.GetValues(typeof(PlaneType)) }
 		};
+		BattleManagers(s, combat);
 
 		GameObject root = s.Root("MainGUI", typeof(UIRoot));
 		MainGUI gui = s.Get<MainGUI>(root);
