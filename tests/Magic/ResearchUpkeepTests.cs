@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Linq;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Magic
+{
+    /// <summary>
+    /// The arithmetic of magic that the jobs rest on: what a spell costs to research, what the
+    /// enchantments and the cast under way take from the lord's mana each turn, and the spellbook's
+    /// spells as the game reads them.
+    /// </summary>
+    [Collection("Game")]
+    public class ResearchUpkeepTests
+    {
+        readonly WorldSorcererLord lord;
+
+        public ResearchUpkeepTests()
+        {
+            lord = Make.Lord();
+            lord.masteries = new bool[14];
+            WorldTurnManager.currentFaction = lord;
+            WorldGlobal.currentPlayerFaction = null;
+        }
+
+        static StrategicSpell Spell(int upkeep = 0, int research = 20, int cast = 10)
+        {
+            return new StrategicSpell
+            {
+                id = 900, spellName = "spellTest", spellCircles = new[] { SpellCircle.LIFE }, descriptors = new descriptorType[0],
+                manaResearchCost = research, manaCastCost = cast, manaUpkeepCost = upkeep, infinite = true, target = worldTargetEnum.Caster,
+                effects = new List<SpellEffect>(),
+            };
+        }
+
+        [Theory]
+        [InlineData(false, 0, 20)]
+        [InlineData(true, 0, 17)]
+        [InlineData(false, 2, 30)]
+        [InlineData(true, 2, 25)]
+        public void ResearchCostDropsAFifteenthForAMasteredCircleAndGrowsWithTheInfusion(bool mastered, int infusion, int cost)
+        {
+            StrategicSpell spell = Spell();
+            spell.increaseManaCost = 5;
+            spell.overloadCount = infusion;
+            lord.masteries[(int)SpellCircle.LIFE] = mastered;
+
+            Assert.Equal(cost, spell.ManaResearchCost);
+        }
+
+        /// <summary>The lord's enchantment of itself: its effect raises the lord's research while it lasts.</summary>
+        GlobalPlayerEnchantmentContainer Enchantment(int upkeep)
+        {
+            StrategicSpell spell = Spell(upkeep);
+            LordResearchMultiplierEffect effect = new LordResearchMultiplierEffect { power = 50, added = true };
+            lord.researchMultiplierFromSpells += 0.5f;
+            StrategicSpell onLord = spell.Clone();
+            onLord.effects.Add(effect);
+            GlobalPlayerEnchantmentContainer container = new GlobalPlayerEnchantmentContainer(new List<WorldSorcererLord> { lord }, spell) { owner = lord };
+            container.managedSpells[lord] = onLord;
+            lord.globalPlayerEnchantments.Add(container);
+            return container;
+        }
+
+        [Fact]
+        public void EnchantmentUpkeepIsPaidFromManaAboveItsCost()
+        {
+            GlobalPlayerEnchantmentContainer container = Enchantment(3);
+            lord.manaCrystals = 10;
+
+            Assert.Equal(3, lord.TotalEnchantmentsUpkeep);
+            container.Upkeep();
+
+            Assert.Equal(7, lord.manaCrystals);
+            Assert.Contains(container, lord.globalPlayerEnchantments);
+            Assert.Equal(0.5f, lord.researchMultiplierFromSpells);
+        }
+
+        [Fact]
+        public void EnchantmentThatManaCannotPayForEndsAndTakesItsEffectAway()
+        {
+            GlobalPlayerEnchantmentContainer container = Enchantment(3);
+            lord.manaCrystals = 3;
+
+            container.Upkeep();
+
+            Assert.Equal(3, lord.manaCrystals);
+            Assert.True(container.killMe);
+            Assert.DoesNotContain(container, lord.globalPlayerEnchantments);
+            Assert.Equal(0f, lord.researchMultiplierFromSpells);
+            Assert.Equal(0, lord.TotalEnchantmentsUpkeep);
+        }
+
+        [Theory]
+        [InlineData(12, 2, 5, 8)]
+        [InlineData(6, 2, 5, 7)]
+        public void MagicUpkeepCountsTheCastUnderWayUpToTheSpellcraft(int cost, int paid, int spellcraft, int upkeep)
+        {
+            Enchantment(3);
+            lord.spellcraft = spellcraft;
+            lord.currentlyCastSpell = Spell(cast: cost);
+            lord.currentlyCastSpell.currentCastCost = paid;
+
+            Assert.Equal(upkeep, lord.TotalMagicUpkeep);
+        }
+
+        [Fact]
+        public void SpellbookSpellsHaveTheEffectsTheirDataNames()
+        {
+            new GameObject("xml").AddComponent<XMLParser>().Init();
+
+            StrategicSpell city = SpellManager.strategicSpellDictionary.Values.Single(s => s.spellName == "spellHearthWard");
+            CityLocalFlagChangeValueEffect ward = Assert.IsType<CityLocalFlagChangeValueEffect>(Assert.Single(city.effects));
+            Assert.Equal((int)CityLocalFlagsEnum.NATURAL_HEALING_MODIFIER, ward.flagID);
+            Assert.True(city.infinite);
+            Assert.Equal(worldTargetEnum.City, city.target);
+            Assert.IsType<DamageEffect>(Assert.Single(SpellManager.tacticalSpellDictionary.Values.Single(s => s.spellName == "spellEmberDart").effects));
+            // Every spell can be researched (its id is below 1000) and acts.
+            Assert.All(SpellManager.strategicSpellDictionary.Values, s => { Assert.True(s.id < 1000); Assert.NotEmpty(s.effects); });
+        }
+    }
+}
