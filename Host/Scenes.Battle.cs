@@ -39,6 +39,68 @@ public static partial class Scenes
 		s.extras["SpellManager.spellNameHUD"] = new[] { typeof(UIFollowTarget), typeof(HUDText) };
 	}
 
+	/// <summary>
+	/// The world's panels of a battle: before it (the opponent's units, the threat, and the choice:
+	/// fight, resolve automatically or flee) and after it (both sides' units, the rewards, and the
+	/// button that closes it).
+	/// </summary>
+	static void WorldBattles(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	{
+		GameObject before = s.Child(guiGO, "beforeBattlePanel", typeof(UIPanel), typeof(BBPanel));
+		gui.beforeBattlePanel = before.GetComponent<UIPanel>();
+		s.StartOff(before);
+		BBPanel bb = before.GetComponent<BBPanel>();
+		bb.header = s.Child(before, "header", typeof(UILabel)).GetComponent<UILabel>();
+		bb.threatLabel = s.Child(before, "threatLabel", typeof(UILabel)).GetComponent<UILabel>();
+		bb.diplomacyWarning = s.Child(before, "diplomacyWarning", typeof(UILabel)).GetComponent<UILabel>();
+		bb.grid = s.Child(before, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
+		GameObject icon = s.Prefab("template", typeof(BBUnitIcon), typeof(BoxCollider));
+		s.Child(icon, "icon", typeof(UISprite));
+		bb.template = icon.GetComponent<BBUnitIcon>();
+		bb.manual = BBChoice(s, before, "manual", false, false);
+		bb.automatic = BBChoice(s, before, "automatic", true, false);
+		bb.flee = BBChoice(s, before, "flee", false, true);
+
+		GameObject summary = s.Child(guiGO, "battleSummaryPanel", typeof(UIPanel), typeof(BSPanel));
+		gui.battleSummaryPanel = summary.GetComponent<UIPanel>();
+		s.StartOff(summary);
+		BSPanel bs = summary.GetComponent<BSPanel>();
+		// The title tells the experience the player's side won.
+		UILabel title = s.Child(summary, "headers", typeof(UILabel)).GetComponent<UILabel>();
+		title.key = "bsp_Experience";
+		bs.headers = new[] { title };
+		// The player's units, the enemy's, and the rewards; each list scrolls.
+		bs.spawnGrids = new[] { "myUnits", "enemyUnits", "rewards" }.Select(n => s.Child(summary, n, typeof(UIGrid)).GetComponent<UIGrid>()).ToArray();
+		bs.myScroll = s.Child(summary, "myScroll", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+		bs.enemyScroll = s.Child(summary, "enemyScroll", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+		bs.rewardsScroll = s.Child(summary, "rewardsScroll", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+		foreach (System.Reflection.FieldInfo f in typeof(BSPanel).GetFields().Where(f => f.FieldType == typeof(BSItem)))
+			f.SetValue(bs, SummaryItem(s, f.Name));
+		s.Child(summary, "BSCloseButton", typeof(BSCloseButton), typeof(BoxCollider));
+	}
+
+	/// <summary>A choice of the panel before a battle: a sprite with its button and its tooltip.</summary>
+	static UISprite BBChoice(SceneLoader s, GameObject panel, string name, bool autoBattle, bool flee)
+	{
+		GameObject go = s.Child(panel, name, typeof(UISprite), typeof(BBChooseButton), typeof(UniversalTooltip), typeof(BoxCollider));
+		go.GetComponent<BBChooseButton>().autoBattle = autoBattle;
+		go.GetComponent<BBChooseButton>().flee = flee;
+		return go.GetComponent<UISprite>();
+	}
+
+	/// <summary>A line of the summary: a unit's (or a reward's) icon, two labels and two bars.</summary>
+	static BSItem SummaryItem(SceneLoader s, string name)
+	{
+		GameObject go = s.Prefab(name, typeof(BSItem));
+		BSItem item = go.GetComponent<BSItem>();
+		item.icon = s.Child(go, "icon", typeof(UISprite)).GetComponent<UISprite>();
+		item.label0 = s.Child(go, "label0", typeof(UILabel)).GetComponent<UILabel>();
+		item.label1 = s.Child(go, "label1", typeof(UILabel)).GetComponent<UILabel>();
+		item.slider0 = s.Child(go, "slider0", typeof(UISlider)).GetComponent<UISlider>();
+		item.slider1 = s.Child(go, "slider1", typeof(UISlider)).GetComponent<UISlider>();
+		return item;
+	}
+
 	/// <summary>A window: its text, and its buttons (named YES, NO, CANCEL, OK) two levels under it, each with its label.</summary>
 	static SimpleWindow SimpleWindowPrefab(SceneLoader s, SimpleWindowType type, params SimpleWindowAction[] actions)
 	{

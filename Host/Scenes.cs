@@ -317,10 +317,11 @@ public static partial class Scenes
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
 		CitiesList(s, gui, guiGO, main);
 		Magic(s, guiGO, gui, main);
+		WorldBattles(s, guiGO, gui);
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
-			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
+			{ "armiesPanel", typeof(WorldGUIArmiesRoster) },
 			{ "mirrorPanel", typeof(MirrorPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
 			{ "titansAltarPanel", typeof(AltarOfTitansPanel) }, { "folPanel", typeof(FountainOfLifePanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
 			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
