@@ -61,6 +61,7 @@ public static partial class Scenes
 		WorldArmyManager armies = singletons.GetComponentInChildren<WorldArmyManager>(true);
 		armies.spawns = Enumerable.Range(0, UnitSpawns).Select(i => UnitModel(s, i)).ToArray();
 		WorldMapArmies(s, armies);
+		MagicVisuals(s, singletons.GetComponentInChildren<SpellManager>(true));
 		// The armies' flags: a material per race, and one (the 14th) for the neutrals.
 		s.extras["WorldArmyManager.flagPrefab"] = new[] { typeof(MeshRenderer) };
 		s.extras["WorldArmyManager.unitSpawnTemplate"] = new[] { typeof(WorldArmy) };
@@ -71,6 +72,7 @@ public static partial class Scenes
 		{
 			new BattleMapInfo { name = "Battle", tileTypes = (WorldTileType[])Enum.GetValues(typeof(WorldTileType)), planesTypes = (PlaneType[])Enum.GetValues(typeof(PlaneType)) }
 		};
+		BattleManagers(s, combat);
 
 		GameObject root = s.Root("MainGUI", typeof(UIRoot));
 		MainGUI gui = s.Get<MainGUI>(root);
@@ -200,11 +202,14 @@ public static partial class Scenes
 
 	static GameObject UnitModel(SceneLoader s, int id)
 	{
-		GameObject unit = s.Prefab(id + "_Unit", typeof(UnitSpawnInfo), typeof(UnitSpeedInfo));
+		GameObject unit = s.Prefab(id + "_Unit", typeof(UnitSpawnInfo), typeof(UnitSpeedInfo), typeof(UnitSounds));
 		UnitSpawnInfo info = unit.GetComponent<UnitSpawnInfo>();
 		info.spawns = new[] { UnitVariant(s, unit, "W_Model"), UnitVariant(s, unit, "B_Model") };
 		info.worldScale = new[] { Vector3.one, Vector3.one };
 		info.battleScale = new[] { Vector3.one, Vector3.one };
+		// How fast its squad walks and flies over the battle's field (tiles a second, roughly).
+		UnitSpeedInfo speed = unit.GetComponent<UnitSpeedInfo>();
+		speed.moveTranslateSpeed = speed.flyTranslateSpeed = 2f;
 		return unit;
 	}
 
@@ -237,11 +242,12 @@ public static partial class Scenes
 	public static void World()
 	{
 		SceneLoader s = new SceneLoader();
-		// The world's features (cities, ...) are made by the game as it builds the world.
+		// The world's features (cities, ...) and the cities' buildings are made by the game as it plays.
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(Gamelogic.Grids.CellLogic));
 		s.none.Add(typeof(WorldPatch));
 		FollowTargets(s);
+		s.none.Add(typeof(WFCityBuilding));
 		GameObject camera = s.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
@@ -319,10 +325,11 @@ public static partial class Scenes
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
 		CitiesList(s, gui, guiGO, main);
 		Magic(s, guiGO, gui, main);
+		WorldBattles(s, guiGO, gui);
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
-			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
+			{ "armiesPanel", typeof(WorldGUIArmiesRoster) },
 			{ "mirrorPanel", typeof(MirrorPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
 			{ "titansAltarPanel", typeof(AltarOfTitansPanel) }, { "folPanel", typeof(FountainOfLifePanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
 			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
