@@ -126,10 +126,10 @@ public static partial class Scenes
 		OptionsGUIResetTutorialButton reset = s.Child(gameplay, typeof(OptionsGUIResetTutorialButton).Name, typeof(UISprite), typeof(UIButton), typeof(OptionsGUIResetTutorialButton), typeof(BoxCollider)).GetComponent<OptionsGUIResetTutorialButton>();
 		reset.resetCheck = Checkbox(s, gameplay, "resetCheck", null);
 
-		// The keys: a row per action (copies of a row prefab) in a list that scrolls. The prefabs
-		// point to no manager: each copy is given its own as it is made.
-		s.none.Add(typeof(WorldInputManager));
-		s.none.Add(typeof(CombatInputManager));
+		// The keys: a row per action (copies of a row prefab) in a list that scrolls. The game gives
+		// each copy its manager, and the manager the row that waits for a key.
+		foreach (string f in new[] { "WorldInputTemplate.manager", "CombatInputTemplate.manager", "WorldInputManager.currentTemplate", "CombatInputManager.currentTemplate" })
+			s.unset.Add(f);
 		GameObject drag = s.Child(input, "dragPanel", typeof(UIPanel), typeof(UIDraggablePanel));
 		UIDraggablePanel dragPanel = drag.GetComponent<UIDraggablePanel>();
 		WorldInputManager world = s.Child(drag, typeof(WorldInputManager).Name, typeof(WorldInputManager)).GetComponent<WorldInputManager>();
