@@ -149,6 +149,17 @@ public class StartSpellsPanel : MainGUIGenericPanel
 		lordParams.startSpells = selectedSpells.SelectMany(t => t.Select(p => p.First)).Distinct().ToList();
 	}
 
+	/// <summary>
+	/// On each show the tier buttons start: the one of the shown tier clicks itself, which
+	/// refreshes the panel.
+	/// </summary>
+	protected override void ShowAlwaysAfterSetActive()
+	{
+		Transform parent = tierButtonsParent != null ? tierButtonsParent : transform;
+		foreach (StartSpellsTierButton button in parent.GetComponentsInChildren<StartSpellsTierButton>(true))
+			button.Init();
+	}
+
 	public void RefreshTiersButtons()
 	{
 		Transform parent = tierButtonsParent != null ? tierButtonsParent : transform;
