@@ -31,6 +31,8 @@ public static class Program
 			if (words.Length == 0 || words[0].StartsWith("#")) continue;
 			if (!Run(words)) break;
 		}
+		// The run ends as the engine ends it: the scripts hear of it, then every object goes.
+		EngineLoop.Quit();
 		return 0;
 	}
 
@@ -83,6 +85,7 @@ public static class Program
 				int touch = place.Length == 3 && place[2] == "right" ? -2 : -1;
 				bool twice = place.Length == 3 && place[2] == "double";
 				// A battle's tile click goes here, before the world map's (while a battle is shown).
+				if (BattleGlobal.me != null && BattleGlobal.tiles != null) { BattleTileClick(x, y, touch, twice); return true; }
 				WorldTileData tile = MapTile(x, y);
 				if (tile == null) return true;
 				if (StrategicViewGlobal.me != null && StrategicViewGlobal.IsStrategicView) CellClick(tile, touch, twice);
@@ -169,20 +172,43 @@ public static class Program
 	}
 
 	/// <summary>
-	/// A click on the tile's cell of the strategic view: the view's object takes it and finds the
-	/// cell under the mouse through the view's camera, so the mouse goes where that camera shows
-	/// the cell.
+	/// A click on the tile's cell of the strategic view. The view's object takes it (its collider
+	/// covers the grid) and picks the cell from where the mouse ray meets that collider (x less 20,
+	/// and z, as whole cells): the mouse goes where the view's camera shows that point of the cell.
 	/// </summary>
 	static void CellClick(WorldTileData tile, int touch, bool twice)
 	{
 		StrategicViewGlobal view = StrategicViewGlobal.me;
 		CellLogic cell = StrategicViewGlobal.FindCell(tile);
 		Camera svCamera = view.svMapControl != null ? view.svMapControl.SVCamera : null;
-		if (cell == null || svCamera == null) { Console.Error.WriteLine("host: the strategic view shows no cell of the tile " + tile.x + "," + tile.y); return; }
+		Collider grid = view.GetComponent<Collider>();
+		if (cell == null || svCamera == null || grid == null) { Console.Error.WriteLine("host: the strategic view shows no cell of the tile " + tile.x + "," + tile.y); return; }
 		UICamera camera = svCamera.GetComponent<UICamera>() ?? (Camera.main != null ? Camera.main.GetComponent<UICamera>() : null);
 		if (camera == null) { Console.Error.WriteLine("host: no UI camera takes the click on the strategic view"); return; }
-		Input.mousePosition = svCamera.WorldToScreenPoint(cell.transform.position);
+		Bounds b = grid.bounds;
+		Vector3 point = new Vector3(cell.Position.X + 20.5f, b.max.y, cell.Position.Y + 0.5f);
+		if (b.max.x <= 0f) point.x = -point.x;
+		if (b.max.z <= 0f) point.z = -point.z;
+		Input.mousePosition = svCamera.WorldToScreenPoint(point);
 		Press(camera, view.gameObject, touch, twice);
+	}
+
+	/// <summary>
+	/// A click on the battle's tile: the battle's object takes it (the UI kit's fall-through) and
+	/// finds the tile, or the unit on it, under the mouse through the battle's camera.
+	/// </summary>
+	static void BattleTileClick(int x, int y, int touch, bool twice)
+	{
+		BattleTile[,] tiles = BattleGlobal.tiles;
+		if (x < 0 || y < 0 || x >= tiles.GetLength(0) || y >= tiles.GetLength(1))
+		{
+			Console.Error.WriteLine("host: the tile " + x + "," + y + " is off the battle's field (" + tiles.GetLength(0) + "x" + tiles.GetLength(1) + ")");
+			return;
+		}
+		UICamera camera = Camera.main != null ? Camera.main.GetComponent<UICamera>() : null;
+		if (camera == null) { Console.Error.WriteLine("host: no camera shows the battle"); return; }
+		Input.mousePosition = Camera.main.WorldToScreenPoint(tiles[x, y].transform.position);
+		Press(camera, BattleGlobal.me.gameObject, touch, twice);
 	}
 
 	/// <summary>A click (two for a double click) where the mouse is, then a frame (the game waits for the release).</summary>

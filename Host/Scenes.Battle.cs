@@ -27,6 +27,80 @@ public static partial class Scenes
 		};
 	}
 
+	/// <summary>
+	/// What the managers hold for battles: the tiles of a battle fought out of sight (auto-resolve,
+	/// the threat estimates), and what shows a spell's name over the tile it is cast on.
+	/// </summary>
+	static void BattleManagers(SceneLoader s, WorldCombatManager combat)
+	{
+		s.none.Add(typeof(BattleUnit));
+		combat.tileTemplate = s.Prefab("autoTileTemplate", typeof(BattleTile));
+		combat.autoTilesParent = s.Child(combat.gameObject, "autoTilesParent").transform;
+		s.extras["SpellManager.spellNameHUD"] = new[] { typeof(UIFollowTarget), typeof(HUDText) };
+	}
+
+	/// <summary>
+	/// The world's panels of a battle: before it (the opponent's units, the threat, and the choice:
+	/// fight, resolve automatically or flee) and after it (both sides' units, the rewards, and the
+	/// button that closes it).
+	/// </summary>
+	static void WorldBattles(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	{
+		GameObject before = s.Child(guiGO, "beforeBattlePanel", typeof(UIPanel), typeof(BBPanel));
+		gui.beforeBattlePanel = before.GetComponent<UIPanel>();
+		s.StartOff(before);
+		BBPanel bb = before.GetComponent<BBPanel>();
+		bb.header = s.Child(before, "header", typeof(UILabel)).GetComponent<UILabel>();
+		bb.threatLabel = s.Child(before, "threatLabel", typeof(UILabel)).GetComponent<UILabel>();
+		bb.diplomacyWarning = s.Child(before, "diplomacyWarning", typeof(UILabel)).GetComponent<UILabel>();
+		bb.grid = s.Child(before, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
+		GameObject icon = s.Prefab("template", typeof(BBUnitIcon), typeof(BoxCollider));
+		s.Child(icon, "icon", typeof(UISprite));
+		bb.template = icon.GetComponent<BBUnitIcon>();
+		bb.manual = BBChoice(s, before, "manual", false, false);
+		bb.automatic = BBChoice(s, before, "automatic", true, false);
+		bb.flee = BBChoice(s, before, "flee", false, true);
+
+		GameObject summary = s.Child(guiGO, "battleSummaryPanel", typeof(UIPanel), typeof(BSPanel));
+		gui.battleSummaryPanel = summary.GetComponent<UIPanel>();
+		s.StartOff(summary);
+		BSPanel bs = summary.GetComponent<BSPanel>();
+		// The title tells the experience the player's side won.
+		UILabel title = s.Child(summary, "headers", typeof(UILabel)).GetComponent<UILabel>();
+		title.key = "bsp_Experience";
+		bs.headers = new[] { title };
+		// The player's units, the enemy's, and the rewards; each list scrolls.
+		bs.spawnGrids = new[] { "myUnits", "enemyUnits", "rewards" }.Select(n => s.Child(summary, n, typeof(UIGrid)).GetComponent<UIGrid>()).ToArray();
+		bs.myScroll = s.Child(summary, "myScroll", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+		bs.enemyScroll = s.Child(summary, "enemyScroll", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+		bs.rewardsScroll = s.Child(summary, "rewardsScroll", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+		foreach (System.Reflection.FieldInfo f in typeof(BSPanel).GetFields().Where(f => f.FieldType == typeof(BSItem)))
+			f.SetValue(bs, SummaryItem(s, f.Name));
+		s.Child(summary, "BSCloseButton", typeof(BSCloseButton), typeof(BoxCollider));
+	}
+
+	/// <summary>A choice of the panel before a battle: a sprite with its button and its tooltip.</summary>
+	static UISprite BBChoice(SceneLoader s, GameObject panel, string name, bool autoBattle, bool flee)
+	{
+		GameObject go = s.Child(panel, name, typeof(UISprite), typeof(BBChooseButton), typeof(UniversalTooltip), typeof(BoxCollider));
+		go.GetComponent<BBChooseButton>().autoBattle = autoBattle;
+		go.GetComponent<BBChooseButton>().flee = flee;
+		return go.GetComponent<UISprite>();
+	}
+
+	/// <summary>A line of the summary: a unit's (or a reward's) icon, two labels and two bars.</summary>
+	static BSItem SummaryItem(SceneLoader s, string name)
+	{
+		GameObject go = s.Prefab(name, typeof(BSItem));
+		BSItem item = go.GetComponent<BSItem>();
+		item.icon = s.Child(go, "icon", typeof(UISprite)).GetComponent<UISprite>();
+		item.label0 = s.Child(go, "label0", typeof(UILabel)).GetComponent<UILabel>();
+		item.label1 = s.Child(go, "label1", typeof(UILabel)).GetComponent<UILabel>();
+		item.slider0 = s.Child(go, "slider0", typeof(UISlider)).GetComponent<UISlider>();
+		item.slider1 = s.Child(go, "slider1", typeof(UISlider)).GetComponent<UISlider>();
+		return item;
+	}
+
 	/// <summary>A window: its text, and its buttons (named YES, NO, CANCEL, OK) two levels under it, each with its label.</summary>
 	static SimpleWindow SimpleWindowPrefab(SceneLoader s, SimpleWindowType type, params SimpleWindowAction[] actions)
 	{
@@ -147,7 +221,9 @@ public static partial class Scenes
 	public static void Battle()
 	{
 		SceneLoader s = new SceneLoader();
+		// The units and the tiles of the field are made by the game as the battle starts.
 		s.none.Add(typeof(BattleUnit));
+		s.none.Add(typeof(BattleTile));
 		// The grid and its fill are projected on the ground.
 		GameObject grid = s.Root("BGrid", typeof(Projector));
 		grid.GetComponent<Projector>().material = new Material(Shader.Find("Standard"));
@@ -185,8 +261,20 @@ public static partial class Scenes
 		foreach (System.Reflection.FieldInfo f in typeof(BattleProjector).GetFields().Where(f => f.FieldType == typeof(Texture2D)))
 			f.SetValue(projector, f.Name == "battleGrid" ? new Texture2D(16 * 64, 16 * 64) : f.Name.Contains("2x2") ? new Texture2D(128, 128) : new Texture2D(64, 64));
 		DamageHUDController damage = global.GetComponent<DamageHUDController>();
-		damage.parentObject = s.Child(guiGO, "damageHUD");
-		damage.damageElementPrefab = s.Prefab("damageElementPrefab", typeof(DamageHUDElement));
+		// The numbers of a hit: a holder that follows the unit hit, rises and fades after two seconds; a number (and its damage type's icon) each.
+		GameObject numbers = s.Prefab("parentObject", typeof(UIFollowTarget), typeof(DamageHUDContainer));
+		s.Child(numbers, "numbers");
+		DamageHUDContainer fade = numbers.GetComponent<DamageHUDContainer>();
+		fade.timeToFadeout = 2f;
+		fade.alphaChange = 0.05f;
+		fade.maxYOffset = 20f;
+		fade.yStep = 2f;
+		damage.parentObject = numbers;
+		GameObject number = s.Prefab("damageElementPrefab", typeof(DamageHUDElement));
+		number.GetComponent<DamageHUDElement>().sprite = s.Child(number, "sprite", typeof(UISprite)).GetComponent<UISprite>();
+		number.GetComponent<DamageHUDElement>().label = s.Child(number, "label", typeof(UILabel)).GetComponent<UILabel>();
+		damage.damageElementPrefab = number;
+		damage.maxObjectsPerLine = 3;
 		DamageHintManager hints = global.GetComponent<DamageHintManager>();
 		hints.elementTemplate = s.Prefab("elementTemplate", typeof(DamageHintElement)).GetComponent<DamageHintElement>();
 		hints.subelementTemplate = s.Prefab("subelementTemplate", typeof(DamageHintSubelement)).GetComponent<DamageHintSubelement>();
@@ -244,6 +332,7 @@ public static partial class Scenes
 		gui.manabarSpecular = s.Child(main, "manabarSpecular", typeof(UISprite)).GetComponent<UISprite>();
 		gui.manaLabel = s.Child(main, "manaLabel", typeof(UILabel)).GetComponent<UILabel>();
 		gui.eotButton = s.Child(main, "BattleEOT", typeof(BattleEOT), typeof(BoxCollider)).GetComponent<BattleEOT>();
+		gui.spellbookButton = s.Child(main, "Spellbook", typeof(GenericButton), typeof(BetterUIButton), typeof(SpellbookButton), typeof(BoxCollider));
 		// The combat log: its text beside the console's frame, collapsed or expanded.
 		GameObject console = s.Child(main, "console");
 		s.Child(console, "frame", typeof(UISlicedSprite));
