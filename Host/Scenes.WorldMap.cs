@@ -101,12 +101,23 @@ public static partial class Scenes
 		road.tiles = new WorldTileType[0];
 		creator.details = new[] { road };
 
-		// The strategic view's camera: orthographic, looking down on the cells (or at an angle in ISO).
+		// The strategic view lies apart, below the map: its cells (in the XY plane of a root turned to
+		// lie flat), the collider that takes its clicks, and its camera, all on its own layer. Its
+		// clicks find the cell at |x| - 20, so the view starts 20 to the right of the world's origin.
+		int layer = LayerMask.NameToLayer("StrategicView");
+		view.gameObject.layer = layer;
+		view.cellPrefab.gameObject.layer = layer;
+		view.root = s.Child(view.gameObject, "root");
+		view.root.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+		// Its camera: orthographic, looking down on the cells (top-down, as it starts) or at an angle
+		// (ISO), as the view mode that the player switches to turns it.
 		GameObject control = s.Child(view.gameObject, "svMapControl", typeof(SVMapControl));
 		SVMapControl sv = control.GetComponent<SVMapControl>();
 		view.svMapControl = sv;
 		GameObject camera = s.Child(control, "SVCamera", typeof(Camera));
+		camera.layer = layer;
 		sv.SVCamera = camera.GetComponent<Camera>();
+		sv.SVCamera.cullingMask = 1 << layer;
 		sv.SVCamera.orthographic = true;
 		sv.SVCamera.orthographicSize = sv.zoom = 3f;
 		sv.SVCamera.enabled = false;
@@ -118,5 +129,6 @@ public static partial class Scenes
 		sv.scrollSpeed = sv.smoothScrollSpeed = sv.dragScrollSpeed = 10f;
 		sv.scrollAcc = sv.smoothScrollAcc = sv.dragScrollAcc = 20f;
 		sv.scrollSlowing = sv.smoothScrollSlowing = sv.dragScrollSlowing = 20f;
+		view.transform.position = new Vector3(20f, -100f, 0f);
 	}
 }
