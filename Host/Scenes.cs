@@ -14,7 +14,9 @@ public static partial class Scenes
 	{
 		if (name == "MainMenu") MainMenu();
 		else if (name == "WorldMap") World();
+		else if (name.StartsWith("cityScreen_")) City();
 		else if (Singleton<WorldCombatManager>.Me != null && Singleton<WorldCombatManager>.Me.battleMaps.Any(m => m.name == name)) Battle();
+		else if (WorldCombatManager.attacker != null) Battle();
 		else Console.Error.WriteLine("host: the scene '" + name + "' is not built by the host");
 	}
 
@@ -25,7 +27,8 @@ public static partial class Scenes
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(UnitAnimationControler));
 
-		s.Root("MAudioListener", typeof(AudioListener));
+		// The audio listener stays for the whole run, as the managers do (a battle of the arena switches it off).
+		s.Root("MAudioListener", typeof(AudioListener)).tag = "Singleton";
 
 		// The managers: one object each; their Awake keeps them across scenes (a second copy, from
 		// loading the menu again, calls ReInit and goes).
@@ -58,6 +61,7 @@ public static partial class Scenes
 		WorldArmyManager armies = singletons.GetComponentInChildren<WorldArmyManager>(true);
 		armies.spawns = Enumerable.Range(0, UnitSpawns).Select(i => UnitModel(s, i)).ToArray();
 		WorldMapArmies(s, armies);
+		MagicVisuals(s, singletons.GetComponentInChildren<SpellManager>(true));
 		// The armies' flags: a material per race, and one (the 14th) for the neutrals.
 		s.extras["WorldArmyManager.flagPrefab"] = new[] { typeof(MeshRenderer) };
 		s.extras["WorldArmyManager.unitSpawnTemplate"] = new[] { typeof(WorldArmy) };
@@ -68,10 +72,13 @@ public static partial class Scenes
 		{
 			new BattleMapInfo { name = "Battle", tileTypes = (WorldTileType[])Enum.GetValues(typeof(WorldTileType)), planesTypes = (PlaneType[])Enum.GetValues(typeof(PlaneType)) }
 		};
+		BattleManagers(s, combat);
 
 		GameObject root = s.Root("MainGUI", typeof(UIRoot));
 		MainGUI gui = s.Get<MainGUI>(root);
-		Tutorials(s, GuiCamera(s, root));
+		GameObject menuCamera = GuiCamera(s, root);
+		Tutorials(s, menuCamera);
+		SimpleWindows(s, menuCamera, singletons.GetComponentInChildren<SimpleWindowsSpawner>(true));
 
 		// The menu: its two parts that Show/Hide switch, and the buttons.
 		GameObject main = s.Child(root, "mainPanel", typeof(MainGUIMainPanel));
@@ -90,6 +97,13 @@ public static partial class Scenes
 		s.StartOff(loader);
 
 		HotSeat(s, root, gui);
+		Options(s, root, gui);
+		TutorialHints(s, singletons.GetComponentInChildren<TutorialManager>(true));
+		NewGame(s, root, gui);
+		Arena(s, root, gui);
+		// The button of a menu's last good click is the game's to set.
+		s.unset.Add("MainGUITopMenuPanel.lastGoodClickButton");
+		FollowTargets(s);
 
 		// Every other panel and popup of the menu waits, switched off, until the game shows it.
 		foreach (System.Reflection.FieldInfo f in typeof(MainGUI).GetFields())
@@ -111,7 +125,7 @@ public static partial class Scenes
 		panel.menuParent = s.Child(hs, "Menu").transform;
 		panel.start = s.Child(hs, "start").transform;
 
-		GameObject planes = s.Child(hs, "planesChooser", typeof(PlanesChooserPanel));
+		GameObject planes = s.Child(root, "planesChooser", typeof(PlanesChooserPanel));
 		gui.planesChooser = planes.GetComponent<PlanesChooserPanel>();
 		s.StartOff(planes);
 		// A button per plane type ("PlaneAIR", ...): a click selects or drops that plane.
@@ -123,9 +137,10 @@ public static partial class Scenes
 			s.Child(go, "Icon", typeof(UISprite));
 			s.Child(go, "NameLabel", typeof(UILabel));
 			button.tick = s.Child(go, "tick", typeof(UISprite)).GetComponent<UISprite>();
+			PlaneLists(s, button);
 			gui.planesChooser.planeButtons.Add(button);
 		}
-		GameObject lords = s.Child(hs, "lordsChooserPanel", typeof(LordsChooserPanel));
+		GameObject lords = s.Child(root, "lordsChooserPanel", typeof(LordsChooserPanel));
 		gui.lordsChooserPanel = lords.GetComponent<LordsChooserPanel>();
 		s.StartOff(lords);
 
@@ -136,6 +151,8 @@ public static partial class Scenes
 		panel.buttons = new[] { planesTab, lordsTab, done };
 		panel.panels = new MainGUIGenericPanel[] { gui.planesChooser, gui.lordsChooserPanel };
 
+		// The picker's swatches belong to no slot: the slot's own swatch takes their colour.
+		s.unset.Add("LordsChooserColorChoose.slot");
 		// Four slots: the first is the player's, the others are switched on by a click.
 		gui.lordsChooserPanel.slots = new List<LordsChooserSlot>();
 		for (int i = 1; i <= 4; i++)
@@ -163,6 +180,7 @@ public static partial class Scenes
 				swatch.picker = slot.picker;
 			}
 			s.StartOff(slot.picker.gameObject);
+			SlotParts(s, slot, i);
 			gui.lordsChooserPanel.slots.Add(slot);
 		}
 	}
@@ -184,11 +202,14 @@ public static partial class Scenes
 
 	static GameObject UnitModel(SceneLoader s, int id)
 	{
-		GameObject unit = s.Prefab(id + "_Unit", typeof(UnitSpawnInfo), typeof(UnitSpeedInfo));
+		GameObject unit = s.Prefab(id + "_Unit", typeof(UnitSpawnInfo), typeof(UnitSpeedInfo), typeof(UnitSounds));
 		UnitSpawnInfo info = unit.GetComponent<UnitSpawnInfo>();
 		info.spawns = new[] { UnitVariant(s, unit, "W_Model"), UnitVariant(s, unit, "B_Model") };
 		info.worldScale = new[] { Vector3.one, Vector3.one };
 		info.battleScale = new[] { Vector3.one, Vector3.one };
+		// How fast its squad walks and flies over the battle's field (tiles a second, roughly).
+		UnitSpeedInfo speed = unit.GetComponent<UnitSpeedInfo>();
+		speed.moveTranslateSpeed = speed.flyTranslateSpeed = 2f;
 		return unit;
 	}
 
@@ -221,10 +242,12 @@ public static partial class Scenes
 	public static void World()
 	{
 		SceneLoader s = new SceneLoader();
-		// The world's features (cities, ...) are made by the game as it builds the world.
+		// The world's features (cities, ...) and the cities' buildings are made by the game as it plays.
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(Gamelogic.Grids.CellLogic));
 		s.none.Add(typeof(WorldPatch));
+		FollowTargets(s);
+		s.none.Add(typeof(WFCityBuilding));
 		GameObject camera = s.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
@@ -271,6 +294,7 @@ public static partial class Scenes
 		GameObject guiCamera = GuiCamera(s, guiGO);
 		guiCamera.tag = "UICamera";
 		Tutorials(s, guiCamera);
+		SimpleWindows(s, guiCamera, null);
 		s.Child(guiGO, "HUD root");
 		// What the map's HUD copies per tile: an icon of its resource and a counter of turns.
 		foreach (string f in new[] { "emptyHUDContainer", "resourceIcon", "turnIcon" }) s.prefab.Add("WorldGUI." + f);
@@ -299,21 +323,19 @@ public static partial class Scenes
 		ArmyInfo armyInfo = armyPanel.GetComponent<ArmyInfo>();
 		armyInfo.armyIconPrefab = UnitSlot(s, s.Prefab("armyIconPrefab")).gameObject;
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
+		CitiesList(s, gui, guiGO, main);
+		Magic(s, guiGO, gui, main);
+		WorldBattles(s, guiGO, gui);
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
-			{ "itemsPanel", typeof(WorldGUIItems) },
-			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
-			{ "citiesListPanel", typeof(CLCityListPanel) }, { "magicPanel", typeof(PowerSplitManager) }, { "mirrorPanel", typeof(MirrorPanel) },
-			{ "diplomacyPanel", typeof(DiplomacyMainPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) },
-			{ "surveyorPanel", typeof(SurveyorPanel) }, { "innPanel", typeof(TavernPanel) }, { "titansAltarPanel", typeof(AltarOfTitansPanel) },
-			{ "folPanel", typeof(FountainOfLifePanel) }, { "spellReminderPanel", typeof(SpellReminder) }, { "lvlPanel", typeof(LvlUpPanel) },
-			{ "chooseTargetLordPanel", typeof(TargetLordPanel) }, { "resInfoPanel", typeof(ResourcesInfoPanel) },
-			{ "forgeEqPanel", typeof(ForgeEQPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "dispel", typeof(DispelPanel) },
-			{ "spellbinding", typeof(SpellBindingPanel) }, { "lordStatusPanel", typeof(LordStatusPanel) }, { "optionsPanel", typeof(GenericGUIWindow) },
-			{ "menuPanel", typeof(GenericGUIWindow) },
+			{ "armiesPanel", typeof(WorldGUIArmiesRoster) },
+			{ "mirrorPanel", typeof(MirrorPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
+			{ "titansAltarPanel", typeof(AltarOfTitansPanel) }, { "folPanel", typeof(FountainOfLifePanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
+			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
+		WorldOptions(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())
 			if (!f.IsStatic && (typeof(UIPanel).IsAssignableFrom(f.FieldType) || f.Name == "optionsPanel" || f.Name == "loadGamePanel" || f.Name == "saveGamePanel"
@@ -326,7 +348,8 @@ public static partial class Scenes
 		WorldMap(s, guiGO, gui, mapGenerator, mapCreator, other.GetComponent<StrategicViewGlobal>());
 
 		// The roots that the game finds by name.
-		foreach (string name in new[] { "WSpotMark", "WCraftingPlace", "WEndOfWorldFog", "FinalPathAnimation", "WUnitPlace" }) s.Root(name);
+		foreach (string name in new[] { "WSpotMark", "WEndOfWorldFog", "FinalPathAnimation" }) s.Root(name);
+		Heroes(s, guiGO, gui, main, other);
 		// The water (switched off on planes of clouds), the clouds, and the seabed.
 		GameObject water = s.Child(s.Root("WWater"), "Water4Example (Advanced)", typeof(WaterBase), typeof(SetFakeMVPMatrix), typeof(MeshRenderer));
 		mapCreator.waterGO = water.transform;
@@ -395,6 +418,16 @@ public static partial class Scenes
 		return camera;
 	}
 
+	/// <summary>
+	/// The HUD's followers (of a city, a tile's resource, work and turns): the game gives them their
+	/// target, and they find the cameras as they start, so the scene leaves these unset.
+	/// </summary>
+	static void FollowTargets(SceneLoader s)
+	{
+		foreach (Type t in new[] { typeof(CityHUDFollowTarget), typeof(WorkProgressFollowTarget), typeof(ResourceUIFollowTarget), typeof(TurnCounterUIFollowTarget) })
+			foreach (string f in new[] { "target", "gameCamera", "uiCamera" }) s.unset.Add(t.Name + "." + f);
+	}
+
 	/// <summary>A unit's slot in the army panel: its icon, frame and bar of hit points (found by name).</summary>
 	static ArmyInfoUnit UnitSlot(SceneLoader s, GameObject go)
 	{
@@ -427,34 +460,12 @@ public static partial class Scenes
 		WorldPatch script = patch.GetComponent<WorldPatch>();
 		script.fowChildRE = new Renderer[] { fow.GetComponent<MeshRenderer>() };
 		script.fowChildMF = new[] { fow.GetComponent<MeshFilter>() };
-		patch.GetComponent<WorldPatch>().tileGOTemplate = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider));
+		GameObject tile = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider), typeof(WorldTileTooltip));
+		WorldTile tileScript = tile.GetComponent<WorldTile>();
+		tileScript.tileTooltip = tile.GetComponent<WorldTileTooltip>();
+		tileScript.tileTooltip.tile = tileScript;
+		patch.GetComponent<WorldPatch>().tileGOTemplate = tile;
 		return patch;
-	}
-
-	/// <summary>A battle, loaded beside the world: PreLoader switches its parts on in turn.</summary>
-	public static void Battle()
-	{
-		SceneLoader s = new SceneLoader();
-		GameObject grid = s.Root("BGrid");
-		s.Child(grid, "Fill");
-		GameObject gui = s.Root("BGUI", typeof(BattleGUI));
-		GameObject global = s.Root("BGlobal", typeof(BattleGlobal), typeof(BattleMouseInput), typeof(CameraControl), typeof(CombatLog), typeof(DamageHintManager));
-		GameObject terrain = s.Root("Terrain", typeof(Terrain));
-		GameObject pre = s.Root("PreLoader", typeof(PreLoader));
-		PreLoader loader = pre.GetComponent<PreLoader>();
-		loader.bGUI = gui.GetComponent<BattleGUI>();
-		loader.bGlobal = global.GetComponent<BattleGlobal>();
-		loader.terrain = terrain.GetComponent<Terrain>();
-		loader.enviro = s.Root("CEnviro");
-		loader.spawnPoint = s.Root("UnitSpawnPoint");
-		loader.markSpotlight = s.Root("MarkSpotlight", typeof(Light));
-		loader.perspectiveCamera = s.Root("PerspectiveCamera", typeof(Camera), typeof(UICamera));
-		loader.orthoCamera = s.Root("OrthoCamera", typeof(Camera));
-		loader.weather = s.Root("Weather");
-		loader.grid = s.Root("BattleGridView");
-		foreach (GameObject go in new[] { gui, global, terrain, loader.enviro, loader.spawnPoint, loader.markSpotlight, loader.perspectiveCamera, loader.orthoCamera, loader.weather, loader.grid })
-			s.StartOff(go);
-		s.Load();
 	}
 
 	/// <summary>The game's managers (scripts deriving from Singleton&lt;T&gt;): MainGlobal, then XMLParser (the others read its data as they start).</summary>
