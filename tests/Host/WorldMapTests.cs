@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The jobs of the world map, run through the host as a user plays them: an army of the
+    /// player's moved with `tile` (on the map and in the strategic view), read back from the
+    /// quick save.
+    /// </summary>
+    [Collection("HostWorldMap")]
+    public class WorldMapTests
+    {
+        /// <summary>An army as the save holds it: its tile, its units' movement points and its target.</summary>
+        sealed class Army
+        {
+            public string Id;
+            public int X, Y;
+            public List<int> Points = new List<int>();
+            public string Target;
+        }
+
+        /// <summary>The faction's armies of the save (each listed under the tile it stands on).</summary>
+        static List<Army> Armies(List<string> save, string faction)
+        {
+            List<Army> armies = new List<Army>();
+            string[] tile = null;
+            for (int i = 0; i < save.Count; i++)
+            {
+                if (save[i] == "Tile= {") tile = save[i + 1].Split('\t');
+                if (save[i] != "Army= {" || save[i + 1] != "FactionID=" + faction) continue;
+                Army army = new Army { Id = save[i + 2], X = int.Parse(tile[0]), Y = int.Parse(tile[1]), Target = save[i + 4] };
+                for (int j = i; save[j] != "AI= {"; j++)
+                    if (save[j].StartsWith("UnitMovP=")) army.Points.Add(int.Parse(save[j].Substring(9)));
+                armies.Add(army);
+            }
+            return armies;
+        }
+
+        static readonly int[][] Directions = { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 }, new[] { 1, 1 }, new[] { -1, -1 }, new[] { 1, -1 }, new[] { -1, 1 } };
+
+        static int Steps(int x, int y, int x2, int y2)
+        {
+            return Math.Max(Math.Abs(x - x2), Math.Abs(y - y2));
+        }
+
+        /// <summary>
+        /// A new game; `tile` on the player's first army, then on a tile two steps away (the first
+        /// of the eight directions that the army can take: the map is new each time). Returns the
+        /// army before and after, and the player's faction.
+        /// </summary>
+        static (Army before, Army after, string faction) MoveTwoSteps(HostRun host, string before, ref int saves)
+        {
+            host.Send(HostJobsTests.NewGame + before);
+            List<string> save = host.QuickSave(++saves);
+            string me = HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=True")), "FactionID");
+            Army army = Armies(save, me).First();
+            host.Send("tile " + army.X + " " + army.Y + "\nframes 5\n");
+            foreach (int[] d in Directions)
+            {
+                host.Send("tile " + (army.X + 2 * d[0]) + " " + (army.Y + 2 * d[1]) + "\nframes 200\n");
+                save = host.QuickSave(++saves);
+                // The army is listed once: at its new tile, and not at the one it left.
+                Army moved = Armies(save, me).Single(a => a.Id == army.Id);
+                if (moved.X != army.X || moved.Y != army.Y) return (army, moved, me);
+            }
+            throw new Xunit.Sdk.XunitException("the army at " + army.X + "," + army.Y + " took none of the eight directions:\n" + host.Errors);
+        }
+
+        [Fact]
+        public void AnArmyMovesAlongThePathItsPointsPayForAndGoesOnNextTurn()
+        {
+            using (HostRun host = new HostRun())
+            {
+                int saves = 0;
+                var (army, moved, me) = MoveTwoSteps(host, "", ref saves);
+                Assert.InRange(Steps(army.X, army.Y, moved.X, moved.Y), 1, 2);
+                Assert.All(moved.Points, p => Assert.True(p < army.Points.Max(), "the movement points did not drop: " + p));
+
+                // A longer order, to the player's other army (its points untouched): six steps away,
+                // it goes as far as its points take it and keeps the target. A click on the first
+                // army's tile lets it go; one on the other's picks that.
+                Army other = Armies(host.QuickSave(++saves), me).First(a => a.Id != army.Id);
+                host.Send("tile " + moved.X + " " + moved.Y + "\nframes 5\ntile " + other.X + " " + other.Y + "\nframes 5\n");
+                Army stopped = null;
+                int tx = 0, ty = 0;
+                foreach (int[] e in Directions)
+                {
+                    tx = other.X + 6 * e[0];
+                    ty = other.Y + 6 * e[1];
+                    host.Send("tile " + tx + " " + ty + "\nframes 300\n");
+                    stopped = Armies(host.QuickSave(++saves), me).Single(a => a.Id == other.Id);
+                    if (stopped.X != other.X || stopped.Y != other.Y) break;
+                }
+                Assert.True(stopped.X != other.X || stopped.Y != other.Y, "the other army took none of the eight directions");
+                Assert.Equal("ArmyTarget=" + tx + "\t" + ty + "\t0", stopped.Target);
+                Assert.NotEqual(0, Steps(stopped.X, stopped.Y, tx, ty));
+
+                // Next turn, the end of the player's turn takes it on toward the target.
+                host.Send(HostJobsTests.EndTurn + "key T\nframes 300\n");
+                Army next = Armies(host.QuickSave(++saves), me).Single(a => a.Id == other.Id);
+                Assert.True(Steps(next.X, next.Y, tx, ty) < Steps(stopped.X, stopped.Y, tx, ty),
+                    "the army stayed at " + next.X + "," + next.Y + " (target " + tx + "," + ty + ")");
+            }
+        }
+
+        [Fact]
+        public void InTheStrategicViewAnArmyMovesAsOnTheMap()
+        {
+            using (HostRun host = new HostRun())
+            {
+                int saves = 0;
+                var (army, moved, me) = MoveTwoSteps(host, "key F11\nframes 5\n", ref saves);
+                Assert.InRange(Steps(army.X, army.Y, moved.X, moved.Y), 1, 2);
+                Assert.All(moved.Points, p => Assert.True(p < army.Points.Max(), "the movement points did not drop: " + p));
+            }
+        }
+    }
+}
