@@ -88,6 +88,8 @@ public static partial class Scenes
 		split.nextSpellbookPage = s.Child(casting, "nextSpellbookPage", typeof(MagicCastingNextButton), typeof(BoxCollider));
 		s.Child(casting, "MagicCastingCloseButton", typeof(MagicCastingCloseButton), typeof(BoxCollider));
 
+		Mirror(s, guiGO, gui);
+
 		GameObject spells = s.Child(guiGO, "spellPanel", typeof(UIPanel), typeof(GenericGUIWindow));
 		gui.spellPanel = spells.GetComponent<UIPanel>();
 		s.StartOff(spells);
@@ -143,6 +145,42 @@ public static partial class Scenes
 		visual.effectID = SpellManager.defaultVisualID;
 		visual.spellVisualType = SpellType.instant;
 		spells.spellVisualEffects = new List<SpellVisualEffect> { visual };
+	}
+
+	/// <summary>Slots of the mirror's lists of disciplines (its loops fill and clear this many).</summary>
+	const int MirrorDisciplines = 19;
+
+	/// <summary>
+	/// The mirror: the lord's portrait, name and fame, a circle per magic circle with the lord's
+	/// tier of it, and the lord's disciplines, good and bad.
+	/// </summary>
+	static void Mirror(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	{
+		GameObject go = s.Child(guiGO, "mirrorPanel", typeof(UIPanel), typeof(MirrorPanel));
+		gui.mirrorPanel = go.GetComponent<UIPanel>();
+		s.StartOff(go);
+		MirrorPanel mirror = go.GetComponent<MirrorPanel>();
+		GameObject circles = s.Child(go, "circles");
+		mirror.circles = Enumerable.Range(0, 12).Select(i =>
+		{
+			MirrorCircleContainer circle = s.Child(circles, "MirrorCircle" + (SpellCircle)i, typeof(MirrorCircleContainer)).GetComponent<MirrorCircleContainer>();
+			circle.frame = s.Child(circle.gameObject, "frame", typeof(UISprite)).GetComponent<UISprite>();
+			circle.circle = s.Child(circle.gameObject, "circle", typeof(UISprite)).GetComponent<UISprite>();
+			circle.tier = s.Child(circle.gameObject, "tier", typeof(UISprite)).GetComponent<UISprite>();
+			circle.tierLabel = s.Child(circle.gameObject, "tierLabel", typeof(UILabel)).GetComponent<UILabel>();
+			return circle;
+		}).ToArray();
+		mirror.positiveLabels = MirrorDisciplineLabels(s, go, "positive");
+		mirror.negativeLabels = MirrorDisciplineLabels(s, go, "negative");
+		s.Child(go, "MirrorClose", typeof(MirrorClose), typeof(BoxCollider));
+	}
+
+	static UILabel[] MirrorDisciplineLabels(SceneLoader s, GameObject mirror, string kind)
+	{
+		GameObject list = s.Child(mirror, kind + "Disciplines");
+		return Enumerable.Range(1, MirrorDisciplines)
+			.Select(i => s.Child(list, kind + "Discipline" + i, typeof(UILabel), typeof(MirrorDisciplineObject), typeof(BoxCollider)).GetComponent<UILabel>())
+			.ToArray();
 	}
 
 	static GUIMagicSlider MagicSlider(SceneLoader s, GameObject panel, string name, string function)
