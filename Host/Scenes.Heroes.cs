@@ -179,6 +179,53 @@ public static partial class Scenes
 		GameObject proceed = s.Child(offers.content, "DiplomacyProceedButton", typeof(DiplomacyProceedButton), typeof(BoxCollider));
 		offers.proccedLabel = s.Child(proceed, "proccedLabel", typeof(UILabel)).GetComponent<UILabel>();
 
+		// The treaties in force with a lord, and the relations of a lord with the others.
+		GameObject treatiesGO = s.Child(window, "treaties", typeof(DiplomacyTreatiesPanel));
+		DiplomacyTreatiesPanel treaties = treatiesGO.GetComponent<DiplomacyTreatiesPanel>();
+		diplomacy.treaties = treaties;
+		treaties.content = s.Child(treatiesGO, "content");
+		treaties.infoLabel = s.Child(treatiesGO, "infoLabel", typeof(UILabel)).GetComponent<UILabel>();
+		treaties.lordsSelection = s.Child(treaties.content, "lordsSelection", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
+		treaties.tbGrid = s.Child(treaties.content, "tbGrid", typeof(UIGrid)).GetComponent<UIGrid>();
+		treaties.tbEntryTemplate = s.Prefab("tbEntryTemplate", typeof(DiplomacyTBEntry));
+		s.StartOff(treatiesGO);
+		GameObject relationsGO = s.Child(window, "relations", typeof(DiplomacyRelationsPanel));
+		DiplomacyRelationsPanel relations = relationsGO.GetComponent<DiplomacyRelationsPanel>();
+		diplomacy.relations = relations;
+		relations.content = s.Child(relationsGO, "content");
+		relations.infoLabel = s.Child(relationsGO, "infoLabel", typeof(UILabel)).GetComponent<UILabel>();
+		relations.playerSelection = s.Child(relations.content, "playerSelection", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
+		relations.relationsGrid = s.Child(relations.content, "relationsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
+		relations.separatorsGrid = s.Child(relations.content, "separatorsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
+		// A row per lord met: the name, the state of the relations, the lord's icon, the spell it casts.
+		GameObject row = s.Prefab("playerRelationTemplate");
+		s.Child(row, "Name", typeof(UILabel));
+		s.Child(row, "Relation", typeof(UILabel));
+		GameObject rowIcon = s.Child(row, "PlayerIcon");
+		s.Child(rowIcon, "Icon", typeof(UISprite));
+		s.Child(rowIcon, "Frame", typeof(UISprite));
+		GameObject casting = s.Child(row, "Casting", typeof(RelationCastingItem));
+		s.Child(casting, "Icon", typeof(UISprite));
+		s.StartOff(casting);
+		relations.playerRelationTemplate = row;
+		s.StartOff(relationsGO);
+		// The tabs: offers, treaties, relations.
+		DiplomacyTabPanel[] tabPanels = { offers, treaties, relations };
+		List<UILabel> tabLabels = new List<UILabel>();
+		List<DiplomacyTabButton> tabButtons = new List<DiplomacyTabButton>();
+		foreach (DiplomacyTabPanel panel in tabPanels)
+		{
+			GameObject go = s.Child(diplomacy.tabs, "Diplomacy" + char.ToUpper(panel.name[0]) + panel.name.Substring(1) + "Tab", typeof(DiplomacyTabButton), typeof(BoxCollider));
+			DiplomacyTabButton tab = go.GetComponent<DiplomacyTabButton>();
+			tab.panelToAtivate = panel;
+			tab.panelsToDeactivate = tabPanels.Where(p => p != panel).ToList();
+			tab.myLabel = s.Child(go, "label", typeof(UILabel)).GetComponent<UILabel>();
+			tab.glow = s.Child(go, "glow", typeof(UISprite)).GetComponent<UISprite>();
+			tabLabels.Add(tab.myLabel);
+			tabButtons.Add(tab);
+		}
+		foreach (DiplomacyTabButton tab in tabButtons) tab.otherLabels = tabLabels.Where(l => l != tab.myLabel).ToList();
+
 		// A request of another lord to the player: answered yes or no.
 		GameObject request = s.Child(window, "requestPanel", typeof(DiplomacyRequestPanel));
 		diplomacy.requestPanel = request.GetComponent<DiplomacyRequestPanel>();
