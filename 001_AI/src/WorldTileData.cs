@@ -156,17 +156,19 @@ public class WorldTileData
 		connectedTile = tile;
 	}
 
+	static readonly WorldPlaneData outsidePlane = new WorldPlaneData();
+
 	/// <summary>
 	/// A tile outside any plane's grid, at (x, y), corrupted or not (the arena's and the city
-	/// tester's tiles): open plain of a plane of its own, the Prime one, until the caller says
-	/// otherwise.
+	/// tester's tiles): open plain of the one plane that such tiles share, the Prime one, until
+	/// the caller says otherwise.
 	/// </summary>
 	public WorldTileData(int x, int y, bool corrupted)
 	{
 		this.x = x;
 		this.y = y;
 		this.corrupted = corrupted;
-		plane = new WorldPlaneData();
+		plane = outsidePlane;
 		type = WorldTileType.PLAIN;
 	}
 
