@@ -66,6 +66,7 @@ public static partial class Scenes
 		panel.savePanel = gui.saveGamePanel;
 		panel.loadPanel = gui.loadGamePanel;
 		s.Child(menu, typeof(OptionsOpenButton).Name, typeof(OptionsOpenButton), typeof(UILabel), typeof(BoxCollider));
+		foreach (Type t in new[] { typeof(SaveGameMenuButton), typeof(LoadGameMMButton) }) s.Child(menu, t.Name, t, typeof(UILabel), typeof(BoxCollider));
 		return menu;
 	}
 

@@ -98,6 +98,7 @@ public static partial class Scenes
 
 		HotSeat(s, root, gui);
 		Options(s, root, gui);
+		MenuSaves(s, root, gui);
 		TutorialHints(s, singletons.GetComponentInChildren<TutorialManager>(true));
 		NewGame(s, root, gui);
 		Arena(s, root, gui);
@@ -335,6 +336,7 @@ public static partial class Scenes
 			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
+		WorldSaves(s, guiGO, gui);
 		WorldOptions(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())

@@ -262,7 +262,7 @@ public class LoadGamePanel : MonoBehaviour {
 	public IEnumerator DeleteSave(LoadGameSavesGridItem save)
 	{
 		
-		yield return StartCoroutine(SimpleWindowsSpawner.SpawnSimpleWindow( (! WorldGlobal.isInitialized) ? (int) SimpleWindowType.YES_NO : (int) SimpleWindowType.YES_NO_BLUR_BACK,
+		yield return StartCoroutine(SimpleWindowsSpawner.SpawnSimpleWindow( (! WorldGlobal.isInitialized) ? 4 : 0,
 		     Vector2.one/2f,
 		     "_deleteSave",
 		     null,
