@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// Two starts of the host with the same HOME. The first plays a new game and saves it from the
+    /// world's menu by name and with no name, then loads one from the world's menu; the second
+    /// lists the saves from the main menu, deletes one (answering NO, then YES) and loads the other.
+    /// </summary>
+    public sealed class SavesRuns : IDisposable
+    {
+        public readonly string Home = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
+        public readonly string Saves;
+        public readonly string First;
+        public readonly List<string> NamedSave;
+        public readonly List<string> LoadedInWorld;
+        public readonly string[] AfterSaving;
+        public readonly string[] AfterNo;
+        public readonly string[] AfterYes;
+        public readonly string Second;
+        public readonly List<string> LoadedFromMenu;
+
+        public SavesRuns()
+        {
+            Saves = Path.Combine(Home, "Documents", "DorvoNor", "Worlds of Magic", "Saves");
+            using (HostRun host = new HostRun(Home))
+            {
+                host.Send(HostJobsTests.NewGame + "key Escape\nclick SaveGameMenuButton\ntype inputName MySave1\nclick saveButton\nframes 30\n"
+                    + "key Escape\nclick SaveGameMenuButton\ntype inputName\nclick saveButton\nframes 30\n");
+                host.WaitFor("Trying to save: ", 2);
+                AfterSaving = Names();
+                NamedSave = Read(Path.Combine(Saves, "MySave1.WoMSaveFile"));
+                host.Send("key Escape\nclick LoadGameMMButton\nlabels\nclick savesGridItemTemplate(Clone)\nclick loadButton\nframes 600\n");
+                host.WaitFor("Load Completed", 1);
+                host.Send("frames 10\n");
+                LoadedInWorld = host.QuickSave(1);
+                host.Send("quit\n");
+                host.WaitForExit();
+                First = host.Output;
+            }
+            File.Delete(Path.Combine(Saves, "Autosave", "QuickSave.WoMSaveFile"));
+            // The saves' times: the one with no name the newest, listed first.
+            File.SetLastWriteTime(Path.Combine(Saves, "MySave1.WoMSaveFile"), DateTime.Now.AddMinutes(-1));
+            const string Listed = "MainGUI/loadGamePanel/pagesGrid/1/Label: 1";
+            using (HostRun host = new HostRun(Home))
+            {
+                host.Send("click LoadGameMMButton\nlabels\nclick deleteButton\nlabels\nclick NO\nframes 2\nlabels\n");
+                host.WaitFor(Listed, 3);
+                AfterNo = Names();
+                host.Send("click deleteButton\nclick YES\nframes 5\nlabels\n");
+                host.WaitFor(Listed, 4);
+                AfterYes = Names();
+                host.Send("click loadButton\nclick savesGridItemTemplate(Clone)\nclick loadButton\nframes 600\n");
+                host.WaitFor("Load Completed", 1);
+                host.Send("frames 10\n");
+                LoadedFromMenu = host.QuickSave(1);
+                host.Send("quit\n");
+                host.WaitForExit();
+                Second = host.Output;
+            }
+        }
+
+        string[] Names()
+        {
+            return Directory.GetFiles(Saves, "*.WoMSaveFile").Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+        }
+
+        static List<string> Read(string file)
+        {
+            using (ZipArchive zip = ZipFile.OpenRead(file))
+            using (StreamReader reader = new StreamReader(zip.GetEntry("SaveGame").Open()))
+                return reader.ReadToEnd().Split('\n').Select(l => l.Trim()).ToList();
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(Home, true); } catch (Exception) { }
+        }
+    }
+
+    [Collection("HostSaves")]
+    public class SavesTests : IClassFixture<SavesRuns>
+    {
+        readonly SavesRuns runs;
+
+        public SavesTests(SavesRuns runs)
+        {
+            this.runs = runs;
+        }
+
+        /// <summary>The turn, the lords and their treasuries, the cities and their owners, the units.</summary>
+        static List<string> State(List<string> save)
+        {
+            string[] keys = { "Turn", "FactionsCount", "FactionID", "Race", "Gold", "Mana", "Name", "CapturedBy", "Population", "UnitID", "UnitHP" };
+            return save.Where(l => keys.Contains(l.Split('=')[0])).ToList();
+        }
+
+        [Fact]
+        public void SaveByNameAndWithNoNameThenLoadFromTheWorldsMenu()
+        {
+            // The typed name, and the date-and-time name the game gives a save with none.
+            Assert.Equal(2, runs.AfterSaving.Length);
+            Assert.Contains("MySave1.WoMSaveFile", runs.AfterSaving);
+            Assert.Matches(@"^\d{4}_\d{2}_\d{2}_\d{2}_\d{2}_\d{2}\.WoMSaveFile$", runs.AfterSaving.Single(n => n != "MySave1.WoMSaveFile"));
+            Assert.Contains("WGUI/loadGamePanel/savesGrid/savesGridItemTemplate(Clone)/nameLabel: MySave1", runs.First);
+            Assert.NotEmpty(State(runs.NamedSave));
+            Assert.Equal(State(runs.NamedSave), State(runs.LoadedInWorld));
+        }
+
+        [Fact]
+        public void DeleteAsksAndNoKeepsTheSaveYesDeletesIt()
+        {
+            Assert.Contains("MainGUI/Camera/SimpleWindowsPanel/SimpleWindowYES_NO(Clone)/buttons/YES/Label: Yes", runs.Second);
+            Assert.Equal(runs.AfterSaving, runs.AfterNo);
+            Assert.Equal(new[] { "MySave1.WoMSaveFile" }, runs.AfterYes);
+        }
+
+        [Fact]
+        public void LoadFromTheMainMenuGivesTheSavedGame()
+        {
+            Assert.Contains("MainGUI/loadGamePanel/savesGrid/savesGridItemTemplate(Clone)/nameLabel: MySave1", runs.Second);
+            Assert.Equal(State(runs.NamedSave), State(runs.LoadedFromMenu));
+        }
+    }
+}
