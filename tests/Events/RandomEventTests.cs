@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Events
+{
+    [Collection("Game")]
+    public class RandomEventTests
+    {
+        /// <summary>The events the game ships (XML/Events.xml), read as XMLParser reads them.</summary>
+        static List<BaseRandomEvent> Data()
+        {
+            using (FileStream file = File.OpenRead(Path.Combine(Tests.Host.HostRun.Folder, "Resources", "XML", "Events.xml")))
+                return ((EventList)new XmlSerializer(typeof(EventList)).Deserialize(file)).@event.ToList();
+        }
+
+        static UILabel Label(GameObject parent, string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.parent = parent.transform;
+            return go.AddComponent<UILabel>();
+        }
+
+        /// <summary>The world's event panel as the host builds it: the manager's and the world GUI's.</summary>
+        static EventPanel Panel()
+        {
+            GameObject go = new GameObject("eventPanel");
+            go.SetActive(false);
+            UIPanel ui = go.AddComponent<UIPanel>();
+            EventPanel panel = go.AddComponent<EventPanel>();
+            panel.title = Label(go, "title");
+            panel.description = Label(go, "description");
+            panel.contentLabel = Label(go, "contentLabel");
+            panel.icon = new GameObject("icon").AddComponent<UISprite>();
+            panel.eventScrolbar = new GameObject("eventScrolbar").AddComponent<UIScrollBar>();
+            panel.localizeButton = new GameObject("localizeButton");
+            panel.buttons = Enumerable.Range(0, 3).Select(i =>
+            {
+                GameObject button = new GameObject("EventButton" + i);
+                button.transform.parent = go.transform;
+                button.AddComponent<EventButton>().choice = i;
+                Label(button, "Label");
+                return button;
+            }).ToArray();
+            GameObject gui = new GameObject("WGUI");
+            gui.SetActive(false);
+            WorldGUI.me = gui.AddComponent<WorldGUI>();
+            WorldGUI.me.eventPanel = ui;
+            WorldGlobal.gui = WorldGUI.me;
+            return panel;
+        }
+
+        [Fact]
+        public void AnEventDrawnForThePlayerShowsItsPanelMovesTheGoldAndLastsItsTurns()
+        {
+            List<BaseRandomEvent> data = Data();
+            WorldSorcererLord lord = Make.Lord();
+            lord.isControledByPlayer = true;
+            lord.cities.Add(new GameObject("city").AddComponent<WFCity>());
+            lord.possibleEvents = data;
+            WorldTurnManager.currentFaction = lord;
+            EventPanel panel = Panel();
+            WorldRandomEventManager manager = new GameObject("WOther").AddComponent<WorldRandomEventManager>();
+            manager.eventPanel = panel;
+            manager.possibleEvents = data;
+            manager.currentLord = lord;
+            WorldGlobal.eventManager = manager;
+            WorldGlobal.eventChanceBonus = 0f;
+
+            // The code's own chance: about one turn in twenty draws an event, good or bad alike.
+            Random.InitState(24);
+            int drawn = 0, good = 0;
+            BaseRandomEvent ev = null;
+            for (int turn = 0; turn < 2000; turn++)
+            {
+                lord.nextEvent = null;
+                manager.GetNextEvent(lord);
+                if (lord.nextEvent == null) continue;
+                drawn++;
+                ev = lord.nextEvent;
+                if (lord.nextEvent.positive) good++;
+            }
+            Assert.InRange(drawn, 60, 140);
+            Assert.InRange(good, drawn / 4, drawn * 3 / 4);
+
+            Assert.Equal(2, ev.finalDuration);
+            float gold = lord.Gold;
+            manager.StartCoroutine(ev.Apply());
+            for (int frame = 0; frame < 3; frame++) EngineLoop.RunFrame();
+
+            // The panel shows the event, its effect already applied: the gold moved by its value.
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.Equal("event" + ev.name, panel.title.key);
+            Assert.True(panel.buttons[0].activeSelf);
+            Assert.False(panel.buttons[1].activeSelf);
+            int value = (int)((AddGold)ev.eventAction[0].actionEffects.Items[0]).power.Item;
+            Assert.Equal(gold + value, lord.Gold);
+            BaseRandomEvent active = Assert.Single(lord.activeEvents);
+
+            // Its button closes the panel; the event stays for its turns.
+            panel.buttons[0].SendMessage("OnClick");
+            Assert.False(panel.gameObject.activeSelf);
+            for (int turn = 0; turn < 3; turn++)
+            {
+                active.OnTurnStart();
+                Assert.Single(lord.activeEvents);
+            }
+            Assert.Equal(0, active.finalDuration);
+        }
+    }
+}
