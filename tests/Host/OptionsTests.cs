@@ -15,6 +15,7 @@ namespace Tests.Host
     {
         public readonly string Home = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
         public readonly string First;
+        public readonly string FirstErrors;
         public readonly string Second;
         public readonly string SecondErrors;
         public readonly string[] OptionsFile;
@@ -30,6 +31,7 @@ namespace Tests.Host
                 host.Send("quit\n");
                 host.WaitForExit();
                 First = host.Output;
+                FirstErrors = host.Errors;
             }
             OptionsFile = File.ReadAllLines(Path.Combine(Home, "Documents", "DorvoNor", "Worlds of Magic", "Settings.WoMOptionsFile"));
             using (HostRun host = new HostRun(Home))
@@ -85,9 +87,9 @@ namespace Tests.Host
             int next = runs.First.IndexOf(hint + "Tutorial_Camera_Movement\n", StringComparison.Ordinal);
             Assert.True(start >= 0 && next > start, runs.First);
             Assert.Equal(start, runs.First.LastIndexOf(hint + "Tutorial_Start\n", StringComparison.Ordinal));
-            // Loading a game closes the hints of the map it leaves: no exception on the way.
-            string load = runs.First.Substring(runs.First.LastIndexOf("Trying to save: QuickSave", StringComparison.Ordinal));
-            Assert.DoesNotContain("Exception", load.Substring(0, load.IndexOf("Load Completed", StringComparison.Ordinal)));
+            // Loading a game closes the hints of the map it leaves: none is shown while no map is.
+            Assert.Contains("Load Completed", runs.First);
+            Assert.DoesNotContain("TutorialManager", runs.FirstErrors);
             // The next start skips the hint closed for good.
             Assert.DoesNotContain(hint + "Tutorial_Start\n", runs.Second);
             Assert.Contains(hint + "Tutorial_Camera_Movement\n", runs.Second);

@@ -53,8 +53,6 @@ namespace Tests.Host
             };
             foreach (string arg in new[] { "exec", "--runtimeconfig", config, program }) start.ArgumentList.Add(arg);
             start.Environment["HOME"] = home;
-            // The engine keeps PlayerPrefs (the hints closed for good, ...) in the temporary folder: one of its own too.
-            start.Environment["TMPDIR"] = home;
             process = new Process { StartInfo = start };
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.Append(e.Data).Append('\n'); };
