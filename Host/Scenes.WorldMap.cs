@@ -53,6 +53,8 @@ public static partial class Scenes
 			f.interactionType = FeatureInteractionType.ArmyInteraction;
 			features.featuresTemplates.Add(f);
 		}
+		// An army that stands on a node or a gateway takes it (or goes through) as on any feature.
+		foreach (WorldFeature f in features.nodeTemplates.Cast<WorldFeature>().Concat(features.gatewayTemplates)) f.interactionType = FeatureInteractionType.ArmyInteraction;
 	}
 
 	/// <summary>The flag on an army's destination: a detail with the projector that marks the tile.</summary>
