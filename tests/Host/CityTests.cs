@@ -29,7 +29,7 @@ namespace Tests.Host
             {
                 host.Send(HostJobsTests.NewGame + "key F2\nframes 2\nlabels\nkey F2\n");
                 host.WaitFor("entryTemplate(Clone)/nameLabel: ", 1);
-                string name = Last(host.Output, "WGUI/citiesListPanel/grid/entryTemplate(Clone)/nameLabel");
+                string name = host.Output.Split('\n').First(l => l.StartsWith("WGUI/citiesListPanel/grid/entryTemplate(Clone)/nameLabel: ")).Split(": ")[1];
                 List<string> save = host.QuickSave(1);
                 List<string> city = City(save, name);
                 string[] xy = save[save.LastIndexOf("Tile= {", save.IndexOf("Name=" + name)) + 1].Split('\t');
@@ -60,10 +60,12 @@ namespace Tests.Host
                 Assert.Equal(building, Last(output, queued + "nameLabel"));
                 float cost = Remaining(Last(output, queued + "InfoGrid/turnsLabel"));
 
-                // Turns build it; purchase finishes the rest once the price is in the treasury.
+                // Turns build it; purchase finishes the rest once the price is in the treasury
+                // (the undead pay in people, keeping a thousand).
+                bool undead = Last(output, Screen + "raceNameLabel") == "UNHALLOWED";
                 int shown = 3;
-                int price = 0, gold = 0;
-                for (int turn = 0; turn < 12; turn++)
+                int price = 0, funds = 0;
+                for (int turn = 0; turn < 12 && (turn == 0 || price > funds); turn++)
                 {
                     host.Send("click backButton\nframes 2\n" + HostJobsTests.EndTurn + "key F2\nframes 2\nclick entryTemplate(Clone)/eButton\nframes 5\nlabels\n");
                     host.WaitFor(Screen + "cityNameLabel: ", ++shown);
@@ -73,10 +75,9 @@ namespace Tests.Host
                     Assert.True(remaining < cost, "a turn builds part of the building");
                     cost = remaining;
                     price = int.Parse(Last(output, Screen + "purchaseButton/purchaseLabel"));
-                    gold = int.Parse(Last(output, Screen + "globalGoldLabel").Split(' ')[0]);
-                    if (price <= gold) break;
+                    funds = undead ? Population(output) - 1001 : int.Parse(Last(output, Screen + "globalGoldLabel").Split(' ')[0]);
                 }
-                Assert.True(price <= gold, "the treasury never held the price");
+                Assert.True(price <= funds, "the treasury never held the price");
                 host.Send("click purchaseButton\nframes 2\nlabels\n");
                 host.WaitFor(Screen + "cityNameLabel: ", ++shown);
                 Assert.NotEqual(building, Last(host.Output, queued + "nameLabel"));
@@ -85,8 +86,13 @@ namespace Tests.Host
 
                 List<string> built = Buildings(City(after, name)).Except(Buildings(city)).ToList();
                 Assert.Single(built);
-                List<string> lord = HostJobsTests.Lords(after).Single(l => l.Contains("Player=True"));
-                Assert.Equal(gold - price, (int)Math.Round(double.Parse(HostJobsTests.Value(lord, "Gold"), CultureInfo.InvariantCulture)));
+                if (undead)
+                    Assert.Equal(funds + 1001 - price, (int)Math.Round(double.Parse(HostJobsTests.Value(City(after, name), "Population"), CultureInfo.InvariantCulture)));
+                else
+                {
+                    List<string> lord = HostJobsTests.Lords(after).Single(l => l.Contains("Player=True"));
+                    Assert.Equal(funds - price, (int)Math.Round(double.Parse(HostJobsTests.Value(lord, "Gold"), CultureInfo.InvariantCulture)));
+                }
             }
         }
 
@@ -133,6 +139,13 @@ namespace Tests.Host
             int start = Array.FindLastIndex(lines, l => l.StartsWith("WGUI/citiesListPanel/CLTaxesSlider/goldV: "));
             return lines.Skip(start).Where(l => l.StartsWith("WGUI/citiesListPanel/grid/entryTemplate(Clone)/goldLabel: "))
                 .Sum(l => double.Parse(l.Substring(l.IndexOf(": ") + 2), CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The city's people in the last screen shown ("... 4000 (+0)").</summary>
+        static int Population(string output)
+        {
+            string label = Last(output, Screen + "populationLabel");
+            return (int)Math.Round(double.Parse(label.Split(' ')[1], CultureInfo.InvariantCulture));
         }
 
         /// <summary>"needed + free" farmers.</summary>
