@@ -18,6 +18,9 @@ public static partial class Scenes
 
 	static void Magic(SceneLoader s, GameObject guiGO, WorldGUI gui, GameObject main)
 	{
+		// A city's buildings are made by the game as it plays (a message of a cast spell holds none).
+		s.none.Add(typeof(WFCityBuilding));
+
 		// The main bar's buttons (F6, F8, the mirror's and the armies' keys click them too).
 		gui.magicPanelButton = s.Child(main, "magicPanelButton", typeof(WorldGUISpellbookButton), typeof(UIImageButton), typeof(BoxCollider)).GetComponent<WorldGUISpellbookButton>();
 		gui.researchButton = s.Child(main, "researchButton", typeof(MagicResearchButton), typeof(BoxCollider)).GetComponent<MagicResearchButton>();
@@ -85,6 +88,8 @@ public static partial class Scenes
 		split.nextSpellbookPage = s.Child(casting, "nextSpellbookPage", typeof(MagicCastingNextButton), typeof(BoxCollider));
 		s.Child(casting, "MagicCastingCloseButton", typeof(MagicCastingCloseButton), typeof(BoxCollider));
 
+		Mirror(s, guiGO, gui);
+
 		GameObject spells = s.Child(guiGO, "spellPanel", typeof(UIPanel), typeof(GenericGUIWindow));
 		gui.spellPanel = spells.GetComponent<UIPanel>();
 		s.StartOff(spells);
@@ -128,6 +133,54 @@ public static partial class Scenes
 		GameObject bindingRow = s.Prefab("spellBindingTemplate", typeof(SpellBindingTemplate), typeof(UIDragPanelContents), typeof(BoxCollider));
 		bindingPanel.dispelTemplate = bindingRow.GetComponent<SpellBindingTemplate>();
 		bindingPanel.dispelTemplate.dragContents = bindingRow.GetComponent<UIDragPanelContents>();
+	}
+
+	/// <summary>
+	/// The spells' visual effects: the default one (SpellManager.defaultVisualID), which a spell
+	/// without its own shows where it lands.
+	/// </summary>
+	static void MagicVisuals(SceneLoader s, SpellManager spells)
+	{
+		SpellVisualEffect visual = s.Prefab("SpellVisual" + SpellManager.defaultVisualID, typeof(SpellVisualEffect)).GetComponent<SpellVisualEffect>();
+		visual.effectID = SpellManager.defaultVisualID;
+		visual.spellVisualType = SpellType.instant;
+		spells.spellVisualEffects = new List<SpellVisualEffect> { visual };
+	}
+
+	/// <summary>Slots of the mirror's lists of disciplines (its loops fill and clear this many).</summary>
+	const int MirrorDisciplines = 19;
+
+	/// <summary>
+	/// The mirror: the lord's portrait, name and fame, a circle per magic circle with the lord's
+	/// tier of it, and the lord's disciplines, good and bad.
+	/// </summary>
+	static void Mirror(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	{
+		GameObject go = s.Child(guiGO, "mirrorPanel", typeof(UIPanel), typeof(MirrorPanel));
+		gui.mirrorPanel = go.GetComponent<UIPanel>();
+		s.StartOff(go);
+		MirrorPanel mirror = go.GetComponent<MirrorPanel>();
+		GameObject circles = s.Child(go, "circles");
+		mirror.circles = Enumerable.Range(0, 12).Select(i =>
+		{
+			MirrorCircleContainer circle = s.Child(circles, "MirrorCircle" + (SpellCircle)i, typeof(MirrorCircleContainer)).GetComponent<MirrorCircleContainer>();
+			circle.frame = s.Child(circle.gameObject, "frame", typeof(UISprite)).GetComponent<UISprite>();
+			circle.circle = s.Child(circle.gameObject, "circle", typeof(UISprite)).GetComponent<UISprite>();
+			circle.tier = s.Child(circle.gameObject, "tier", typeof(UISprite)).GetComponent<UISprite>();
+			circle.tierLabel = s.Child(circle.gameObject, "tierLabel", typeof(UILabel)).GetComponent<UILabel>();
+			return circle;
+		}).ToArray();
+		mirror.positiveLabels = MirrorDisciplineLabels(s, go, "positive");
+		mirror.negativeLabels = MirrorDisciplineLabels(s, go, "negative");
+		s.Child(go, "MirrorClose", typeof(MirrorClose), typeof(BoxCollider));
+	}
+
+	static UILabel[] MirrorDisciplineLabels(SceneLoader s, GameObject mirror, string kind)
+	{
+		GameObject list = s.Child(mirror, kind + "Disciplines");
+		return Enumerable.Range(1, MirrorDisciplines)
+			.Select(i => s.Child(list, kind + "Discipline" + i, typeof(UILabel), typeof(MirrorDisciplineObject), typeof(BoxCollider)).GetComponent<UILabel>())
+			.ToArray();
 	}
 
 	static GUIMagicSlider MagicSlider(SceneLoader s, GameObject panel, string name, string function)

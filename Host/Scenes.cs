@@ -61,6 +61,7 @@ public static partial class Scenes
 		WorldArmyManager armies = singletons.GetComponentInChildren<WorldArmyManager>(true);
 		armies.spawns = Enumerable.Range(0, UnitSpawns).Select(i => UnitModel(s, i)).ToArray();
 		WorldMapArmies(s, armies);
+		MagicVisuals(s, singletons.GetComponentInChildren<SpellManager>(true));
 		// The armies' flags: a material per race, and one (the 14th) for the neutrals.
 		s.extras["WorldArmyManager.flagPrefab"] = new[] { typeof(MeshRenderer) };
 		s.extras["WorldArmyManager.unitSpawnTemplate"] = new[] { typeof(WorldArmy) };
@@ -71,6 +72,7 @@ public static partial class Scenes
 		{
 			new BattleMapInfo { name = "Battle", tileTypes = (WorldTileType[])Enum.GetValues(typeof(WorldTileType)), planesTypes = (PlaneType[])Enum.GetValues(typeof(PlaneType)) }
 		};
+		BattleManagers(s, combat);
 
 		GameObject root = s.Root("MainGUI", typeof(UIRoot));
 		MainGUI gui = s.Get<MainGUI>(root);
@@ -99,6 +101,9 @@ public static partial class Scenes
 		TutorialHints(s, singletons.GetComponentInChildren<TutorialManager>(true));
 		NewGame(s, root, gui);
 		Arena(s, root, gui);
+		// The button of a menu's last good click is the game's to set.
+		s.unset.Add("MainGUITopMenuPanel.lastGoodClickButton");
+		FollowTargets(s);
 
 		// Every other panel and popup of the menu waits, switched off, until the game shows it.
 		foreach (System.Reflection.FieldInfo f in typeof(MainGUI).GetFields())
@@ -146,6 +151,8 @@ public static partial class Scenes
 		panel.buttons = new[] { planesTab, lordsTab, done };
 		panel.panels = new MainGUIGenericPanel[] { gui.planesChooser, gui.lordsChooserPanel };
 
+		// The picker's swatches belong to no slot: the slot's own swatch takes their colour.
+		s.unset.Add("LordsChooserColorChoose.slot");
 		// Four slots: the first is the player's, the others are switched on by a click.
 		gui.lordsChooserPanel.slots = new List<LordsChooserSlot>();
 		for (int i = 1; i <= 4; i++)
@@ -195,11 +202,14 @@ public static partial class Scenes
 
 	static GameObject UnitModel(SceneLoader s, int id)
 	{
-		GameObject unit = s.Prefab(id + "_Unit", typeof(UnitSpawnInfo), typeof(UnitSpeedInfo));
+		GameObject unit = s.Prefab(id + "_Unit", typeof(UnitSpawnInfo), typeof(UnitSpeedInfo), typeof(UnitSounds));
 		UnitSpawnInfo info = unit.GetComponent<UnitSpawnInfo>();
 		info.spawns = new[] { UnitVariant(s, unit, "W_Model"), UnitVariant(s, unit, "B_Model") };
 		info.worldScale = new[] { Vector3.one, Vector3.one };
 		info.battleScale = new[] { Vector3.one, Vector3.one };
+		// How fast its squad walks and flies over the battle's field (tiles a second, roughly).
+		UnitSpeedInfo speed = unit.GetComponent<UnitSpeedInfo>();
+		speed.moveTranslateSpeed = speed.flyTranslateSpeed = 2f;
 		return unit;
 	}
 
@@ -232,10 +242,12 @@ public static partial class Scenes
 	public static void World()
 	{
 		SceneLoader s = new SceneLoader();
-		// The world's features (cities, ...) are made by the game as it builds the world.
+		// The world's features (cities, ...) and the cities' buildings are made by the game as it plays.
 		s.none.Add(typeof(WorldFeature));
 		s.none.Add(typeof(Gamelogic.Grids.CellLogic));
 		s.none.Add(typeof(WorldPatch));
+		FollowTargets(s);
+		s.none.Add(typeof(WFCityBuilding));
 		GameObject camera = s.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
@@ -313,11 +325,12 @@ public static partial class Scenes
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
 		CitiesList(s, gui, guiGO, main);
 		Magic(s, guiGO, gui, main);
+		WorldBattles(s, guiGO, gui);
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
-			{ "armiesPanel", typeof(WorldGUIArmiesRoster) }, { "battleSummaryPanel", typeof(BSPanel) }, { "beforeBattlePanel", typeof(BBPanel) },
-			{ "mirrorPanel", typeof(MirrorPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
+			{ "armiesPanel", typeof(WorldGUIArmiesRoster) },
+			{ "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
 			{ "titansAltarPanel", typeof(AltarOfTitansPanel) }, { "folPanel", typeof(FountainOfLifePanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
 			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
@@ -405,6 +418,16 @@ public static partial class Scenes
 		return camera;
 	}
 
+	/// <summary>
+	/// The HUD's followers (of a city, a tile's resource, work and turns): the game gives them their
+	/// target, and they find the cameras as they start, so the scene leaves these unset.
+	/// </summary>
+	static void FollowTargets(SceneLoader s)
+	{
+		foreach (Type t in new[] { typeof(CityHUDFollowTarget), typeof(WorkProgressFollowTarget), typeof(ResourceUIFollowTarget), typeof(TurnCounterUIFollowTarget) })
+			foreach (string f in new[] { "target", "gameCamera", "uiCamera" }) s.unset.Add(t.Name + "." + f);
+	}
+
 	/// <summary>A unit's slot in the army panel: its icon, frame and bar of hit points (found by name).</summary>
 	static ArmyInfoUnit UnitSlot(SceneLoader s, GameObject go)
 	{
@@ -437,7 +460,11 @@ public static partial class Scenes
 		WorldPatch script = patch.GetComponent<WorldPatch>();
 		script.fowChildRE = new Renderer[] { fow.GetComponent<MeshRenderer>() };
 		script.fowChildMF = new[] { fow.GetComponent<MeshFilter>() };
-		patch.GetComponent<WorldPatch>().tileGOTemplate = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider));
+		GameObject tile = s.Prefab("Tile", typeof(WorldTile), typeof(BoxCollider), typeof(WorldTileTooltip));
+		WorldTile tileScript = tile.GetComponent<WorldTile>();
+		tileScript.tileTooltip = tile.GetComponent<WorldTileTooltip>();
+		tileScript.tileTooltip.tile = tileScript;
+		patch.GetComponent<WorldPatch>().tileGOTemplate = tile;
 		return patch;
 	}
 
