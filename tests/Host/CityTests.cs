@@ -52,10 +52,12 @@ namespace Tests.Host
                 Assert.Equal(farmers - step, Farmers(Last(host.Output, Screen + "farmersCountLabel")));
 
                 // The first building the city can build (the rows 10 and 11 are housing and trade goods).
-                host.Send("click CityBuildingsTab\nclick 12/button\nframes 2\nlabels\n");
+                host.Send("click CityBuildingsTab\nlabels\n");
                 host.WaitFor(Screen + "cityNameLabel: ", 3);
+                string building = Last(host.Output, "CGUI/entriesPanelControl/moveTransform/buildingsEntries/12/nameLabel");
+                host.Send("click 12/button\nframes 2\nlabels\n");
+                host.WaitFor(Screen + "cityNameLabel: ", 4);
                 output = host.Output;
-                string building = Last(output, "CGUI/entriesPanelControl/moveTransform/buildingsEntries/12/nameLabel");
                 string queued = Screen + "queuePanel/queueGrid/1000/";
                 Assert.Equal(building, Last(output, queued + "nameLabel"));
                 float cost = Remaining(Last(output, queued + "InfoGrid/turnsLabel"));
@@ -63,7 +65,7 @@ namespace Tests.Host
                 // Turns build it; purchase finishes the rest once the price is in the treasury
                 // (the undead pay in people, keeping a thousand).
                 bool undead = Last(output, Screen + "raceNameLabel") == "UNHALLOWED";
-                int shown = 3;
+                int shown = 4;
                 int price = 0, funds = 0;
                 for (int turn = 0; turn < 12 && (turn == 0 || price > funds); turn++)
                 {
@@ -119,6 +121,7 @@ namespace Tests.Host
                 host.WaitFor("CLTaxesSlider/goldV: ", 2);
                 string after = host.Output.Substring(before.Length);
                 Assert.Equal("3", Last(after, "WGUI/citiesListPanel/CLTaxesSlider/goldV"));
+                Assert.Contains("a slider runs from 0 to 1", host.Errors);
                 if (HostJobsTests.Value(lord, "Race") != "UNHALLOWED")
                     Assert.True(Gold(after) > Gold(before), "the cities' gold grows with the taxes");
                 Assert.Contains("TaxRate=6", host.QuickSave(2));
