@@ -87,6 +87,30 @@ public static partial class Scenes
 		split.previousSpellbookPage = s.Child(casting, "previousSpellbookPage", typeof(MagicCastingPrevButton), typeof(BoxCollider));
 		split.nextSpellbookPage = s.Child(casting, "nextSpellbookPage", typeof(MagicCastingNextButton), typeof(BoxCollider));
 		s.Child(casting, "MagicCastingCloseButton", typeof(MagicCastingCloseButton), typeof(BoxCollider));
+		// The tabs of the map's spells and of the battles' spells (their sprites show which is chosen).
+		foreach (bool world in new[] { true, false })
+		{
+			GameObject tab = s.Child(casting, world ? "worldTab" : "combatTab", typeof(UISprite), typeof(MagicSwitchSpellbookState), typeof(BoxCollider));
+			tab.GetComponent<MagicSwitchSpellbookState>().showWorld = world;
+			if (world) split.worldTab = tab.GetComponent<UISprite>();
+			else split.combatTab = tab.GetComponent<UISprite>();
+		}
+		// The sorting tabs (by the book's order, name, cost, or one tier that two buttons step through).
+		SpellbookSort[] sorts = ((SpellbookSortEnum[])Enum.GetValues(typeof(SpellbookSortEnum))).Select(t =>
+		{
+			SpellbookSort sort = s.Child(casting, "Sort" + t, typeof(SpellbookSort), typeof(UISprite), typeof(BoxCollider)).GetComponent<SpellbookSort>();
+			sort.type = t;
+			sort.tab = sort.GetComponent<UISprite>();
+			sort.tierSprite = s.Child(sort.gameObject, "tierSprite", typeof(UISprite)).GetComponent<UISprite>();
+			return sort;
+		}).ToArray();
+		foreach (SpellbookSort sort in sorts) sort.otherTabs = sorts.Where(o => o != sort).Select(o => o.tab).ToList();
+		foreach (bool up in new[] { true, false })
+		{
+			MagicChangeSortingTier step = s.Child(casting, up ? "SortTierUp" : "SortTierDown", typeof(MagicChangeSortingTier), typeof(BoxCollider)).GetComponent<MagicChangeSortingTier>();
+			step.increase = up;
+			step.bookmark = sorts.Single(o => o.type == SpellbookSortEnum.tier);
+		}
 
 		Mirror(s, guiGO, gui);
 
