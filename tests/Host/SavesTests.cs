@@ -10,7 +10,8 @@ namespace Tests.Host
     /// <summary>
     /// Two starts of the host with the same HOME. The first plays a new game and saves it from the
     /// world's menu by name and with no name, then loads one from the world's menu; the second
-    /// lists the saves from the main menu, deletes one (answering NO, then YES) and loads the other.
+    /// lists the saves from the main menu, deletes one (answering NO, then YES) and loads the other,
+    /// which now holds an event of the player's.
     /// </summary>
     public sealed class SavesRuns : IDisposable
     {
@@ -44,6 +45,7 @@ namespace Tests.Host
                 First = host.Output;
             }
             File.Delete(Path.Combine(Saves, "Autosave", "QuickSave.WoMSaveFile"));
+            HoldAnEvent(Path.Combine(Saves, "MySave1.WoMSaveFile"));
             // The saves' times: the one with no name the newest, listed first.
             File.SetLastWriteTime(Path.Combine(Saves, "MySave1.WoMSaveFile"), DateTime.Now.AddMinutes(-1));
             const string Listed = "MainGUI/loadGamePanel/pagesGrid/1/Label: 1";
@@ -62,6 +64,29 @@ namespace Tests.Host
                 host.Send("quit\n");
                 host.WaitForExit();
                 Second = host.Output;
+            }
+        }
+
+        /// <summary>
+        /// Gives the player (FactionID=1) of a save the first event of the data, on one of its cities,
+        /// for two more turns, as the game writes an active event.
+        /// </summary>
+        static void HoldAnEvent(string file)
+        {
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Update))
+            {
+                ZipArchiveEntry entry = zip.GetEntry("SaveGame");
+                List<string> lines;
+                using (StreamReader reader = new StreamReader(entry.Open()))
+                    lines = reader.ReadToEnd().Split('\n').ToList();
+                int city = lines.FindIndex(l => l.Trim() == "CapturedBy=1");
+                int tile = lines.FindLastIndex(city, l => l.Trim() == "Tile= {");
+                string[] at = lines[tile + 1].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                int block = Enumerable.Range(1, lines.Count - 1).First(i => lines[i].Trim() == "FactionID=1" && lines[i - 1].Trim() == "ActiveEvents= {");
+                lines.InsertRange(block + 1, new[] { "\tEvent= {", "\t\tEvent= 0 1 2 0", "\t\tEffects= {", "\t\t}", "\t\tCities= {", "\t\t" + at[0] + " " + at[1] + " 0", "\t\t}", "\t}" });
+                entry.Delete();
+                using (StreamWriter writer = new StreamWriter(zip.CreateEntry("SaveGame").Open()))
+                    writer.Write(string.Join("\n", lines));
             }
         }
 
@@ -125,6 +150,9 @@ namespace Tests.Host
         {
             Assert.Contains("MainGUI/loadGamePanel/savesGrid/savesGridItemTemplate(Clone)/nameLabel: MySave1", runs.Second);
             Assert.Equal(State(runs.NamedSave), State(runs.LoadedFromMenu));
+            // The event the save holds is the data's, loaded back with its turns and its city.
+            int block = runs.LoadedFromMenu.IndexOf("FactionID=1", runs.LoadedFromMenu.IndexOf("ActiveEvents= {"));
+            Assert.Equal(new[] { "Event= {", "Event= 0 1 2 0", "Effects= {", "}", "Cities= {" }, runs.LoadedFromMenu.Skip(block + 1).Take(5));
         }
     }
 }
