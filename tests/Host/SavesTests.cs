@@ -47,7 +47,8 @@ namespace Tests.Host
             File.Delete(Path.Combine(Saves, "Autosave", "QuickSave.WoMSaveFile"));
             HoldAnEvent(Path.Combine(Saves, "MySave1.WoMSaveFile"));
             // The saves' times: the one with no name the newest, listed first.
-            File.SetLastWriteTime(Path.Combine(Saves, "MySave1.WoMSaveFile"), DateTime.Now.AddMinutes(-1));
+            string dated = Directory.GetFiles(Saves, "*.WoMSaveFile").Single(f => Path.GetFileName(f) != "MySave1.WoMSaveFile");
+            File.SetLastWriteTime(Path.Combine(Saves, "MySave1.WoMSaveFile"), File.GetLastWriteTime(dated).AddMinutes(-1));
             const string Listed = "MainGUI/loadGamePanel/pagesGrid/1/Label: 1";
             using (HostRun host = new HostRun(Home))
             {
