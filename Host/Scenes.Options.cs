@@ -41,16 +41,16 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The world's options window (its close button saves the options) and the menu that Escape
-	/// opens, with the button that opens the options.
+	/// opens, with the button that opens the options; returns the menu.
 	/// </summary>
-	static void WorldOptions(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	static GameObject WorldOptions(SceneLoader s, GameObject guiGO, WorldGUI gui)
 	{
 		GameObject options = s.Child(guiGO, "optionsPanel", typeof(UIPanel), typeof(OptionsPanel));
 		gui.optionsPanel = options;
 		s.StartOff(options);
 		s.Child(options, typeof(OptionsCloseButton).Name, typeof(OptionsCloseButton), typeof(UILabel), typeof(BoxCollider));
 		OptionsControls(s, s.Child(options, "audioGraphics"), s.Child(options, "gameplay"), s.Child(options, "input"));
-		WorldMenu(s, guiGO, gui);
+		return WorldMenu(s, guiGO, gui);
 	}
 
 	/// <summary>The world's menu (Escape opens it), with the button that opens the options; others add their buttons to it.</summary>
