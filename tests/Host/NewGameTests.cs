@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
@@ -15,8 +16,6 @@ namespace Tests.Host
         const string Color2 = "0.11764706\t0.23529412\t0.78431374\t1";
         const string Color5 = "0.5882353\t0.15686275\t0.6666667\t1";
 
-        /// <summary>Ends a human's turn (each army that can still move is skipped), then a few frames: the next lord's notice still shows.</summary>
-        const string EndTurnQuick = "key T\nkey Space\nkey T\nkey Space\nkey T\nkey Space\nkey T\nframes 30\n";
 
         [Fact]
         public void SinglePlayerStartsAGameOfOneHumanLordInTheColoursAndPlanePicked()
@@ -54,29 +53,49 @@ namespace Tests.Host
                     "select LordsSlot1Template mmHs_CustomLord\ntype LordCreatorName Vexa\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
                     "select LordsSlot2Template mmHs_CustomLord\ntype LordCreatorName\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
                     "click HotSeatDone\nframes 300\n");
-                List<string> start = host.QuickSave(1);
-                host.Send(EndTurnQuick + "labels\n");
-                List<string> second = host.QuickSave(2);
-                host.Send(HostJobsTests.EndTurn);
-                List<string> next = host.QuickSave(3);
-
+                int saves = 1;
+                List<string> start = host.QuickSave(saves);
                 List<List<string>> lords = HostJobsTests.Lords(start);
                 Assert.Equal(2, lords.Count);
                 Assert.All(lords, l => Assert.Contains("Player=True", l));
                 List<string> vexa = lords.Single(l => l.Contains("Name=Vexa"));
                 List<string> other = lords.Single(l => !l.Contains("Name=Vexa"));
+                string vexaTurn = "CurrentFaction=" + HostJobsTests.Value(vexa, "FactionID");
+                // A few frames after the turn passes, the next lord's notice still shows.
+                List<string> second = EndTurn(host, "frames 30\nlabels\n", save => !save.Contains(vexaTurn), ref saves);
+                List<string> next = EndTurn(host, "frames 300\n", save => save.Contains("Turn=2"), ref saves);
+
                 // The lord without a name gets one of the names the creator draws.
                 Assert.Contains(HostJobsTests.Value(other, "Name"), new[] { "Oxiut", "Igdore", "Camlius", "Melai", "Danfeno", "Chitltian", "Zorgadal", "Ysma", "Tlimoran" });
                 // Vexa (slot 1) plays first; ending the turn gives it to the second human, whose
                 // notice names them; ending that gives turn 2 to Vexa.
                 Assert.Contains("Turn=1", start);
-                Assert.Contains("CurrentFaction=" + HostJobsTests.Value(vexa, "FactionID"), start);
+                Assert.Contains(vexaTurn, start);
                 Assert.Contains("Turn=1", second);
                 Assert.Contains("CurrentFaction=" + HostJobsTests.Value(other, "FactionID"), second);
                 Assert.Contains("WGUI/mainPanel/worldMainHUDText/UILabel: " + HostJobsTests.Value(other, "Name"), host.Output.Split('\n'));
                 Assert.Contains("Turn=2", next);
-                Assert.Contains("CurrentFaction=" + HostJobsTests.Value(vexa, "FactionID"), next);
+                Assert.Contains(vexaTurn, next);
             }
+        }
+
+        /// <summary>
+        /// Ends a human's turn as a user does: T, and while the game selects an army of theirs that
+        /// can still move instead, Space skips it. Each T is followed by the steps given and read
+        /// back from a quick save, until the save shows the turn ended (so no key reaches the next
+        /// human's turn, whatever number of armies the lords start with).
+        /// </summary>
+        static List<string> EndTurn(HostRun host, string then, Func<List<string>, bool> ended, ref int saves)
+        {
+            for (int i = 0; i < 8; i++)
+            {
+                host.Send("key T\n" + then);
+                List<string> save = host.QuickSave(++saves);
+                if (ended(save)) return save;
+                host.Send("key Space\n");
+            }
+            Assert.Fail("the turn did not end");
+            return null;
         }
     }
 }
