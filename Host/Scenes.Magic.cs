@@ -87,6 +87,32 @@ public static partial class Scenes
 		split.previousSpellbookPage = s.Child(casting, "previousSpellbookPage", typeof(MagicCastingPrevButton), typeof(BoxCollider));
 		split.nextSpellbookPage = s.Child(casting, "nextSpellbookPage", typeof(MagicCastingNextButton), typeof(BoxCollider));
 		s.Child(casting, "MagicCastingCloseButton", typeof(MagicCastingCloseButton), typeof(BoxCollider));
+		// The tabs of the map's spells and of the battles' spells (their sprites show which is chosen).
+		foreach (bool world in new[] { true, false })
+		{
+			GameObject tab = s.Child(casting, world ? "worldTab" : "combatTab", typeof(UISprite), typeof(MagicSwitchSpellbookState), typeof(BoxCollider));
+			tab.GetComponent<MagicSwitchSpellbookState>().showWorld = world;
+			if (world) split.worldTab = tab.GetComponent<UISprite>();
+			else split.combatTab = tab.GetComponent<UISprite>();
+		}
+		// The sorting tabs (by the book's order, name, cost, or one tier that two buttons step through).
+		SpellbookSort[] sorts = ((SpellbookSortEnum[])Enum.GetValues(typeof(SpellbookSortEnum))).Select(t =>
+		{
+			SpellbookSort sort = s.Child(casting, "Sort" + t, typeof(SpellbookSort), typeof(UISprite), typeof(BoxCollider)).GetComponent<SpellbookSort>();
+			sort.type = t;
+			sort.tab = sort.GetComponent<UISprite>();
+			sort.tierSprite = s.Child(sort.gameObject, "tierSprite", typeof(UISprite)).GetComponent<UISprite>();
+			return sort;
+		}).ToArray();
+		foreach (SpellbookSort sort in sorts) sort.otherTabs = sorts.Where(o => o != sort).Select(o => o.tab).ToList();
+		foreach (bool up in new[] { true, false })
+		{
+			MagicChangeSortingTier step = s.Child(casting, up ? "SortTierUp" : "SortTierDown", typeof(MagicChangeSortingTier), typeof(BoxCollider)).GetComponent<MagicChangeSortingTier>();
+			step.increase = up;
+			step.bookmark = sorts.Single(o => o.type == SpellbookSortEnum.tier);
+		}
+
+		Mirror(s, guiGO, gui);
 
 		GameObject spells = s.Child(guiGO, "spellPanel", typeof(UIPanel), typeof(GenericGUIWindow));
 		gui.spellPanel = spells.GetComponent<UIPanel>();
@@ -143,6 +169,42 @@ public static partial class Scenes
 		visual.effectID = SpellManager.defaultVisualID;
 		visual.spellVisualType = SpellType.instant;
 		spells.spellVisualEffects = new List<SpellVisualEffect> { visual };
+	}
+
+	/// <summary>Slots of the mirror's lists of disciplines (its loops fill and clear this many).</summary>
+	const int MirrorDisciplines = 19;
+
+	/// <summary>
+	/// The mirror: the lord's portrait, name and fame, a circle per magic circle with the lord's
+	/// tier of it, and the lord's disciplines, good and bad.
+	/// </summary>
+	static void Mirror(SceneLoader s, GameObject guiGO, WorldGUI gui)
+	{
+		GameObject go = s.Child(guiGO, "mirrorPanel", typeof(UIPanel), typeof(MirrorPanel));
+		gui.mirrorPanel = go.GetComponent<UIPanel>();
+		s.StartOff(go);
+		MirrorPanel mirror = go.GetComponent<MirrorPanel>();
+		GameObject circles = s.Child(go, "circles");
+		mirror.circles = Enumerable.Range(0, 12).Select(i =>
+		{
+			MirrorCircleContainer circle = s.Child(circles, "MirrorCircle" + (SpellCircle)i, typeof(MirrorCircleContainer)).GetComponent<MirrorCircleContainer>();
+			circle.frame = s.Child(circle.gameObject, "frame", typeof(UISprite)).GetComponent<UISprite>();
+			circle.circle = s.Child(circle.gameObject, "circle", typeof(UISprite)).GetComponent<UISprite>();
+			circle.tier = s.Child(circle.gameObject, "tier", typeof(UISprite)).GetComponent<UISprite>();
+			circle.tierLabel = s.Child(circle.gameObject, "tierLabel", typeof(UILabel)).GetComponent<UILabel>();
+			return circle;
+		}).ToArray();
+		mirror.positiveLabels = MirrorDisciplineLabels(s, go, "positive");
+		mirror.negativeLabels = MirrorDisciplineLabels(s, go, "negative");
+		s.Child(go, "MirrorClose", typeof(MirrorClose), typeof(BoxCollider));
+	}
+
+	static UILabel[] MirrorDisciplineLabels(SceneLoader s, GameObject mirror, string kind)
+	{
+		GameObject list = s.Child(mirror, kind + "Disciplines");
+		return Enumerable.Range(1, MirrorDisciplines)
+			.Select(i => s.Child(list, kind + "Discipline" + i, typeof(UILabel), typeof(MirrorDisciplineObject), typeof(BoxCollider)).GetComponent<UILabel>())
+			.ToArray();
 	}
 
 	static GUIMagicSlider MagicSlider(SceneLoader s, GameObject panel, string name, string function)

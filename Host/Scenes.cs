@@ -98,6 +98,7 @@ public static partial class Scenes
 
 		HotSeat(s, root, gui);
 		Options(s, root, gui);
+		MenuSaves(s, root, gui);
 		TutorialHints(s, singletons.GetComponentInChildren<TutorialManager>(true));
 		NewGame(s, root, gui);
 		Arena(s, root, gui);
@@ -330,11 +331,12 @@ public static partial class Scenes
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
 			{ "armiesPanel", typeof(WorldGUIArmiesRoster) },
-			{ "mirrorPanel", typeof(MirrorPanel) }, { "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
+			{ "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
 			{ "titansAltarPanel", typeof(AltarOfTitansPanel) }, { "folPanel", typeof(FountainOfLifePanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
 			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
+		WorldSaves(s, guiGO, gui);
 		WorldOptions(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())
