@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace Tests.Host
 {
     /// <summary>
-    /// The battles' jobs through the host: the arena's tactical battle, from the picks to its end.
+    /// The battles' jobs through the host: a battle on the map resolved automatically (and one
+    /// fled), and the arena's tactical battle, from the picks to its end.
     /// </summary>
     [Collection("HostBattle")]
     public class BattleTests
@@ -13,6 +17,63 @@ namespace Tests.Host
         /// <summary>The player's two units and the enemy's two, then Done (the first unit of each side's list, twice).</summary>
         const string PickArmies = "click ArenaArmiesTab\nclick leftGrid/arenaUnitTemplate(Clone)\nclick leftGrid/arenaUnitTemplate(Clone)\n"
             + "click rightGrid/arenaUnitTemplate(Clone)\nclick rightGrid/arenaUnitTemplate(Clone)\nclick ArenaDoneButton\nframes 100\n";
+
+        /// <summary>
+        /// A game of the player and one AI lord at turn 8, saved by the game: the player's army
+        /// (three units) stands at 23,32 beside the neutral city at 22,31.
+        /// </summary>
+        static readonly string BeforeTheCity = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "Host", "Data", "BattleQuickSave.WoMSaveFile");
+
+        [Fact]
+        public void BattleOnTheMapIsFledOrResolvedAutomatically()
+        {
+            using (HostRun host = new HostRun())
+            {
+                // The save goes where F9 loads it from (older than any the game writes).
+                string home = (string)typeof(HostRun).GetField("home", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host);
+                string saves = Path.Combine(home, "Documents", "DorvoNor", "Worlds of Magic", "Saves", "Autosave");
+                Directory.CreateDirectory(saves);
+                File.Copy(BeforeTheCity, Path.Combine(saves, "QuickSave.WoMSaveFile"), true);
+                File.SetLastWriteTimeUtc(Path.Combine(saves, "QuickSave.WoMSaveFile"), DateTime.UtcNow.AddDays(-1));
+                host.Send(HostJobsTests.NewGame + "key F9\nframes 600\n");
+                host.WaitFor("Load Completed", 1);
+                host.QuickSave(1);
+
+                // The army attacks the city: the panel before the battle shows the threat; flee
+                // steps back, no battle.
+                host.Send("tile 23 32\nframes 10\ntile 22 31\nframes 300\nlabels\n");
+                host.WaitFor("WGUI/beforeBattlePanel/threatLabel: ", 1);
+                host.Send("click flee\nframes 100\n");
+                List<string> fled = host.QuickSave(2);
+                Assert.Equal("CapturedBy=11", City(fled));
+                Assert.DoesNotContain(fled, l => l.StartsWith("UnitEXP=") && l != "UnitEXP=0");
+
+                // Again, resolved automatically: the summary lists the player's units; closed, the
+                // won city asks to be taken or razed, then reports what it yields.
+                host.Send("tile 22 31\nframes 300\nlabels\n");
+                host.WaitFor("WGUI/beforeBattlePanel/threatLabel: ", 2);
+                host.Send("click automatic\nframes 100\nlabels\n");
+                host.WaitFor("WGUI/battleSummaryPanel/headers: Experience: ", 1);
+                Assert.Contains("WGUI/battleSummaryPanel/myUnits/10/label0: ", host.Output);
+                host.Send("click BSCloseButton\nframes 100\nlabels\n");
+                host.WaitFor("SimpleWindowYES_NO(Clone)/label: sw_takeDestroyCity", 1);
+                host.Send("click YES\nframes 100\nlabels\n");
+                host.WaitFor("SimpleWindowOK(Clone)/label: cityDamageReport_", 1);
+                host.Send("click OK\nframes 100\n");
+                List<string> won = host.QuickSave(3);
+
+                // The city is the player's, the winners have their experience.
+                Assert.Equal("CapturedBy=1", City(won));
+                Assert.Contains(won, l => l.StartsWith("UnitEXP=") && l != "UnitEXP=0");
+            }
+        }
+
+        /// <summary>The owner line of the city at 22,31.</summary>
+        static string City(List<string> save)
+        {
+            int tile = save.IndexOf("22\t31");
+            return save.Skip(tile).First(l => l.StartsWith("CapturedBy="));
+        }
 
         [Fact]
         public void ArenaBattlePlaysToItsEnd()
