@@ -22,13 +22,12 @@ public static partial class Scenes
 	/// <summary>
 	/// The features' templates, one per feature script: every plane, the land (the ships and the
 	/// maelstrom the sea), as rare as each other. The stones come in pairs; the volcano, the haunt and
-	/// the rift are made by spells and events only (rarity 0). The inn waits (rarity 0) for the items'
-	/// models that its stock is made of (ItemManager.spawns): without them it throws as it stocks up.
+	/// the rift are made by spells and events only (rarity 0).
 	/// </summary>
 	static void WorldMapFeatures(SceneLoader s, WorldFeaturesManager features)
 	{
 		Type[] sea = { typeof(WFGhostShip), typeof(WFShipwreck), typeof(WFMaelstrom) };
-		Type[] made = { typeof(WFVolcano), typeof(WFHaunt), typeof(WFRift), typeof(WFInn) };
+		Type[] made = { typeof(WFVolcano), typeof(WFHaunt), typeof(WFRift) };
 		Type[] pairs = { typeof(WFTeleportationStone) };
 		Type[] types =
 		{
