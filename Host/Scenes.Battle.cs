@@ -292,6 +292,10 @@ public static partial class Scenes
 		loader.bGlobal = battle;
 		loader.terrain = terrain.GetComponent<Terrain>();
 		loader.enviro = s.Root("CEnviro");
+		// What a city's battle shows of the city (CityContentManager picks among their contents: none ship).
+		s.Root("CExtraBuildings");
+		s.Root("CTerrains");
+		s.Root("CTerrain", typeof(MeshRenderer));
 		loader.spawnPoint = s.Root("UnitSpawnPoint");
 		loader.markSpotlight = s.Root("MarkSpotlight", typeof(Light));
 		// The battle's cameras: the perspective one looks at the field from above its near edge.

@@ -248,7 +248,8 @@ public static partial class Scenes
 		s.none.Add(typeof(WorldPatch));
 		FollowTargets(s);
 		s.none.Add(typeof(WFCityBuilding));
-		GameObject camera = s.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
+		// The map's camera: the one root that the end of a battle keeps besides the managers (by its name).
+		GameObject camera = s.Root("WCamera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
 		camera.GetComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
