@@ -264,6 +264,9 @@ public static partial class Scenes
 		GameObject other = s.Root("WOther", typeof(CSVParser), typeof(WorldTurnManager), typeof(WorldAI), typeof(ShoreCreator), typeof(WorldRandomEventManager),
 			typeof(ItemManager), typeof(CityNameManager), typeof(HeroesManager), typeof(SpellcastingAI), typeof(StrategicViewGlobal), typeof(AmbientController));
 		StrategicView(s, other.GetComponent<StrategicViewGlobal>());
+		// The scene's switch of the random events: HOST_EVENTS=off turns them off (the tests of the
+		// other jobs, whose turns an event's panel would hold up by chance).
+		other.GetComponent<WorldRandomEventManager>().eventsEnabled = Environment.GetEnvironmentVariable("HOST_EVENTS") != "off";
 		GameObject input = s.Root("WInput", typeof(WorldMouseInput), typeof(WorldKeyboardInput));
 		// The cursors, in the order WorldMouseInput.SetCursor indexes them.
 		WorldMouseInput mouse = input.GetComponent<WorldMouseInput>();

@@ -53,6 +53,9 @@ namespace Tests.Host
             };
             foreach (string arg in new[] { "exec", "--runtimeconfig", config, program }) start.ArgumentList.Add(arg);
             start.Environment["HOME"] = home;
+            // The random events come by chance at a turn's start and hold it until answered: off
+            // unless the test asks for them.
+            start.Environment["HOST_EVENTS"] = "off";
             process = new Process { StartInfo = start };
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.Append(e.Data).Append('\n'); };
