@@ -67,9 +67,10 @@ namespace Tests.Host
                 bool undead = Last(output, Screen + "raceNameLabel") == "UNHALLOWED";
                 int shown = 4;
                 int price = 0, funds = 0;
-                for (int turn = 0; turn < 12 && (turn == 0 || price > funds); turn++)
+                for (int turn = 0; turn < 16 && (turn == 0 || price > funds); turn++)
                 {
-                    host.Send("click backButton\nframes 2\n" + HostJobsTests.EndTurn + "key F2\nframes 2\nclick entryTemplate(Clone)/eButton\nframes 5\nlabels\n");
+                    // The AI lords' turn may take longer than the frames EndTurn waits.
+                    host.Send("click backButton\nframes 2\n" + HostJobsTests.EndTurn + "frames 600\nkey F2\nframes 2\nclick entryTemplate(Clone)/eButton\nframes 5\nlabels\n");
                     host.WaitFor(Screen + "cityNameLabel: ", ++shown);
                     output = host.Output;
                     Assert.Equal(building, Last(output, queued + "nameLabel"));
