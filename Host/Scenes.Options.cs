@@ -59,22 +59,13 @@ public static partial class Scenes
 		GameObject menu = s.Child(guiGO, "menuPanel", typeof(UIPanel), typeof(MenuPanel));
 		gui.menuPanel = menu.GetComponent<UIPanel>();
 		s.StartOff(menu);
-		// Closing the menu hides the world's save and load windows too.
+		// Closing the menu hides the world's save and load windows too (WorldSaves builds them first).
 		MenuPanel panel = menu.GetComponent<MenuPanel>();
-		if (gui.saveGamePanel == null) gui.saveGamePanel = OffPanel<SaveGamePanel>(s, guiGO, "saveGamePanel");
-		if (gui.loadGamePanel == null) gui.loadGamePanel = OffPanel<LoadGamePanel>(s, guiGO, "loadGamePanel");
 		panel.savePanel = gui.saveGamePanel;
 		panel.loadPanel = gui.loadGamePanel;
 		s.Child(menu, typeof(OptionsOpenButton).Name, typeof(OptionsOpenButton), typeof(UILabel), typeof(BoxCollider));
 		foreach (Type t in new[] { typeof(SaveGameMenuButton), typeof(LoadGameMMButton) }) s.Child(menu, t.Name, t, typeof(UILabel), typeof(BoxCollider));
 		return menu;
-	}
-
-	static T OffPanel<T>(SceneLoader s, GameObject parent, string name) where T : Component
-	{
-		GameObject go = s.Child(parent, name, typeof(T));
-		s.StartOff(go);
-		return go.GetComponent<T>();
 	}
 
 	/// <summary>
