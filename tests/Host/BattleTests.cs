@@ -96,7 +96,8 @@ namespace Tests.Host
                 string battle = host.Output;
                 Assert.Contains(battle.Split('\n'), l => l.StartsWith("BGUI/HUD root/parentObject(Clone)/numbers/damageElementPrefab(Clone)/label: ")
                     && int.Parse(l.Split(": ")[1]) > 0);
-                Assert.Contains("log_damage", battle);
+                // The combat log tells of each attack roll, a hit or a miss (the dice decide).
+                Assert.Contains("logadvanced_hit", battle);
 
                 // Turns go until one side is gone; the menu's arena comes back.
                 host.Send(string.Concat(Enumerable.Repeat("key T\nframes 400\n", 12)) + "labels\n");
