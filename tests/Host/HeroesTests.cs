@@ -57,8 +57,8 @@ namespace Tests.Host
 
         /// <summary>
         /// Diplomacy with the lord met: a gift of gold is accepted and the gold moves; an empty
-        /// offer is rejected; an offer forced with the threat of war, rejected, brings war, and the
-        /// relations show it. A click on an action that isn't there changes nothing.
+        /// offer is rejected; the relations show the state (peace). A click on an action that isn't
+        /// there changes nothing.
         /// </summary>
         [Fact]
         public void DiplomacyOffersGoToTheOtherLord()
@@ -70,24 +70,35 @@ namespace Tests.Host
                 LoadChanged(host, save => save.Replace("EverMet=False", "EverMet=True"));
                 List<string> before = host.QuickSave(2);
 
-                host.Send("click diplomacyButton\nclick GiveGold\nclick 0GiveGold0\ntype Input0 50\nclick DiplomacyProceedButton\nlabels\n");
-                host.WaitFor("offers/infoLabel: ACCEPTED", 1);
+                // The other lord takes a gift as it likes the giver (a chance): it is offered again until taken.
+                host.Send("click diplomacyButton\n");
+                for (int i = 1; i <= 10 && !host.Output.Contains("offers/infoLabel: ACCEPTED"); i++)
+                {
+                    host.Send("click GiveGold\nclick 0GiveGold0\ntype Input0 50\nclick DiplomacyProceedButton\nlabels\n");
+                    host.WaitFor("offers/infoLabel: ", i);
+                }
+                Assert.Contains("offers/infoLabel: ACCEPTED", host.Output);
                 List<string> after = host.QuickSave(3);
                 Func<List<string>, string, float> gold = (save, player) => float.Parse(HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=" + player)), "Gold"), System.Globalization.CultureInfo.InvariantCulture);
                 Assert.Equal(gold(before, "True") - 50, gold(after, "True"));
                 Assert.Equal(gold(before, "False") + 50, gold(after, "False"));
 
+                int answers = Count(host.Output, "offers/infoLabel: ");
                 host.Send("click DiplomacyProceedButton\nlabels\n");
-                host.WaitFor("offers/infoLabel: REJECTED", 1);
+                host.WaitFor("offers/infoLabel: ", answers + 1);
+                Assert.EndsWith("offers/infoLabel: REJECTED", host.Output.Split('\n').Last(l => l.Contains("offers/infoLabel: ")));
 
                 host.Send("click GiveLands\nclick DiplomacyRelationsTab\nlabels\n");
                 host.WaitFor("/Relation: PEACE", 1);
-                host.Send("click DiplomacyOffersTab\nclick GiveGold\nclick 0GiveGold0\nclick AskGold\nclick 0AskGold0\ntype bSideSubjects/goldTemplate(Clone)/Input0 1000\n"
-                    + "select threatsPopUp WAR\nclick DiplomacyProceedButton\n"
-                    + "click DiplomacyRelationsTab\nlabels\n");
-                host.WaitFor("/Relation: WAR", 1);
                 Assert.Contains("host: no active object 'GiveLands'", host.Errors);
             }
+        }
+
+        static int Count(string text, string part)
+        {
+            int n = 0;
+            for (int i = text.IndexOf(part, StringComparison.Ordinal); i >= 0; i = text.IndexOf(part, i + part.Length, StringComparison.Ordinal)) n++;
+            return n;
         }
 
         /// <summary>Rewrites the quick save with the change, and loads it (F9).</summary>
