@@ -79,8 +79,16 @@ public static partial class Scenes
 		messages.waitGrid = s.Child(panel, "waitGrid", typeof(UIGrid)).GetComponent<UIGrid>();
 		messages.messageTemplate = s.Prefab("messageTemplate", typeof(InfoMessage), typeof(BoxCollider));
 		InfoMessage message = messages.messageTemplate.GetComponent<InfoMessage>();
-		foreach (string f in new[] { "spellSprite", "unitSprite", "defaultSprite", "secondarySprite", "spellFrame", "unitFrame", "defaultFrame", "secondaryFrame" })
-			typeof(InfoMessage).GetField(f).SetValue(message, s.Child(message.gameObject, f, typeof(UISprite)).GetComponent<UISprite>());
+		// Its pictures (a spell's, a unit's, or the default one, and a second) with their frames.
+		Func<string, UISprite> sprite = name => s.Child(message.gameObject, name, typeof(UISprite)).GetComponent<UISprite>();
+		message.spellSprite = sprite("spellSprite");
+		message.unitSprite = sprite("unitSprite");
+		message.defaultSprite = sprite("defaultSprite");
+		message.secondarySprite = sprite("secondarySprite");
+		message.spellFrame = sprite("spellFrame");
+		message.unitFrame = sprite("unitFrame");
+		message.defaultFrame = sprite("defaultFrame");
+		message.secondaryFrame = sprite("secondaryFrame");
 		s.StartOff(panel);
 
 		// One resource of each kind: the sea's fish on the sea, the others on land, on every plane.
