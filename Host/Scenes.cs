@@ -98,6 +98,7 @@ public static partial class Scenes
 
 		HotSeat(s, root, gui);
 		Options(s, root, gui);
+		MenuSaves(s, root, gui);
 		TutorialHints(s, singletons.GetComponentInChildren<TutorialManager>(true));
 		NewGame(s, root, gui);
 		Arena(s, root, gui);
@@ -248,7 +249,8 @@ public static partial class Scenes
 		s.none.Add(typeof(WorldPatch));
 		FollowTargets(s);
 		s.none.Add(typeof(WFCityBuilding));
-		GameObject camera = s.Root("Main Camera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
+		// The map's camera: the one root that the end of a battle keeps besides the managers (by its name).
+		GameObject camera = s.Root("WCamera", typeof(Camera), typeof(AudioListener), typeof(UICamera));
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
 		camera.GetComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
@@ -335,6 +337,7 @@ public static partial class Scenes
 			{ "resInfoPanel", typeof(ResourcesInfoPanel) }, { "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
+		WorldSaves(s, guiGO, gui);
 		WorldOptions(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())
