@@ -39,17 +39,6 @@ namespace Tests.Host
             return armies;
         }
 
-        /// <summary>The tiles of the features on land that an army can enter (no city, no ship, no stone that sends it on).</summary>
-        static List<int[]> Features(List<string> save)
-        {
-            string[] skip = { "Type=WFCity", "Type=WFGhostShip", "Type=WFShipwreck", "Type=WFMaelstrom", "Type=WFTeleportationStone", "Type=WFNode", "Type=WFGateway" };
-            List<int[]> tiles = new List<int[]>();
-            for (int i = 2; i < save.Count - 1; i++)
-                if (save[i] == "WorldFeature=true" && save[i - 2] == "Tile= {" && save[i + 1] == "Feature= {" && !skip.Contains(save[i + 2]))
-                    tiles.Add(save[i - 1].Split('\t').Select(int.Parse).ToArray());
-            return tiles;
-        }
-
         static readonly int[][] Directions = { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 }, new[] { 1, 1 }, new[] { -1, -1 }, new[] { 1, -1 }, new[] { -1, 1 } };
 
         static int Steps(int x, int y, int x2, int y2)
@@ -90,24 +79,23 @@ namespace Tests.Host
                 Assert.InRange(Steps(army.X, army.Y, moved.X, moved.Y), 1, 2);
                 Assert.All(moved.Points, p => Assert.True(p < army.Points.Max(), "the movement points did not drop: " + p));
 
-                // A longer order, for the player's other army (its points untouched): to a feature on
-                // land eight steps away or more (a tile an army can stand on), the nearest that it
-                // can take. It goes as far as its points take it and keeps the target. A click on the
-                // first army's tile lets it go; one on the other's picks that.
-                List<string> save = host.QuickSave(++saves);
-                Army other = Armies(save, me).First(a => a.Id != army.Id);
+                // A longer order, for the player's other army (its points untouched): six steps away
+                // (the first of the eight directions that it can take), it goes as far as its points
+                // take it and keeps the target. A click on the first army's tile lets it go; one on
+                // the other's picks that.
+                Army other = Armies(host.QuickSave(++saves), me).First(a => a.Id != army.Id);
                 host.Send("tile " + moved.X + " " + moved.Y + "\nframes 5\ntile " + other.X + " " + other.Y + "\nframes 5\n");
                 Army stopped = null;
                 int tx = 0, ty = 0;
-                foreach (int[] f in Features(save).Where(f => Steps(f[0], f[1], other.X, other.Y) >= 8).OrderBy(f => Steps(f[0], f[1], other.X, other.Y)).Take(8))
+                foreach (int[] e in Directions)
                 {
-                    tx = f[0];
-                    ty = f[1];
+                    tx = other.X + 6 * e[0];
+                    ty = other.Y + 6 * e[1];
                     host.Send("tile " + tx + " " + ty + "\nframes 300\n");
                     stopped = Armies(host.QuickSave(++saves), me).Single(a => a.Id == other.Id);
                     if (stopped.X != other.X || stopped.Y != other.Y) break;
                 }
-                Assert.True(stopped != null && (stopped.X != other.X || stopped.Y != other.Y), "the other army took none of the features' tiles");
+                Assert.True(stopped != null && (stopped.X != other.X || stopped.Y != other.Y), "the other army took none of the eight directions");
                 Assert.Equal("ArmyTarget=" + tx + "\t" + ty + "\t0", stopped.Target);
                 Assert.NotEqual(0, Steps(stopped.X, stopped.Y, tx, ty));
             }
