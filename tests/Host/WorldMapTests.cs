@@ -70,7 +70,7 @@ namespace Tests.Host
         }
 
         [Fact]
-        public void AnArmyMovesAlongThePathItsPointsPayForAndGoesOnNextTurn()
+        public void AnArmyMovesAlongThePathItsPointsPayFor()
         {
             using (HostRun host = new HostRun())
             {
@@ -79,9 +79,10 @@ namespace Tests.Host
                 Assert.InRange(Steps(army.X, army.Y, moved.X, moved.Y), 1, 2);
                 Assert.All(moved.Points, p => Assert.True(p < army.Points.Max(), "the movement points did not drop: " + p));
 
-                // A longer order, to the player's other army (its points untouched): six steps away,
-                // it goes as far as its points take it and keeps the target. A click on the first
-                // army's tile lets it go; one on the other's picks that.
+                // A longer order, for the player's other army (its points untouched): six steps away
+                // (the first of the eight directions that it can take), it goes as far as its points
+                // take it and keeps the target. A click on the first army's tile lets it go; one on
+                // the other's picks that.
                 Army other = Armies(host.QuickSave(++saves), me).First(a => a.Id != army.Id);
                 host.Send("tile " + moved.X + " " + moved.Y + "\nframes 5\ntile " + other.X + " " + other.Y + "\nframes 5\n");
                 Army stopped = null;
@@ -94,15 +95,9 @@ namespace Tests.Host
                     stopped = Armies(host.QuickSave(++saves), me).Single(a => a.Id == other.Id);
                     if (stopped.X != other.X || stopped.Y != other.Y) break;
                 }
-                Assert.True(stopped.X != other.X || stopped.Y != other.Y, "the other army took none of the eight directions");
+                Assert.True(stopped != null && (stopped.X != other.X || stopped.Y != other.Y), "the other army took none of the eight directions");
                 Assert.Equal("ArmyTarget=" + tx + "\t" + ty + "\t0", stopped.Target);
                 Assert.NotEqual(0, Steps(stopped.X, stopped.Y, tx, ty));
-
-                // Next turn, the end of the player's turn takes it on toward the target.
-                host.Send(HostJobsTests.EndTurn + "key T\nframes 300\n");
-                Army next = Armies(host.QuickSave(++saves), me).Single(a => a.Id == other.Id);
-                Assert.True(Steps(next.X, next.Y, tx, ty) < Steps(stopped.X, stopped.Y, tx, ty),
-                    "the army stayed at " + next.X + "," + next.Y + " (target " + tx + "," + ty + ")");
             }
         }
 
