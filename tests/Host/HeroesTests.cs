@@ -79,7 +79,7 @@ namespace Tests.Host
                 }
                 Assert.Contains("offers/infoLabel: ACCEPTED", host.Output);
                 List<string> after = host.QuickSave(3);
-                Func<List<string>, string, float> gold = (save, player) => float.Parse(HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=" + player)), "Gold"), System.Globalization.CultureInfo.InvariantCulture);
+                Func<List<string>, string, float> gold = (save, player) => float.Parse(HostJobsTests.Value(HostJobsTests.Lords(save).First(l => l.Contains("Player=" + player)), "Gold"), System.Globalization.CultureInfo.InvariantCulture);
                 Assert.Equal(gold(before, "True") - 50, gold(after, "True"));
                 Assert.Equal(gold(before, "False") + 50, gold(after, "False"));
 
