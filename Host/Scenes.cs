@@ -97,6 +97,7 @@ public static partial class Scenes
 		s.StartOff(loader);
 
 		HotSeat(s, root, gui);
+		PBEM(s, root, gui);
 		Options(s, root, gui);
 		MenuSaves(s, root, gui);
 		TutorialHints(s, singletons.GetComponentInChildren<TutorialManager>(true));
@@ -338,10 +339,11 @@ public static partial class Scenes
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
 		WorldSaves(s, guiGO, gui);
 		WorldOptions(s, guiGO, gui);
+		WorldPBEM(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())
 			if (!f.IsStatic && (typeof(UIPanel).IsAssignableFrom(f.FieldType) || f.Name == "optionsPanel" || f.Name == "loadGamePanel" || f.Name == "saveGamePanel"
-				|| f.Name == "winLoseOB" || f.Name == "simpleDispelPanel" || f.Name.StartsWith("pbem")))
+				|| f.Name == "winLoseOB" || f.Name == "simpleDispelPanel" || (f.Name.StartsWith("pbem") && f.Name != "pbemListener")))
 				s.off.Add("WorldGUI." + f.Name);
 
 		// Popups inside the windows, shown when the game has something to ask.
