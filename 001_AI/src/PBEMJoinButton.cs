@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Join button whose look and collider follow Mode; only JOIN mode acts on click.
+/// Join button whose look and collider follow Mode; JOIN and PLAY modes act on click.
 /// </summary>
 public class PBEMJoinButton : MonoBehaviour
 {
@@ -39,10 +39,10 @@ public class PBEMJoinButton : MonoBehaviour
 
 	private void OnClick()
 	{
-		if (this.mode == PBEMJoinButton.PBEMJoinButtonMode.JOIN)
+		if (this.mode == PBEMJoinButton.PBEMJoinButtonMode.JOIN || this.mode == PBEMJoinButton.PBEMJoinButtonMode.PLAY)
 		{
-			// Queues a lock request for the session selected in the lobby; this needs a selected
-			// entry.
+			// Queues a lock request for the session selected in the lobby (to join it, or to play
+			// its turn); this needs a selected entry.
 			Singleton<UnityPBEMClient>.Me.EnqueueAction(UnityPBEMClient.ActionType.CALL_LOCK_SESSION, new object[] { MainGUI.me.pbemLobbyPanel.selectedEntry.desc.sessionId });
 		}
 	}

@@ -294,14 +294,25 @@ public class PBEMLobbyPanel : MainGUIGenericPanel, UnityPBEMClientListener {
             var sessionInfo = (SessionInfoPacket)data;
             Singleton<UnityPBEMClient>.Me.claimedSession = sessionInfo.sessionDetail;
             
+            // PLAY (the player's turn) loads the save into the world; JOIN reads only its game
+            // parameters for the hot seat panel.
+            bool play = sessionInfo.sessionDetail.State == SessionState.WAIT_FOR_PLAYER;
             // The save is fetched synchronously over FTP from localhost, so the frame blocks until
             // the download and load finish.
             WebRequest request = WebRequest.Create("ftp://localhost/" + sessionInfo.sessionDetail.ftpLink);
             using (WebResponse response = request.GetResponse()) {
-                Stream responseStream = response.GetResponseStream();
-                // The stream is read inside the using block because disposing the response closes
-                // it.
-                Singleton<SaveLoadManager>.Me.LoadGame(responseStream, true);
+                // The save is copied inside the using block because disposing the response closes
+                // the stream; the zip reader needs a stream it can seek in.
+                Stream responseStream = new MemoryStream();
+                response.GetResponseStream().CopyTo(responseStream);
+                responseStream.Position = 0;
+                Singleton<SaveLoadManager>.Me.StartCoroutine(Singleton<SaveLoadManager>.Me.LoadGame(responseStream, !play));
+            }
+            if (play) {
+                // A save sent from the menu holds only the game parameters: the game starts from them.
+                if (!Singleton<SaveLoadManager>.Me.loadBigInfo)
+                    MainGUI.me.StartCoroutine(MainGlobal.StartNewGame(Localization.instance.Get("loaderMain")));
+                return;
             }
 
             // These flags are set before the hot seat panel opens so it starts in play-by-email

@@ -32,8 +32,7 @@ public class PBEMWorldGUIListener : UnityEngine.MonoBehaviour, UnityPBEMClientLi
 	}
 
 	/// <summary>
-	/// Waits until waitForSendEnd is set. Nothing in this class sets it, so the flag has to be set
-	/// from elsewhere.
+	/// Waits until waitForSendEnd is set, by the session update's answer (or a failed send).
 	/// </summary>
 	public IEnumerator WaitForSendEnd()
 	{
@@ -235,12 +234,27 @@ public class PBEMWorldGUIListener : UnityEngine.MonoBehaviour, UnityPBEMClientLi
 	{
 	}
 
+	/// <summary>
+	/// Whatever the answer, the send is over: this ends WaitForSendEnd, so the turn's end goes on.
+	/// </summary>
 	public void UpdateSessionCallback(object data, Type type)
 	{
+		this.waitForSendEnd = true;
 	}
 
+	/// <summary>
+	/// Once the save is stored, the session is updated with the file name the server gave.
+	/// </summary>
 	public void SendUpdateSaveCallback(object data, Type type)
 	{
+		if (type == typeof(ZenleNo.GeneralResponsePacket) && ((ZenleNo.GeneralResponsePacket)data).MessageCode == ZenleNo.GeneralErrorCode.OK)
+		{
+			Singleton<UnityPBEMClient>.Me.EnqueueAction(UnityPBEMClient.ActionType.CALL_UPDATE_SESSION, new object[] { ((ZenleNo.GeneralResponsePacket)data).additionalText });
+		}
+		else
+		{
+			this.waitForSendEnd = true;
+		}
 	}
 
 	public void UnLockSessionCallback(object data, Type type)

@@ -95,7 +95,7 @@ public class SaveLoadEngine
         int size;
         using (MemoryStream mStream = new MemoryStream())
         {
-            using (ZipOutputStream stream = new ZipOutputStream(mStream))
+            using (ZipOutputStream stream = new ZipOutputStream(mStream, true))
             {
                 using (MemoryStream memSaveStream = new MemoryStream())
                 {
@@ -171,9 +171,10 @@ public class SaveLoadEngine
                                             }
                                         }
 
-                                        // The zip stream is still open at this point, so the final
-                                        // entry may not yet be flushed into mStream when it is
-                                        // copied.
+                                        // The zip stream is closed first (mStream stays open), so
+                                        // the last entry and the directory are in mStream when it
+                                        // is copied.
+                                        stream.Close();
                                         mStream.Position = 0;
                                         while ((size = mStream.Read(buffer, 0, buffer.Length)) > 0)
                                         {
@@ -390,7 +391,11 @@ public class SaveLoadEngine
                             memoryStreamSmall.Position = 0;
                             smallContents = this.Load(smallReader);
                             memoryStreamBig.Position = 0;
-                            bigContents = this.Load(bigReader);
+                            // As the file's load does: a skipped big save gives the marker list, a
+                            // missing one clears loadBigInfo.
+                            if (!loadSmallWithoutActions && memoryStreamBig.Length == 0)
+                                SaveLoadManager.Me.loadBigInfo = false;
+                            bigContents = loadSmallWithoutActions ? new List<string>() { "Abrakadabra" } : this.Load(bigReader);
 
                             memoryStreamTiles.Position = 0;
                             SaveLoadManager.Me.exploredTiles = memoryStreamTiles;

@@ -84,7 +84,7 @@ public class UnityPBEMClient : Singleton<UnityPBEMClient>, IManager
     }
 
     /// <summary>
-    /// Types with no case here, such as NONE and CALL_UPDATE_SESSION, do nothing when run.
+    /// Types with no case here, such as NONE, do nothing when run.
     /// </summary>
     public void Do()
     {
@@ -287,6 +287,15 @@ public class UnityPBEMClient : Singleton<UnityPBEMClient>, IManager
 
         case ActionType.CALL_UNLOCK_SESSION:
           Singleton<UnityPBEMClient>.Me.UnLockSessionCall();
+          break;
+
+        case ActionType.CALL_SEND_SAVE_UPDATE:
+          Singleton<UnityPBEMClient>.Me.SendUpdateSaveCall();
+          break;
+
+        case ActionType.CALL_UPDATE_SESSION:
+          // obj[0] is the save file name the server gave.
+          Singleton<UnityPBEMClient>.Me.UpdateSessionCall((string)obj[0]);
           break;
       }
     }
@@ -494,6 +503,17 @@ public class UnityPBEMClient : Singleton<UnityPBEMClient>, IManager
   {
     PBEMClient.SendSave(memoryStream, listener.SendJoinSaveCallback, listener.ReceiveTimeoutCallback);
     memoryStream.Dispose();
+  }
+
+  private void SendUpdateSaveCall()
+  {
+    PBEMClient.SendSave(memoryStream, listener.SendUpdateSaveCallback, listener.ReceiveTimeoutCallback);
+    memoryStream.Dispose();
+  }
+
+  private void UpdateSessionCall(string fileName)
+  {
+    PBEMClient.UpdateSession(connectionSessionCode, claimedSession.id, fileName, listener.UpdateSessionCallback, listener.ReceiveTimeoutCallback);
   }
 
   private void UnLockSessionCall()

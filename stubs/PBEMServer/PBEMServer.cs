@@ -264,6 +264,8 @@ namespace PBEM
 					return LockSession(connection, JsonConvert.DeserializeObject<GeneralRequestPacket>(json));
 				case Kind.SESSION_JOIN:
 					return JoinSession(connection, JsonConvert.DeserializeObject<JoinSessionPacket>(json));
+				case Kind.SESSION_UPDATE:
+					return UpdateSession(connection, JsonConvert.DeserializeObject<UpdateSessionPacket>(json));
 				case Kind.SESSION_UNLOCK:
 					return UnlockSession(connection, JsonConvert.DeserializeObject<GeneralRequestPacket>(json));
 				default:
@@ -451,6 +453,27 @@ namespace PBEM
 			session.save = request.saveFileName;
 			session.lockedBy = 0;
 			UpdateState(session);
+			return General(Code.OK, session.id, null);
+		}
+
+		/// <summary>The player whose turn it was sends the session's new save: the turn goes to the next slot's player, and the session is free again.</summary>
+		byte[] UpdateSession(Connection connection, UpdateSessionPacket request)
+		{
+			if (request == null || !Authorized(connection, request.authorizationCode) || connection.player == null)
+				return General(Code.WRONG_SESSION_ID, 0, null);
+			Session session;
+			if (!sessions.TryGetValue(request.sessionId, out session))
+				return General(Code.INTERNAL_SERVER_ERROR, 0, "no such session");
+			uint player = connection.player.id;
+			if (session.state != SessionStateKind.WAIT_FOR_PLAYER || session.currentPlayerId != player || (session.lockedBy != 0 && session.lockedBy != player))
+				return General(Code.INTERNAL_SERVER_ERROR, 0, "not this player's turn");
+			if (request.saveFileName == null || !saves.ContainsKey(request.saveFileName))
+				return General(Code.INTERNAL_SERVER_ERROR, 0, "no such save");
+			List<SlotInfo> players = session.slots.Where(s => s.playerId != 0).OrderBy(s => s.orderId).ToList();
+			int at = players.FindIndex(s => s.playerId == player);
+			session.currentPlayerId = players[(at + 1) % players.Count].playerId;
+			session.save = request.saveFileName;
+			session.lockedBy = 0;
 			return General(Code.OK, session.id, null);
 		}
 

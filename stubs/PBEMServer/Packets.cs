@@ -19,6 +19,7 @@ namespace PBEM
 		PLAYER_DETAIL_INFO = 13,
 		SESSION_UNLOCK = 14,
 		PING_CHECK = 15,
+		SESSION_UPDATE = 16,
 		JSON_END = 0xFF
 	}
 
@@ -179,6 +180,13 @@ namespace PBEM
 		public uint authorizationCode;
 		public uint sessionId;
 		public SlotInfo slot;
+		public string saveFileName;
+	}
+
+	internal class UpdateSessionPacket
+	{
+		public uint authorizationCode;
+		public uint sessionId;
 		public string saveFileName;
 	}
 }

@@ -485,6 +485,11 @@ namespace ZenleNo
       Send(SavePacket.GetPackage(data), callback, timeoutCallback);
     }
     //BLOCKING: don't call Send, if another Send or Receive operation waits
+    public static void UpdateSession(uint sessionCode, uint sessionId, string fileName, OnReceive callback, OnReceiveTimeout timeoutCallback)
+    {
+      Send(UpdateSessionPacket.GetPackage(sessionCode, sessionId, fileName), callback, timeoutCallback);
+    }
+    //BLOCKING: don't call Send, if another Send or Receive operation waits
     public static void UnLockSession(uint sessionCode, uint sessionId, OnReceive callback, OnReceiveTimeout timeoutCallback)
     {
       Send(UnlockSessionRequest.GetPackage(sessionCode, sessionId), callback, timeoutCallback);
@@ -579,6 +584,8 @@ namespace ZenleNo
           return typeof(UnlockSessionRequest);
         case (byte)PackageType.PING_CHECK:
           return typeof(PingRequest);
+        case (byte)PackageType.C_SESSION_UPDATE_PACKET:
+          return typeof(UpdateSessionPacket);
       }
     }
     internal static byte GetByteNum(Type type)
@@ -615,6 +622,8 @@ namespace ZenleNo
         return (byte)PackageType.C_SESSION_UNLOCK_PACKET;
       if (type == typeof(PingRequest))
         return (byte)PackageType.PING_CHECK;
+      if (type == typeof(UpdateSessionPacket))
+        return (byte)PackageType.C_SESSION_UPDATE_PACKET;
       return (byte)PackageType.BINARY_DATA; // 0
     }
     internal static string MD5ToString(string password)
@@ -929,6 +938,22 @@ namespace ZenleNo
       str.authorizationCode = sessionCode;
       str.sessionId = sessionId;
       str.slot = slot;
+      str.saveFileName = saveFileName;
+      return PBEMClientPackage.GetPackage(str);
+    }
+  }
+
+  public class UpdateSessionPacket
+  {
+    public uint authorizationCode;// length 4 byte;
+    public uint sessionId;// length 4 byte;
+    public string saveFileName; //max length 256
+
+    public static byte[] GetPackage(uint sessionCode, uint sessionId, string saveFileName)
+    {
+      UpdateSessionPacket str = new UpdateSessionPacket();
+      str.authorizationCode = sessionCode;
+      str.sessionId = sessionId;
       str.saveFileName = saveFileName;
       return PBEMClientPackage.GetPackage(str);
     }
