@@ -142,6 +142,22 @@ namespace Tests.PBEM
             claimed = Ask<SessionInfoPacket>((r, t) => PBEMClient.LockSession(code, session, r, t)).sessionDetail;
             Assert.Equal(bobSave, Fetch(claimed.ftpLink));
             Assert.Equal(GeneralErrorCode.OK, Code((r, t) => PBEMClient.UnLockSession(code, session, r, t)));
+
+            // Alice plays her turn and sends it (UnityPBEMClient's CALL_SEND_SAVE_UPDATE, then
+            // CALL_UPDATE_SESSION): the turn is Bob's, and his claim fetches her turn's save.
+            Ask<SessionInfoPacket>((r, t) => PBEMClient.LockSession(code, session, r, t));
+            byte[] turnSave = Save(2000, 5);
+            saved = Ask<GeneralResponsePacket>((r, t) => PBEMClient.SendSave(new MemoryStream(turnSave), r, t));
+            Assert.Equal(GeneralErrorCode.OK, Code((r, t) => PBEMClient.UpdateSession(code, session, saved.additionalText, r, t)));
+            ShortSessionInfo sent = Ask<SessionInfoPacket>((r, t) => PBEMClient.GetSessionDetail(code, session, r, t)).sessionDetail;
+            Assert.True(sent.CanPlay(bob.id));
+            // No longer her turn: a second update is refused.
+            Assert.NotEqual(GeneralErrorCode.OK, Code((r, t) => PBEMClient.UpdateSession(code, session, saved.additionalText, r, t)));
+            PBEMClient.Disconnect();
+            code = Connect();
+            Ask<FullPlayerInfo>((r, t) => PBEMClient.LoginPlayerToGameServer(code, LoginType.WASTELANDS_INTERACTIVE, "bob", "b-secret", GameType.WOM, 0, r, t));
+            claimed = Ask<SessionInfoPacket>((r, t) => PBEMClient.LockSession(code, session, r, t)).sessionDetail;
+            Assert.Equal(turnSave, Fetch(claimed.ftpLink));
         }
 
         [Fact]
