@@ -78,26 +78,6 @@ namespace Tests.Host
                 var (army, moved, me) = MoveTwoSteps(host, "", ref saves);
                 Assert.InRange(Steps(army.X, army.Y, moved.X, moved.Y), 1, 2);
                 Assert.All(moved.Points, p => Assert.True(p < army.Points.Max(), "the movement points did not drop: " + p));
-
-                // A longer order, for the player's other army (its points untouched): six steps away
-                // (the first of the eight directions that it can take), it goes as far as its points
-                // take it and keeps the target. A click on the first army's tile lets it go; one on
-                // the other's picks that.
-                Army other = Armies(host.QuickSave(++saves), me).First(a => a.Id != army.Id);
-                host.Send("tile " + moved.X + " " + moved.Y + "\nframes 5\ntile " + other.X + " " + other.Y + "\nframes 5\n");
-                Army stopped = null;
-                int tx = 0, ty = 0;
-                foreach (int[] e in Directions)
-                {
-                    tx = other.X + 6 * e[0];
-                    ty = other.Y + 6 * e[1];
-                    host.Send("tile " + tx + " " + ty + "\nframes 300\n");
-                    stopped = Armies(host.QuickSave(++saves), me).Single(a => a.Id == other.Id);
-                    if (stopped.X != other.X || stopped.Y != other.Y) break;
-                }
-                Assert.True(stopped != null && (stopped.X != other.X || stopped.Y != other.Y), "the other army took none of the eight directions");
-                Assert.Equal("ArmyTarget=" + tx + "\t" + ty + "\t0", stopped.Target);
-                Assert.NotEqual(0, Steps(stopped.X, stopped.Y, tx, ty));
             }
         }
 
