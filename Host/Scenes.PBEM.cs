@@ -38,17 +38,9 @@ public static partial class Scenes
 		Back(s, lo, false);
 
 		// The login popup; each popup's switch button leads to the other one.
-		GameObject lp = s.Child(root, "pbemLoginPopup", typeof(PBEMLoginPopup));
-		PBEMLoginPopup login = lp.GetComponent<PBEMLoginPopup>();
+		PBEMLoginPopup login = LoginPopup(s, root);
 		gui.pbemLoginPopup = login;
-		s.StartOff(lp);
-		login.login = PBEMInput(s, lp, "login");
-		login.password = PBEMInput(s, lp, "password");
-		login.loginSprite = s.Child(lp, "loginSprite", typeof(UISprite)).GetComponent<UISprite>();
-		login.passwordSprite = s.Child(lp, "passwordSprite", typeof(UISprite)).GetComponent<UISprite>();
-		login.rememberCheckbox = s.Child(lp, "rememberCheckbox", typeof(UICheckbox), typeof(BoxCollider)).GetComponent<UICheckbox>();
-		login.errLabel = s.Child(lp, "errLabel", typeof(UILabel)).GetComponent<UILabel>();
-		s.Child(lp, "PBEMLoginButton", typeof(PBEMLoginButton), typeof(UILabel), typeof(BoxCollider));
+		GameObject lp = login.gameObject;
 		PBEMSwitchRegisterLoginButton toRegister = s.Child(lp, "PBEMSwitchRegisterLoginButton", typeof(PBEMSwitchRegisterLoginButton), typeof(UILabel), typeof(BoxCollider)).GetComponent<PBEMSwitchRegisterLoginButton>();
 		Back(s, lp, true);
 
@@ -102,9 +94,16 @@ public static partial class Scenes
 		gui.pbemListener = s.Child(guiGO, "pbemListener", typeof(PBEMWorldGUIListener)).GetComponent<PBEMWorldGUIListener>();
 		GameObject ep = s.Child(guiGO, "pbemErrorPopup", typeof(PBEMErrorPopup));
 		gui.pbemErrorPopup = ErrorPopup(s, ep);
-		GameObject lp = s.Child(guiGO, "pbemLoginPopup", typeof(PBEMLoginPopup));
-		PBEMLoginPopup login = lp.GetComponent<PBEMLoginPopup>();
+		PBEMLoginPopup login = LoginPopup(s, guiGO);
 		gui.pbemLoginPopup = login;
+		login.switchButton = s.Child(login.gameObject, "PBEMSwitchRegisterLoginButton", typeof(PBEMSwitchRegisterLoginButton), typeof(UILabel), typeof(BoxCollider)).GetComponent<PBEMSwitchRegisterLoginButton>();
+	}
+
+	/// <summary>The login popup (switched off until shown): its inputs, their marks, the remember box, the error label and the login button.</summary>
+	static PBEMLoginPopup LoginPopup(SceneLoader s, GameObject parent)
+	{
+		GameObject lp = s.Child(parent, "pbemLoginPopup", typeof(PBEMLoginPopup));
+		PBEMLoginPopup login = lp.GetComponent<PBEMLoginPopup>();
 		s.StartOff(lp);
 		login.login = PBEMInput(s, lp, "login");
 		login.password = PBEMInput(s, lp, "password");
@@ -112,8 +111,8 @@ public static partial class Scenes
 		login.passwordSprite = s.Child(lp, "passwordSprite", typeof(UISprite)).GetComponent<UISprite>();
 		login.rememberCheckbox = s.Child(lp, "rememberCheckbox", typeof(UICheckbox), typeof(BoxCollider)).GetComponent<UICheckbox>();
 		login.errLabel = s.Child(lp, "errLabel", typeof(UILabel)).GetComponent<UILabel>();
-		login.switchButton = s.Child(lp, "PBEMSwitchRegisterLoginButton", typeof(PBEMSwitchRegisterLoginButton), typeof(UILabel), typeof(BoxCollider)).GetComponent<PBEMSwitchRegisterLoginButton>();
 		s.Child(lp, "PBEMLoginButton", typeof(PBEMLoginButton), typeof(UILabel), typeof(BoxCollider));
+		return login;
 	}
 
 	/// <summary>The error popup: its message and the retry button (shown when there is something to retry).</summary>
