@@ -15,6 +15,101 @@ namespace Tests.Host
     public class CityTests
     {
         const string Screen = "CGUI/mainPanel/";
+        const string Queued = Screen + "queuePanel/queueGrid/1000/";
+        const string Entries = "CGUI/entriesPanelControl/moveTransform/buildingsEntries/";
+        const string List = "WGUI/citiesListPanel/grid/entryTemplate(Clone)/";
+        /// <summary>Ends the player's turn: T, and Space skips each army the game selects instead (as HostJobsTests.EndTurn, without its wait).</summary>
+        const string EndTurnKeys = "key T\nkey Space\nkey T\nkey Space\nkey T\nkey Space\nkey T\n";
+
+        /// <summary>
+        /// The first city of the F2 list opens from its entry, with its name, people and incomes;
+        /// a citizen moves between farmers and workers and back; the cheapest building added to
+        /// the queue shows there. Turns build it (what is left of it falls) until purchase
+        /// finishes it, once its price (four or three times what is left) is in the treasury, or
+        /// the turns do (the undead pay in people, keeping a thousand: at once). The save holds
+        /// the building, and a purchase took its price.
+        /// </summary>
+        [Fact]
+        public void CityScreenQueuesABuildingThatTurnsBuildAndPurchaseFinishes()
+        {
+            using (HostRun host = new HostRun())
+            {
+                host.Send(HostJobsTests.NewGame + "key F2\nframes 2\nlabels\nkey F2\n");
+                host.WaitFor(List + "nameLabel: ", 1);
+                string name = host.Output.Split('\n').First(l => l.StartsWith(List + "nameLabel: ")).Substring(List.Length + 11);
+                int saves = 1;
+                List<string> save = host.QuickSave(saves);
+                string player = HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=True")), "FactionID");
+                List<string> city = City(save, name);
+                string hud = "WGUI/worldHUD/cityHUDObject(Clone)/name: " + name + "\n";
+
+                int shown = 0;
+                string output = Open(host, ref shown);
+                Assert.Equal(name, Last(output, Screen + "cityNameLabel"));
+                Assert.Contains(" " + HostJobsTests.Value(city, "Population") + " (", Last(output, Screen + "populationLabel"));
+                Assert.NotNull(Last(output, Screen + "goldIncomeLabel"));
+
+                // A worker goes back to the fields and to work again (with none, a farmer beyond the
+                // needed ones goes to work and back).
+                int workers = int.Parse(Last(output, Screen + "workersCountLabel"));
+                int farmers = Farmers(Last(output, Screen + "farmersCountLabel"));
+                int step = workers > 0 ? -1 : 1;
+                host.Send("click " + (step < 0 ? "workersMinusButton" : "workersPlusButton") + "\nlabels\n");
+                host.WaitFor(Screen + "cityNameLabel: ", ++shown);
+                Assert.Equal(workers + step, int.Parse(Last(host.Output, Screen + "workersCountLabel")));
+                Assert.Equal(farmers - step, Farmers(Last(host.Output, Screen + "farmersCountLabel")));
+                host.Send("click " + (step < 0 ? "workersPlusButton" : "workersMinusButton") + "\nlabels\n");
+                host.WaitFor(Screen + "cityNameLabel: ", ++shown);
+                Assert.Equal(workers, int.Parse(Last(host.Output, Screen + "workersCountLabel")));
+
+                // The cheapest building of the list (its rows 10 and 11, housing and trade goods, cost nothing).
+                host.Send("click CityBuildingsTab\nlabels\n");
+                host.WaitFor(Screen + "cityNameLabel: ", ++shown);
+                string row = host.Output.Split('\n').Where(l => l.StartsWith(Entries) && l.Contains("/InfoGrid/costLabel: "))
+                    .OrderBy(l => int.Parse(l.Split(": ")[1])).First().Substring(Entries.Length).Split('/')[0];
+                string building = Last(host.Output, Entries + row + "/nameLabel");
+                host.Send("click buildingsEntries/" + row + "/button\nframes 2\nlabels\n");
+                host.WaitFor(Screen + "cityNameLabel: ", ++shown);
+                output = host.Output;
+                Assert.Equal(building, Last(output, Queued + "nameLabel"));
+                string turnsLabel = Last(output, Queued + "InfoGrid/turnsLabel");
+                int turns = int.Parse(turnsLabel.Split(' ')[0]);
+                float left = Remaining(turnsLabel);
+
+                bool undead = Last(output, Screen + "raceNameLabel") == "UNHALLOWED";
+                int price = 0;
+                double funds = 0;
+                for (int turn = 0; ; turn++)
+                {
+                    if (Last(output, Queued + "nameLabel") != building) break;
+                    float now = Remaining(Last(output, Queued + "InfoGrid/turnsLabel"));
+                    Assert.True(turn == 0 || now < left, "a turn builds part of the building");
+                    left = now;
+                    price = int.Parse(Last(output, Screen + "purchaseButton/purchaseLabel"));
+                    funds = undead ? Number(City(save, name), "Population") - 1000 : Number(Lord(save, player), "Gold");
+                    if (undead ? price < funds : price <= funds) break;
+                    Assert.True(turn <= turns + 2, "the building was neither built nor affordable after " + turn + " turns");
+                    host.Send("click backButton\nframes 2\n" + EndTurnKeys);
+                    save = TurnSave(host, hud, player, Number(save, "Turn"), ref saves);
+                    output = Open(host, ref shown);
+                }
+                bool bought = Last(output, Queued + "nameLabel") == building;
+                if (bought)
+                {
+                    host.Send("click purchaseButton\nframes 2\nlabels\n");
+                    host.WaitFor(Screen + "cityNameLabel: ", ++shown);
+                    Assert.NotEqual(building, Last(host.Output, Queued + "nameLabel"));
+                }
+                host.Send("click backButton\nframes 2\n");
+                List<string> after = host.QuickSave(++saves);
+
+                Assert.Single(Buildings(City(after, name)).Except(Buildings(city)));
+                if (bought && undead)
+                    Assert.Equal(funds + 1000 - price, Number(City(after, name), "Population"), 3);
+                else if (bought)
+                    Assert.Equal(funds - price, Number(Lord(after, player), "Gold"), 3);
+            }
+        }
 
         /// <summary>
         /// F2 lists the player's cities; the taxes slider sets the tax rate, and the gold shown
@@ -46,6 +141,59 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// Opens the first city of the F2 list from its entry (the list is in the order of the
+        /// lord's cities), and shows the screen's labels.
+        /// </summary>
+        static string Open(HostRun host, ref int shown)
+        {
+            host.Send("key F2\nframes 2\nclick entryTemplate(Clone)/eButton\nframes 5\nlabels\n");
+            host.WaitFor(Screen + "cityNameLabel: ", ++shown);
+            return host.Output;
+        }
+
+        /// <summary>
+        /// The save at the start of the player's next turn. The AI lords' turn takes more frames
+        /// as the game goes on, and refuses the quick save until it ends: F5 (and the labels, to
+        /// know the key was read) until the game saves on the player's turn.
+        /// </summary>
+        static List<string> TurnSave(HostRun host, string mark, string player, double turn, ref int saves)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                int marks = Occurrences(host.Output, mark);
+                host.Send("key F5\nlabels\n");
+                host.WaitFor(mark, marks + 1);
+                if (Occurrences(host.Output, "Trying to save: QuickSave") <= saves)
+                {
+                    host.Send("frames 10\n");
+                    continue;
+                }
+                saves += 2;
+                List<string> save = host.QuickSave(saves);
+                if (save.Contains("CurrentFaction=" + player) && Number(save, "Turn") > turn) return save;
+                // Still the same turn: an army more than the keys skipped.
+                host.Send(EndTurnKeys);
+            }
+            Assert.Fail("the player's turn did not come back");
+            return null;
+        }
+
+        static int Occurrences(string text, string part)
+        {
+            return Regex.Matches(text, Regex.Escape(part)).Count;
+        }
+
+        static double Number(List<string> lines, string key)
+        {
+            return double.Parse(HostJobsTests.Value(lines, key), CultureInfo.InvariantCulture);
+        }
+
+        static List<string> Lord(List<string> save, string faction)
+        {
+            return HostJobsTests.Lords(save).Single(l => HostJobsTests.Value(l, "FactionID") == faction);
+        }
+
         /// <summary>The text of the last label shown at the path, or null.</summary>
         static string Last(string output, string path)
         {
@@ -60,13 +208,6 @@ namespace Tests.Host
             int start = Array.FindLastIndex(lines, l => l.StartsWith("WGUI/citiesListPanel/CLTaxesSlider/goldV: "));
             return lines.Skip(start).Where(l => l.StartsWith("WGUI/citiesListPanel/grid/entryTemplate(Clone)/goldLabel: "))
                 .Sum(l => double.Parse(l.Substring(l.IndexOf(": ") + 2), CultureInfo.InvariantCulture));
-        }
-
-        /// <summary>The city's people in the last screen shown ("... 4000 (+0)").</summary>
-        static int Population(string output)
-        {
-            string label = Last(output, Screen + "populationLabel");
-            return (int)Math.Round(double.Parse(label.Split(' ')[1], CultureInfo.InvariantCulture));
         }
 
         /// <summary>"needed + free" farmers.</summary>
@@ -89,7 +230,7 @@ namespace Tests.Host
 
         static List<string> Buildings(List<string> city)
         {
-            return city.Skip(city.IndexOf("Buildings= {") + 1).TakeWhile(l => l != "}").ToList();
+            return city.Skip(city.IndexOf("Buildings= {") + 1).TakeWhile(l => l != "}").Select(l => l.Split('\t')[0]).ToList();
         }
     }
 }
