@@ -104,6 +104,18 @@ public static partial class Scenes
 				return res;
 			}).ToArray();
 
+		// The window of a tile's resource (a click on the tile): its labels, where its preview goes,
+		// and a blank preview per kind, in the kinds' order.
+		GameObject resInfo = s.Child(guiGO, "resInfoPanel", typeof(UIPanel), typeof(ResourcesInfoPanel));
+		gui.resInfoPanel = resInfo.GetComponent<UIPanel>();
+		ResourcesInfoPanel resPanel = resInfo.GetComponent<ResourcesInfoPanel>();
+		resPanel.titleLabel = s.Child(resInfo, "titleLabel", typeof(UILabel)).GetComponent<UILabel>();
+		resPanel.contentLabel = s.Child(resInfo, "contentLabel", typeof(UILabel)).GetComponent<UILabel>();
+		resPanel.flavourLabel = s.Child(resInfo, "flavourLabel", typeof(UILabel)).GetComponent<UILabel>();
+		resPanel.spawnTransform = s.Child(resInfo, "spawnTransform").transform;
+		resPanel.miniRes = resPanel.miniRes.Select((m, i) => s.Prefab("miniRes" + i)).ToArray();
+		s.StartOff(resInfo);
+
 		// What a tile shows while a road is built on it, or it is corrupted or purified: placed by name only.
 		WorldDetail road = s.Prefab("buildRoad_1", typeof(WorldDetail)).GetComponent<WorldDetail>();
 		road.planes = new PlaneType[0];

@@ -90,18 +90,29 @@ namespace Tests.Host
         public void WaitForExit()
         {
             Assert.True(process.WaitForExit((int)Patience.TotalMilliseconds), "the host did not end");
+            // The timed wait does not wait for the last of the output read aside: this one does.
+            process.WaitForExit();
         }
 
-        /// <summary>Waits until the text has been printed count times.</summary>
+        /// <summary>
+        /// Waits until the text has been printed count times, then until the output stands still for
+        /// a second: the rest of what the same command prints (the other labels) comes in with it.
+        /// </summary>
         public void WaitFor(string text, int count)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (Occurrences(Output, text) < count)
             {
-                Assert.False(process.HasExited, "the host ended before printing '" + text + "':\n" + Output);
+                if (process.HasExited)
+                {
+                    process.WaitForExit();
+                    Assert.True(Occurrences(Output, text) >= count, "the host ended before printing '" + text + "':\n" + Output + Errors);
+                    return;
+                }
                 Assert.True(watch.Elapsed < Patience, "the host did not print '" + text + "':\n" + Output);
                 Thread.Sleep(200);
             }
+            for (int length = -1; length != Output.Length; Thread.Sleep(1000)) length = Output.Length;
         }
 
         /// <summary>Presses the quick-save key (the count-th save of the run) and reads the save back: the game's lines, trimmed.</summary>
@@ -117,9 +128,11 @@ namespace Tests.Host
                 {
                     if (File.Exists(file) && File.GetLastWriteTimeUtc(file) > lastSave)
                     {
+                        // The game writes the file twice: the second time with its Lock entry; only that one is whole.
                         using (ZipArchive zip = ZipFile.OpenRead(file))
-                        using (StreamReader reader = new StreamReader(zip.GetEntry("SaveGame").Open()))
+                        using (StreamReader reader = zip.GetEntry("Lock") == null ? null : new StreamReader(zip.GetEntry("SaveGame").Open()))
                         {
+                            if (reader == null) throw new IOException("the save is not written to its end yet");
                             List<string> lines = reader.ReadToEnd().Split('\n').Select(l => l.Trim()).ToList();
                             lastSave = File.GetLastWriteTimeUtc(file);
                             return lines;
