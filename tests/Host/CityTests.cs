@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests.Host
 {
     /// <summary>
-    /// The cities of the player's: the city screen (opened from the map), its citizens, its
+    /// The cities of the player's: the city screen (opened from the cities list), its citizens, its
     /// production queue, purchase, and the cities list with the taxes.
     /// </summary>
     [Collection("HostCity")]
@@ -54,13 +54,14 @@ namespace Tests.Host
                 int workers = int.Parse(Last(output, Screen + "workersCountLabel"));
                 int farmers = Farmers(Last(output, Screen + "farmersCountLabel"));
                 int step = workers > 0 ? -1 : 1;
-                host.Send("click " + (step < 0 ? "workersMinusButton" : "workersPlusButton") + "\nlabels\n");
-                host.WaitFor(Screen + "cityNameLabel: ", ++shown);
-                Assert.Equal(workers + step, int.Parse(Last(host.Output, Screen + "workersCountLabel")));
-                Assert.Equal(farmers - step, Farmers(Last(host.Output, Screen + "farmersCountLabel")));
-                host.Send("click " + (step < 0 ? "workersPlusButton" : "workersMinusButton") + "\nlabels\n");
-                host.WaitFor(Screen + "cityNameLabel: ", ++shown);
-                Assert.Equal(workers, int.Parse(Last(host.Output, Screen + "workersCountLabel")));
+                host.Send("click " + (step < 0 ? "workersMinusButton" : "workersPlusButton") + "\nlabels\n"
+                    + "click " + (step < 0 ? "workersPlusButton" : "workersMinusButton") + "\nlabels\n");
+                host.WaitFor(Screen + "cityNameLabel: ", shown += 2);
+                output = host.Output;
+                string moved = output.Substring(0, output.LastIndexOf(Screen + "cityNameLabel: "));
+                Assert.Equal(workers + step, int.Parse(Last(moved, Screen + "workersCountLabel")));
+                Assert.Equal(farmers - step, Farmers(Last(moved, Screen + "farmersCountLabel")));
+                Assert.Equal(workers, int.Parse(Last(output, Screen + "workersCountLabel")));
 
                 // The cheapest building of the list (its rows 10 and 11, housing and trade goods, cost nothing).
                 host.Send("click CityBuildingsTab\nlabels\n");
@@ -89,7 +90,7 @@ namespace Tests.Host
                     funds = undead ? Number(City(save, name), "Population") - 1000 : Number(Lord(save, player), "Gold");
                     if (undead ? price < funds : price <= funds) break;
                     Assert.True(turn <= turns + 2, "the building was neither built nor affordable after " + turn + " turns");
-                    host.Send("click backButton\nframes 2\n" + EndTurnKeys);
+                    host.Send("click backButton\nframes 2\n" + EndTurnKeys + "frames 60\n");
                     save = TurnSave(host, hud, player, Number(save, "Turn"), ref saves);
                     output = Open(host, ref shown);
                 }
@@ -162,21 +163,31 @@ namespace Tests.Host
             for (int i = 0; i < 100; i++)
             {
                 int marks = Occurrences(host.Output, mark);
-                host.Send("key F5\nlabels\n");
-                host.WaitFor(mark, marks + 1);
-                if (Occurrences(host.Output, "Trying to save: QuickSave") <= saves)
-                {
-                    host.Send("frames 10\n");
-                    continue;
-                }
+                host.Send((i == 0 ? "" : "frames 20\n") + "key F5\nlabels\n");
+                Printed(host, mark, marks + 1);
+                if (Occurrences(host.Output, "Trying to save: QuickSave") <= saves) continue;
                 saves += 2;
                 List<string> save = host.QuickSave(saves);
                 if (save.Contains("CurrentFaction=" + player) && Number(save, "Turn") > turn) return save;
                 // Still the same turn: an army more than the keys skipped.
-                host.Send(EndTurnKeys);
+                host.Send(EndTurnKeys + "frames 60\n");
             }
             Assert.Fail("the player's turn did not come back");
             return null;
+        }
+
+        /// <summary>
+        /// Waits until the text has been printed count times (what comes before it is all there is
+        /// to read: no wait for the rest of the command's labels, as HostRun.WaitFor has).
+        /// </summary>
+        static void Printed(HostRun host, string text, int count)
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (Occurrences(host.Output, text) < count)
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromMinutes(5), "the host did not print '" + text + "'");
+                System.Threading.Thread.Sleep(100);
+            }
         }
 
         static int Occurrences(string text, string part)
