@@ -20,6 +20,12 @@ namespace Tests.Host
         const string List = "WGUI/citiesListPanel/grid/entryTemplate(Clone)/";
         /// <summary>Ends the player's turn: T, and Space skips each army the game selects instead (as HostJobsTests.EndTurn, without its wait).</summary>
         const string EndTurnKeys = "key T\nkey Space\nkey T\nkey Space\nkey T\nkey Space\nkey T\n";
+        /// <summary>
+        /// A hot seat of two humans (as HostJobsTests.NewGame, the second lord a human): no AI lord
+        /// plays between the player's turns (its spells, once it holds 100 mana, wait on a decision
+        /// graph that no resource holds, and its turn stops there).
+        /// </summary>
+        const string TwoHumans = "click MainGUIHotSeatButton\nclick HotSeatLordsTab\nclick LordsSlot2\nselect LordsSlot2Control mmHs_Human\nclick HotSeatDone\nframes 300\n";
 
         /// <summary>
         /// The first city of the F2 list opens from its entry, with its name, people and incomes;
@@ -34,12 +40,12 @@ namespace Tests.Host
         {
             using (HostRun host = new HostRun())
             {
-                host.Send(HostJobsTests.NewGame + "key F2\nframes 2\nlabels\nkey F2\n");
+                host.Send(TwoHumans + "key F2\nframes 2\nlabels\nkey F2\n");
                 host.WaitFor(List + "nameLabel: ", 1);
                 string name = host.Output.Split('\n').First(l => l.StartsWith(List + "nameLabel: ")).Substring(List.Length + 11);
                 int saves = 1;
                 List<string> save = host.QuickSave(saves);
-                string player = HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=True")), "FactionID");
+                string player = HostJobsTests.Value(save, "CurrentFaction");
                 List<string> city = City(save, name);
                 string hud = "WGUI/worldHUD/cityHUDObject(Clone)/name: " + name + "\n";
 
@@ -90,7 +96,8 @@ namespace Tests.Host
                     funds = undead ? Number(City(save, name), "Population") - 1000 : Number(Lord(save, player), "Gold");
                     if (undead ? price < funds : price <= funds) break;
                     Assert.True(turn <= turns + 2, "the building was neither built nor affordable after " + turn + " turns");
-                    host.Send("click backButton\nframes 2\n" + EndTurnKeys + "frames 60\n");
+                    // The player's turn ends, then the other human's.
+                    host.Send("click backButton\nframes 2\n" + EndTurnKeys + "frames 10\n" + EndTurnKeys + "frames 30\n");
                     save = TurnSave(host, hud, player, Number(save, "Turn"), ref saves);
                     output = Open(host, ref shown);
                 }
@@ -154,9 +161,9 @@ namespace Tests.Host
         }
 
         /// <summary>
-        /// The save at the start of the player's next turn. The AI lords' turn takes more frames
-        /// as the game goes on, and refuses the quick save until it ends: F5 (and the labels, to
-        /// know the key was read) until the game saves on the player's turn.
+        /// The save at the start of the player's next turn: F5 (and the labels, to know the key was
+        /// read) until the game saves (it refuses while the neutrals and monsters play), the other
+        /// human's turn ended as the player's.
         /// </summary>
         static List<string> TurnSave(HostRun host, string mark, string player, double turn, ref int saves)
         {
@@ -169,10 +176,11 @@ namespace Tests.Host
                 saves += 2;
                 List<string> save = host.QuickSave(saves);
                 if (save.Contains("CurrentFaction=" + player) && Number(save, "Turn") > turn) return save;
-                // Still the same turn: an army more than the keys skipped.
-                host.Send(EndTurnKeys + "frames 60\n");
+                // The other human's turn, or still the player's (an army more than the keys skipped): T ends it.
+                host.Send(EndTurnKeys + "frames 30\n");
             }
-            Assert.Fail("the player's turn did not come back");
+            string errors = host.Errors;
+            Assert.Fail("the player's turn did not come back:\n" + errors.Substring(Math.Max(0, errors.Length - 3000)));
             return null;
         }
 
