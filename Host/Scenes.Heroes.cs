@@ -17,6 +17,12 @@ public static partial class Scenes
 
 	static void Heroes(SceneLoader s, GameObject guiGO, WorldGUI gui, GameObject main, GameObject other)
 	{
+		// What the game sets as it plays: the last choices, the hero shown, an action's grids and
+		// the action it was expanded from, a subject's action and its linked subject.
+		foreach (string f in new[] { "WorldGUIItems.lastPlusButton", "ForgeEQPanel.currentHeroButton", "LvlUpPanel.lastClickedItem",
+			"DiplomacyActionButton.parentGrid", "DiplomacyActionButton.subjectGrid", "DiplomacyActionButton.parent",
+			"DiplomacySubjectButton.action", "DiplomacySubjectButton.connected" })
+			s.unset.Add(f);
 		// The bar's buttons of the forge and of diplomacy.
 		gui.forgeButton = s.Child(main, "forgeButton", typeof(WorldGUIItemsButton), typeof(BoxCollider)).GetComponent<WorldGUIItemsButton>();
 		gui.diplomacyButton = s.Child(main, "diplomacyButton", typeof(DiplomacyShowButton), typeof(BoxCollider)).GetComponent<DiplomacyShowButton>();

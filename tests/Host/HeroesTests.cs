@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The jobs of heroes, inns and items, and of diplomacy between lords, run through the host.
+    /// Where a job needs a state that play reaches only by chance or after many turns (an inn with
+    /// a hero beside the player's army, lords that have met), the quick save is changed to it and
+    /// loaded back (F9), as a saved game is. Each asserts only what the game's rules make certain.
+    /// </summary>
+    [Collection("HostHeroes")]
+    public class HeroesTests
+    {
+        static readonly int[][] Directions = { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 }, new[] { 1, 1 }, new[] { -1, -1 }, new[] { 1, -1 }, new[] { -1, 1 } };
+
+        /// <summary>
+        /// The inn: an army of the player's moved onto it (`tile`) and entering it (`tile ... right`)
+        /// opens the inn's panel with its hero and the hero's cost; the buy button takes the gold
+        /// and puts the hero in the army. The inn is put beside the army in the save (a new map
+        /// holds one only by chance, and its hero by chance again): on a tile the army was seen to
+        /// step onto, with a hero that no lord has.
+        /// </summary>
+        [Fact]
+        public void AnArmyAtAnInnHiresItsHero()
+        {
+            using (HostRun host = new HostRun())
+            {
+                host.Send(HostJobsTests.NewGame);
+                List<string> start = host.QuickSave(1);
+                string text = SaveText(host);
+                string me = HostJobsTests.Value(Player(start), "FactionID");
+                var army = Armies(start, me).First();
+                HashSet<string> taken = new HashSet<string>(Enumerable.Range(0, start.Count - 1).Where(i => start[i] == "Tile= {").Select(i => start[i + 1]));
+
+                // A tile beside the army that holds nothing and that the army can step onto.
+                int saves = 1;
+                int[] inn = null;
+                host.Send("tile " + army.x + " " + army.y + "\nframes 5\n");
+                foreach (int[] d in Directions)
+                {
+                    int x = army.x + d[0], y = army.y + d[1];
+                    if (taken.Contains(x + "\t" + y)) continue;
+                    host.Send("tile " + x + " " + y + "\nframes 200\n");
+                    var moved = Armies(host.QuickSave(++saves), me).Single(a => a.id == army.id);
+                    if (moved.x == x && moved.y == y) { inn = new[] { x, y }; break; }
+                }
+                Assert.True(inn != null, "the army at " + army.x + "," + army.y + " stepped onto none of its free neighbours:\n" + host.Errors);
+
+                // The start again (the army in its city, its points whole), with the inn and a hero at
+                // it, and gold enough for any hero.
+                string hero = new[] { "400", "401" }.First(id => !start.Contains("UnitID=" + id));
+                string block = "Tile= {\n" + inn[0] + "\t" + inn[1] + "\nWorldFeature=true\nFeature= {\nType=WFInn\nStockRefreshDelay=15\nHeroes=\t" + hero + "\nMercenaries=\n}\n}\n";
+                int plane = text.LastIndexOf("PlaneID=" + army.plane + "\n", StringComparison.Ordinal);
+                int tiles = text.IndexOf("Tiles= {\n", plane, StringComparison.Ordinal) + "Tiles= {\n".Length;
+                text = text.Substring(0, tiles) + block + text.Substring(tiles);
+                int player = text.IndexOf("Player=True", StringComparison.Ordinal);
+                int gold = text.IndexOf("Gold=", player, StringComparison.Ordinal);
+                text = text.Substring(0, gold) + "Gold=500" + text.Substring(text.IndexOf('\n', gold));
+                Load(host, text);
+
+                host.Send("tile " + army.x + " " + army.y + "\nframes 5\ntile " + inn[0] + " " + inn[1] + "\nframes 200\ntile " + inn[0] + " " + inn[1] + " right\nframes 5\nlabels\n");
+                host.WaitFor("innPanel/hero1/hero1Cost: ", 1);
+                int cost = int.Parse(host.Output.Split('\n').First(l => l.Contains("innPanel/hero1/hero1Cost: ")).Split(": ")[1]);
+                Assert.DoesNotContain("innPanel/hero2/", host.Output);
+                host.Send("click hero1\nframes 5\n");
+                List<string> hired = host.QuickSave(++saves);
+
+                Assert.Equal(500 - cost, Gold(hired, true));
+                var there = Armies(hired, me).Single(a => a.x == inn[0] && a.y == inn[1]);
+                Assert.Contains(hero, there.units);
+                Assert.Contains(army.units[0], there.units);
+                // The inn has no hero left to offer.
+                int innTile = hired.IndexOf(inn[0] + "\t" + inn[1]);
+                Assert.Equal("Heroes=", hired.Skip(innTile).First(l => l.StartsWith("Heroes=")));
+            }
+        }
+
+        /// <summary>
+        /// The forge: its window shows the item's subtype and cost; crafting spends the lord's
+        /// spellcraft of the turn and queues the item, which is stored once its cost is paid (turns
+        /// later). Equipping: the item dragged from its cell of the forge's grid (the hero mode's
+        /// rows of five, in the order of the lord's items) onto the hero's chest slot is worn, and
+        /// dragged back it is not.
+        /// </summary>
+        [Fact]
+        public void ForgeCraftsAnItemAndAHeroWearsIt()
+        {
+            using (HostRun host = new HostRun())
+            {
+                host.Send(HostJobsTests.NewGame + "click forgeButton\nlabels\nclick ItemsCreateButton\n");
+                host.WaitFor("Cost: 20", 1);
+                Assert.Contains("itemSubtype_PADDEDARM", host.Output);
+                List<string> crafting = host.QuickSave(1);
+                List<string> before = Player(crafting);
+                // The turn's spellcraft (5) went into the item: none is left, the item waits in the queue.
+                Assert.StartsWith("RemainingSpellcraft=0", before.Single(l => l.StartsWith("RemainingSpellcraft=")));
+                Assert.Contains("CraftingQueue= {", crafting);
+                List<string> owned = Vault(before).Select(i => HostJobsTests.Value(i, "ID")).ToList();
+
+                host.Send("click forgeButton\n" + HostJobsTests.EndTurn + HostJobsTests.EndTurn + HostJobsTests.EndTurn);
+                List<string> crafted = host.QuickSave(2);
+                List<List<string>> vault = Vault(Player(crafted));
+                int index = vault.FindIndex(i => !owned.Contains(HostJobsTests.Value(i, "ID")));
+                Assert.True(index >= 0, "the crafted item is not stored");
+                string id = HostJobsTests.Value(vault[index], "ID");
+                Assert.Equal("ARMOR", HostJobsTests.Value(vault[index], "Type"));
+
+                // The forge's hero mode shows the hero's slots; the item goes onto the chest, and back.
+                string cell = (index / 5).ToString() + (index % 5).ToString("D2");
+                host.Send("click forgeButton\nclick heroButton\ndrag " + cell + " SlotCHEST\n");
+                List<string> worn = host.QuickSave(3);
+                Assert.Contains("Items=\t" + id + " CHEST", worn);
+                host.Send("drag SlotCHEST itemsCatcher\n");
+                List<string> off = host.QuickSave(4);
+                Assert.DoesNotContain(off, l => l.StartsWith("Items=") && l.Contains(id + " CHEST"));
+            }
+        }
+
+        /// <summary>
+        /// Diplomacy with the lord met: an empty offer asks for nothing the other lord can give, and
+        /// is rejected; a demand backed by the threat of war, worth nothing to either side, is
+        /// refused, and the war is declared (the relations show it, the save keeps it); a gift of
+        /// gold is answered, and the gold moves exactly when it is accepted (the lord takes a gift
+        /// as it likes the giver: a chance). The save is changed to lords that have met, neither of
+        /// them undead (an undead lord makes no offers: the race is drawn), and like each other
+        /// neither more nor less (what a threat is worth follows that).
+        /// </summary>
+        [Fact]
+        public void DiplomacyOffersGoToTheOtherLord()
+        {
+            using (HostRun host = new HostRun())
+            {
+                host.Send(HostJobsTests.NewGame);
+                host.QuickSave(1);
+                string text = SaveText(host).Replace("EverMet=False", "EverMet=True").Replace("CurrentState=ETERNAL_WAR", "CurrentState=PEACE");
+                text = Regex.Replace(text, @"Race=UNHALLOWED(\s*\n\s*Player=)", "Race=HIGH_MEN$1");
+                Load(host, Regex.Replace(text, @"HATE_LIKE=[^\t\n]*", "HATE_LIKE=0"));
+                List<string> before = host.QuickSave(2);
+
+                host.Send("click diplomacyButton\nclick DiplomacyProceedButton\nlabels\n");
+                host.WaitFor("offers/infoLabel: ", 1);
+                Assert.EndsWith("offers/infoLabel: REJECTED", Answers(host).Last());
+
+                host.Send("click GiveGold\nclick 0GiveGold0\nclick AskGold\nclick 0AskGold0\nselect threatsPopUp WAR\nclick DiplomacyProceedButton\nlabels\n");
+                host.WaitFor("offers/infoLabel: ", 2);
+                Assert.EndsWith("offers/infoLabel: REJECTED", Answers(host).Last());
+                host.Send("click DiplomacyRelationsTab\nlabels\n");
+                host.WaitFor("/Relation: WAR", 1);
+
+                host.Send("click DiplomacyOffersTab\nclick GiveGold\nclick 0GiveGold0\ntype aSideSubjects/goldTemplate(Clone)/Input0 50\nclick DiplomacyProceedButton\nlabels\n");
+                host.WaitFor("offers/infoLabel: ", 3);
+                string answer = Answers(host).Last();
+                Assert.True(answer.EndsWith(": ACCEPTED") || answer.EndsWith(": REJECTED"), answer);
+                List<string> after = host.QuickSave(3);
+                int moved = answer.EndsWith(": ACCEPTED") ? 50 : 0;
+                Assert.Equal(Gold(before, true) - moved, Gold(after, true));
+                Assert.Equal(Gold(before, false) + moved, Gold(after, false));
+                Assert.Contains("CurrentState=WAR", after);
+            }
+        }
+
+        static List<string> Answers(HostRun host)
+        {
+            return host.Output.Split('\n').Where(l => l.Contains("offers/infoLabel: ")).ToList();
+        }
+
+        /// <summary>The player's lord block of the save.</summary>
+        static List<string> Player(List<string> save)
+        {
+            return HostJobsTests.Lords(save).First(l => l.Contains("Player=True"));
+        }
+
+        static int Gold(List<string> save, bool player)
+        {
+            return (int)float.Parse(HostJobsTests.Value(HostJobsTests.Lords(save).First(l => l.Contains("Player=" + player)), "Gold"), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The items of the lord's vault, in its order.</summary>
+        static List<List<string>> Vault(List<string> lord)
+        {
+            List<List<string>> items = new List<List<string>>();
+            int vault = lord.IndexOf("ItemsVault= {");
+            if (vault < 0) return items;
+            for (int i = vault + 1; lord[i] == "Item= {"; i++)
+            {
+                List<string> item = lord.Skip(i + 1).TakeWhile(l => l != "}").ToList();
+                items.Add(item);
+                i += item.Count + 1;
+            }
+            return items;
+        }
+
+        /// <summary>The faction's armies of the save: each listed under the tile (and plane) it stands on.</summary>
+        static List<(string id, int plane, int x, int y, List<string> units)> Armies(List<string> save, string faction)
+        {
+            var armies = new List<(string, int, int, int, List<string>)>();
+            string[] tile = null;
+            int plane = 0;
+            for (int i = 0; i < save.Count; i++)
+            {
+                if (save[i].StartsWith("PlaneID=")) plane = int.Parse(save[i].Substring(8));
+                if (save[i] == "Tile= {") tile = save[i + 1].Split('\t');
+                if (save[i] != "Army= {" || save[i + 1] != "FactionID=" + faction) continue;
+                List<string> units = new List<string>();
+                for (int j = i; save[j] != "AI= {"; j++)
+                    if (save[j].StartsWith("UnitID=")) units.Add(save[j].Substring(7));
+                armies.Add((save[i + 2], plane, int.Parse(tile[0]), int.Parse(tile[1]), units));
+            }
+            return armies;
+        }
+
+        static string SaveFile(HostRun host)
+        {
+            return Path.Combine(host.WorkingFolder, "Documents", "DorvoNor", "Worlds of Magic", "Saves", "Autosave", "QuickSave.WoMSaveFile");
+        }
+
+        /// <summary>The text of the last quick save, as written.</summary>
+        static string SaveText(HostRun host)
+        {
+            return Unlocked(() =>
+            {
+                using (ZipArchive zip = ZipFile.OpenRead(SaveFile(host)))
+                using (StreamReader reader = new StreamReader(zip.GetEntry("SaveGame").Open()))
+                    return reader.ReadToEnd().Replace("\r\n", "\n");
+            });
+        }
+
+        /// <summary>Runs the access to the save file once the game has let go of it (it holds it a while after writing).</summary>
+        static T Unlocked<T>(Func<T> access)
+        {
+            for (int i = 0; ; i++)
+            {
+                try
+                {
+                    return access();
+                }
+                catch (IOException) when (i < 150)
+                {
+                    System.Threading.Thread.Sleep(200);
+                }
+            }
+        }
+
+        /// <summary>Writes the text into the quick save, and loads it (F9).</summary>
+        static void Load(HostRun host, string text)
+        {
+            Unlocked(() =>
+            {
+                using (ZipArchive zip = ZipFile.Open(SaveFile(host), ZipArchiveMode.Update))
+                {
+                    zip.GetEntry("SaveGame").Delete();
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry("SaveGame").Open(), new UTF8Encoding(false))) writer.Write(text);
+                }
+                return true;
+            });
+            host.Send("key F9\nframes 600\n");
+            host.WaitFor("Load Completed", 1);
+            host.Send("frames 10\n");
+        }
+    }
+}
