@@ -332,10 +332,10 @@ public static partial class Scenes
 		CitiesList(s, gui, guiGO, main);
 		Magic(s, guiGO, gui, main);
 		WorldBattles(s, guiGO, gui);
+		Roster(s, guiGO, gui);
 		// The scripts that WorldGUI's Awake takes from the objects of its panels.
 		Dictionary<string, Type> panels = new Dictionary<string, Type>
 		{
-			{ "armiesPanel", typeof(WorldGUIArmiesRoster) },
 			{ "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
 			{ "titansAltarPanel", typeof(AltarOfTitansPanel) }, { "folPanel", typeof(FountainOfLifePanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
 			{ "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },

@@ -8,6 +8,9 @@ public class UnitPanel : MonoBehaviour
 {
 	public static WorldUnitData showedUnit;
 
+	/// <summary>The button of the abilities' tab: while that tab is shown, it is filled for each unit shown.</summary>
+	public UnitInfoAdvancedButton advButton;
+
 	public void ShowPanel(BattleUnit unit)
 	{
 		ShowPanel(unit != null ? unit.worldUnit : null);
@@ -25,6 +28,10 @@ public class UnitPanel : MonoBehaviour
 		}
 		showedUnit = unit;
 		gameObject.SetActive(true);
+		if (advButton != null && advButton.isShowed)
+		{
+			advButton.FillAdvanced();
+		}
 	}
 
 	/// <summary>
