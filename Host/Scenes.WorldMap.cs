@@ -22,12 +22,13 @@ public static partial class Scenes
 	/// <summary>
 	/// The features' templates, one per feature script: every plane, the land (the ships and the
 	/// maelstrom the sea), as rare as each other. The stones come in pairs; the volcano, the haunt and
-	/// the rift are made by spells and events only (rarity 0).
+	/// the rift are made by spells and events only, the nodes and the gateways by a pass of their own
+	/// (rarity 0; where a plane kept no tile for them, that pass looks their land up here).
 	/// </summary>
 	static void WorldMapFeatures(SceneLoader s, WorldFeaturesManager features)
 	{
 		Type[] sea = { typeof(WFGhostShip), typeof(WFShipwreck), typeof(WFMaelstrom) };
-		Type[] made = { typeof(WFVolcano), typeof(WFHaunt), typeof(WFRift) };
+		Type[] made = { typeof(WFVolcano), typeof(WFHaunt), typeof(WFRift), typeof(WFNode), typeof(WFGateway) };
 		Type[] pairs = { typeof(WFTeleportationStone) };
 		Type[] types =
 		{
@@ -39,7 +40,7 @@ public static partial class Scenes
 			typeof(WFLostTribe), typeof(WFMadProphet), typeof(WFMaelstrom), typeof(WFNecromancersTower), typeof(WFObelisk), typeof(WFOldLibrary),
 			typeof(WFRift), typeof(WFRuinedCastle), typeof(WFRunestone), typeof(WFShipwreck), typeof(WFShrine), typeof(WFStatueGarden),
 			typeof(WFTeleportationStone), typeof(WFTombOfForgottenSorcererLord), typeof(WFVampireCrypt), typeof(WFVolcanicRuins), typeof(WFVolcano),
-			typeof(WFWatchtower), typeof(WFWitchHut), typeof(WFWolvesSpawner),
+			typeof(WFWatchtower), typeof(WFWitchHut), typeof(WFWolvesSpawner), typeof(WFNode), typeof(WFGateway),
 		};
 		features.featuresTemplates = new List<WorldFeature>();
 		foreach (Type t in types)
