@@ -79,6 +79,29 @@ namespace Tests.Host
             }
         }
 
+        [Fact]
+        public void ACustomLordInAnAISlotPlaysItsTurnOnAnIslandsPlane()
+        {
+            using (HostRun host = new HostRun())
+            {
+                // Slot 2 (an AI) takes a custom lord named Brukk; the plane is made of islands (where
+                // the nodes' pass often finds no tile kept for it and looks up the nodes' land).
+                host.Send("click MainGUISinglePlayerButton\nselect PlaneAIRMapType mapType_Islands\nclick SinglePlayerLordsTab\nclick LordsSlot2\n" +
+                    "select LordsSlot2Template mmHs_CustomLord\ntype LordCreatorName Brukk\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
+                    "click SinglePlayerDone\nframes 300\n");
+                int saves = 1;
+                List<string> before = host.QuickSave(saves);
+                List<string> after = EndTurn(host, "frames 300\n", save => save.Contains("Turn=2"), ref saves);
+
+                Assert.Contains("GenerationType=ISLANDS", before);
+                List<string> ai = HostJobsTests.Lords(after).Single(l => l.Contains("Player=False"));
+                Assert.Equal("Brukk", HostJobsTests.Value(ai, "Name"));
+                // The custom lord's AI played its turn: its cities build the armies it wants.
+                Assert.DoesNotContain(before, l => l.StartsWith("AIArmyType="));
+                Assert.Contains(after, l => l.StartsWith("AIArmyType="));
+            }
+        }
+
         /// <summary>
         /// Ends a human's turn as a user does: T, and while the game selects an army of theirs that
         /// can still move instead, Space skips it. Each T is followed by the steps given and read
