@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -18,9 +20,35 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (path == null || systemTypeInstance == null) return null;
+			if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance)) return LoadAsset(path, systemTypeInstance);
 			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
 			string file = FindFile(path);
 			return file == null ? null : LoadFile(file);
+		}
+
+		static readonly Dictionary<string, ScriptableObject> s_Assets = new Dictionary<string, ScriptableObject>();
+
+		/// <summary>
+		/// A script's data object from its file (any extension): a JSON object whose members set the
+		/// public fields of the same names. Kept for the next Load; null when no file is there.
+		/// </summary>
+		static ScriptableObject LoadAsset(string path, Type type)
+		{
+			string file = FindFile(path);
+			if (file == null) return null;
+			ScriptableObject asset;
+			if (s_Assets.TryGetValue(file, out asset) && asset != null && type.IsInstanceOfType(asset)) return asset;
+			asset = (ScriptableObject)Activator.CreateInstance(type);
+			JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+			using (JsonDocument json = JsonDocument.Parse(File.ReadAllText(file)))
+				foreach (JsonProperty member in json.RootElement.EnumerateObject())
+				{
+					FieldInfo field = type.GetField(member.Name, BindingFlags.Public | BindingFlags.Instance);
+					if (field != null) field.SetValue(asset, member.Value.Deserialize(field.FieldType, options));
+				}
+			asset.EngineCreated();
+			s_Assets[file] = asset;
+			return asset;
 		}
 
 		public static T Load<T>(string path) where T : Object

@@ -30,6 +30,7 @@ namespace Tests.Host
         readonly string home;
         readonly bool ownHome;
         DateTime lastSave = DateTime.MinValue;
+        int early;
 
         public HostRun() : this(null)
         {
@@ -119,7 +120,7 @@ namespace Tests.Host
         public List<string> QuickSave(int count)
         {
             Send("key F5\n");
-            WaitFor("Trying to save: QuickSave", count);
+            WaitFor("Trying to save: QuickSave", count + early);
             string file = Path.Combine(home, "Documents", "DorvoNor", "Worlds of Magic", "Saves", "Autosave", "QuickSave.WoMSaveFile");
             Stopwatch watch = Stopwatch.StartNew();
             while (true)
@@ -130,12 +131,23 @@ namespace Tests.Host
                     {
                         // The game writes the file twice: the second time with its Lock entry; only that one is whole.
                         using (ZipArchive zip = ZipFile.OpenRead(file))
-                        using (StreamReader reader = zip.GetEntry("Lock") == null ? null : new StreamReader(zip.GetEntry("SaveGame").Open()))
                         {
-                            if (reader == null) throw new IOException("the save is not written to its end yet");
-                            List<string> lines = reader.ReadToEnd().Split('\n').Select(l => l.Trim()).ToList();
-                            lastSave = File.GetLastWriteTimeUtc(file);
-                            return lines;
+                            if (zip.GetEntry("Lock") == null) throw new IOException("the save is not written to its end yet");
+                            if (zip.GetEntry("SaveGame") == null)
+                            {
+                                // Pressed before the world was up, the game saved its small part only: again, a little later.
+                                lastSave = File.GetLastWriteTimeUtc(file);
+                                early++;
+                                Send("frames 20\nkey F5\n");
+                                WaitFor("Trying to save: QuickSave", count + early);
+                                continue;
+                            }
+                            using (StreamReader reader = new StreamReader(zip.GetEntry("SaveGame").Open()))
+                            {
+                                List<string> lines = reader.ReadToEnd().Split('\n').Select(l => l.Trim()).ToList();
+                                lastSave = File.GetLastWriteTimeUtc(file);
+                                return lines;
+                            }
                         }
                     }
                 }
