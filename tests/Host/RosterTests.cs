@@ -66,24 +66,31 @@ namespace Tests.Host
                 List<string> expected = armies.Select(a => string.Join(", ", a.Units.Select(u => Scores(kinds[u])).OrderBy(u => u, StringComparer.Ordinal))).ToList();
                 Assert.Equal(expected.OrderBy(a => a, StringComparer.Ordinal), seen.OrderBy(a => a, StringComparer.Ordinal));
 
-                // No button past the last army; the heroes tab lists the hero.
+                // No button past the last army; the heroes tab lists the hero (the mentor's hero joins
+                // the capital's army at the start when there is room for it).
                 List<string> heroes = armies.SelectMany(a => a.Units).Where(u => kinds[u].Element("battleStats").Element("type").Value == "HERO").ToList();
-                Assert.Single(heroes);
-                string hero = step("click armiesGrid/" + armies.Count.ToString("D2") + "\nclick ArmiesRosterHeroesTab\nclick heroesGrid/00\nclick heroesGrid/01\n");
-                Assert.Contains("no active object 'armiesGrid/" + armies.Count.ToString("D2") + "'", host.Errors);
-                Assert.Contains("no active object 'heroesGrid/01'", host.Errors);
-                Assert.Equal(Scores(kinds[heroes[0]]), hero);
-                Assert.Equal(hero, step("click eqButton\nclick UnitAbilitiesTab\n"));
-                Assert.DoesNotContain("'eqButton'", host.Errors);
+                Assert.True(heroes.Count <= 1);
+                List<Army> left = armies;
+                if (heroes.Count == 1)
+                {
+                    string hero = step("click armiesGrid/" + armies.Count.ToString("D2") + "\nclick ArmiesRosterHeroesTab\nclick heroesGrid/00\nclick heroesGrid/01\n");
+                    Assert.Contains("no active object 'armiesGrid/" + armies.Count.ToString("D2") + "'", host.Errors);
+                    Assert.Contains("no active object 'heroesGrid/01'", host.Errors);
+                    Assert.Equal(Scores(kinds[heroes[0]]), hero);
+                    Assert.Equal(hero, step("click eqButton\nclick UnitAbilitiesTab\n"));
+                    Assert.DoesNotContain("'eqButton'", host.Errors);
 
-                // Dismiss: the hero leaves the lord's armies; then nothing is selected.
-                host.Send("click ArmiesRosterDismissButton\nclick ArmiesRosterDismissButton\nclick locateButton\nclick ArmiesRosterCloseButton\nclick armiesGrid/00\n");
-                List<string> dismissed = host.QuickSave(2);
-                List<Army> left = Armies(dismissed);
-                Assert.Equal(armies.Sum(a => a.Units.Count) - 1, left.Sum(a => a.Units.Count));
-                Assert.DoesNotContain(left.SelectMany(a => a.Units), u => u == heroes[0]);
-                Assert.Equal(1, Count(host.Errors, "no active object 'armiesGrid/00'"));
-                Assert.DoesNotContain("Exception", host.Errors);
+                    // Dismiss: the hero leaves the lord's armies; then nothing is selected.
+                    host.Send("click ArmiesRosterDismissButton\nclick ArmiesRosterDismissButton\nclick locateButton\nclick ArmiesRosterCloseButton\nclick armiesGrid/00\n");
+                    List<string> dismissed = host.QuickSave(2);
+                    left = Armies(dismissed);
+                    Assert.Equal(armies.Sum(a => a.Units.Count) - 1, left.Sum(a => a.Units.Count));
+                    Assert.DoesNotContain(left.SelectMany(a => a.Units), u => u == heroes[0]);
+                    Assert.Equal(1, Count(host.Errors, "no active object 'armiesGrid/00'"));
+                    Assert.DoesNotContain("Exception", host.Errors);
+                }
+                else host.Send("click ArmiesRosterCloseButton\n");
+                int saves = heroes.Count + 1;
 
                 // Locate (twice: the first may only start the map's glide): the map's centre comes
                 // to each army in turn.
@@ -92,7 +99,7 @@ namespace Tests.Host
                 {
                     string locate = "key F1\nclick armiesGrid/" + i.ToString("D2") + "\nclick locateButton\n";
                     host.Send(locate + locate + "frames 10\n");
-                    List<string> after = host.QuickSave(3 + i);
+                    List<string> after = host.QuickSave(++saves);
                     located.UnionWith(left.Where(a => Near(after, a)).Select(a => a.Id));
                 }
                 Assert.Equal(left.Select(a => a.Id).OrderBy(a => a), located.OrderBy(a => a));
