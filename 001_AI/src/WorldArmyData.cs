@@ -810,20 +810,22 @@ public class WorldArmyData
 
 		// For a tile on another plane, the army heads to the next gateway on the cross-plane path
 		// and uses it on arrival through interactOnTarget.
-		if (tile.plane != plane) {
+		bool viaGateway = tile.plane != plane;
+		if (viaGateway) {
 			bool goHoleTaken;
 			List<WorldTileData> gateways = WorldUniverse.FindCrossPlanePath (this.tile, tile, this, out goHoleTaken);
 
 			if (gateways != null && gateways.Count > 1) {
 				tile = gateways [1];
-				interactOnTarget = true;
 			} else {
 				yield break;
 			}
 		}
 
-		// PrepareMove resets armyAction to DEFAULT, so GOTO is set after it.
+		// PrepareMove resets armyAction to DEFAULT and interactOnTarget to false, so GOTO and the
+		// gateway's use are set after it.
 		PrepareMove ();
+		interactOnTarget = viaGateway;
 		infinityMovement = infinityPoints;
 		armyAction = WorldArmyAction.GOTO;
 		Target = tile;
