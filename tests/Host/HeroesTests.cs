@@ -86,10 +86,13 @@ namespace Tests.Host
         /// <summary>
         /// The forge: its window shows the item's subtype and cost; crafting spends the lord's
         /// spellcraft of the turn and queues the item, which is stored once its cost is paid (turns
-        /// later).
+        /// later). Equipping: the item dragged from its cell of the forge's grid (the hero mode's
+        /// rows of five, in the order of the lord's items) onto the hero's chest slot is worn, and
+        /// dragged back it is not; the mentor's hero joins the capital's army at the start only when
+        /// there is room for it, so this part runs when the save holds a hero.
         /// </summary>
         [Fact]
-        public void ForgeCraftsAnItem()
+        public void ForgeCraftsAnItemAndAHeroWearsIt()
         {
             using (HostRun host = new HostRun())
             {
@@ -108,7 +111,18 @@ namespace Tests.Host
                 List<List<string>> vault = Vault(Player(crafted));
                 int index = vault.FindIndex(i => !owned.Contains(HostJobsTests.Value(i, "ID")));
                 Assert.True(index >= 0, "the crafted item is not stored");
+                string id = HostJobsTests.Value(vault[index], "ID");
                 Assert.Equal("ARMOR", HostJobsTests.Value(vault[index], "Type"));
+                if (!Armies(crafted, HostJobsTests.Value(Player(crafted), "FactionID")).Any(a => a.units.Contains("400") || a.units.Contains("401"))) return;
+
+                // The forge's hero mode shows the hero's slots; the item goes onto the chest, and back.
+                string cell = (index / 5).ToString() + (index % 5).ToString("D2");
+                host.Send("click forgeButton\nclick heroButton\ndrag " + cell + " SlotCHEST\n");
+                List<string> worn = host.QuickSave(3);
+                Assert.Contains("Items=\t" + id + " CHEST", worn);
+                host.Send("drag SlotCHEST itemsCatcher\n");
+                List<string> off = host.QuickSave(4);
+                Assert.DoesNotContain(off, l => l.StartsWith("Items=") && l.Contains(id + " CHEST"));
             }
         }
 
