@@ -19,6 +19,10 @@ public static class Program
 		// The game keeps its options and saves in the user's documents folder (Environment's
 		// Personal folder), which the platform it was made for always has.
 		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
+		// HOST_SEED=N starts the engine's random numbers from N, so that a run plays the same each
+		// time; without it they start from the clock, as the engine's do.
+		string seed = Environment.GetEnvironmentVariable("HOST_SEED");
+		if (seed != null) UnityEngine.Random.InitState(int.Parse(seed, CultureInfo.InvariantCulture));
 		EngineLoop.levelRequested += Scenes.OnLevel;
 		Scenes.MainMenu();
 		Frames(2);

@@ -328,7 +328,7 @@ public static partial class Scenes
 		return row;
 	}
 
-	/// <summary>The level-up panel: the abilities to choose from (copies of a template) and the button that takes the choice.</summary>
+	/// <summary>The level-up panel: the hero's stats, the abilities to choose from (copies of a template) and the button that takes the choice.</summary>
 	static void LevelUp(SceneLoader s, GameObject guiGO, WorldGUI gui)
 	{
 		GameObject window = s.Child(guiGO, "lvlPanel", typeof(UIPanel), typeof(LvlUpPanel));
@@ -340,6 +340,9 @@ public static partial class Scenes
 		lvl.grid = s.Child(lvl.abilitiesPanel, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
 		lvl.statsGrid = s.Child(lvl.panel, "statsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
 		lvl.closeButton = s.Child(lvl.panel, "LvlUpCloseButton", typeof(LvlUpCloseButton), typeof(BoxCollider)).GetComponent<LvlUpCloseButton>();
+		// The hero's name, class, level and stats are shown on the panel, and go with it when it closes.
+		foreach (System.Reflection.FieldInfo f in typeof(LvlUpPanel).GetFields().Where(f => f.FieldType == typeof(UILabel)))
+			f.SetValue(lvl, s.Child(lvl.panel, f.Name, typeof(UILabel)).GetComponent<UILabel>());
 		GameObject item = s.Prefab("itemTemplate", typeof(LvlUpItem), typeof(BoxCollider));
 		lvl.itemTemplate = item.GetComponent<LvlUpItem>();
 		lvl.itemTemplate.label = s.Child(item, "label", typeof(UILabel)).GetComponent<UILabel>();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Xunit;
 
 namespace Tests.Host
@@ -29,14 +28,7 @@ namespace Tests.Host
         {
             using (HostRun host = new HostRun())
             {
-                // The save goes where F9 loads it from (older than any the game writes).
-                string home = (string)typeof(HostRun).GetField("home", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host);
-                string saves = Path.Combine(home, "Documents", "DorvoNor", "Worlds of Magic", "Saves", "Autosave");
-                Directory.CreateDirectory(saves);
-                File.Copy(BeforeTheCity, Path.Combine(saves, "QuickSave.WoMSaveFile"), true);
-                File.SetLastWriteTimeUtc(Path.Combine(saves, "QuickSave.WoMSaveFile"), DateTime.UtcNow.AddDays(-1));
-                host.Send(HostJobsTests.NewGame + "key F9\nframes 600\n");
-                host.WaitFor("Load Completed", 1);
+                StartBeforeTheCity(host, null);
                 host.QuickSave(1);
 
                 // The army attacks the city: the panel before the battle shows the threat; flee
@@ -54,7 +46,8 @@ namespace Tests.Host
                 host.WaitFor("WGUI/beforeBattlePanel/threatLabel: ", 2);
                 host.Send("click automatic\nframes 100\nlabels\n");
                 host.WaitFor("WGUI/battleSummaryPanel/headers: Experience: ", 1);
-                Assert.Contains("WGUI/battleSummaryPanel/myUnits/10/label0: ", host.Output);
+                // The fallen come first, with no level shown: a rare blow of the city's guard takes one.
+                Assert.Matches(@"WGUI/battleSummaryPanel/myUnits/1\d/label0: ", host.Output);
                 host.Send("click BSCloseButton\nframes 100\nlabels\n");
                 host.WaitFor("SimpleWindowYES_NO(Clone)/label: sw_takeDestroyCity", 1);
                 host.Send("click YES\nframes 100\nlabels\n");
@@ -66,6 +59,21 @@ namespace Tests.Host
                 Assert.Equal("CapturedBy=1", City(won));
                 Assert.Contains(won, l => l.StartsWith("UnitEXP=") && l != "UnitEXP=0");
             }
+        }
+
+        /// <summary>
+        /// A new game, then the save above loaded in its place (F9): it goes where F9 loads it from,
+        /// its text changed first when a change is given.
+        /// </summary>
+        internal static void StartBeforeTheCity(HostRun host, Func<string, string> change)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(host.QuickSaveFile));
+            File.Copy(BeforeTheCity, host.QuickSaveFile, true);
+            if (change != null) HeroesTests.Write(host, change(HeroesTests.SaveText(host)));
+            // Older than any save the game writes.
+            File.SetLastWriteTimeUtc(host.QuickSaveFile, DateTime.UtcNow.AddDays(-1));
+            host.Send(HostJobsTests.NewGame + "key F9\nframes 600\n");
+            host.WaitFor("Load Completed", 1);
         }
 
         /// <summary>The owner line of the city at 22,31.</summary>

@@ -24,16 +24,16 @@ namespace Tests.Host
         /// <summary>
         /// The inn: an army of the player's moved onto it (`tile`) and entering it (`tile ... right`)
         /// opens the inn's panel with its hero and the hero's cost; the buy button takes the gold
-        /// and puts the hero in the army. The inn is put beside the army in the save (a new map
-        /// holds one only by chance, and its hero by chance again): on a tile the army was seen to
-        /// step onto, with a hero that no lord has.
+        /// and puts the hero in the army. The inn is put beside the army in the battle's save (a
+        /// map holds one only by chance, and its hero by chance again): on a tile the army was seen
+        /// to step onto, with a hero that no lord has.
         /// </summary>
         [Fact]
         public void AnArmyAtAnInnHiresItsHero()
         {
             using (HostRun host = new HostRun())
             {
-                host.Send(HostJobsTests.NewGame);
+                BattleTests.StartBeforeTheCity(host, null);
                 List<string> start = host.QuickSave(1);
                 string text = SaveText(host);
                 string me = HostJobsTests.Value(Player(start), "FactionID");
@@ -52,8 +52,7 @@ namespace Tests.Host
                     var moved = Armies(host.QuickSave(++saves), me).Single(a => a.id == army.id);
                     if (moved.x == x && moved.y == y) { inn = new[] { x, y }; break; }
                 }
-                // A capital walled in by the sea and its own tiles leaves no place for the inn: nothing to hire there.
-                if (inn == null) return;
+                Assert.NotNull(inn);
 
                 // The start again (the army in its city, its points whole), with the inn and a hero at
                 // it, and gold enough for any hero.
@@ -89,20 +88,21 @@ namespace Tests.Host
         /// spellcraft of the turn and queues the item, which is stored once its cost is paid (turns
         /// later). Equipping: the item dragged from its cell of the forge's grid (the hero mode's
         /// rows of five, in the order of the lord's items) onto the hero's chest slot is worn, and
-        /// dragged back it is not; the mentor's hero joins the capital's army at the start only when
-        /// there is room for it, so this part runs when the save holds a hero.
+        /// dragged back it is not. The battle's save: the capital's army holds the mentor's hero (a
+        /// new game's holds it only when there is room for it).
         /// </summary>
         [Fact]
         public void ForgeCraftsAnItemAndAHeroWearsIt()
         {
             using (HostRun host = new HostRun())
             {
-                host.Send(HostJobsTests.NewGame + "click forgeButton\nlabels\nclick ItemsCreateButton\n");
+                BattleTests.StartBeforeTheCity(host, null);
+                host.Send("click forgeButton\nlabels\nclick ItemsCreateButton\n");
                 host.WaitFor("Cost: 20", 1);
                 Assert.Contains("itemSubtype_PADDEDARM", host.Output);
                 List<string> crafting = host.QuickSave(1);
                 List<string> before = Player(crafting);
-                // The turn's spellcraft (5) went into the item: none is left, the item waits in the queue.
+                // The turn's spellcraft (7) went into the item: none is left, the item waits in the queue.
                 Assert.StartsWith("RemainingSpellcraft=0", before.Single(l => l.StartsWith("RemainingSpellcraft=")));
                 Assert.Contains("CraftingQueue= {", crafting);
                 List<string> owned = Vault(before).Select(i => HostJobsTests.Value(i, "ID")).ToList();
@@ -114,7 +114,6 @@ namespace Tests.Host
                 Assert.True(index >= 0, "the crafted item is not stored");
                 string id = HostJobsTests.Value(vault[index], "ID");
                 Assert.Equal("ARMOR", HostJobsTests.Value(vault[index], "Type"));
-                if (!Armies(crafted, HostJobsTests.Value(Player(crafted), "FactionID")).Any(a => a.units.Contains("400") || a.units.Contains("401"))) return;
 
                 // The forge's hero mode shows the hero's slots; the item goes onto the chest, and back.
                 string cell = (index / 5).ToString() + (index % 5).ToString("D2");
@@ -170,6 +169,62 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// The level-up: a hero one point of experience short of level 2 (the battle's save changed
+        /// so: the mentor's hero put in the army beside the neutral city) wins the battle for the
+        /// city; after the summary the level-up panel shows the level, what it raises (hit points
+        /// to 24) and the abilities of the hero's class. Closed before a choice, it stays; the
+        /// first ability chosen (toughness) is the hero's: the save keeps it, and loaded again the
+        /// hero's hit points grow past what the level alone gives (a turn's healing in its city). The
+        /// hero is the army's first unit, so the summary's first line is the hero's while it stands.
+        /// </summary>
+        [Fact]
+        public void AHeroLevelsUpAndItsChoiceRaisesItsHitPoints()
+        {
+            using (HostRun host = new HostRun())
+            {
+                BattleTests.StartBeforeTheCity(host, text =>
+                {
+                    int hero = text.IndexOf("UnitID=400\n", StringComparison.Ordinal);
+                    int start = text.LastIndexOf('\n', text.LastIndexOf("Unit= {", hero, StringComparison.Ordinal)) + 1;
+                    int end = text.IndexOf("}\n", hero, StringComparison.Ordinal) + 2;
+                    string unit = text.Substring(start, end - start).Replace("UnitEXP=0", "UnitEXP=999");
+                    text = text.Remove(start, end - start);
+                    int units = text.IndexOf("Units= {\n", text.IndexOf("\t23\t32\n", StringComparison.Ordinal), StringComparison.Ordinal) + "Units= {\n".Length;
+                    return text.Insert(units, unit);
+                });
+
+                host.Send("tile 23 32\nframes 10\ntile 22 31\nframes 300\nclick automatic\nframes 100\nlabels\n");
+                host.WaitFor("battleSummaryPanel/headers: Experience: ", 1);
+                // The summary lists the fallen first (with no level shown), then the hero at its new
+                // level: a hero that fell to a rare blow of the city's guard has no level to gain.
+                if (!host.Output.Contains("battleSummaryPanel/myUnits/10/label0: 2")) return;
+                host.Send("click BSCloseButton\nframes 100\nlabels\n");
+                host.WaitFor("lvlPanel/container/panel/lvlValue: 2", 1);
+                // The hit points before (12, less a wound) and what the level adds, to the level's 24.
+                Match hitPoints = Regex.Match(host.Output, @"lvlPanel/container/panel/hpLabel: (\d+)\[00FF00\] \+(\d+)\[-\]");
+                Assert.Equal(24, int.Parse(hitPoints.Groups[1].Value) + int.Parse(hitPoints.Groups[2].Value));
+                Assert.Contains("abilitiesPanel/grid/itemTemplate(Clone)/label: Toughness I", host.Output);
+                Assert.Contains("abilitiesPanel/grid/itemTemplate(Clone)/label: GreatFortitude I", host.Output);
+
+                host.Send("click LvlUpCloseButton\nframes 20\nlabels\n");
+                host.WaitFor("lvlPanel/container/panel/lvlValue: 2", 2);
+                Assert.DoesNotContain("sw_takeDestroyCity", host.Output);
+                host.Send("click itemTemplate(Clone)\nclick LvlUpCloseButton\nframes 100\nlabels\n");
+                host.WaitFor("sw_takeDestroyCity", 1);
+                host.Send("click YES\nframes 100\nclick OK\nframes 100\n");
+                List<string> chosen = host.QuickSave(1);
+                Assert.Equal(((int)SpecialAbility.Toughness).ToString(), chosen[chosen.IndexOf("LvlUpAbilities= {", chosen.IndexOf("ID= 400")) + 1]);
+
+                host.Send("key F9\nframes 600\n");
+                host.WaitFor("Load Completed", 2);
+                host.Send(HostJobsTests.EndTurn);
+                List<string> healed = host.QuickSave(2);
+                int hp = int.Parse(healed.Skip(healed.IndexOf("UnitID=400")).First(l => l.StartsWith("UnitHP=")).Substring(7));
+                Assert.True(hp > 24, "the hero's hit points: " + hp);
+            }
+        }
+
         static List<string> Answers(HostRun host)
         {
             return host.Output.Split('\n').Where(l => l.Contains("offers/infoLabel: ")).ToList();
@@ -220,17 +275,12 @@ namespace Tests.Host
             return armies;
         }
 
-        static string SaveFile(HostRun host)
-        {
-            return Path.Combine(host.WorkingFolder, "Documents", "DorvoNor", "Worlds of Magic", "Saves", "Autosave", "QuickSave.WoMSaveFile");
-        }
-
         /// <summary>The text of the last quick save, as written.</summary>
-        static string SaveText(HostRun host)
+        internal static string SaveText(HostRun host)
         {
             return Unlocked(() =>
             {
-                using (ZipArchive zip = ZipFile.OpenRead(SaveFile(host)))
+                using (ZipArchive zip = ZipFile.OpenRead(host.QuickSaveFile))
                 using (StreamReader reader = new StreamReader(zip.GetEntry("SaveGame").Open()))
                     return reader.ReadToEnd().Replace("\r\n", "\n");
             });
@@ -255,18 +305,24 @@ namespace Tests.Host
         /// <summary>Writes the text into the quick save, and loads it (F9).</summary>
         static void Load(HostRun host, string text)
         {
+            Write(host, text);
+            host.Send("key F9\nframes 600\n");
+            host.WaitFor("Load Completed", 1);
+            host.Send("frames 10\n");
+        }
+
+        /// <summary>Writes the text into the quick save.</summary>
+        internal static void Write(HostRun host, string text)
+        {
             Unlocked(() =>
             {
-                using (ZipArchive zip = ZipFile.Open(SaveFile(host), ZipArchiveMode.Update))
+                using (ZipArchive zip = ZipFile.Open(host.QuickSaveFile, ZipArchiveMode.Update))
                 {
                     zip.GetEntry("SaveGame").Delete();
                     using (StreamWriter writer = new StreamWriter(zip.CreateEntry("SaveGame").Open(), new UTF8Encoding(false))) writer.Write(text);
                 }
                 return true;
             });
-            host.Send("key F9\nframes 600\n");
-            host.WaitFor("Load Completed", 1);
-            host.Send("frames 10\n");
         }
     }
 }

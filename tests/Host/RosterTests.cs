@@ -20,9 +20,9 @@ namespace Tests.Host
         static readonly string[] Abilities = { "STR", "DEX", "CON", "INT", "WIS", "CHA" };
 
         /// <summary>
-        /// F1 shows a button per army of the player's (the save tells them, the map being random);
-        /// each lists its units, and each unit shows the ability scores of its kind; the heroes tab
-        /// shows the hero (the first preset lord starts with one) and its equipment button; dismiss
+        /// F1 shows a button per army of the player's (the save tells them); each lists its units,
+        /// and each unit shows the ability scores of its kind; the heroes tab shows the hero (the
+        /// battle's save: the capital's army holds the mentor's hero) and its equipment button; dismiss
         /// takes the hero out of the save, and then, with nothing selected, dismiss and locate do
         /// nothing; close hides the roster; locate centres the map on the army chosen.
         /// </summary>
@@ -34,7 +34,7 @@ namespace Tests.Host
                 .Descendants("WorldUnitTemplate").ToDictionary(t => (string)t.Element("id") ?? "0");
             using (HostRun host = new HostRun())
             {
-                host.Send(HostJobsTests.NewGame);
+                BattleTests.StartBeforeTheCity(host, null);
                 List<string> save = host.QuickSave(1);
                 List<Army> armies = Armies(save);
                 Assert.NotEmpty(armies);
@@ -66,31 +66,24 @@ namespace Tests.Host
                 List<string> expected = armies.Select(a => string.Join(", ", a.Units.Select(u => Scores(kinds[u])).OrderBy(u => u, StringComparer.Ordinal))).ToList();
                 Assert.Equal(expected.OrderBy(a => a, StringComparer.Ordinal), seen.OrderBy(a => a, StringComparer.Ordinal));
 
-                // No button past the last army; the heroes tab lists the hero (the mentor's hero joins
-                // the capital's army at the start when there is room for it).
-                List<string> heroes = armies.SelectMany(a => a.Units).Where(u => kinds[u].Element("battleStats").Element("type").Value == "HERO").ToList();
-                Assert.True(heroes.Count <= 1);
-                List<Army> left = armies;
-                if (heroes.Count == 1)
-                {
-                    string hero = step("click armiesGrid/" + armies.Count.ToString("D2") + "\nclick ArmiesRosterHeroesTab\nclick heroesGrid/00\nclick heroesGrid/01\n");
-                    Assert.Contains("no active object 'armiesGrid/" + armies.Count.ToString("D2") + "'", host.Errors);
-                    Assert.Contains("no active object 'heroesGrid/01'", host.Errors);
-                    Assert.Equal(Scores(kinds[heroes[0]]), hero);
-                    Assert.Equal(hero, step("click eqButton\nclick UnitAbilitiesTab\n"));
-                    Assert.DoesNotContain("'eqButton'", host.Errors);
+                // No button past the last army; the heroes tab lists the hero.
+                string heroKind = Assert.Single(armies.SelectMany(a => a.Units), u => kinds[u].Element("battleStats").Element("type").Value == "HERO");
+                string hero = step("click armiesGrid/" + armies.Count.ToString("D2") + "\nclick ArmiesRosterHeroesTab\nclick heroesGrid/00\nclick heroesGrid/01\n");
+                Assert.Contains("no active object 'armiesGrid/" + armies.Count.ToString("D2") + "'", host.Errors);
+                Assert.Contains("no active object 'heroesGrid/01'", host.Errors);
+                Assert.Equal(Scores(kinds[heroKind]), hero);
+                Assert.Equal(hero, step("click eqButton\nclick UnitAbilitiesTab\n"));
+                Assert.DoesNotContain("'eqButton'", host.Errors);
 
-                    // Dismiss: the hero leaves the lord's armies; then nothing is selected.
-                    host.Send("click ArmiesRosterDismissButton\nclick ArmiesRosterDismissButton\nclick locateButton\nclick ArmiesRosterCloseButton\nclick armiesGrid/00\n");
-                    List<string> dismissed = host.QuickSave(2);
-                    left = Armies(dismissed);
-                    Assert.Equal(armies.Sum(a => a.Units.Count) - 1, left.Sum(a => a.Units.Count));
-                    Assert.DoesNotContain(left.SelectMany(a => a.Units), u => u == heroes[0]);
-                    Assert.Equal(1, Count(host.Errors, "no active object 'armiesGrid/00'"));
-                    Assert.DoesNotContain("Exception", host.Errors);
-                }
-                else host.Send("click ArmiesRosterCloseButton\n");
-                int saves = heroes.Count + 1;
+                // Dismiss: the hero leaves the lord's armies; then nothing is selected.
+                host.Send("click ArmiesRosterDismissButton\nclick ArmiesRosterDismissButton\nclick locateButton\nclick ArmiesRosterCloseButton\nclick armiesGrid/00\n");
+                List<string> dismissed = host.QuickSave(2);
+                List<Army> left = Armies(dismissed);
+                Assert.Equal(armies.Sum(a => a.Units.Count) - 1, left.Sum(a => a.Units.Count));
+                Assert.DoesNotContain(left.SelectMany(a => a.Units), u => u == heroKind);
+                Assert.Equal(1, Count(host.Errors, "no active object 'armiesGrid/00'"));
+                Assert.DoesNotContain("Exception", host.Errors);
+                int saves = 2;
 
                 // Locate (twice: the first may only start the map's glide): the map's centre comes
                 // to each army in turn.

@@ -57,6 +57,8 @@ namespace Tests.Host
             // The random events come by chance at a turn's start and hold it until answered: off
             // unless the test asks for them.
             start.Environment["HOST_EVENTS"] = "off";
+            // The same random numbers on each run: a test meets the same map and the same dice.
+            start.Environment["HOST_SEED"] = "1";
             process = new Process { StartInfo = start };
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.Append(e.Data).Append('\n'); };
@@ -69,6 +71,12 @@ namespace Tests.Host
         public string WorkingFolder
         {
             get { return home; }
+        }
+
+        /// <summary>The quick save's file (F5 writes it, F9 loads it).</summary>
+        public string QuickSaveFile
+        {
+            get { return Path.Combine(home, "Documents", "DorvoNor", "Worlds of Magic", "Saves", "Autosave", "QuickSave.WoMSaveFile"); }
         }
 
         public string Output
@@ -121,7 +129,7 @@ namespace Tests.Host
         {
             Send("key F5\n");
             WaitFor("Trying to save: QuickSave", count + early);
-            string file = Path.Combine(home, "Documents", "DorvoNor", "Worlds of Magic", "Saves", "Autosave", "QuickSave.WoMSaveFile");
+            string file = QuickSaveFile;
             Stopwatch watch = Stopwatch.StartNew();
             while (true)
             {
