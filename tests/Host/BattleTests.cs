@@ -69,7 +69,7 @@ namespace Tests.Host
         {
             Directory.CreateDirectory(Path.GetDirectoryName(host.QuickSaveFile));
             File.Copy(BeforeTheCity, host.QuickSaveFile, true);
-            if (change != null) HeroesTests.Write(host, change(HeroesTests.SaveText(host)));
+            if (change != null) host.WriteQuickSave(change(host.QuickSaveText()));
             // Older than any save the game writes.
             File.SetLastWriteTimeUtc(host.QuickSaveFile, DateTime.UtcNow.AddDays(-1));
             host.Send(HostJobsTests.NewGame + "key F9\nframes 600\n");

@@ -22,8 +22,7 @@ namespace Tests.Host
         const string EndTurnKeys = "key T\nkey Space\nkey T\nkey Space\nkey T\nkey Space\nkey T\n";
         /// <summary>
         /// A hot seat of two humans (as HostJobsTests.NewGame, the second lord a human): no AI lord
-        /// plays between the player's turns (its spells, once it holds 100 mana, wait on a decision
-        /// graph that no resource holds, and its turn stops there).
+        /// plays between the player's turns.
         /// </summary>
         const string TwoHumans = "click MainGUIHotSeatButton\nclick HotSeatLordsTab\nclick LordsSlot2\nselect LordsSlot2Control mmHs_Human\nclick HotSeatDone\nframes 300\n";
 
@@ -169,10 +168,10 @@ namespace Tests.Host
         {
             for (int i = 0; i < 100; i++)
             {
-                int marks = Occurrences(host.Output, mark);
+                int marks = HostRun.Occurrences(host.Output, mark);
                 host.Send((i == 0 ? "" : "frames 20\n") + "key F5\nlabels\n");
                 Printed(host, mark, marks + 1);
-                if (Occurrences(host.Output, "Trying to save: QuickSave") <= saves) continue;
+                if (HostRun.Occurrences(host.Output, "Trying to save: QuickSave") <= saves) continue;
                 saves += 2;
                 List<string> save = host.QuickSave(saves);
                 if (save.Contains("CurrentFaction=" + player) && Number(save, "Turn") > turn) return save;
@@ -191,16 +190,11 @@ namespace Tests.Host
         static void Printed(HostRun host, string text, int count)
         {
             System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-            while (Occurrences(host.Output, text) < count)
+            while (HostRun.Occurrences(host.Output, text) < count)
             {
                 Assert.True(watch.Elapsed < TimeSpan.FromMinutes(5), "the host did not print '" + text + "'");
                 System.Threading.Thread.Sleep(100);
             }
-        }
-
-        static int Occurrences(string text, string part)
-        {
-            return Regex.Matches(text, Regex.Escape(part)).Count;
         }
 
         static double Number(List<string> lines, string key)

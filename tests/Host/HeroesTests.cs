@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -35,22 +32,22 @@ namespace Tests.Host
             {
                 BattleTests.StartBeforeTheCity(host, null);
                 List<string> start = host.QuickSave(1);
-                string text = SaveText(host);
+                string text = host.QuickSaveText();
                 string me = HostJobsTests.Value(Player(start), "FactionID");
-                var army = Armies(start, me).First();
+                var army = HostJobsTests.Armies(start, me).First();
                 HashSet<string> taken = new HashSet<string>(Enumerable.Range(0, start.Count - 1).Where(i => start[i] == "Tile= {").Select(i => start[i + 1]));
 
                 // A tile beside the army that holds nothing and that the army can step onto.
                 int saves = 1;
                 int[] inn = null;
-                host.Send("tile " + army.x + " " + army.y + "\nframes 5\n");
+                host.Send("tile " + army.X + " " + army.Y + "\nframes 5\n");
                 foreach (int[] d in Directions)
                 {
-                    int x = army.x + d[0], y = army.y + d[1];
+                    int x = army.X + d[0], y = army.Y + d[1];
                     if (taken.Contains(x + "\t" + y)) continue;
                     host.Send("tile " + x + " " + y + "\nframes 200\n");
-                    var moved = Armies(host.QuickSave(++saves), me).Single(a => a.id == army.id);
-                    if (moved.x == x && moved.y == y) { inn = new[] { x, y }; break; }
+                    var moved = HostJobsTests.Armies(host.QuickSave(++saves), me).Single(a => a.Id == army.Id);
+                    if (moved.X == x && moved.Y == y) { inn = new[] { x, y }; break; }
                 }
                 Assert.NotNull(inn);
 
@@ -58,7 +55,7 @@ namespace Tests.Host
                 // it, and gold enough for any hero.
                 string hero = new[] { "400", "401" }.First(id => !start.Contains("UnitID=" + id));
                 string block = "Tile= {\n" + inn[0] + "\t" + inn[1] + "\nWorldFeature=true\nFeature= {\nType=WFInn\nStockRefreshDelay=15\nHeroes=\t" + hero + "\nMercenaries=\n}\n}\n";
-                int plane = text.LastIndexOf("PlaneID=" + army.plane + "\n", StringComparison.Ordinal);
+                int plane = text.LastIndexOf("PlaneID=" + army.Plane + "\n", StringComparison.Ordinal);
                 int tiles = text.IndexOf("Tiles= {\n", plane, StringComparison.Ordinal) + "Tiles= {\n".Length;
                 text = text.Substring(0, tiles) + block + text.Substring(tiles);
                 int player = text.IndexOf("Player=True", StringComparison.Ordinal);
@@ -66,7 +63,7 @@ namespace Tests.Host
                 text = text.Substring(0, gold) + "Gold=500" + text.Substring(text.IndexOf('\n', gold));
                 Load(host, text);
 
-                host.Send("tile " + army.x + " " + army.y + "\nframes 5\ntile " + inn[0] + " " + inn[1] + "\nframes 200\ntile " + inn[0] + " " + inn[1] + " right\nframes 5\nlabels\n");
+                host.Send("tile " + army.X + " " + army.Y + "\nframes 5\ntile " + inn[0] + " " + inn[1] + "\nframes 200\ntile " + inn[0] + " " + inn[1] + " right\nframes 5\nlabels\n");
                 host.WaitFor("innPanel/hero1/hero1Cost: ", 1);
                 int cost = int.Parse(host.Output.Split('\n').First(l => l.Contains("innPanel/hero1/hero1Cost: ")).Split(": ")[1]);
                 Assert.DoesNotContain("innPanel/hero2/", host.Output);
@@ -74,9 +71,9 @@ namespace Tests.Host
                 List<string> hired = host.QuickSave(++saves);
 
                 Assert.Equal(500 - cost, Gold(hired, true));
-                var there = Armies(hired, me).Single(a => a.x == inn[0] && a.y == inn[1]);
-                Assert.Contains(hero, there.units);
-                Assert.Contains(army.units[0], there.units);
+                var there = HostJobsTests.Armies(hired, me).Single(a => a.X == inn[0] && a.Y == inn[1]);
+                Assert.Contains(hero, there.Units);
+                Assert.Contains(army.Units[0], there.Units);
                 // The inn has no hero left to offer.
                 int innTile = hired.IndexOf(inn[0] + "\t" + inn[1]);
                 Assert.Equal("Heroes=", hired.Skip(innTile).First(l => l.StartsWith("Heroes=")));
@@ -142,7 +139,7 @@ namespace Tests.Host
             {
                 host.Send(HostJobsTests.NewGame);
                 host.QuickSave(1);
-                string text = SaveText(host).Replace("EverMet=False", "EverMet=True").Replace("CurrentState=ETERNAL_WAR", "CurrentState=PEACE");
+                string text = host.QuickSaveText().Replace("EverMet=False", "EverMet=True").Replace("CurrentState=ETERNAL_WAR", "CurrentState=PEACE");
                 text = Regex.Replace(text, @"Race=UNHALLOWED(\s*\n\s*Player=)", "Race=HIGH_MEN$1");
                 Load(host, Regex.Replace(text, @"HATE_LIKE=[^\t\n]*", "HATE_LIKE=0"));
                 List<string> before = host.QuickSave(2);
@@ -256,73 +253,13 @@ namespace Tests.Host
             return items;
         }
 
-        /// <summary>The faction's armies of the save: each listed under the tile (and plane) it stands on.</summary>
-        static List<(string id, int plane, int x, int y, List<string> units)> Armies(List<string> save, string faction)
-        {
-            var armies = new List<(string, int, int, int, List<string>)>();
-            string[] tile = null;
-            int plane = 0;
-            for (int i = 0; i < save.Count; i++)
-            {
-                if (save[i].StartsWith("PlaneID=")) plane = int.Parse(save[i].Substring(8));
-                if (save[i] == "Tile= {") tile = save[i + 1].Split('\t');
-                if (save[i] != "Army= {" || save[i + 1] != "FactionID=" + faction) continue;
-                List<string> units = new List<string>();
-                for (int j = i; save[j] != "AI= {"; j++)
-                    if (save[j].StartsWith("UnitID=")) units.Add(save[j].Substring(7));
-                armies.Add((save[i + 2], plane, int.Parse(tile[0]), int.Parse(tile[1]), units));
-            }
-            return armies;
-        }
-
-        /// <summary>The text of the last quick save, as written.</summary>
-        internal static string SaveText(HostRun host)
-        {
-            return Unlocked(() =>
-            {
-                using (ZipArchive zip = ZipFile.OpenRead(host.QuickSaveFile))
-                using (StreamReader reader = new StreamReader(zip.GetEntry("SaveGame").Open()))
-                    return reader.ReadToEnd().Replace("\r\n", "\n");
-            });
-        }
-
-        /// <summary>Runs the access to the save file once the game has let go of it (it holds it a while after writing).</summary>
-        static T Unlocked<T>(Func<T> access)
-        {
-            for (int i = 0; ; i++)
-            {
-                try
-                {
-                    return access();
-                }
-                catch (IOException) when (i < 150)
-                {
-                    System.Threading.Thread.Sleep(200);
-                }
-            }
-        }
-
         /// <summary>Writes the text into the quick save, and loads it (F9).</summary>
         static void Load(HostRun host, string text)
         {
-            Write(host, text);
+            host.WriteQuickSave(text);
             host.Send("key F9\nframes 600\n");
             host.WaitFor("Load Completed", 1);
             host.Send("frames 10\n");
-        }
-
-        /// <summary>Writes the text into the quick save.</summary>
-        internal static void Write(HostRun host, string text)
-        {
-            Unlocked(() =>
-            {
-                using (ZipArchive zip = ZipFile.Open(host.QuickSaveFile, ZipArchiveMode.Update))
-                {
-                    zip.GetEntry("SaveGame").Delete();
-                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry("SaveGame").Open(), new UTF8Encoding(false))) writer.Write(text);
-                }
-                return true;
-            });
         }
     }
 }

@@ -108,6 +108,33 @@ namespace Tests.Host
             return lords;
         }
 
+        /// <summary>An army of a save: its id, the plane and tile it stands on, its units' kinds.</summary>
+        internal sealed class Army
+        {
+            public string Id;
+            public int Plane, X, Y;
+            public List<string> Units = new List<string>();
+        }
+
+        /// <summary>The faction's armies of the save: each listed under the tile (and plane) it stands on.</summary>
+        internal static List<Army> Armies(List<string> save, string faction)
+        {
+            List<Army> armies = new List<Army>();
+            string[] tile = null;
+            int plane = 0;
+            for (int i = 0; i < save.Count; i++)
+            {
+                if (save[i].StartsWith("PlaneID=")) plane = int.Parse(save[i].Substring(8));
+                if (save[i] == "Tile= {") tile = save[i + 1].Split('\t');
+                if (save[i] != "Army= {" || save[i + 1] != "FactionID=" + faction) continue;
+                Army army = new Army { Id = save[i + 2].Substring("ArmyID=".Length), Plane = plane, X = int.Parse(tile[0]), Y = int.Parse(tile[1]) };
+                for (int j = i; save[j] != "AI= {"; j++)
+                    if (save[j].StartsWith("UnitID=")) army.Units.Add(save[j].Substring(7));
+                armies.Add(army);
+            }
+            return armies;
+        }
+
         internal static string Value(List<string> lines, string key)
         {
             return lines.First(l => l.StartsWith(key + "=")).Substring(key.Length + 1);

@@ -36,7 +36,7 @@ namespace Tests.Host
             {
                 BattleTests.StartBeforeTheCity(host, null);
                 List<string> save = host.QuickSave(1);
-                List<Army> armies = Armies(save);
+                List<HostJobsTests.Army> armies = Armies(save);
                 Assert.NotEmpty(armies);
 
                 int shown = 0;
@@ -78,7 +78,7 @@ namespace Tests.Host
                 // Dismiss: the hero leaves the lord's armies; then nothing is selected.
                 host.Send("click ArmiesRosterDismissButton\nclick ArmiesRosterDismissButton\nclick locateButton\nclick ArmiesRosterCloseButton\nclick armiesGrid/00\n");
                 List<string> dismissed = host.QuickSave(2);
-                List<Army> left = Armies(dismissed);
+                List<HostJobsTests.Army> left = Armies(dismissed);
                 Assert.Equal(armies.Sum(a => a.Units.Count) - 1, left.Sum(a => a.Units.Count));
                 Assert.DoesNotContain(left.SelectMany(a => a.Units), u => u == heroKind);
                 Assert.Equal(1, Count(host.Errors, "no active object 'armiesGrid/00'"));
@@ -99,38 +99,10 @@ namespace Tests.Host
             }
         }
 
-        sealed class Army
+        /// <summary>The player's armies in a save.</summary>
+        static List<HostJobsTests.Army> Armies(List<string> save)
         {
-            public string Id;
-            public int X, Y;
-            public List<string> Units = new List<string>();
-        }
-
-        /// <summary>The player's armies in a save: their ids, tiles and units' kinds.</summary>
-        static List<Army> Armies(List<string> save)
-        {
-            string lord = HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=True")), "FactionID");
-            List<Army> armies = new List<Army>();
-            int[] tile = null;
-            Army army = null;
-            string faction = null;
-            for (int i = 0; i < save.Count; i++)
-            {
-                if (save[i] == "Tile= {" && i + 1 < save.Count) tile = save[i + 1].Split('\t').Select(int.Parse).ToArray();
-                else if (save[i] == "Army= {")
-                {
-                    army = new Army { X = tile[0], Y = tile[1] };
-                    faction = null;
-                }
-                else if (army != null && faction == null && save[i].StartsWith("FactionID="))
-                {
-                    faction = save[i].Substring("FactionID=".Length);
-                    if (faction == lord) armies.Add(army);
-                }
-                else if (army != null && save[i].StartsWith("ArmyID=")) army.Id = save[i].Substring("ArmyID=".Length);
-                else if (army != null && save[i].StartsWith("UnitID=")) army.Units.Add(save[i].Substring("UnitID=".Length));
-            }
-            return armies;
+            return HostJobsTests.Armies(save, HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=True")), "FactionID"));
         }
 
         /// <summary>A kind's ability scores, as the roster shows them.</summary>
@@ -144,7 +116,7 @@ namespace Tests.Host
         /// Whether the map's centre in the save (its window of patches of 8 tiles, one before the
         /// centre's, and the camera in it) is within a patch of the army's tile.
         /// </summary>
-        static bool Near(List<string> save, Army army)
+        static bool Near(List<string> save, HostJobsTests.Army army)
         {
             float[] camera = HostJobsTests.Value(save, "Camera").Split('\t').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             int width = int.Parse(HostJobsTests.Value(save, "Width")), height = int.Parse(HostJobsTests.Value(save, "Height"));

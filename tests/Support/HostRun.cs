@@ -166,7 +166,48 @@ namespace Tests.Host
             }
         }
 
-        static int Occurrences(string text, string part)
+        /// <summary>The text of the last quick save, as written.</summary>
+        public string QuickSaveText()
+        {
+            return Unlocked(() =>
+            {
+                using (ZipArchive zip = ZipFile.OpenRead(QuickSaveFile))
+                using (StreamReader reader = new StreamReader(zip.GetEntry("SaveGame").Open()))
+                    return reader.ReadToEnd().Replace("\r\n", "\n");
+            });
+        }
+
+        /// <summary>Writes the text into the quick save.</summary>
+        public void WriteQuickSave(string text)
+        {
+            Unlocked(() =>
+            {
+                using (ZipArchive zip = ZipFile.Open(QuickSaveFile, ZipArchiveMode.Update))
+                {
+                    zip.GetEntry("SaveGame").Delete();
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry("SaveGame").Open(), new UTF8Encoding(false))) writer.Write(text);
+                }
+                return true;
+            });
+        }
+
+        /// <summary>Runs the access to the save file once the game has let go of it (it holds it a while after writing).</summary>
+        static T Unlocked<T>(Func<T> access)
+        {
+            for (int i = 0; ; i++)
+            {
+                try
+                {
+                    return access();
+                }
+                catch (IOException) when (i < 150)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+        }
+
+        internal static int Occurrences(string text, string part)
         {
             int n = 0;
             for (int i = text.IndexOf(part, StringComparison.Ordinal); i >= 0; i = text.IndexOf(part, i + part.Length, StringComparison.Ordinal)) n++;
