@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Gamelogic.Grids;
 using UnityEngine;
 
@@ -19,8 +20,9 @@ public static class Program
 		// The game keeps its options and saves in the user's documents folder (Environment's
 		// Personal folder), which the platform it was made for always has.
 		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
-		// HOST_SEED=N starts the engine's random numbers from N, so that a run plays the same each
-		// time; without it they start from the clock, as the engine's do.
+		// HOST_SEED=N starts the engine's random numbers from N, so that a new game makes the same
+		// map each time (once the map is made, the game seeds them from the clock); without it they
+		// start from the clock, as the engine's do.
 		string seed = Environment.GetEnvironmentVariable("HOST_SEED");
 		if (seed != null) UnityEngine.Random.InitState(int.Parse(seed, CultureInfo.InvariantCulture));
 		EngineLoop.levelRequested += Scenes.OnLevel;
@@ -70,6 +72,8 @@ public static class Program
 				KeyCode key;
 				if (words.Length < 2 || !Enum.TryParse(words[1], true, out key)) break;
 				Input.SetKey(key, true);
+				// Enter also types the character a keyboard types, which a selected text field takes as its submit.
+				if (key == KeyCode.Return || key == KeyCode.KeypadEnter) Input.TypeString("\r");
 				Frames(1);
 				Input.SetKey(key, false);
 				Frames(1);
@@ -236,11 +240,34 @@ public static class Program
 		for (int i = 0; i < count && !Application.quitRequested; i++) EngineLoop.RunFrame();
 	}
 
+	/// <summary>
+	/// The active object of the name (or path); NAME#k is the k-th of that name (or path), in the
+	/// order the game made them.
+	/// </summary>
 	static GameObject Find(string name)
 	{
-		GameObject go = GameObject.Find(name);
-		if (go == null) Console.Error.WriteLine("host: no active object '" + name + "'");
-		return go;
+		Match nth = Regex.Match(name, @"^(.+)#(\d+)$");
+		if (!nth.Success)
+		{
+			GameObject go = GameObject.Find(name);
+			if (go == null) Console.Error.WriteLine("host: no active object '" + name + "'");
+			return go;
+		}
+		string[] path = nth.Groups[1].Value.Split('/');
+		bool rooted = path[0].Length == 0;
+		GameObject[] named = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => EndsWith(g.transform, path, rooted)).ToArray();
+		int k = int.Parse(nth.Groups[2].Value);
+		if (k >= 1 && k <= named.Length) return named[k - 1];
+		Console.Error.WriteLine("host: no active object '" + name + "' (" + named.Length + " of that name)");
+		return null;
+	}
+
+	/// <summary>Whether the object's path ends with the names (is all of them, when rooted).</summary>
+	static bool EndsWith(Transform t, string[] path, bool rooted)
+	{
+		for (int i = path.Length - 1; i >= (rooted ? 1 : 0); i--, t = t.parent)
+			if (t == null || t.name != path[i]) return false;
+		return !rooted || t == null;
 	}
 
 	/// <summary>The UI camera of the object's UI (the one under the same root), else any that is on.</summary>

@@ -9,9 +9,10 @@ namespace Tests.Host
 {
     /// <summary>
     /// Two starts of the host with the same HOME. The first plays a new game and saves it from the
-    /// world's menu by name and with no name, then loads one from the world's menu; the second
-    /// lists the saves from the main menu, deletes one (answering NO, then YES) and loads the other,
-    /// which now holds an event of the player's.
+    /// world's menu by name, with no name, then by a name typed and entered (Enter shows the save
+    /// button that the save with no name hid), then loads one from the world's menu; the second
+    /// lists the saves from the main menu, deletes the first (answering NO, then YES) and loads the
+    /// second listed, which now holds an event of the player's.
     /// </summary>
     public sealed class SavesRuns : IDisposable
     {
@@ -32,8 +33,9 @@ namespace Tests.Host
             using (HostRun host = new HostRun(Home))
             {
                 host.Send(HostJobsTests.NewGame + "key Escape\nclick SaveGameMenuButton\ntype inputName MySave1\nclick saveButton\nframes 30\n"
-                    + "key Escape\nclick SaveGameMenuButton\ntype inputName\nclick saveButton\nframes 30\n");
-                host.WaitFor("Trying to save: ", 2);
+                    + "key Escape\nclick SaveGameMenuButton\ntype inputName\nclick saveButton\nframes 30\n"
+                    + "key Escape\nclick SaveGameMenuButton\nclick inputName\ntype inputName Gamma\nkey Return\nclick saveButton\nframes 30\n");
+                host.WaitFor("Trying to save: ", 3);
                 AfterSaving = Names();
                 NamedSave = Read(Path.Combine(Saves, "MySave1.WoMSaveFile"));
                 host.Send("key Escape\nclick LoadGameMMButton\nlabels\nclick savesGridItemTemplate(Clone)\nclick loadButton\nframes 600\n");
@@ -46,9 +48,10 @@ namespace Tests.Host
             }
             File.Delete(Path.Combine(Saves, "Autosave", "QuickSave.WoMSaveFile"));
             HoldAnEvent(Path.Combine(Saves, "MySave1.WoMSaveFile"));
-            // The saves' times: the one with no name the newest, listed first.
-            string dated = Directory.GetFiles(Saves, "*.WoMSaveFile").Single(f => Path.GetFileName(f) != "MySave1.WoMSaveFile");
-            File.SetLastWriteTime(Path.Combine(Saves, "MySave1.WoMSaveFile"), File.GetLastWriteTime(dated).AddMinutes(-1));
+            // The saves' times: the one with no name the newest, listed first, then Gamma, then MySave1.
+            string dated = Path.Combine(Saves, Dated(Names()));
+            File.SetLastWriteTime(Path.Combine(Saves, "Gamma.WoMSaveFile"), File.GetLastWriteTime(dated).AddMinutes(-1));
+            File.SetLastWriteTime(Path.Combine(Saves, "MySave1.WoMSaveFile"), File.GetLastWriteTime(dated).AddMinutes(-2));
             const string Listed = "MainGUI/loadGamePanel/pagesGrid/1/Label: 1";
             using (HostRun host = new HostRun(Home))
             {
@@ -58,7 +61,7 @@ namespace Tests.Host
                 host.Send("click deleteButton\nclick YES\nframes 5\nlabels\n");
                 host.WaitFor(Listed, 4);
                 AfterYes = Names();
-                host.Send("click loadButton\nclick savesGridItemTemplate(Clone)\nclick loadButton\nframes 600\n");
+                host.Send("click loadButton\nclick savesGridItemTemplate(Clone)#2\nclick loadButton\nframes 600\n");
                 host.WaitFor("Load Completed", 1);
                 host.Send("frames 10\n");
                 LoadedFromMenu = host.QuickSave(1);
@@ -89,6 +92,12 @@ namespace Tests.Host
                 using (StreamWriter writer = new StreamWriter(zip.CreateEntry("SaveGame").Open()))
                     writer.Write(string.Join("\n", lines));
             }
+        }
+
+        /// <summary>The name the game gave the save with none.</summary>
+        internal static string Dated(string[] names)
+        {
+            return names.Single(n => n != "MySave1.WoMSaveFile" && n != "Gamma.WoMSaveFile");
         }
 
         string[] Names()
@@ -129,10 +138,11 @@ namespace Tests.Host
         [Fact]
         public void SaveByNameAndWithNoNameThenLoadFromTheWorldsMenu()
         {
-            // The typed name, and the date-and-time name the game gives a save with none.
-            Assert.Equal(2, runs.AfterSaving.Length);
+            // The typed names, and the date-and-time name the game gives a save with none.
+            Assert.Equal(3, runs.AfterSaving.Length);
             Assert.Contains("MySave1.WoMSaveFile", runs.AfterSaving);
-            Assert.Matches(@"^\d{4}_\d{2}_\d{2}_\d{2}_\d{2}_\d{2}\.WoMSaveFile$", runs.AfterSaving.Single(n => n != "MySave1.WoMSaveFile"));
+            Assert.Contains("Gamma.WoMSaveFile", runs.AfterSaving);
+            Assert.Matches(@"^\d{4}_\d{2}_\d{2}_\d{2}_\d{2}_\d{2}\.WoMSaveFile$", SavesRuns.Dated(runs.AfterSaving));
             Assert.Contains("WGUI/loadGamePanel/savesGrid/savesGridItemTemplate(Clone)/nameLabel: MySave1", runs.First);
             Assert.NotEmpty(State(runs.NamedSave));
             Assert.Equal(State(runs.NamedSave), State(runs.LoadedInWorld));
@@ -143,7 +153,7 @@ namespace Tests.Host
         {
             Assert.Contains("MainGUI/Camera/SimpleWindowsPanel/SimpleWindowYES_NO(Clone)/buttons/YES/Label: Yes", runs.Second);
             Assert.Equal(runs.AfterSaving, runs.AfterNo);
-            Assert.Equal(new[] { "MySave1.WoMSaveFile" }, runs.AfterYes);
+            Assert.Equal(new[] { "Gamma.WoMSaveFile", "MySave1.WoMSaveFile" }, runs.AfterYes);
         }
 
         [Fact]
@@ -151,7 +161,7 @@ namespace Tests.Host
         {
             Assert.Contains("MainGUI/loadGamePanel/savesGrid/savesGridItemTemplate(Clone)/nameLabel: MySave1", runs.Second);
             Assert.Equal(State(runs.NamedSave), State(runs.LoadedFromMenu));
-            // The event the save holds is the data's, loaded back with its turns and its city.
+            // The second listed (MySave1; Gamma is first): its event is the data's, loaded back with its turns and its city.
             int block = runs.LoadedFromMenu.IndexOf("FactionID=1", runs.LoadedFromMenu.IndexOf("ActiveEvents= {"));
             Assert.Equal(new[] { "Event= {", "Event= 0 1 2 0", "Effects= {", "}", "Cities= {" }, runs.LoadedFromMenu.Skip(block + 1).Take(5));
         }
