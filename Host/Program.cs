@@ -246,7 +246,7 @@ public static class Program
 	/// </summary>
 	static GameObject Find(string name)
 	{
-		Match nth = Regex.Match(name, @"^(.+)#(\d+)$");
+		Match nth = Regex.Match(name, @"^(.+)#(\d{1,9})$");
 		if (!nth.Success)
 		{
 			GameObject go = GameObject.Find(name);
