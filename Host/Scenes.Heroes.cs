@@ -47,7 +47,7 @@ public static partial class Scenes
 		LevelUp(s, guiGO, gui);
 	}
 
-	/// <summary>The forge's window: the enhancement buttons, the button that crafts, the name, the cost, and the hero's equipment.</summary>
+	/// <summary>The forge's window: the choice of the item, the enhancement buttons, the button that crafts, the crafting queue, the name, the cost, and the hero's equipment.</summary>
 	static void Forge(SceneLoader s, GameObject guiGO, WorldGUI gui)
 	{
 		GameObject window = s.Child(guiGO, "itemsPanel", typeof(UIPanel), typeof(WorldGUIItems));
@@ -64,6 +64,21 @@ public static partial class Scenes
 			forge.plusButtons.Add(plus);
 		}
 		s.Child(window, "ItemsCreateButton", typeof(ItemsCreateButton), typeof(BoxCollider));
+		// The choice of the item's type, subtype and material: each manager with its next and previous buttons
+		// (ItemsTypeNext, ItemsTypePrevious, ItemsSubTypeNext, ..., ItemsMaterialPrevious).
+		forge.typeSelectionManager = Selection<ItemsTypeSelectionManager>(s, window, "typeSelectionManager", "ItemsType");
+		forge.subtypeSelectionManager = Selection<ItemsSubTypeSelectionManager>(s, window, "subtypeSelectionManager", "ItemsSubType");
+		forge.materialSelectionManager = Selection<ItemsMaterialSelectionManager>(s, window, "materialSelectionManager", "ItemsMaterial");
+		// The crafting queue: an entry per place of it (12, ItemsCreateButton's cap), ItemsQueue1 ..., each with
+		// its icon and its Cancel button.
+		forge.entries = Enumerable.Range(1, 12).Select(i =>
+		{
+			GameObject go = s.Child(window, "ItemsQueue" + i, typeof(ItemsQueueEntry));
+			ItemsQueueEntry entry = go.GetComponent<ItemsQueueEntry>();
+			entry.icon = s.Child(go, "icon", typeof(UISprite)).GetComponent<UISprite>();
+			s.Child(go, "Cancel", typeof(ItemsQueueCancelButton), typeof(BoxCollider)).GetComponent<ItemsQueueCancelButton>().entry = entry;
+			return entry;
+		}).ToArray();
 		forge.nameInput = s.Child(window, "nameInput", typeof(UIInput), typeof(BoxCollider)).GetComponent<UIInput>();
 		forge.nameInput.label = s.Child(forge.nameInput.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
 		forge.costLabel = s.Child(window, "costLabel", typeof(UILabel)).GetComponent<UILabel>();
@@ -125,6 +140,19 @@ public static partial class Scenes
 			return hero;
 		}).ToArray();
 		s.StartOff(eq.heroPanel);
+	}
+
+	/// <summary>A selection manager of the forge, and its buttons that send it Next and Previous.</summary>
+	static T Selection<T>(SceneLoader s, GameObject window, string name, string buttons) where T : MonoBehaviour
+	{
+		GameObject manager = s.Child(window, name, typeof(T));
+		foreach (string step in new[] { "Next", "Previous" })
+		{
+			UIButtonMessage message = s.Child(window, buttons + step, typeof(UIButtonMessage), typeof(BoxCollider)).GetComponent<UIButtonMessage>();
+			message.target = manager;
+			message.functionName = step;
+		}
+		return manager.GetComponent<T>();
 	}
 
 	static ItemsSortButtonForge SortButton(SceneLoader s, GameObject parent, string name, ItemType[] types, ForgeItemsCacher catcher)

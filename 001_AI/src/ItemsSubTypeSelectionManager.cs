@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Shows the forge's item subtype, one of the subtypes of the current type.
+/// Shows the forge's item subtype, and chooses it among the subtypes of the current type.
 /// </summary>
 public class ItemsSubTypeSelectionManager : MonoBehaviour
 {
@@ -16,6 +16,26 @@ public class ItemsSubTypeSelectionManager : MonoBehaviour
 		{
 			WorldGUI.items.currentItemSubtype = subTypes[0];
 		}
+	}
+
+	/// <summary>The next subtype of the type (after the last, the first); the item is set up again.</summary>
+	public void Next()
+	{
+		Step(1);
+	}
+
+	/// <summary>The previous subtype of the type (before the first, the last).</summary>
+	public void Previous()
+	{
+		Step(-1);
+	}
+
+	void Step(int step)
+	{
+		List<ItemSubType> subTypes = ItemManager.PossibleSubTypesForItemType(WorldGUI.items.currentItemType);
+		int i = subTypes.IndexOf(WorldGUI.items.currentItemSubtype) + step;
+		WorldGUI.items.currentItemSubtype = subTypes[(i + subTypes.Count) % subTypes.Count];
+		WorldGUI.items.RefreshItem();
 	}
 
 	/// <summary>

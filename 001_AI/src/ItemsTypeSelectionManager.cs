@@ -1,7 +1,8 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Shows the forge's item type.
+/// Shows the forge's item type, and chooses it among WorldSorcererLord.possibleItemTypes.
 /// </summary>
 public class ItemsTypeSelectionManager : MonoBehaviour
 {
@@ -11,6 +12,28 @@ public class ItemsTypeSelectionManager : MonoBehaviour
 	public void Prepare()
 	{
 		Show();
+	}
+
+	/// <summary>The next type (after the last, the first), with its subtypes; the item is set up again.</summary>
+	public void Next()
+	{
+		Step(1);
+	}
+
+	/// <summary>The previous type (before the first, the last).</summary>
+	public void Previous()
+	{
+		Step(-1);
+	}
+
+	void Step(int step)
+	{
+		List<ItemType> types = WorldSorcererLord.possibleItemTypes;
+		int i = types.IndexOf(WorldGUI.items.currentItemType) + step;
+		WorldGUI.items.currentItemType = types[(i + types.Count) % types.Count];
+		Show();
+		WorldGUI.items.subtypeSelectionManager.Prepare();
+		WorldGUI.items.RefreshItem();
 	}
 
 	void Show()

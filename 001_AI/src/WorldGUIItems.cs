@@ -75,16 +75,25 @@ public class WorldGUIItems : GenericGUIWindow
 		subtypeSelectionManager.Prepare();
 		materialSelectionManager.Prepare();
 		
-		WorldGUI.items.subtypeSelectionManager.Refresh();
+		RefreshItem();
+		
+		FillCraftingQueue(0);
+	}
+	/// <summary>
+	/// Sets up the item of the current type, subtype and material, on opening and on each change of
+	/// them: its name, its model, its abilities, then its cost and summary.
+	/// </summary>
+	public void RefreshItem()
+	{
+		FindNewItemName();
+		
 		WorldGlobal.itemManager.RefreshSpawnList();
 		
 		WorldGlobal.itemManager.SpawnItem();
 		
 		FillEnhancements();
 		
-		CalculateCost();
-		
-		FillCraftingQueue(0);
+		subtypeSelectionManager.Refresh();
 	}
 	/// <summary>
 	/// Rebuilds the ability list for the current type; a call made while a rebuild is still running

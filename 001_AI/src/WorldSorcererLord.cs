@@ -1830,9 +1830,9 @@ public class WorldSorcererLord : WorldFaction
             }
         }
 
-        // A head item that fits within the budget is finished and the loop continues. Otherwise
-        // the whole budget goes into that item and the loop stops. The budget is not reduced after
-        // an item is finished.
+        // A head item that fits within the budget is finished, what it took leaves the budget, and
+        // the loop continues. Otherwise what is left of the budget goes into that item and the
+        // loop stops.
         while (this.itemsCraftingQueue.Count > 0 && this.remainingSpellcraftItems > 0)
         {
             Item item = this.itemsCraftingQueue.First();
@@ -1844,6 +1844,7 @@ public class WorldSorcererLord : WorldFaction
                     StatsAndAchievements.UpdateStat("MANA_ON_CRAFTING", item.cost - item.currentExpenditure);
                 }
                 this.remainingSpellcraftItems -= item.cost - item.currentExpenditure;
+                spellWithPointsInThisTurn -= item.cost - item.currentExpenditure;
 
                 this.FinishCrafting(item);
             }

@@ -81,12 +81,15 @@ namespace Tests.Host
         }
 
         /// <summary>
-        /// The forge: its window shows the item's subtype and cost; crafting spends the lord's
-        /// spellcraft of the turn and queues the item, which is stored once its cost is paid (turns
-        /// later). Equipping: the item dragged from its cell of the forge's grid (the hero mode's
-        /// rows of five, in the order of the lord's items) onto the hero's chest slot is worn, and
-        /// dragged back it is not. The battle's save: the capital's army holds the mentor's hero (a
-        /// new game's holds it only when there is room for it).
+        /// The forge: its window shows the item's name, subtype and cost; the type's next control
+        /// twice shows the helmet, its name and its own cost. Crafting spends the lord's spellcraft of
+        /// the turn and queues the item, named; the queue lists it, and its cancel gives back the mana
+        /// paid. An item is stored once its cost is paid (turns later); each turn's end pays the queue
+        /// within the turn's spellcraft, the next item only what the first left. Equipping: the item
+        /// dragged from its cell of the forge's grid (the hero mode's rows of five, in the order of
+        /// the lord's items) onto the hero's chest slot is worn, and dragged back it is not. The
+        /// battle's save: the capital's army holds the mentor's hero (a new game's holds it only when
+        /// there is room for it).
         /// </summary>
         [Fact]
         public void ForgeCraftsAnItemAndAHeroWearsIt()
@@ -94,18 +97,39 @@ namespace Tests.Host
             using (HostRun host = new HostRun())
             {
                 BattleTests.StartBeforeTheCity(host, null);
-                host.Send("click forgeButton\nlabels\nclick ItemsCreateButton\n");
-                host.WaitFor("Cost: 20", 1);
-                Assert.Contains("itemSubtype_PADDEDARM", host.Output);
+                host.Send("click forgeButton\nlabels\nclick ItemsTypeNext\nclick ItemsTypeNext\nlabels\n");
+                host.WaitFor("itemsPanel/costLabel: ", 2);
+                Assert.Contains("itemsPanel/costLabel: Quilted Coat\nitemSubtype_PADDEDARM\n", host.Output);
+                Assert.Contains("Cost: 20\n", host.Output);
+                Assert.Contains("itemsPanel/costLabel: Iron Brow\nitemType_HELMET\n", host.Output);
+                Assert.Contains("Cost: 30\n", host.Output);
+                host.Send("click ItemsCreateButton\nclick ItemsTypePrevious\nclick ItemsTypePrevious\nclick ItemsCreateButton\n");
                 List<string> crafting = host.QuickSave(1);
                 List<string> before = Player(crafting);
-                // The turn's spellcraft (7) went into the item: none is left, the item waits in the queue.
+                // The turn's spellcraft (7) went into the helmet: none is left for the armour; both wait in the queue.
                 Assert.StartsWith("RemainingSpellcraft=0", before.Single(l => l.StartsWith("RemainingSpellcraft=")));
-                Assert.Contains("CraftingQueue= {", crafting);
+                List<List<string>> queue = Vault(before, "CraftingQueue= {");
+                Assert.Equal(new[] { "HELMET", "ARMOR" }, queue.Select(i => HostJobsTests.Value(i, "Type")));
+                Assert.Equal(new[] { "itemname_HELMET_NONE_1", "itemname_ARMOR_PADDEDARM_1" }, queue.Select(i => HostJobsTests.Value(i, "Name")));
+                Assert.Equal("7", HostJobsTests.Value(queue[0], "CurrentExpenditure"));
                 List<string> owned = Vault(before).Select(i => HostJobsTests.Value(i, "ID")).ToList();
 
-                host.Send("click forgeButton\n" + HostJobsTests.EndTurn + HostJobsTests.EndTurn + HostJobsTests.EndTurn);
-                List<string> crafted = host.QuickSave(2);
+                // The helmet cancelled: its 7 mana come back; the queue lists the armour alone.
+                host.Send("click ItemsQueue1/Cancel\nclick ItemsQueue2/Cancel\n");
+                List<string> cancelled = Player(host.QuickSave(2));
+                Assert.Equal(Mana(before) + 7, Mana(cancelled));
+                Assert.Equal(new[] { "ARMOR" }, Vault(cancelled, "CraftingQueue= {").Select(i => HostJobsTests.Value(i, "Type")));
+                Assert.Contains("host: no active object 'ItemsQueue2/Cancel'", host.Errors);
+
+                // The helmet again, behind the armour: no turn's end leaves its spellcraft below 0.
+                host.Send("click ItemsTypeNext\nclick ItemsTypeNext\nclick ItemsCreateButton\nclick forgeButton\n");
+                List<string> crafted = null;
+                for (int turn = 3; turn <= 5; turn++)
+                {
+                    host.Send(HostJobsTests.EndTurn);
+                    crafted = host.QuickSave(turn);
+                    Assert.DoesNotContain(Player(crafted), l => l.StartsWith("RemainingSpellcraft=-"));
+                }
                 List<List<string>> vault = Vault(Player(crafted));
                 int index = vault.FindIndex(i => !owned.Contains(HostJobsTests.Value(i, "ID")));
                 Assert.True(index >= 0, "the crafted item is not stored");
@@ -233,16 +257,21 @@ namespace Tests.Host
             return HostJobsTests.Lords(save).First(l => l.Contains("Player=True"));
         }
 
+        static float Mana(List<string> lord)
+        {
+            return float.Parse(HostJobsTests.Value(lord, "Mana"), CultureInfo.InvariantCulture);
+        }
+
         static int Gold(List<string> save, bool player)
         {
             return (int)float.Parse(HostJobsTests.Value(HostJobsTests.Lords(save).First(l => l.Contains("Player=" + player)), "Gold"), CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The items of the lord's vault, in its order.</summary>
-        static List<List<string>> Vault(List<string> lord)
+        /// <summary>The items of the lord's vault (or of another block: its crafting queue), in its order.</summary>
+        static List<List<string>> Vault(List<string> lord, string block = "ItemsVault= {")
         {
             List<List<string>> items = new List<List<string>>();
-            int vault = lord.IndexOf("ItemsVault= {");
+            int vault = lord.IndexOf(block);
             if (vault < 0) return items;
             for (int i = vault + 1; lord[i] == "Item= {"; i++)
             {
