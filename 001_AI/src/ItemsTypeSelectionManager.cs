@@ -1,8 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Shows the forge's item type, and chooses it among WorldSorcererLord.possibleItemTypes.
+/// Shows the forge's item type, and chooses it among WorldSorcererLord.possibleItemTypes (those it can make).
 /// </summary>
 public class ItemsTypeSelectionManager : MonoBehaviour
 {
@@ -28,7 +29,9 @@ public class ItemsTypeSelectionManager : MonoBehaviour
 
 	void Step(int step)
 	{
-		List<ItemType> types = WorldSorcererLord.possibleItemTypes;
+		// ItemManager.CreateBaseItem makes no item of MACEOREVISCERATOR (nor is it ever rolled: ItemType):
+		// the forge steps over it.
+		List<ItemType> types = WorldSorcererLord.possibleItemTypes.Where(t => t != ItemType.MACEOREVISCERATOR).ToList();
 		int i = types.IndexOf(WorldGUI.items.currentItemType) + step;
 		WorldGUI.items.currentItemType = types[(i + types.Count) % types.Count];
 		Show();
