@@ -35,6 +35,8 @@ public static partial class Scenes
 		GameObject singletons = s.Root("Singletons");
 		singletons.tag = "Singleton";
 		foreach (Type t in SingletonTypes()) s.Child(singletons, t.Name, t);
+		// The lords' portraits, as IconsManager looks them up ("<icon id>_big"): a blank one per ready-made lord (icon ids 0-3, their ids in Constants.xml).
+		singletons.GetComponentInChildren<IconsManager>(true).baseSorcerersPortraits = Enumerable.Range(0, 4).Select(id => new Texture2D(32, 32) { name = id + "_big" }).ToArray();
 		// What the cities copy onto the map: prefabs, not objects of the scene.
 		foreach (string f in new[] { "rangeRegular", "rangeExtended", "fCaptureRange", "cityHUDObject" }) s.prefab.Add("WorldFeaturesManager." + f);
 		s.extras["WorldFeaturesManager.cityHUDObject"] = new[] { typeof(CityHUD), typeof(CityHUDFollowTarget) };

@@ -79,7 +79,8 @@ public class HotSeatPanel : MainGUITopMenuPanel, UnityPBEMClientListener
             // playerLords 1 and no achievement.
             if (playerLords >= 2)
                 StatsAndAchievements.UnlockAchievement("START_HS");
-            MainGlobal.gameParams = new NewGameParams(GameType.HOT_SEAT, planesParams, sorcererLordsParams);
+            // A start from the single-player panel (shown while its done button is clicked) makes a single-player game.
+            MainGlobal.gameParams = new NewGameParams(MainGUI.me.singlePlayerPanel.gameObject.activeSelf ? GameType.SINGLE : GameType.HOT_SEAT, planesParams, sorcererLordsParams);
         }
     }
 
