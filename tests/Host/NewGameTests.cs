@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Xunit;
 
@@ -30,6 +32,8 @@ namespace Tests.Host
                     "click LordsSlot2Swatch\nclick LordsSlot2Color5\nclick SinglePlayerDone\nframes 300\n");
                 List<string> save = host.QuickSave(1);
 
+                // A game of the single-player panel.
+                Assert.Equal("Type=SINGLE", GameType(host));
                 List<List<string>> lords = HostJobsTests.Lords(save);
                 Assert.Equal(2, lords.Count);
                 List<string> player = lords.Single(l => l.Contains("Player=True"));
@@ -48,9 +52,9 @@ namespace Tests.Host
         {
             using (HostRun host = new HostRun())
             {
-                // Slot 1: a custom lord named Vexa; slot 2: a human, a custom lord left without a name.
+                // Slot 1: a custom lord named Vexa, the portrait two on and one back; slot 2: a human, a custom lord left without a name.
                 host.Send("click MainGUIHotSeatButton\nclick HotSeatLordsTab\nclick LordsSlot2\nselect LordsSlot2Control mmHs_Human\n" +
-                    "select LordsSlot1Template mmHs_CustomLord\ntype LordCreatorName Vexa\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
+                    "select LordsSlot1Template mmHs_CustomLord\nclick nextPortrait\nclick nextPortrait\nclick previousPortrait\ntype LordCreatorName Vexa\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
                     "select LordsSlot2Template mmHs_CustomLord\ntype LordCreatorName\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
                     "click HotSeatDone\nframes 300\n");
                 int saves = 1;
@@ -67,6 +71,10 @@ namespace Tests.Host
 
                 // The lord without a name gets one of the names the creator draws.
                 Assert.Contains(HostJobsTests.Value(other, "Name"), new[] { "Oxiut", "Igdore", "Camlius", "Melai", "Danfeno", "Chitltian", "Zorgadal", "Ysma", "Tlimoran" });
+                Assert.Equal("Type=HOT_SEAT", GameType(host));
+                // Vexa's portrait is the second after the first (ids from 0), then one back: id 1.
+                Assert.DoesNotContain("Exception", host.Errors);
+                Assert.Equal("1", HostJobsTests.Value(vexa, "IconID"));
                 // Vexa (slot 1) plays first; ending the turn gives it to the second human, whose
                 // notice names them; ending that gives turn 2 to Vexa.
                 Assert.Contains("Turn=1", start);
@@ -100,6 +108,14 @@ namespace Tests.Host
                 Assert.DoesNotContain(before, l => l.StartsWith("AIArmyType="));
                 Assert.Contains(after, l => l.StartsWith("AIArmyType="));
             }
+        }
+
+        /// <summary>The game's type, as the last quick save's small part (the saves' list reads it) says.</summary>
+        static string GameType(HostRun host)
+        {
+            using (ZipArchive zip = ZipFile.OpenRead(host.QuickSaveFile))
+            using (StreamReader reader = new StreamReader(zip.GetEntry("SmallSave").Open()))
+                return reader.ReadLine();
         }
 
         /// <summary>
