@@ -165,6 +165,8 @@ public static partial class Scenes
 		offers.bIcon = s.Child(offers.bFrame.gameObject, "bIcon", typeof(UISprite)).GetComponent<UISprite>();
 		offers.lordsPopUp = s.Child(offers.bSideContent, "lordsPopUp", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
 		offers.threatsPopUp = s.Child(s.Child(offers.content, "threats"), "threatsPopUp", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
+		offers.lordsPopUp.textLabel = s.Child(offers.lordsPopUp.gameObject, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
+		offers.threatsPopUp.textLabel = s.Child(offers.threatsPopUp.gameObject, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
 		offers.aSideSubjects = s.Child(offers.aSideContent, "aSideSubjects", typeof(UIGrid)).GetComponent<UIGrid>();
 		offers.bSideSubjects = s.Child(offers.bSideContent, "bSideSubjects", typeof(UIGrid)).GetComponent<UIGrid>();
 		offers.aSideActions = s.Child(offers.aSideContent, "aSideActions", typeof(UIGrid)).GetComponent<UIGrid>();
@@ -192,6 +194,7 @@ public static partial class Scenes
 		treaties.content = s.Child(treatiesGO, "content");
 		treaties.infoLabel = s.Child(treatiesGO, "infoLabel", typeof(UILabel)).GetComponent<UILabel>();
 		treaties.lordsSelection = s.Child(treaties.content, "lordsSelection", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
+		treaties.lordsSelection.textLabel = s.Child(treaties.lordsSelection.gameObject, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
 		treaties.tbGrid = s.Child(treaties.content, "tbGrid", typeof(UIGrid)).GetComponent<UIGrid>();
 		treaties.tbEntryTemplate = s.Prefab("tbEntryTemplate", typeof(DiplomacyTBEntry));
 		s.StartOff(treatiesGO);
@@ -201,6 +204,7 @@ public static partial class Scenes
 		relations.content = s.Child(relationsGO, "content");
 		relations.infoLabel = s.Child(relationsGO, "infoLabel", typeof(UILabel)).GetComponent<UILabel>();
 		relations.playerSelection = s.Child(relations.content, "playerSelection", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
+		relations.playerSelection.textLabel = s.Child(relations.playerSelection.gameObject, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
 		relations.relationsGrid = s.Child(relations.content, "relationsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
 		relations.separatorsGrid = s.Child(relations.content, "separatorsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
 		// A row per lord met: the name, the state of the relations, the lord's icon, the spell it casts.

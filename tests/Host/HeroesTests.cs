@@ -23,7 +23,8 @@ namespace Tests.Host
         /// opens the inn's panel with its hero and the hero's cost; the buy button takes the gold
         /// and puts the hero in the army. The inn is put beside the army in the battle's save (a
         /// map holds one only by chance, and its hero by chance again): on a tile the army was seen
-        /// to step onto, with a hero that no lord has.
+        /// to step onto, with a hero that no lord has. A second inn beside it, saved with no stock,
+        /// stocks itself as a map's inn does, and keeps that stock past the turn's end.
         /// </summary>
         [Fact]
         public void AnArmyAtAnInnHiresItsHero()
@@ -55,6 +56,10 @@ namespace Tests.Host
                 // it, and gold enough for any hero.
                 string hero = new[] { "400", "401" }.First(id => !start.Contains("UnitID=" + id));
                 string block = "Tile= {\n" + inn[0] + "\t" + inn[1] + "\nWorldFeature=true\nFeature= {\nType=WFInn\nStockRefreshDelay=15\nHeroes=\t" + hero + "\nMercenaries=\n}\n}\n";
+                // A second inn on another free tile beside the army, saved with no stock: it stocks itself.
+                int[] d2 = Directions.First(d => !taken.Contains((army.X + d[0]) + "\t" + (army.Y + d[1])) && army.X + d[0] + "\t" + (army.Y + d[1]) != inn[0] + "\t" + inn[1]);
+                string second = (army.X + d2[0]) + "\t" + (army.Y + d2[1]);
+                block += "Tile= {\n" + second + "\nWorldFeature=true\nFeature= {\nType=WFInn\nLevel=1\n}\n}\n";
                 int plane = text.LastIndexOf("PlaneID=" + army.Plane + "\n", StringComparison.Ordinal);
                 int tiles = text.IndexOf("Tiles= {\n", plane, StringComparison.Ordinal) + "Tiles= {\n".Length;
                 text = text.Substring(0, tiles) + block + text.Substring(tiles);
@@ -77,6 +82,13 @@ namespace Tests.Host
                 // The inn has no hero left to offer.
                 int innTile = hired.IndexOf(inn[0] + "\t" + inn[1]);
                 Assert.Equal("Heroes=", hired.Skip(innTile).First(l => l.StartsWith("Heroes=")));
+
+                // The second inn's first stock stays past the turn's end; its delay counts down from 15 (WFInn.OnTurnEnd's).
+                Func<List<string>, List<string>> stock = save => save.Skip(save.IndexOf(second)).SkipWhile(l => !l.StartsWith("StockRefreshDelay=")).TakeWhile(l => l != "}").ToList();
+                host.Send(HostJobsTests.EndTurn);
+                List<string> next = host.QuickSave(++saves);
+                Assert.Equal("StockRefreshDelay=14", stock(next)[0]);
+                Assert.Equal(stock(hired).Skip(1), stock(next).Skip(1));
             }
         }
 
@@ -125,8 +137,8 @@ namespace Tests.Host
 
         /// <summary>
         /// Diplomacy with the lord met: an empty offer asks for nothing the other lord can give, and
-        /// is rejected; a demand backed by the threat of war, worth nothing to either side, is
-        /// refused, and the war is declared (the relations show it, the save keeps it); a gift of
+        /// is rejected; a demand backed by the threat of war (the lists show the lord and the threat
+        /// chosen), worth nothing to either side, is refused, and the war is declared (the relations show it, the save keeps it); a gift of
         /// gold is answered, and the gold moves exactly when it is accepted (the lord takes a gift
         /// as it likes the giver: a chance). The save is changed to lords that have met, neither of
         /// them undead (an undead lord makes no offers: the race is drawn), and like each other
@@ -148,14 +160,21 @@ namespace Tests.Host
                 host.WaitFor("offers/infoLabel: ", 1);
                 Assert.EndsWith("offers/infoLabel: REJECTED", Answers(host).Last());
 
-                host.Send("click GiveGold\nclick 0GiveGold0\nclick AskGold\nclick 0AskGold0\nselect threatsPopUp WAR\nclick DiplomacyProceedButton\nlabels\n");
-                host.WaitFor("offers/infoLabel: ", 2);
+                host.Send("click GiveGold\nclick 0GiveGold0\nclick AskGold\nclick 0AskGold0\nselect threatsPopUp WAR\nlabels\n");
+                host.WaitFor("threatsPopUp/textLabel: WAR", 1);
+                int answers = Answers(host).Count;
+                host.Send("click DiplomacyProceedButton\nlabels\n");
+                host.WaitFor("offers/infoLabel: ", answers + 1);
                 Assert.EndsWith("offers/infoLabel: REJECTED", Answers(host).Last());
                 host.Send("click DiplomacyRelationsTab\nlabels\n");
                 host.WaitFor("/Relation: WAR", 1);
+                // The lists show their choice: the offers' the lord met (the relations' row), the relations' the player.
+                Func<string, string> shown = path => host.Output.Split('\n').Last(l => l.Contains(path + ": ")).Split(": ")[1];
+                Assert.Equal(shown("playerRelationTemplate(Clone)/Name"), shown("lordsPopUp/textLabel"));
+                Assert.Equal(shown("aSidePlayerNameLabel"), shown("playerSelection/textLabel"));
 
                 host.Send("click DiplomacyOffersTab\nclick GiveGold\nclick 0GiveGold0\ntype aSideSubjects/goldTemplate(Clone)/Input0 50\nclick DiplomacyProceedButton\nlabels\n");
-                host.WaitFor("offers/infoLabel: ", 3);
+                host.WaitFor("offers/infoLabel: ", answers + 2);
                 string answer = Answers(host).Last();
                 Assert.True(answer.EndsWith(": ACCEPTED") || answer.EndsWith(": REJECTED"), answer);
                 List<string> after = host.QuickSave(3);
