@@ -255,15 +255,18 @@ public static partial class Scenes
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
 		camera.GetComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
-		// The path finder of the A* library, one per scene.
-		s.Root("AstarPath", typeof(AstarPath));
+		// The path finder of the A* library, one per scene. It and the managers' roots are tagged as
+		// the game's scene tags them: the end of a battle keeps them (a level load replaces them).
+		s.Root("AstarPath", typeof(AstarPath)).tag = "Singleton";
 		// WorldGlobal wakes first: its Awake sets the statics that the others' Awake read; it starts
 		// last: its Start builds the world from what the others' Start load (ItemManager's items).
 		GameObject global = s.Root("WGlobal", typeof(WorldGlobal));
+		global.tag = "Singleton";
 		s.startLast.Add(global.GetComponent<WorldGlobal>());
 		GameObject generators = s.Root("WGenerators", typeof(WorldMapGenerator), typeof(WorldPathGenerator), typeof(WorldMapCreator), typeof(WorldMapControl), typeof(DiamondSquareNoise));
 		GameObject other = s.Root("WOther", typeof(CSVParser), typeof(WorldTurnManager), typeof(WorldAI), typeof(ShoreCreator), typeof(WorldRandomEventManager),
 			typeof(ItemManager), typeof(CityNameManager), typeof(HeroesManager), typeof(SpellcastingAI), typeof(StrategicViewGlobal), typeof(AmbientController));
+		other.tag = "Singleton";
 		StrategicView(s, other.GetComponent<StrategicViewGlobal>());
 		// The scene's switch of the random events: HOST_EVENTS=off turns them off (the tests of the
 		// other jobs, whose turns an event's panel would hold up by chance).
@@ -363,11 +366,13 @@ public static partial class Scenes
 		mapCreator.waterGO = water.transform;
 		mapCreator.cloudsGO = s.Root("WClouds", typeof(MeshRenderer));
 		generators.GetComponent<WorldMapControl>().seabedGO = s.Root("WSeabed", typeof(MeshRenderer));
+		generators.GetComponent<WorldMapControl>().seabedGO.tag = "Singleton";
 		s.Root("WLight", typeof(Light));
 
 		WorldGlobal world = global.GetComponent<WorldGlobal>();
 		world.gridGO = s.Root("WGrid");
 		world.gridGO2 = s.Root("WGrid2");
+		world.gridGO2.tag = "Singleton";
 		world.generatorsGO = generators;
 		world.otherGO = other;
 		world.guiGO = guiGO;

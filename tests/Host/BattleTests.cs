@@ -2,13 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Tests.Host
 {
     /// <summary>
     /// The battles' jobs through the host: a battle on the map resolved automatically (and one
-    /// fled), and the arena's tactical battle, from the picks to its end.
+    /// fled, and one fought by hand, after which the world goes on), and the arena's tactical
+    /// battle, from the picks to its end.
     /// </summary>
     [Collection("HostBattle")]
     public class BattleTests
@@ -24,7 +26,7 @@ namespace Tests.Host
         static readonly string BeforeTheCity = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "Host", "Data", "BattleQuickSave.WoMSaveFile");
 
         [Fact]
-        public void BattleOnTheMapIsFledOrResolvedAutomatically()
+        public void BattleOnTheMapIsFledResolvedAutomaticallyOrFoughtByHand()
         {
             using (HostRun host = new HostRun())
             {
@@ -37,6 +39,7 @@ namespace Tests.Host
                 host.WaitFor("WGUI/beforeBattlePanel/threatLabel: ", 1);
                 host.Send("click flee\nframes 100\n");
                 List<string> fled = host.QuickSave(2);
+                string beforeTheBattle = host.QuickSaveText();
                 Assert.Equal("CapturedBy=11", City(fled));
                 Assert.DoesNotContain(fled, l => l.StartsWith("UnitEXP=") && l != "UnitEXP=0");
 
@@ -58,6 +61,40 @@ namespace Tests.Host
                 // The city is the player's, the winners have their experience.
                 Assert.Equal("CapturedBy=1", City(won));
                 Assert.Contains(won, l => l.StartsWith("UnitEXP=") && l != "UnitEXP=0");
+
+                // The same battle fought by hand, from the save before it: the units are placed, the
+                // ranged one (at 7,0) shoots the city's guard (at 7,13); the log tells whose turn it is.
+                host.WriteQuickSave(beforeTheBattle);
+                File.SetLastWriteTimeUtc(host.QuickSaveFile, DateTime.UtcNow.AddDays(-1));
+                host.Send("key F9\nframes 600\n");
+                host.WaitFor("Load Completed", 2);
+                host.Send("tile 23 32\nframes 10\ntile 22 31\nframes 300\nlabels\n");
+                host.WaitFor("WGUI/beforeBattlePanel/threatLabel: ", 3);
+                int start = host.Output.Length;
+                host.Send("click manual\nframes 300\nclick EndDeployButton\nframes 100\ntile 7 0\nframes 5\ntile 7 13\nframes 150\nkey T\nframes 400\nlabels\n");
+                host.WaitFor("BGUI/mainPanel/manaLabel: ", 1);
+                Assert.Matches(@"\nlord_\d+_name\r?\n", host.Output.Substring(start));
+                Assert.DoesNotContain("{0}", host.Output.Substring(start));
+                // Turns go until the guard is gone (it comes to the player's units and falls to their
+                // blows); the city is taken.
+                int summaries = HostRun.Occurrences(host.Output, "WGUI/battleSummaryPanel/headers: ");
+                for (int turn = 0; HostRun.Occurrences(host.Output, "WGUI/battleSummaryPanel/headers: ") == summaries; turn++)
+                {
+                    Assert.True(turn < 12, "the battle fought by hand did not end");
+                    int shown = HostRun.Occurrences(host.Output, "BGUI/mainPanel/manaLabel: ");
+                    host.Send("key T\nframes 400\nlabels\n");
+                    for (int wait = 0; wait < 1500 && HostRun.Occurrences(host.Output, "BGUI/mainPanel/manaLabel: ") == shown
+                        && HostRun.Occurrences(host.Output, "WGUI/battleSummaryPanel/headers: ") == summaries; wait++) Thread.Sleep(200);
+                }
+                host.Send("click BSCloseButton\nframes 100\nclick YES\nframes 100\nclick OK\nframes 100\n");
+                // The world goes on: the winners stand in the city, another army moves, the turn ends.
+                host.Send("tile 20 15\nframes 10\ntile 21 16\nframes 200\n" + HostJobsTests.EndTurn);
+                List<string> after = host.QuickSave(4);
+                Assert.Equal("CapturedBy=1", City(after));
+                Assert.Contains(HostJobsTests.Armies(after, "1"), a => a.X == 22 && a.Y == 31);
+                Assert.Contains(HostJobsTests.Armies(after, "1"), a => a.X == 21 && a.Y == 16);
+                Assert.Contains("Turn=9", after);
+                Assert.DoesNotContain("Coroutine couldn't be started", host.Errors);
             }
         }
 

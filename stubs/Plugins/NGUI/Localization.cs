@@ -25,6 +25,8 @@ public class Localization : MonoBehaviour
 				{
 					GameObject go = new GameObject("_Localization");
 					Object.DontDestroyOnLoad(go);
+					// Kept by the end of a battle, as the managers are.
+					go.tag = "Singleton";
 					go.AddComponent<Localization>();
 				}
 			}
