@@ -255,8 +255,9 @@ public static partial class Scenes
 		camera.tag = "MainCamera";
 		camera.layer = LayerMask.NameToLayer("Terrain");
 		camera.GetComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
-		// The path finder of the A* library, one per scene. It and the managers' roots are tagged as
-		// the game's scene tags them: the end of a battle keeps them (a level load replaces them).
+		// The path finder of the A* library, one per scene. It, the managers' roots, the seabed and the
+		// second grid are tagged Singleton, the tag that the end of a battle reads: it keeps them (a
+		// level load still replaces them).
 		s.Root("AstarPath", typeof(AstarPath)).tag = "Singleton";
 		// WorldGlobal wakes first: its Awake sets the statics that the others' Awake read; it starts
 		// last: its Start builds the world from what the others' Start load (ItemManager's items).
