@@ -57,7 +57,8 @@ namespace Tests.Host
             // The random events come by chance at a turn's start and hold it until answered: off
             // unless the test asks for them.
             start.Environment["HOST_EVENTS"] = "off";
-            // The same random numbers on each run: a test meets the same map and the same dice.
+            // The same random numbers at each start: a test meets the same map (the game seeds them anew
+            // from the clock once the map is made, so the world's dice, events and AI moves vary).
             start.Environment["HOST_SEED"] = "1";
             process = new Process { StartInfo = start };
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
