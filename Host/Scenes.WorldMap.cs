@@ -72,7 +72,9 @@ public static partial class Scenes
 	static void WorldMap(SceneLoader s, GameObject guiGO, WorldGUI gui, WorldMapGenerator generator, WorldMapCreator creator, StrategicViewGlobal view)
 	{
 		// The messages: a grid for the current lord's, one for those that wait for their lord's turn.
-		GameObject panel = s.Child(guiGO, "infoMessagesPanel", typeof(UIPanel), typeof(InfoMessagesManager));
+		// They lie on the main panel and show with it once the world is made or loaded: the manager's
+		// Start then ends the wait of the turn shown (the upper bar shows from then on).
+		GameObject panel = s.Child(gui.mainPanel.gameObject, "infoMessagesPanel", typeof(UIPanel), typeof(InfoMessagesManager));
 		gui.infoMessagesPanel = panel.GetComponent<UIPanel>();
 		InfoMessagesManager messages = panel.GetComponent<InfoMessagesManager>();
 		messages.grid = s.Child(panel, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
@@ -89,7 +91,9 @@ public static partial class Scenes
 		message.unitFrame = sprite("unitFrame");
 		message.defaultFrame = sprite("defaultFrame");
 		message.secondaryFrame = sprite("secondaryFrame");
-		s.StartOff(panel);
+		// The list's slider, whose collider is sized to the messages, and a message's row height.
+		messages.sliderCollider = s.Child(panel, "slider", typeof(UISlider), typeof(BoxCollider)).GetComponent<BoxCollider>();
+		messages.cellHeight = 100;
 
 		// One resource of each kind: the sea's fish on the sea, the others on land, on every plane.
 		WorldTileResources[] seaResources = { WorldTileResources.FISH, WorldTileResources.OYSTERS, WorldTileResources.WHALES };

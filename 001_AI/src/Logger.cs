@@ -92,6 +92,7 @@ public class Logger : Singleton<Logger>, IManager
 	public static string secondC = "#CCCCFF";
 
 	public void SingletonClean() {
+		CloseOutputs();
 		outputs.Clear();
 	}
 
@@ -186,8 +187,13 @@ public class Logger : Singleton<Logger>, IManager
 	}
 	
 	private void OnDestroy () {
-		// Only the live singleton closes the files. HTML logs get the closing tags before flush.
+		// Only the live singleton closes the files.
 		if(this != Singleton<Logger>.Me) { return ; }
+		CloseOutputs();
+	}
+
+	/// <summary>Closes every log: HTML logs get the closing tags before flush.</summary>
+	private static void CloseOutputs () {
 		foreach(KeyValuePair<Component, LoggerLog> entry in outputs) {
 			if(entry.Value.type == LoggerType.HTML) {
 				entry.Value.stream.WriteLine(end);

@@ -1092,7 +1092,19 @@ public class WorldTileData
 			isShown = value;
 			if (army != null && army.units != null)
 			{
-				army.UpdateArmySpawn();
+				// The selected army stays selected while its tile is hidden (a centring hides every
+				// patch before it shows the new window, another plane shown hides this one): only its
+				// object goes, as UpdateArmySpawn removes it.
+				if (!value && army == WorldGlobal.selectedArmy && army.isVisible)
+				{
+					Singleton<WorldArmyManager>.Me.RemoveArmyGO(army, false, false);
+					army.isVisible = false;
+					army.movementSpeed = 20f;
+				}
+				else
+				{
+					army.UpdateArmySpawn();
+				}
 			}
 		}
 	}
