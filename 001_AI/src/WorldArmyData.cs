@@ -809,8 +809,10 @@ public class WorldArmyData
 		}
 
 		// For a tile on another plane, the army heads to the next gateway on the cross-plane path
-		// and uses it on arrival through interactOnTarget.
+		// and uses it on arrival through interactOnTarget; an order that goes on to that gateway
+		// (the turns after) keeps its use.
 		bool viaGateway = tile.plane != plane;
+		bool goesOn = interactOnTarget && tile == Target;
 		if (viaGateway) {
 			bool goHoleTaken;
 			List<WorldTileData> gateways = WorldUniverse.FindCrossPlanePath (this.tile, tile, this, out goHoleTaken);
@@ -825,7 +827,7 @@ public class WorldArmyData
 		// PrepareMove resets armyAction to DEFAULT and interactOnTarget to false, so GOTO and the
 		// gateway's use are set after it.
 		PrepareMove ();
-		interactOnTarget = viaGateway;
+		interactOnTarget = viaGateway || goesOn;
 		infinityMovement = infinityPoints;
 		armyAction = WorldArmyAction.GOTO;
 		Target = tile;

@@ -7,8 +7,9 @@ using Xunit;
 namespace Tests.Host
 {
     /// <summary>
-    /// The start's own jobs through the host: a click on a map tile (the player's army, read from a
-    /// quick save), then the screenshot key and the end of the run, which closes the game's logs.
+    /// The start's own jobs through the host: the world's top bar on turn 1, a click on a map tile
+    /// (the player's army, read from a quick save), then the screenshot key and the end of the run,
+    /// which closes the game's logs.
     /// One run serves both: the steps follow each other.
     /// </summary>
     [Collection("HostStart")]
@@ -21,7 +22,8 @@ namespace Tests.Host
             {
                 host.Send(HostJobsTests.NewGame);
                 List<string> save = host.QuickSave(1);
-                string player = HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=True")), "FactionID");
+                List<string> lord = HostJobsTests.Lords(save).Single(l => l.Contains("Player=True"));
+                string player = HostJobsTests.Value(lord, "FactionID");
                 string[] tile = ArmyTiles(save, player).First();
 
                 // The tile of one of the player's armies: the click selects it, and its panel shows.
@@ -33,6 +35,10 @@ namespace Tests.Host
                 int before = Array.FindIndex(lines, clicked, l => l.StartsWith("WGUI/mainPanel/remainingSpellcraftLabel"));
                 int after = Array.FindIndex(lines, before + 1, l => l.StartsWith("WGUI/mainPanel/remainingSpellcraftLabel"));
                 Assert.True(before > 0 && after > before, host.Output);
+                // The top bar on turn 1: the lord's gold and the turn's number.
+                string[] bar = lines.Skip(clicked).Take(before - clicked).ToArray();
+                Assert.Contains(bar, l => l.StartsWith("WGUI/mainPanel/goldLabel: " + HostJobsTests.Value(lord, "Gold") + " ("));
+                Assert.Contains("WGUI/mainPanel/turnCounterLabel: Turn 1", bar);
                 Assert.DoesNotContain(lines.Skip(before).Take(after - before), l => l.StartsWith("WGUI/armyInfoPanel/"));
                 Assert.Contains(lines.Skip(after), l => l.StartsWith("WGUI/armyInfoPanel/selectedMainUnit/"));
 
