@@ -832,7 +832,9 @@ public class WorldArmyData
 		armyAction = WorldArmyAction.GOTO;
 		Target = tile;
 
-		if (faction.isControledByPlayer) {
+		if (goesOn && tile == this.tile) {
+			// Already on the gateway that it waits to use: no path, it goes through as it ends.
+		} else if (faction.isControledByPlayer) {
 			yield return WorldGlobal.me.StartCoroutine (FindPath (tile, false));
 
 		} else {
@@ -899,12 +901,16 @@ public class WorldArmyData
 
 		// Entering a gateway or feature only happens when the army actually stopped on the target,
 		// not when cut short.
+		bool waits = false;
 		if (interactOnTarget && (tile == Target) && (tile.worldFeature != null)) {
 			WorldGlobal.me.StartCoroutine (tile.worldFeature.InteractWith (this));
+			// Reached without the points to go through (an order's last step at a turn's end), the
+			// order stays: the next turn's end uses the gateway.
+			waits = tile.worldFeature.lastAction == FeatureLastAction.NotEnoughMP;
 		}
 
 		// An unfinished GOTO keeps its target and action so it can resume next turn.
-		if ((tile == Target) || (Target == null)) {
+		if (!waits && ((tile == Target) || (Target == null))) {
 			if (tile == Target) {
 				Target = null;
 			}
