@@ -49,9 +49,9 @@ namespace Tests.Host
                 // The fallen come first, with no level shown: a rare blow of the city's guard takes one.
                 Assert.Matches(@"WGUI/battleSummaryPanel/myUnits/1\d/label0: ", host.Output);
                 host.Send("click BSCloseButton\nframes 100\nlabels\n");
-                host.WaitFor("SimpleWindowYES_NO(Clone)/label: sw_takeDestroyCity", 1);
+                host.WaitFor("SimpleWindowYES_NO(Clone)/label: Keep ", 1);
                 host.Send("click YES\nframes 100\nlabels\n");
-                host.WaitFor("SimpleWindowOK(Clone)/label: cityDamageReport_", 1);
+                host.WaitFor("SimpleWindowOK(Clone)/label: ", 1);
                 host.Send("click OK\nframes 100\n");
                 List<string> won = host.QuickSave(3);
 
@@ -105,7 +105,7 @@ namespace Tests.Host
                 Assert.Contains(battle.Split('\n'), l => l.StartsWith("BGUI/HUD root/parentObject(Clone)/numbers/damageElementPrefab(Clone)/label: ")
                     && int.Parse(l.Split(": ")[1]) > 0);
                 // The combat log tells of each attack roll, a hit or a miss (the dice decide).
-                Assert.Contains("logadvanced_hit", battle);
+                Assert.Matches(@"Attack \d+ \+ -?\d+ = -?\d+ against -?\d+: ", battle);
 
                 // Turns go until one side is gone; the menu's arena comes back.
                 host.Send(string.Concat(Enumerable.Repeat("key T\nframes 400\n", 12)) + "labels\n");

@@ -206,9 +206,9 @@ namespace Tests.Host
 
                 host.Send("click LvlUpCloseButton\nframes 20\nlabels\n");
                 host.WaitFor("lvlPanel/container/panel/lvlValue: 2", 2);
-                Assert.DoesNotContain("sw_takeDestroyCity", host.Output);
+                Assert.DoesNotContain("or burn it down?", host.Output);
                 host.Send("click itemTemplate(Clone)\nclick LvlUpCloseButton\nframes 100\nlabels\n");
-                host.WaitFor("sw_takeDestroyCity", 1);
+                host.WaitFor("or burn it down?", 1);
                 host.Send("click YES\nframes 100\nclick OK\nframes 100\n");
                 List<string> chosen = host.QuickSave(1);
                 Assert.Equal(((int)SpecialAbility.Toughness).ToString(), chosen[chosen.IndexOf("LvlUpAbilities= {", chosen.IndexOf("ID= 400")) + 1]);
