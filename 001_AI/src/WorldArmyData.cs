@@ -809,8 +809,10 @@ public class WorldArmyData
 		}
 
 		// For a tile on another plane, the army heads to the next gateway on the cross-plane path
-		// and uses it on arrival through interactOnTarget.
+		// and uses it on arrival through interactOnTarget; an order that goes on to that gateway
+		// (the turns after) keeps its use.
 		bool viaGateway = tile.plane != plane;
+		bool goesOn = interactOnTarget && tile == Target;
 		if (viaGateway) {
 			bool goHoleTaken;
 			List<WorldTileData> gateways = WorldUniverse.FindCrossPlanePath (this.tile, tile, this, out goHoleTaken);
@@ -825,12 +827,14 @@ public class WorldArmyData
 		// PrepareMove resets armyAction to DEFAULT and interactOnTarget to false, so GOTO and the
 		// gateway's use are set after it.
 		PrepareMove ();
-		interactOnTarget = viaGateway;
+		interactOnTarget = viaGateway || goesOn;
 		infinityMovement = infinityPoints;
 		armyAction = WorldArmyAction.GOTO;
 		Target = tile;
 
-		if (faction.isControledByPlayer) {
+		if (goesOn && tile == this.tile) {
+			// Already on the gateway that it waits to use: no path, it goes through as it ends.
+		} else if (faction.isControledByPlayer) {
 			yield return WorldGlobal.me.StartCoroutine (FindPath (tile, false));
 
 		} else {
@@ -897,12 +901,16 @@ public class WorldArmyData
 
 		// Entering a gateway or feature only happens when the army actually stopped on the target,
 		// not when cut short.
+		bool waits = false;
 		if (interactOnTarget && (tile == Target) && (tile.worldFeature != null)) {
 			WorldGlobal.me.StartCoroutine (tile.worldFeature.InteractWith (this));
+			// Reached without the points to go through (an order's last step at a turn's end), the
+			// order stays: the next turn's end uses the gateway.
+			waits = tile.worldFeature.lastAction == FeatureLastAction.NotEnoughMP;
 		}
 
 		// An unfinished GOTO keeps its target and action so it can resume next turn.
-		if ((tile == Target) || (Target == null)) {
+		if (!waits && ((tile == Target) || (Target == null))) {
 			if (tile == Target) {
 				Target = null;
 			}
