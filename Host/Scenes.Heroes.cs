@@ -155,6 +155,14 @@ public static partial class Scenes
 		return manager.GetComponent<T>();
 	}
 
+	/// <summary>A popup list of diplomacy with the label that shows its choice.</summary>
+	static UIPopupList PopupList(SceneLoader s, GameObject parent, string name)
+	{
+		UIPopupList list = s.Child(parent, name, typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
+		list.textLabel = s.Child(list.gameObject, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
+		return list;
+	}
+
 	static ItemsSortButtonForge SortButton(SceneLoader s, GameObject parent, string name, ItemType[] types, ForgeItemsCacher catcher)
 	{
 		GameObject go = s.Child(parent, name, typeof(ItemsSortButtonForge), typeof(BoxCollider));
@@ -191,10 +199,8 @@ public static partial class Scenes
 		offers.aIcon = s.Child(offers.aFrame.gameObject, "aIcon", typeof(UISprite)).GetComponent<UISprite>();
 		offers.bFrame = s.Child(offers.bSideContent, "bFrame", typeof(UISprite)).GetComponent<UISprite>();
 		offers.bIcon = s.Child(offers.bFrame.gameObject, "bIcon", typeof(UISprite)).GetComponent<UISprite>();
-		offers.lordsPopUp = s.Child(offers.bSideContent, "lordsPopUp", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
-		offers.threatsPopUp = s.Child(s.Child(offers.content, "threats"), "threatsPopUp", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
-		offers.lordsPopUp.textLabel = s.Child(offers.lordsPopUp.gameObject, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
-		offers.threatsPopUp.textLabel = s.Child(offers.threatsPopUp.gameObject, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
+		offers.lordsPopUp = PopupList(s, offers.bSideContent, "lordsPopUp");
+		offers.threatsPopUp = PopupList(s, s.Child(offers.content, "threats"), "threatsPopUp");
 		offers.aSideSubjects = s.Child(offers.aSideContent, "aSideSubjects", typeof(UIGrid)).GetComponent<UIGrid>();
 		offers.bSideSubjects = s.Child(offers.bSideContent, "bSideSubjects", typeof(UIGrid)).GetComponent<UIGrid>();
 		offers.aSideActions = s.Child(offers.aSideContent, "aSideActions", typeof(UIGrid)).GetComponent<UIGrid>();
@@ -221,8 +227,7 @@ public static partial class Scenes
 		diplomacy.treaties = treaties;
 		treaties.content = s.Child(treatiesGO, "content");
 		treaties.infoLabel = s.Child(treatiesGO, "infoLabel", typeof(UILabel)).GetComponent<UILabel>();
-		treaties.lordsSelection = s.Child(treaties.content, "lordsSelection", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
-		treaties.lordsSelection.textLabel = s.Child(treaties.lordsSelection.gameObject, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
+		treaties.lordsSelection = PopupList(s, treaties.content, "lordsSelection");
 		treaties.tbGrid = s.Child(treaties.content, "tbGrid", typeof(UIGrid)).GetComponent<UIGrid>();
 		treaties.tbEntryTemplate = s.Prefab("tbEntryTemplate", typeof(DiplomacyTBEntry));
 		s.StartOff(treatiesGO);
@@ -231,8 +236,7 @@ public static partial class Scenes
 		diplomacy.relations = relations;
 		relations.content = s.Child(relationsGO, "content");
 		relations.infoLabel = s.Child(relationsGO, "infoLabel", typeof(UILabel)).GetComponent<UILabel>();
-		relations.playerSelection = s.Child(relations.content, "playerSelection", typeof(UIPopupList), typeof(BoxCollider)).GetComponent<UIPopupList>();
-		relations.playerSelection.textLabel = s.Child(relations.playerSelection.gameObject, "textLabel", typeof(UILabel)).GetComponent<UILabel>();
+		relations.playerSelection = PopupList(s, relations.content, "playerSelection");
 		relations.relationsGrid = s.Child(relations.content, "relationsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
 		relations.separatorsGrid = s.Child(relations.content, "separatorsGrid", typeof(UIGrid)).GetComponent<UIGrid>();
 		// A row per lord met: the name, the state of the relations, the lord's icon, the spell it casts.

@@ -74,10 +74,10 @@ public class BattleTurnControl : MonoBehaviour
             }
 
             //battle log
-            string factionName = currentFaction.ToString();
-            BattleGlobal.combatLog.LogBoth(string.Format(Localization.Localize("_turn"), factionName));
+            string turnText = string.Format(Localization.Localize("_turn"), currentFaction.ToString());
+            BattleGlobal.combatLog.LogBoth(turnText);
             //hudtext
-            BattleGlobal.sceneHUDText.Add(string.Format(Localization.Localize("_turn"), factionName), Color.white, 2f, currentFaction.factionColor);
+            BattleGlobal.sceneHUDText.Add(turnText, Color.white, 2f, currentFaction.factionColor);
             // The round counter, ongoing effects and enchantments advance only when control
             // returns to the attacker, so each runs once per full round rather than once per side.
             if (currentFaction == startFaction)

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using Xunit;
 
@@ -113,9 +111,7 @@ namespace Tests.Host
         /// <summary>The game's type, as the last quick save's small part (the saves' list reads it) says.</summary>
         static string GameType(HostRun host)
         {
-            using (ZipArchive zip = ZipFile.OpenRead(host.QuickSaveFile))
-            using (StreamReader reader = new StreamReader(zip.GetEntry("SmallSave").Open()))
-                return reader.ReadLine();
+            return host.QuickSaveText("SmallSave").Split('\n')[0];
         }
 
         /// <summary>

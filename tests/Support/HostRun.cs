@@ -167,13 +167,13 @@ namespace Tests.Host
             }
         }
 
-        /// <summary>The text of the last quick save, as written.</summary>
-        public string QuickSaveText()
+        /// <summary>The text of the last quick save (or of its other part, e.g. SmallSave), as written.</summary>
+        public string QuickSaveText(string part = "SaveGame")
         {
             return Unlocked(() =>
             {
                 using (ZipArchive zip = ZipFile.OpenRead(QuickSaveFile))
-                using (StreamReader reader = new StreamReader(zip.GetEntry("SaveGame").Open()))
+                using (StreamReader reader = new StreamReader(zip.GetEntry(part).Open()))
                     return reader.ReadToEnd().Replace("\r\n", "\n");
             });
         }
