@@ -103,6 +103,15 @@ public static partial class Scenes
 		GameObject move = s.Child(controlGO, "moveTransform");
 		control.moveTransform = move.transform;
 		s.StartOff(move);
+		// The side switch, and the points the lists slide between: shown (down) and hidden (up), left and right.
+		control.switchButton = s.Child(controlGO, "CityGUISwitchSideButton", typeof(CityGUISwitchSideButton), typeof(UISprite), typeof(BoxCollider)).transform;
+		control.leftDown = s.Child(controlGO, "leftDown").transform;
+		control.leftUp = s.Child(controlGO, "leftUp").transform;
+		control.leftUp.localPosition = new Vector3(0f, 1f, 0f);
+		control.rightDown = s.Child(controlGO, "rightDown").transform;
+		control.rightDown.localPosition = new Vector3(1f, 0f, 0f);
+		control.rightUp = s.Child(controlGO, "rightUp").transform;
+		control.rightUp.localPosition = new Vector3(1f, 1f, 0f);
 		EntriesPanel(s, move, typeof(CityGUIBuildingPanel), "buildingsEntries", typeof(CityGUIBuildingEntry), typeof(CityGUIAddToQueueButton));
 		EntriesPanel(s, move, typeof(CityGUIRecruitmentPanel), "unitsEntries", typeof(CityGUIUnitEntry), typeof(CityGUIAddToQueueButton));
 		EntriesPanel(s, move, typeof(CityGUICurrentBuildingsPanel), "currentBuildingsEntries", typeof(CityGUICurrentBuildingEntry), typeof(CityGUIRemoveBuildingButton));

@@ -335,6 +335,19 @@ public static partial class Scenes
 		ArmyInfo armyInfo = armyPanel.GetComponent<ArmyInfo>();
 		armyInfo.armyIconPrefab = UnitSlot(s, s.Prefab("armyIconPrefab")).gameObject;
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
+		// The army's orders: a button each, with its action and the frame that marks the one given.
+		Func<string, WorldArmyAction, ArmyActionButton> order = (name, action) =>
+		{
+			ArmyActionButton b = s.Child(armyPanel, name, typeof(ArmyActionButton), typeof(BoxCollider)).GetComponent<ArmyActionButton>();
+			b.actionEnum = action;
+			b.frame = s.Child(b.gameObject, "frame", typeof(UISprite)).GetComponent<UISprite>();
+			return b;
+		};
+		armyInfo.waitButton = order("waitButton", WorldArmyAction.WAIT);
+		armyInfo.skipButton = order("skipButton", WorldArmyAction.SKIP);
+		armyInfo.healButton = order("healButton", WorldArmyAction.HEAL);
+		armyInfo.fortifyButton = order("fortifyButton", WorldArmyAction.FORTIFY);
+		armyInfo.gotoButton = order("gotoButton", WorldArmyAction.GOTO);
 		CitiesList(s, gui, guiGO, main);
 		Magic(s, guiGO, gui, main);
 		WorldBattles(s, guiGO, gui);

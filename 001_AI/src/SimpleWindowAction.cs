@@ -1,10 +1,11 @@
 /// <summary>
-/// The button a simple window was closed with (SimpleWindowsSpawner.lastAction).
+/// The button a simple window was closed with (SimpleWindowsSpawner.lastAction); the confirming
+/// answer is 0 (CityGUI reads it so).
 /// </summary>
 public enum SimpleWindowAction
 {
-	CONFIRM,
 	YES,
 	NO,
-	CANCEL
+	CANCEL,
+	CONFIRM
 }

@@ -524,10 +524,10 @@ public class WorldArmyManager : Singleton<WorldArmyManager>, IManager {
         newArmyTile.army = splitArmy;
         //set plane
         splitArmy.Plane = newArmyTile.plane;
+        // find leader (placing the army spawns its object, which shows the leader)
+        splitArmy.FindLeader();
         // position
         splitArmy.Position = newArmyTile.Position;
-        // find leader
-        splitArmy.FindLeader();
         // set stats
         splitArmy.AIStats = new AIArmyStats(splitArmy);
 

@@ -224,12 +224,14 @@ public class XMLParser : Singleton<XMLParser>, IManager
 	}
 
 	/// <summary>
-	/// Gives the template its spawn prefab and the defaults that the XML leaves out
+	/// Gives the template its name, its spawn prefab and the defaults that the XML leaves out
 	/// (WorldUnitTemplate.Initialize); a template whose spawn id has no prefab is logged and left
 	/// as read.
 	/// </summary>
 	private void InitializeTemplate(WorldUnitTemplate template)
 	{
+		// The name the game shows for the kind (a unit made of it takes the same, WorldUnitData).
+		template.battleStats.name = template.battleStats.name ?? "unit_" + template.id;
 		GameObject[] spawns = Singleton<WorldArmyManager>.Me != null ? Singleton<WorldArmyManager>.Me.spawns : null;
 		if (spawns != null && template.spawnId >= 0 && template.spawnId < spawns.Length && spawns[template.spawnId] != null)
 		{

@@ -120,7 +120,9 @@ namespace Tests.Host
 
         /// <summary>
         /// F2 lists the player's cities; the taxes slider sets the tax rate, and the gold shown
-        /// (per citizen, and each city's) grows with it.
+        /// (per citizen, and each city's) grows with it. The first city, opened from the list,
+        /// recruits a unit (the list names it, and the turn goes on) and switches its lists' side;
+        /// of its buildings, NO on the removal keeps the second and YES removes it.
         /// </summary>
         [Fact]
         public void TaxesSliderChangesTheGoldIncomeShown()
@@ -145,6 +147,19 @@ namespace Tests.Host
                 if (HostJobsTests.Value(lord, "Race") != "UNHALLOWED")
                     Assert.True(Gold(after) > Gold(before), "the cities' gold grows with the taxes");
                 Assert.Contains("TaxRate=6", host.QuickSave(2));
+
+                string name = before.Split('\n').First(l => l.StartsWith(List + "nameLabel: ")).Substring(List.Length + 11);
+                int shown = host.Output.Length;
+                const string open = "click entryTemplate(Clone)/eButton\nframes 5\n";
+                host.Send(open + "click CityRecruitmentTab\nclick unitsEntries/10/button\nclick CityGUISwitchSideButton\nframes 60\nclick backButton\nframes 5\n"
+                    + HostJobsTests.EndTurn + "key F2\nframes 2\nlabels\n");
+                host.WaitFor("CLTaxesSlider/goldV: ", 3);
+                Assert.StartsWith(List + "producingLabel: Building: unit_", host.Output.Substring(shown).Split('\n').First(l => l.StartsWith(List + "producingLabel: ")));
+                Assert.Contains("Turn=2", host.QuickSave(3));
+                host.Send(open + "click CityCurrentBuildingsTab\nclick currentBuildingsEntries/11/button\nframes 2\nclick NO\nframes 2\n"
+                    + "click currentBuildingsEntries/11/button\nframes 2\nclick YES\nframes 2\nclick backButton\nframes 5\n");
+                Assert.Equal(Buildings(City(save, name)).Take(1), Buildings(City(host.QuickSave(4), name)));
+                Assert.DoesNotContain("host: no active object", host.Errors);
             }
         }
 

@@ -81,6 +81,46 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>
+        /// The player's first army: a unit picked and sent to a tile beside it splits off as a new
+        /// army; next turn it moves back onto the first and they merge. Skip, then fortify, set the
+        /// army's order; a fortified army keeps it over the turn's end.
+        /// </summary>
+        [Fact]
+        public void AnArmySplitsMergesBackAndTakesOrders()
+        {
+            using (HostRun host = new HostRun())
+            {
+                host.Send(HostJobsTests.NewGame);
+                List<string> save = host.QuickSave(1);
+                string me = HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=True")), "FactionID");
+                Army army = Armies(save, me).First();
+                string at = "tile " + army.X + " " + army.Y + "\nframes 5\n";
+                int saves = 1;
+                Army split = null;
+                foreach (int[] d in Directions)
+                {
+                    host.Send(at + "click mainArmyGrid/11\ntile " + (army.X + d[0]) + " " + (army.Y + d[1]) + "\nframes 100\n");
+                    save = host.QuickSave(++saves);
+                    split = Armies(save, me).SingleOrDefault(a => a.Id != army.Id && Steps(a.X, a.Y, army.X, army.Y) == 1);
+                    if (split != null) break;
+                }
+                Assert.NotNull(split);
+                Assert.Single(split.Points);
+                Assert.Equal(army.Points.Count - 1, Armies(save, me).Single(a => a.Id == army.Id).Points.Count);
+
+                host.Send(HostJobsTests.EndTurn + "tile " + split.X + " " + split.Y + "\nframes 5\n" + at + "frames 100\n");
+                Assert.Equal(army.Points.Count, Armies(host.QuickSave(++saves), me).Single(a => a.Id == army.Id).Points.Count);
+                host.Send(at + "click skipButton\n");
+                Assert.Contains("ArmyOrder=SKIP", host.QuickSave(++saves));
+                host.Send(at + "click fortifyButton\n" + HostJobsTests.EndTurn);
+                save = host.QuickSave(++saves);
+                Assert.Contains("Turn=3", save);
+                Assert.Contains("ArmyOrder=FORTIFY_FORCED", save);
+                Assert.DoesNotContain("Exception", host.Errors);
+            }
+        }
+
         [Fact]
         public void InTheStrategicViewAnArmyMovesAsOnTheMap()
         {
