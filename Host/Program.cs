@@ -13,7 +13,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-	const string Usage = "commands: click NAME | type NAME TEXT | key KEY | frames N | labels | tile X Y [right|double] | select NAME ITEM | slide NAME VALUE | drag NAME TARGET | quit";
+	const string Usage = "commands: click NAME | type NAME TEXT | key KEY | frames N | labels | tile X Y [right|double] | hover X Y | hover NAME | select NAME ITEM | slide NAME VALUE | drag NAME TARGET | quit";
 
 	public static int Main(string[] args)
 	{
@@ -45,7 +45,7 @@ public static class Program
 	/// <summary>One command; false ends the program.</summary>
 	static bool Run(string[] words)
 	{
-		int n;
+		int n, x, y;
 		switch (words[0])
 		{
 			case "click":
@@ -87,7 +87,6 @@ public static class Program
 				return true;
 			case "tile":
 				string[] place = Args(words);
-				int x, y;
 				if (place.Length < 2 || place.Length > 3 || !int.TryParse(place[0], out x) || !int.TryParse(place[1], out y)
 					|| (place.Length == 3 && place[2] != "right" && place[2] != "double")) break;
 				int touch = place.Length == 3 && place[2] == "right" ? -2 : -1;
@@ -98,6 +97,26 @@ public static class Program
 				if (tile == null) return true;
 				if (StrategicViewGlobal.me != null && StrategicViewGlobal.IsStrategicView) CellClick(tile, touch, twice);
 				else TileClick(tile, touch, twice);
+				return true;
+			case "hover":
+				string[] at = Args(words);
+				if (at.Length == 0) break;
+				// A tile (of the battle's field while a battle is shown, else of the map), or a named object.
+				if (at.Length == 2 && int.TryParse(at[0], out x) && int.TryParse(at[1], out y))
+				{
+					if (BattleGlobal.me != null && BattleGlobal.tiles != null) { BattleTileClick(x, y, -1, false, true); return true; }
+					WorldTileData overTile = MapTile(x, y);
+					if (overTile == null) return true;
+					if (StrategicViewGlobal.me != null && StrategicViewGlobal.IsStrategicView) CellClick(overTile, -1, false, true);
+					else TileClick(overTile, -1, false, true);
+					return true;
+				}
+				GameObject overObject = Find(string.Join(" ", at));
+				if (overObject == null) return true;
+				UICamera overCamera = CameraFor(overObject);
+				if (overCamera == null) { Console.Error.WriteLine("host: no UI camera shows '" + overObject.name + "'"); return true; }
+				Input.mousePosition = ScreenPoint(overCamera, overObject);
+				Rest(overCamera, overObject);
 				return true;
 			case "select":
 				if (words.Length < 3) break;
@@ -162,7 +181,7 @@ public static class Program
 	/// A click on the map's tile, as the UI kit's camera of the map sends it to the tile's object
 	/// (the map is centred on the tile first when no object shows it).
 	/// </summary>
-	static void TileClick(WorldTileData tile, int touch, bool twice)
+	static void TileClick(WorldTileData tile, int touch, bool twice, bool rest = false)
 	{
 		if (tile.tileGO == null || tile.tileGO.Data != tile)
 		{
@@ -176,7 +195,7 @@ public static class Program
 			return;
 		}
 		Input.mousePosition = Camera.main.WorldToScreenPoint(tile.tileGO.transform.position);
-		Press(camera, tile.tileGO.gameObject, touch, twice);
+		if (rest) Rest(camera, tile.tileGO.gameObject); else Press(camera, tile.tileGO.gameObject, touch, twice);
 	}
 
 	/// <summary>
@@ -184,7 +203,7 @@ public static class Program
 	/// covers the grid) and picks the cell from where the mouse ray meets that collider (x less 20,
 	/// and z, as whole cells): the mouse goes where the view's camera shows that point of the cell.
 	/// </summary>
-	static void CellClick(WorldTileData tile, int touch, bool twice)
+	static void CellClick(WorldTileData tile, int touch, bool twice, bool rest = false)
 	{
 		StrategicViewGlobal view = StrategicViewGlobal.me;
 		CellLogic cell = StrategicViewGlobal.FindCell(tile);
@@ -198,14 +217,14 @@ public static class Program
 		if (b.max.x <= 0f) point.x = -point.x;
 		if (b.max.z <= 0f) point.z = -point.z;
 		Input.mousePosition = svCamera.WorldToScreenPoint(point);
-		Press(camera, view.gameObject, touch, twice);
+		if (rest) Rest(camera, view.gameObject); else Press(camera, view.gameObject, touch, twice);
 	}
 
 	/// <summary>
 	/// A click on the battle's tile: the battle's object takes it (the UI kit's fall-through) and
 	/// finds the tile, or the unit on it, under the mouse through the battle's camera.
 	/// </summary>
-	static void BattleTileClick(int x, int y, int touch, bool twice)
+	static void BattleTileClick(int x, int y, int touch, bool twice, bool rest = false)
 	{
 		BattleTile[,] tiles = BattleGlobal.tiles;
 		if (x < 0 || y < 0 || x >= tiles.GetLength(0) || y >= tiles.GetLength(1))
@@ -216,7 +235,20 @@ public static class Program
 		UICamera camera = Camera.main != null ? Camera.main.GetComponent<UICamera>() : null;
 		if (camera == null) { Console.Error.WriteLine("host: no camera shows the battle"); return; }
 		Input.mousePosition = Camera.main.WorldToScreenPoint(tiles[x, y].transform.position);
-		Press(camera, BattleGlobal.me.gameObject, touch, twice);
+		if (rest) Rest(camera, BattleGlobal.me.gameObject); else Press(camera, BattleGlobal.me.gameObject, touch, twice);
+	}
+
+	/// <summary>
+	/// The mouse rests on the object, where the mouse is: the UI kit tells the object it leaves (its
+	/// tooltip goes) and the one it enters, then, after the options' tooltip delay, shows the tooltip.
+	/// </summary>
+	static void Rest(UICamera camera, GameObject go)
+	{
+		if (UICamera.hoveredObject != go) UICamera.Notify(UICamera.hoveredObject, "OnTooltip", false);
+		if (!camera.Hover(go)) { Console.Error.WriteLine("host: no UI camera takes the mouse over '" + go.name + "'"); return; }
+		Frames(Mathf.CeilToInt(Settings.tooltipsDelay / EngineLoop.frameStep));
+		if (Settings.showTooltips) UICamera.Notify(go, "OnTooltip", true);
+		Frames(1);
 	}
 
 	/// <summary>A click (two for a double click) where the mouse is, then a frame (the game waits for the release).</summary>

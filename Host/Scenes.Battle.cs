@@ -208,6 +208,7 @@ public static partial class Scenes
 		panel.panels = new MainGUIGenericPanel[] { boards.GetComponent<BoardSelectionPanel>(), selection };
 		GameObject back = s.Child(panel.menuParent.gameObject, "ArenaBackButton", typeof(ArenaBackButton), typeof(BoxCollider));
 		s.Child(back, "hover", typeof(UISprite));
+		RandomArmies(s, armies);
 	}
 
 	/// <summary>The arena's one board: the battle scene that the host builds.</summary>
@@ -363,6 +364,7 @@ public static partial class Scenes
 		deployPanel.unitIconPrefab = icon;
 		s.Child(deploy, "EndDeployButton", typeof(EndDeployButton), typeof(BoxCollider));
 		s.StartOff(deploy);
+		BattleMenu(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (string f in new[] { "escMenuPanel", "controlsPanel", "unitPanel", "abilityPanel", "combatSpellbook", "abilitiesSpellbook", "endMenuPanel", "storyEndMenuPanel", "dispelPanel", "animateDead", "overloadManager" })
 			s.off.Add("BattleGUI." + f);

@@ -171,12 +171,23 @@ public static partial class Scenes
 		lc.titleLabelTemplate = s.Prefab("titleLabelTemplate", typeof(UILabel)).GetComponent<UILabel>();
 	}
 
-	/// <summary>The start spells' tab: a highlight per circle, the spell buttons' grid and template, a button per tier.</summary>
+	/// <summary>
+	/// The start spells' tab: a tab per circle (StartSpellsFIRETab, ...) that shows its spells, with its
+	/// highlight; the spell buttons' grid and template, a button per tier, and the randomize button.
+	/// </summary>
 	static void StartSpells(SceneLoader s, StartSpellsPanel panel)
 	{
 		GameObject go = panel.gameObject;
-		panel.hovers = ((SpellCircle[])Enum.GetValues(typeof(SpellCircle))).OrderBy(c => (int)c)
-			.Select(c => { GameObject h = s.Child(go, "hover" + c, typeof(UISprite)); s.StartOff(h); return h; }).ToArray();
+		panel.hovers = ((SpellCircle[])Enum.GetValues(typeof(SpellCircle))).Where(c => c < SpellCircle.ARCANE).OrderBy(c => (int)c).Select(c =>
+		{
+			UIButtonMessage tab = s.Child(go, "StartSpells" + c + "Tab", typeof(UIButtonMessage), typeof(BoxCollider)).GetComponent<UIButtonMessage>();
+			tab.target = go;
+			tab.functionName = "SortBy";
+			GameObject h = s.Child(tab.gameObject, "hover", typeof(UISprite));
+			s.StartOff(h);
+			return h;
+		}).ToArray();
+		s.Child(s.Child(go, typeof(StartSpellsRandomizeButton).Name, typeof(StartSpellsRandomizeButton), typeof(BoxCollider)), "hover", typeof(UISprite));
 		panel.hoverInfo = s.Child(go, "hoverInfo", typeof(StartSpellsHoverInfo)).GetComponent<StartSpellsHoverInfo>();
 		panel.hoverInfo.infoLabel = s.Child(panel.hoverInfo.gameObject, "infoLabel", typeof(UILabel)).GetComponent<UILabel>();
 		panel.hoverInfo.selectedElsewhereLabel = s.Child(panel.hoverInfo.gameObject, "selectedElsewhereLabel", typeof(UILabel)).GetComponent<UILabel>();

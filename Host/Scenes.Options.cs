@@ -53,7 +53,7 @@ public static partial class Scenes
 		return WorldMenu(s, guiGO, gui);
 	}
 
-	/// <summary>The world's menu (Escape opens it), with the button that opens the options; others add their buttons to it.</summary>
+	/// <summary>The world's menu (Escape or the map's menu button opens it): options, save, load, close, main menu, quit; others add their buttons to it.</summary>
 	static GameObject WorldMenu(SceneLoader s, GameObject guiGO, WorldGUI gui)
 	{
 		GameObject menu = s.Child(guiGO, "menuPanel", typeof(UIPanel), typeof(MenuPanel));
@@ -64,7 +64,10 @@ public static partial class Scenes
 		panel.savePanel = gui.saveGamePanel;
 		panel.loadPanel = gui.loadGamePanel;
 		s.Child(menu, typeof(OptionsOpenButton).Name, typeof(OptionsOpenButton), typeof(UILabel), typeof(BoxCollider));
-		foreach (Type t in new[] { typeof(SaveGameMenuButton), typeof(LoadGameMMButton) }) s.Child(menu, t.Name, t, typeof(UILabel), typeof(BoxCollider));
+		foreach (Type t in new[] { typeof(SaveGameMenuButton), typeof(LoadGameMMButton), typeof(CloseMenuButton), typeof(WorldGUIMenuButton), typeof(WorldGUIExitButton) })
+			s.Child(menu, t.Name, t, typeof(UILabel), typeof(BoxCollider));
+		// The map's own button that opens the menu, as Escape does.
+		s.Child(gui.mainPanel.gameObject, typeof(OpenMenuButton).Name, typeof(OpenMenuButton), typeof(BoxCollider));
 		return menu;
 	}
 

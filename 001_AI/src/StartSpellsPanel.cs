@@ -122,6 +122,15 @@ public class StartSpellsPanel : MainGUIGenericPanel
 		return 0;
 	}
 
+	/// <summary>
+	/// Shows the spells of a circle: the message of the circle's tab, which holds its highlight.
+	/// </summary>
+	public void SortBy(GameObject tab)
+	{
+		sortedBy = (SpellCircle)System.Array.FindIndex(hovers, h => h.transform.parent == tab.transform);
+		Refresh();
+	}
+
 	public void SelectSpell(int spell)
 	{
 		if (IsSelected(spell) != 0)
