@@ -129,13 +129,19 @@ namespace Tests.Host
                 host.Send("click MainGUIArenaButton\nclick ArenaDoneButton\nframes 30\nlabels\n");
                 host.WaitFor("MainGUI/versionLabel: ", 2);
                 Assert.DoesNotContain("BGUI/", host.Output);
+                // Random armies fill each side with a random race's units; cleared, the sides are picked by hand.
+                host.Send("click ArenaArmiesTab\nclick RandomArmiesLeft\nclick RandomArmiesRight\nlabels\nclick ArenaClearLeft\nclick ArenaClearRight\n");
+                host.WaitFor("MainGUI/versionLabel: ", 3);
+                Assert.Contains("/rightSelectedGrid/selectedUnitTemplate(Clone)/countLabel: ", host.Output);
+                Assert.Contains("/leftSelectedGrid/selectedUnitTemplate(Clone)/countLabel: ", host.Output);
 
                 // The battle: the units are placed, the player's first unit (at 7,2) walks three
                 // tiles up; the enemy comes to meet it in two turns, and the player's unit hits
                 // the one in front of it.
                 host.Send(PickArmies + "labels\n");
                 host.WaitFor("BGUI/deployPanel/textLabel: ", 1);
-                host.Send("click EndDeployButton\nframes 100\ntile 7 2\nframes 5\ntile 7 5\nframes 200\nkey T\nframes 400\nkey T\nframes 400\n"
+                // Escape's menu stops the mouse until Resume closes it.
+                host.Send("click EndDeployButton\nframes 100\nkey Escape\nclick ResumeButton\ntile 7 2\nframes 5\ntile 7 5\nframes 200\nkey T\nframes 400\nkey T\nframes 400\n"
                     + "tile 7 5\nframes 5\ntile 7 6\nframes 10\nlabels\n");
                 host.WaitFor("BGUI/mainPanel/manaLabel: ", 2);
                 string battle = host.Output;
@@ -146,7 +152,7 @@ namespace Tests.Host
 
                 // Turns go until one side is gone; the menu's arena comes back.
                 host.Send(string.Concat(Enumerable.Repeat("key T\nframes 400\n", 12)) + "labels\n");
-                host.WaitFor("MainGUI/versionLabel: ", 3);
+                host.WaitFor("MainGUI/versionLabel: ", 4);
                 string end = host.Output.Substring(battle.Length);
                 Assert.DoesNotContain("BGUI/", end);
                 Assert.Contains("MainGUI/arenaPanel/armiesSelection/leftRaceLabel: ", end);

@@ -42,6 +42,12 @@ namespace Tests.Host
                 // The plane is made as its lists say.
                 Assert.Contains("GenerationType=CONTINENTS2", save);
                 Assert.Contains("LandCoverage=70", save);
+
+                // The world's menu: Escape opens it, CloseMenuButton closes it; the map's menu button opens it again,
+                // WorldGUIMenuButton goes back to the main menu, whose load lists the quick save.
+                host.Send("key Escape\nclick CloseMenuButton\nclick CloseMenuButton\nclick OpenMenuButton\nclick WorldGUIMenuButton\nframes 100\nclick LoadGameMMButton\nlabels\n");
+                host.WaitFor("savesGridItemTemplate(Clone)/nameLabel: QuickSave", 1);
+                Assert.Equal(1, HostRun.Occurrences(host.Errors, "no active object 'CloseMenuButton'"));
             }
         }
 
@@ -52,11 +58,15 @@ namespace Tests.Host
             {
                 // Slot 1: a custom lord named Vexa, the portrait two on and one back; slot 2: a human, a custom lord left without a name.
                 host.Send("click MainGUIHotSeatButton\nclick HotSeatLordsTab\nclick LordsSlot2\nselect LordsSlot2Control mmHs_Human\n" +
-                    "select LordsSlot1Template mmHs_CustomLord\nclick nextPortrait\nclick nextPortrait\nclick previousPortrait\ntype LordCreatorName Vexa\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
-                    "select LordsSlot2Template mmHs_CustomLord\ntype LordCreatorName\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
+                    "select LordsSlot1Template mmHs_CustomLord\nclick nextPortrait\nclick nextPortrait\nclick previousPortrait\ntype LordCreatorName Vexa\n" +
+                    "click LordCreatorCircleFIRE\nclick LordCreatorCircleLIFE\nclick LordEditStartSpellsTab\nclick StartSpellsFIRETab\nclick spellsGrid/spellButtonTemplate(Clone)\n" +
+                    "click StartSpellsLIFETab\nclick spellsGrid/spellButtonTemplate(Clone)\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
+                    "select LordsSlot2Template mmHs_CustomLord\ntype LordCreatorName\n" +
+                    "click LordCreatorCircleFIRE\nclick LordCreatorCircleLIFE\nclick LordEditStartSpellsTab\nclick StartSpellsRandomizeButton\nclick LordEditBack\nclick proceedButton\nframes 3\n" +
                     "click HotSeatDone\nframes 300\n");
                 int saves = 1;
                 List<string> start = host.QuickSave(saves);
+                string small = host.QuickSaveText("SmallSave");
                 List<List<string>> lords = HostJobsTests.Lords(start);
                 Assert.Equal(2, lords.Count);
                 Assert.All(lords, l => Assert.Contains("Player=True", l));
@@ -73,6 +83,9 @@ namespace Tests.Host
                 // Vexa's portrait is the second after the first (ids from 0), then one back: id 1.
                 Assert.DoesNotContain("Exception", host.Errors);
                 Assert.Equal("1", HostJobsTests.Value(vexa, "IconID"));
+                // Both lords of FIRE and LIFE start with a spell of each: Vexa's picked by hand (FIRE's first), the other's at random.
+                Assert.Contains("StartSpells=\t6\t5\n", small);
+                Assert.Contains("StartSpells=\t5\t6\n", small);
                 // Vexa (slot 1) plays first; ending the turn gives it to the second human, whose
                 // notice names them; ending that gives turn 2 to Vexa.
                 Assert.Contains("Turn=1", start);
@@ -105,6 +118,9 @@ namespace Tests.Host
                 // The custom lord's AI played its turn: its cities build the armies it wants.
                 Assert.DoesNotContain(before, l => l.StartsWith("AIArmyType="));
                 Assert.Contains(after, l => l.StartsWith("AIArmyType="));
+                // The world's menu quits the game.
+                host.Send("click OpenMenuButton\nclick WorldGUIExitButton\n");
+                host.WaitForExit();
             }
         }
 
