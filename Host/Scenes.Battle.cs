@@ -337,6 +337,9 @@ public static partial class Scenes
 		gui.manaLabel = s.Child(main, "manaLabel", typeof(UILabel)).GetComponent<UILabel>();
 		gui.eotButton = s.Child(main, "BattleEOT", typeof(BattleEOT), typeof(BoxCollider)).GetComponent<BattleEOT>();
 		gui.spellbookButton = s.Child(main, "Spellbook", typeof(GenericButton), typeof(BetterUIButton), typeof(SpellbookButton), typeof(BoxCollider));
+		// The selected unit's abilities (a button opens their panel), and the end of the battle at once, as fought out of sight.
+		gui.abilityButton = s.Child(main, "abilityButton", typeof(AbilityButton), typeof(ActiveAbilitiesButton), typeof(BoxCollider)).GetComponent<ActiveAbilitiesButton>();
+		s.Child(main, "EndBattleNowButton", typeof(EndBattleNowButton), typeof(BoxCollider));
 		// The combat log: its text beside the console's frame, collapsed or expanded.
 		GameObject console = s.Child(main, "console");
 		s.Child(console, "frame", typeof(UISlicedSprite));
@@ -363,8 +366,20 @@ public static partial class Scenes
 		deployPanel.unitIconPrefab = icon;
 		s.Child(deploy, "EndDeployButton", typeof(EndDeployButton), typeof(BoxCollider));
 		s.StartOff(deploy);
+		// The abilities' panel: a button for each of the unit's first three abilities, its icon the button's first child.
+		GameObject abilities = s.Child(guiGO, "abilityPanel", typeof(AbilityPanel));
+		gui.abilityPanel = abilities.GetComponent<AbilityPanel>();
+		s.StartOff(abilities);
+		gui.abilityPanel.aButtons = Enumerable.Range(1, 3).Select(i => s.Child(abilities, "UseAbilityButton" + i, typeof(UseAbilityButton), typeof(BoxCollider)).GetComponent<UseAbilityButton>()).ToArray();
+		foreach (UseAbilityButton button in gui.abilityPanel.aButtons) s.Child(button.gameObject, "icon", typeof(UISprite));
+		// The lord's spellbook of the battle: the world's casting spellbook, its buttons acting on the battle's.
+		GameObject book = s.Child(guiGO, "combatSpellbook", typeof(UIPanel), typeof(BattleSpellbook));
+		BattleSpellbook combat = book.GetComponent<BattleSpellbook>();
+		gui.combatSpellbook = combat;
+		s.StartOff(book);
+		combat.castItems = CastingBook<CastItemBattle>(s, book, true, out combat.left, out combat.right, out combat.castTabs, out combat.allTab, out combat.previousSpellbookPage, out combat.nextSpellbookPage);
 		// The windows wait, switched off, until the game opens them.
-		foreach (string f in new[] { "escMenuPanel", "controlsPanel", "unitPanel", "abilityPanel", "combatSpellbook", "abilitiesSpellbook", "endMenuPanel", "storyEndMenuPanel", "dispelPanel", "animateDead", "overloadManager" })
+		foreach (string f in new[] { "escMenuPanel", "controlsPanel", "unitPanel", "abilitiesSpellbook", "endMenuPanel", "storyEndMenuPanel", "dispelPanel", "animateDead", "overloadManager" })
 			s.off.Add("BattleGUI." + f);
 		return guiGO;
 	}

@@ -65,28 +65,8 @@ public static partial class Scenes
 		gui.castingPanel = casting.GetComponent<UIPanel>();
 		s.StartOff(casting);
 		SpellbookSide left, right;
-		split.castItems = Spellbook<CastItem>(s, casting, "CastItem", out left, out right);
-		foreach (CastItem item in split.castItems)
-		{
-			item.castingMiniPanel = s.Child(item.gameObject, "castingMiniPanel", typeof(CastingMiniPanel)).GetComponent<CastingMiniPanel>();
-			item.castingMiniPanel.normal = s.Child(item.castingMiniPanel.gameObject, "normal");
-			item.castingMiniPanel.infuse = s.Child(item.castingMiniPanel.gameObject, "infuse");
-			s.Child(item.castingMiniPanel.normal, "MagicCastingCastButton", typeof(MagicCastingCastButton), typeof(BoxCollider));
-			s.Child(item.castingMiniPanel.infuse, "MagicCastingCastButton", typeof(MagicCastingCastButton), typeof(BoxCollider));
-			// The infusion slider tells the casting panel of each step.
-			item.castingMiniPanel.infusionSlider = s.Child(item.castingMiniPanel.infuse, "infusionSlider", typeof(UISlider), typeof(BoxCollider)).GetComponent<UISlider>();
-			item.castingMiniPanel.infusionSlider.eventReceiver = casting;
-			item.castingMiniPanel.infusionSlider.functionName = "OnInfusionChange";
-			s.StartOff(item.castingMiniPanel.normal);
-			s.StartOff(item.castingMiniPanel.infuse);
-		}
-		GameObject tabs = s.Child(casting, "tabs");
-		split.castTabs = Enumerable.Range(0, CircleTabs).Select(i => CastingTab(s, tabs, "CastingTab" + (SpellCircle)i, (SpellCircle)i, false).gameObject).ToArray();
-		split.allTab = CastingTab(s, tabs, "CastingTabALL", SpellCircle.ALL, true);
+		split.castItems = CastingBook<CastItem>(s, casting, false, out left, out right, out split.castTabs, out split.allTab, out split.previousSpellbookPage, out split.nextSpellbookPage);
 		split.storedTab = s.Child(casting, "storedTab", typeof(MagicStoredSpellsButton), typeof(BoxCollider));
-		split.previousSpellbookPage = s.Child(casting, "previousSpellbookPage", typeof(MagicCastingPrevButton), typeof(BoxCollider));
-		split.nextSpellbookPage = s.Child(casting, "nextSpellbookPage", typeof(MagicCastingNextButton), typeof(BoxCollider));
-		s.Child(casting, "MagicCastingCloseButton", typeof(MagicCastingCloseButton), typeof(BoxCollider));
 		// The tabs of the map's spells and of the battles' spells (their sprites show which is chosen).
 		foreach (bool world in new[] { true, false })
 		{
@@ -307,11 +287,46 @@ public static partial class Scenes
 		return all.ToArray();
 	}
 
-	static MagicCastingTabButton CastingTab(SceneLoader s, GameObject parent, string name, SpellCircle circle, bool all)
+	/// <summary>
+	/// A casting spellbook (the world's, or a battle's when combat): its slots, each with its mini
+	/// panel (the cast button, or the infusion's slider that tells the book of each step and its cast
+	/// button), a tab per circle and the tab of all, the pages' buttons and the close button.
+	/// </summary>
+	static T[] CastingBook<T>(SceneLoader s, GameObject casting, bool combat, out SpellbookSide left, out SpellbookSide right, out GameObject[] castTabs,
+		out MagicCastingTabButton allTab, out GameObject previous, out GameObject next) where T : CastItem
+	{
+		T[] items = Spellbook<T>(s, casting, "CastItem", out left, out right);
+		foreach (T item in items)
+		{
+			item.castingMiniPanel = s.Child(item.gameObject, "castingMiniPanel", typeof(CastingMiniPanel)).GetComponent<CastingMiniPanel>();
+			item.castingMiniPanel.normal = s.Child(item.castingMiniPanel.gameObject, "normal");
+			item.castingMiniPanel.infuse = s.Child(item.castingMiniPanel.gameObject, "infuse");
+			s.Child(item.castingMiniPanel.normal, "MagicCastingCastButton", typeof(MagicCastingCastButton), typeof(BoxCollider)).GetComponent<MagicCastingCastButton>().isCombat = combat;
+			s.Child(item.castingMiniPanel.infuse, "MagicCastingCastButton", typeof(MagicCastingCastButton), typeof(BoxCollider)).GetComponent<MagicCastingCastButton>().isCombat = combat;
+			item.castingMiniPanel.infusionSlider = s.Child(item.castingMiniPanel.infuse, "infusionSlider", typeof(UISlider), typeof(BoxCollider)).GetComponent<UISlider>();
+			item.castingMiniPanel.infusionSlider.eventReceiver = casting;
+			item.castingMiniPanel.infusionSlider.functionName = "OnInfusionChange";
+			s.StartOff(item.castingMiniPanel.normal);
+			s.StartOff(item.castingMiniPanel.infuse);
+		}
+		GameObject tabs = s.Child(casting, "tabs");
+		castTabs = Enumerable.Range(0, CircleTabs).Select(i => CastingTab(s, tabs, "CastingTab" + (SpellCircle)i, (SpellCircle)i, false, combat).gameObject).ToArray();
+		allTab = CastingTab(s, tabs, "CastingTabALL", SpellCircle.ALL, true, combat);
+		MagicCastingPrevButton previousButton = s.Child(casting, "previousSpellbookPage", typeof(MagicCastingPrevButton), typeof(BoxCollider)).GetComponent<MagicCastingPrevButton>();
+		MagicCastingNextButton nextButton = s.Child(casting, "nextSpellbookPage", typeof(MagicCastingNextButton), typeof(BoxCollider)).GetComponent<MagicCastingNextButton>();
+		previousButton.isCombat = nextButton.isCombat = combat;
+		previous = previousButton.gameObject;
+		next = nextButton.gameObject;
+		s.Child(casting, "MagicCastingCloseButton", typeof(MagicCastingCloseButton), typeof(BoxCollider)).GetComponent<MagicCastingCloseButton>().isCombat = combat;
+		return items;
+	}
+
+	static MagicCastingTabButton CastingTab(SceneLoader s, GameObject parent, string name, SpellCircle circle, bool all, bool combat)
 	{
 		MagicCastingTabButton tab = s.Child(parent, name, typeof(MagicCastingTabButton), typeof(BoxCollider)).GetComponent<MagicCastingTabButton>();
 		tab.circle = circle;
 		tab.all = all;
+		tab.isCombat = combat;
 		tab.glowSprite = s.Child(tab.gameObject, "glowSprite", typeof(UISprite)).GetComponent<UISprite>();
 		return tab;
 	}

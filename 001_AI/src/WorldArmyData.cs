@@ -98,6 +98,7 @@ public class WorldArmyData
 			}
 		} else {
 			tile.army = this;
+			this.tile = tile;
 		}
 
 		displayRotation = Quaternion.Euler (0, 225, 0);
