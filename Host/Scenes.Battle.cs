@@ -337,8 +337,7 @@ public static partial class Scenes
 		gui.manaLabel = s.Child(main, "manaLabel", typeof(UILabel)).GetComponent<UILabel>();
 		gui.eotButton = s.Child(main, "BattleEOT", typeof(BattleEOT), typeof(BoxCollider)).GetComponent<BattleEOT>();
 		gui.spellbookButton = s.Child(main, "Spellbook", typeof(GenericButton), typeof(BetterUIButton), typeof(SpellbookButton), typeof(BoxCollider));
-		// The selected unit's abilities (a button opens their panel), and the end of the battle at once, as fought out of sight.
-		gui.abilityButton = s.Child(main, "abilityButton", typeof(AbilityButton), typeof(ActiveAbilitiesButton), typeof(BoxCollider)).GetComponent<ActiveAbilitiesButton>();
+		// The end of the battle at once, as fought out of sight.
 		s.Child(main, "EndBattleNowButton", typeof(EndBattleNowButton), typeof(BoxCollider));
 		// The combat log: its text beside the console's frame, collapsed or expanded.
 		GameObject console = s.Child(main, "console");
@@ -366,8 +365,12 @@ public static partial class Scenes
 		deployPanel.unitIconPrefab = icon;
 		s.Child(deploy, "EndDeployButton", typeof(EndDeployButton), typeof(BoxCollider));
 		s.StartOff(deploy);
-		// The abilities' panel: a button for each of the unit's first three abilities, its icon the button's first child.
-		GameObject abilities = s.Child(guiGO, "abilityPanel", typeof(AbilityPanel));
+		// The selected unit's panel (shown while a unit is selected) holds its abilities: a button opens their panel, a
+		// button for each of the unit's first three abilities, its icon the button's first child.
+		gui.rightMiniPanel = s.Child(guiGO, "rightMiniPanel", typeof(UnitMiniPanel)).GetComponent<UnitMiniPanel>();
+		s.StartOff(gui.rightMiniPanel.gameObject);
+		gui.abilityButton = s.Child(gui.rightMiniPanel.gameObject, "abilityButton", typeof(AbilityButton), typeof(ActiveAbilitiesButton), typeof(BoxCollider)).GetComponent<ActiveAbilitiesButton>();
+		GameObject abilities = s.Child(gui.rightMiniPanel.gameObject, "abilityPanel", typeof(AbilityPanel));
 		gui.abilityPanel = abilities.GetComponent<AbilityPanel>();
 		s.StartOff(abilities);
 		gui.abilityPanel.aButtons = Enumerable.Range(1, 3).Select(i => s.Child(abilities, "UseAbilityButton" + i, typeof(UseAbilityButton), typeof(BoxCollider)).GetComponent<UseAbilityButton>()).ToArray();

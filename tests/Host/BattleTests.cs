@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -131,15 +132,27 @@ namespace Tests.Host
                 Assert.DoesNotContain("BGUI/", host.Output);
 
                 // The battle: the units are placed, the player's first unit (at 7,2) walks three
-                // tiles up; the enemy comes to meet it in two turns, and the player's unit hits
-                // the one in front of it.
+                // tiles up; the second, selected next, throws its javelin (its ability) at the enemy
+                // at 7,13, and the lord casts the battle spell at it: a second cast this turn is refused.
                 host.Send(PickArmies + "labels\n");
                 host.WaitFor("BGUI/deployPanel/textLabel: ", 1);
-                host.Send("click EndDeployButton\nframes 100\ntile 7 2\nframes 5\ntile 7 5\nframes 200\nkey T\nframes 400\nkey T\nframes 400\n"
-                    + "tile 7 5\nframes 5\ntile 7 6\nframes 10\nlabels\n");
+                host.Send("click EndDeployButton\nframes 100\ntile 7 2\nframes 5\ntile 7 5\nframes 200\n"
+                    + "click abilityButton\nclick UseAbilityButton1\nframes 5\ntile 7 13\nframes 100\n"
+                    + "click Spellbook\nclick CastItem1\nclick MagicCastingCastButton\ntile 7 13\nframes 100\nclick Spellbook\nframes 5\nlabels\n");
                 host.WaitFor("BGUI/mainPanel/manaLabel: ", 2);
+                string magic = host.Output;
+                magic = magic.Substring(magic.LastIndexOf("BGUI/mainPanel/manaLabel: "));
+                Assert.StartsWith("BGUI/mainPanel/manaLabel: Mana: 197\n", magic);
+                Assert.Matches(@"unit_0: \d+ Piercing damage\n(.*\n)*unit_0: \d+ Fire damage", magic);
+                Assert.InRange(int.Parse(Regex.Match(magic, @"leftMiniPanel/hpLabel: HP (\d+) / 54").Groups[1].Value), 0, 53);
+                Assert.DoesNotContain("BGUI/combatSpellbook/", magic);
+
+                // The enemy comes to meet the first unit in two turns, and it hits the one in front of it.
+                int turns = host.Output.Length;
+                host.Send("key T\nframes 400\nkey T\nframes 400\ntile 7 5\nframes 5\ntile 7 6\nframes 10\nlabels\n");
+                host.WaitFor("BGUI/mainPanel/manaLabel: ", 3);
                 string battle = host.Output;
-                Assert.Contains(battle.Split('\n'), l => l.StartsWith("BGUI/HUD root/parentObject(Clone)/numbers/damageElementPrefab(Clone)/label: ")
+                Assert.Contains(battle.Substring(turns).Split('\n'), l => l.StartsWith("BGUI/HUD root/parentObject(Clone)/numbers/damageElementPrefab(Clone)/label: ")
                     && int.Parse(l.Split(": ")[1]) > 0);
                 // The combat log tells of each attack roll, a hit or a miss (the dice decide).
                 Assert.Matches(@"Attack \d+ \+ -?\d+ = -?\d+ against -?\d+: ", battle);
