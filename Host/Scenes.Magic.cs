@@ -312,11 +312,9 @@ public static partial class Scenes
 		GameObject tabs = s.Child(casting, "tabs");
 		castTabs = Enumerable.Range(0, CircleTabs).Select(i => CastingTab(s, tabs, "CastingTab" + (SpellCircle)i, (SpellCircle)i, false, combat).gameObject).ToArray();
 		allTab = CastingTab(s, tabs, "CastingTabALL", SpellCircle.ALL, true, combat);
-		MagicCastingPrevButton previousButton = s.Child(casting, "previousSpellbookPage", typeof(MagicCastingPrevButton), typeof(BoxCollider)).GetComponent<MagicCastingPrevButton>();
-		MagicCastingNextButton nextButton = s.Child(casting, "nextSpellbookPage", typeof(MagicCastingNextButton), typeof(BoxCollider)).GetComponent<MagicCastingNextButton>();
-		previousButton.isCombat = nextButton.isCombat = combat;
-		previous = previousButton.gameObject;
-		next = nextButton.gameObject;
+		previous = s.Child(casting, "previousSpellbookPage", typeof(MagicCastingPrevButton), typeof(BoxCollider));
+		next = s.Child(casting, "nextSpellbookPage", typeof(MagicCastingNextButton), typeof(BoxCollider));
+		previous.GetComponent<MagicCastingPrevButton>().isCombat = next.GetComponent<MagicCastingNextButton>().isCombat = combat;
 		s.Child(casting, "MagicCastingCloseButton", typeof(MagicCastingCloseButton), typeof(BoxCollider)).GetComponent<MagicCastingCloseButton>().isCombat = combat;
 		return items;
 	}
