@@ -320,7 +320,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The battle's GUI: its camera (with the confirmation windows' panel), the HUD root, the main
-	/// panel with the mana bar, the end-of-turn button and the combat log, the deploy panel, and
+	/// panel with the mana bar, the end-of-turn, spellbook and end-battle-now buttons and the combat
+	/// log, the deploy panel, the selected unit's panel with its abilities, the lord's spellbook, and
 	/// the windows that wait switched off.
 	/// </summary>
 	static GameObject BattleGui(SceneLoader s)
