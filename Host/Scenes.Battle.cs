@@ -321,7 +321,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The battle's GUI: its camera (with the confirmation windows' panel), the HUD root, the main
-	/// panel with the mana bar, the end-of-turn button and the combat log, the deploy panel, and
+	/// panel with the mana bar, the end-of-turn, spellbook and end-battle-now buttons and the combat
+	/// log, the deploy panel, the selected unit's panel with its abilities, the lord's spellbook, and
 	/// the windows that wait switched off.
 	/// </summary>
 	static GameObject BattleGui(SceneLoader s)
@@ -338,6 +339,8 @@ public static partial class Scenes
 		gui.manaLabel = s.Child(main, "manaLabel", typeof(UILabel)).GetComponent<UILabel>();
 		gui.eotButton = s.Child(main, "BattleEOT", typeof(BattleEOT), typeof(BoxCollider)).GetComponent<BattleEOT>();
 		gui.spellbookButton = s.Child(main, "Spellbook", typeof(GenericButton), typeof(BetterUIButton), typeof(SpellbookButton), typeof(BoxCollider));
+		// The end of the battle at once, as fought out of sight.
+		s.Child(main, "EndBattleNowButton", typeof(EndBattleNowButton), typeof(BoxCollider));
 		// The combat log: its text beside the console's frame, collapsed or expanded.
 		GameObject console = s.Child(main, "console");
 		s.Child(console, "frame", typeof(UISlicedSprite));
@@ -365,8 +368,24 @@ public static partial class Scenes
 		s.Child(deploy, "EndDeployButton", typeof(EndDeployButton), typeof(BoxCollider));
 		s.StartOff(deploy);
 		BattleMenu(s, guiGO, gui);
+		// The selected unit's panel (shown while a unit is selected) holds its abilities: a button opens their panel, a
+		// button for each of the unit's first three abilities, its icon the button's first child.
+		gui.rightMiniPanel = s.Child(guiGO, "rightMiniPanel", typeof(UnitMiniPanel)).GetComponent<UnitMiniPanel>();
+		s.StartOff(gui.rightMiniPanel.gameObject);
+		gui.abilityButton = s.Child(gui.rightMiniPanel.gameObject, "abilityButton", typeof(AbilityButton), typeof(ActiveAbilitiesButton), typeof(BoxCollider)).GetComponent<ActiveAbilitiesButton>();
+		GameObject abilities = s.Child(gui.rightMiniPanel.gameObject, "abilityPanel", typeof(AbilityPanel));
+		gui.abilityPanel = abilities.GetComponent<AbilityPanel>();
+		s.StartOff(abilities);
+		gui.abilityPanel.aButtons = Enumerable.Range(1, 3).Select(i => s.Child(abilities, "UseAbilityButton" + i, typeof(UseAbilityButton), typeof(BoxCollider)).GetComponent<UseAbilityButton>()).ToArray();
+		foreach (UseAbilityButton button in gui.abilityPanel.aButtons) s.Child(button.gameObject, "icon", typeof(UISprite));
+		// The lord's spellbook of the battle: the world's casting spellbook, its buttons acting on the battle's.
+		GameObject book = s.Child(guiGO, "combatSpellbook", typeof(UIPanel), typeof(BattleSpellbook));
+		BattleSpellbook combat = book.GetComponent<BattleSpellbook>();
+		gui.combatSpellbook = combat;
+		s.StartOff(book);
+		combat.castItems = CastingBook<CastItemBattle>(s, book, true, out combat.left, out combat.right, out combat.castTabs, out combat.allTab, out combat.previousSpellbookPage, out combat.nextSpellbookPage);
 		// The windows wait, switched off, until the game opens them.
-		foreach (string f in new[] { "escMenuPanel", "controlsPanel", "unitPanel", "abilityPanel", "combatSpellbook", "abilitiesSpellbook", "endMenuPanel", "storyEndMenuPanel", "dispelPanel", "animateDead", "overloadManager" })
+		foreach (string f in new[] { "escMenuPanel", "controlsPanel", "unitPanel", "abilitiesSpellbook", "endMenuPanel", "storyEndMenuPanel", "dispelPanel", "animateDead", "overloadManager" })
 			s.off.Add("BattleGUI." + f);
 		return guiGO;
 	}
