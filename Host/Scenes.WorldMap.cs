@@ -55,6 +55,7 @@ public static partial class Scenes
 		}
 		// An inn keeps its first stock as long as WFInn.OnTurnEnd keeps each later one.
 		features.featuresTemplates.OfType<WFInn>().Single().stockRefeshMaxDelay = 15f;
+		FeatureValues(features);
 		// An army that stands on a node or a gateway takes it (or goes through) as on any feature.
 		foreach (WorldFeature f in features.nodeTemplates.Cast<WorldFeature>().Concat(features.gatewayTemplates)) f.interactionType = FeatureInteractionType.ArmyInteraction;
 	}

@@ -347,6 +347,7 @@ public static partial class Scenes
 			{ "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
+		FeaturePanels(s, guiGO, gui);
 		WorldSaves(s, guiGO, gui);
 		WorldOptions(s, guiGO, gui);
 		WorldPBEM(s, guiGO, gui);

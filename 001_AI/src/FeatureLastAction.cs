@@ -3,6 +3,7 @@
 /// </summary>
 public enum FeatureLastAction
 {
+	None,
 	ERROR,
 	Interacted,
 	Captured,
