@@ -52,6 +52,9 @@ public static partial class Scenes
 		WFShrine shrine = features.featuresTemplates.OfType<WFShrine>().Single();
 		shrine.guardiansCorruptedGenPool = Animals();
 		shrine.guardiansPurifiedGenPool = Animals();
+		// The fountain of life is spent once a hero comes back (its script says so), not at the first
+		// visit, as a feature of no reward is: it heals.
+		features.featuresTemplates.OfType<WFFountainOfLife>().Single().providedRewardType = FeatureRewardType.UnitsHeal;
 		features.featuresTemplates.OfType<WFLostTribe>().Single().populationReward = 500;
 		features.featuresTemplates.OfType<WFIvoryTower>().Single().researchPerUnit = 2;
 		features.featuresTemplates.OfType<WFHowlingMine>().Single().cityIncomeBonuses = new FeatureCityIncomeFlatBonuses { gold = 5 };
