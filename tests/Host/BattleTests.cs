@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -9,8 +10,8 @@ namespace Tests.Host
 {
     /// <summary>
     /// The battles' jobs through the host: a battle on the map resolved automatically (and one
-    /// fled, and one fought by hand, after which the world goes on), and the arena's tactical
-    /// battle, from the picks to its end.
+    /// fled, and one fought by hand, after which the world goes on; then a feature's guardians,
+    /// fought for its reward), and the arena's tactical battle, from the picks to its end.
     /// </summary>
     [Collection("HostBattle")]
     public class BattleTests
@@ -30,7 +31,7 @@ namespace Tests.Host
         {
             using (HostRun host = new HostRun())
             {
-                StartBeforeTheCity(host, null);
+                StartBeforeTheCity(host, Castle);
                 host.QuickSave(1);
 
                 // The army attacks the city: the panel before the battle shows the threat; flee
@@ -95,6 +96,23 @@ namespace Tests.Host
                 Assert.Contains(HostJobsTests.Armies(after, "1"), a => a.X == 21 && a.Y == 16);
                 Assert.Contains("Turn=9", after);
                 Assert.DoesNotContain("Coroutine couldn't be started", host.Errors);
+
+                // The army that moved stands on a guarded castle: its panel shows the guardian; entered,
+                // the castle's guardian fights (the panel before the battle, automatic); the summary
+                // shows the reward, and the lord has it (gold and mana, or units); the castle is spent.
+                host.Send("tile 21 16\nframes 10\nlabels\nclick interactButton\nframes 300\nlabels\n");
+                host.WaitFor("WGUI/beforeBattlePanel/threatLabel: ", 4);
+                Assert.Contains("WGUI/featureInfoPanel/guardiansGrid/guardian(Clone)/label: unit_120", host.Output);
+                host.Send("click automatic\nframes 100\nlabels\n");
+                host.WaitFor("WGUI/battleSummaryPanel/headers: ", summaries + 2);
+                Assert.Matches(@"WGUI/battleSummaryPanel/rewards/reward\w+\(Clone\)/label0: ", host.Output);
+                host.Send("click BSCloseButton\nframes 100\n");
+                List<string> looted = host.QuickSave(5);
+                Func<List<string>, string, float> lord = (save, key) => float.Parse(HostJobsTests.Value(HostJobsTests.Lords(save).First(l => l.Contains("Player=True")), key), CultureInfo.InvariantCulture);
+                Func<List<string>, int> units = save => HostJobsTests.Armies(save, "1").Single(a => a.X == 21 && a.Y == 16).Units.Count;
+                Assert.True(lord(looted, "Gold") > lord(after, "Gold") && lord(looted, "Mana") > lord(after, "Mana") || units(looted) > units(after), "no reward in the save");
+                List<string> castle = looted.Skip(looted.IndexOf("21\t16")).TakeWhile(l => l != "}").ToList();
+                Assert.Equal(new[] { "Looted=True", "AliveGuardians=" }, castle.Where(l => l.StartsWith("Looted=") || l.StartsWith("AliveGuardians=")));
             }
         }
 
@@ -111,6 +129,13 @@ namespace Tests.Host
             File.SetLastWriteTimeUtc(host.QuickSaveFile, DateTime.UtcNow.AddDays(-1));
             host.Send(HostJobsTests.NewGame + "key F9\nframes 600\n");
             host.WaitFor("Load Completed", 1);
+        }
+
+        /// <summary>The save with a ruined castle on 21,16, where the capital's army goes, of level 1, guarded by one beast.</summary>
+        static string Castle(string text)
+        {
+            int tiles = text.IndexOf("Tiles= {\n", StringComparison.Ordinal) + "Tiles= {\n".Length;
+            return text.Insert(tiles, "Tile= {\n21\t16\nWorldFeature=true\nFeature= {\nType=WFRuinedCastle\nLevel=1\nRolledGuardians=\t120\nAliveGuardians=\t120\n}\n}\n");
         }
 
         /// <summary>The owner line of the city at 22,31.</summary>
