@@ -18,8 +18,8 @@ public static partial class Scenes
 	static readonly Type[] Guarded = { typeof(WFGhostShip), typeof(WFShrine), typeof(WFWatchtower) };
 
 	/// <summary>
-	/// The manager's levels: a level's experience (levels 0 to 6: none, then doubling from 60 to
-	/// 120), the circles' thresholds (by the lord's tier), the spells' tiers by level, and one pool
+	/// The manager's levels: a level's experience (levels 0 to 6: none, then 60 to 120 at level 1,
+	/// doubling at each level after), the circles' thresholds (by the lord's tier), the spells' tiers by level, and one pool
 	/// of guardians (the animals). The sites whose script adds nothing to a feature's, and the
 	/// guarded kinds above, are guarded, of level 1 to 6; the sites also give a reward of every
 	/// kind, half gold half mana.
