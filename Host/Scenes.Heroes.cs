@@ -175,7 +175,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The diplomacy window: its tabs; the offers to another lord (the actions of each side, the
-	/// subjects they add, the lords and threats to choose, the proceed button); the yes/no buttons of a request.
+	/// subjects they add, the lords and threats to choose, the proceed button); a request of another
+	/// lord to the player, and its declaration of war.
 	/// </summary>
 	static void Diplomacy(SceneLoader s, GameObject guiGO, WorldGUI gui)
 	{
@@ -268,14 +269,49 @@ public static partial class Scenes
 		}
 		foreach (DiplomacyTabButton tab in tabButtons) tab.otherLabels = tabLabels.Where(l => l != tab.myLabel).ToList();
 
-		// A request of another lord to the player: answered yes or no.
+		// A request of another lord to the player: its subjects (the offers' templates), the threat
+		// in its own box (hidden when the request makes none); answered yes or no.
 		GameObject request = s.Child(window, "requestPanel", typeof(DiplomacyRequestPanel));
-		diplomacy.requestPanel = request.GetComponent<DiplomacyRequestPanel>();
+		DiplomacyRequestPanel requestPanel = request.GetComponent<DiplomacyRequestPanel>();
+		diplomacy.requestPanel = requestPanel;
+		s.StartOff(request);
+		requestPanel.goldTemplate = offers.goldTemplate;
+		requestPanel.goldTurnTemplate = offers.goldTurnTemplate;
+		requestPanel.manaTemplate = offers.manaTemplate;
+		requestPanel.manaTurnTemplate = offers.manaTurnTemplate;
+		requestPanel.worldResTemplate = offers.worldResTemplate;
+		requestPanel.worldResTurnTemplate = offers.worldResTurnTemplate;
+		requestPanel.simpleTemplate = offers.simpleTemplate;
+		requestPanel.threatLabel = s.Child(s.Child(request, "threat"), "threatLabel", typeof(UILabel)).GetComponent<UILabel>();
+		YesNo(s, request, "DiplomacyYes", true);
+		YesNo(s, request, "DiplomacyNo", false);
+		// A declaration of war, or a call to a war on a third lord: the sender's side and the third
+		// lord's (hidden for a declaration), each with its name, icon and frame; yes and no answer
+		// a call, the proceed button takes a declaration.
 		GameObject war = s.Child(window, "requestWar", typeof(DiplomacyRequestWarPanel));
-		diplomacy.requestWar = war.GetComponent<DiplomacyRequestWarPanel>();
-		foreach (bool yes in new[] { true, false })
-			s.Child(request, yes ? "DiplomacyYes" : "DiplomacyNo", typeof(DiplomacyYesNoButton), typeof(BoxCollider)).GetComponent<DiplomacyYesNoButton>().yes = yes;
-		s.Child(war, "DiplomacyWarOk", typeof(DiplomacyYesNoButton), typeof(BoxCollider)).GetComponent<DiplomacyYesNoButton>().yes = true;
+		DiplomacyRequestWarPanel requestWar = war.GetComponent<DiplomacyRequestWarPanel>();
+		diplomacy.requestWar = requestWar;
+		s.StartOff(war);
+		GameObject bSide = s.Child(war, "bSide"), cSide = s.Child(war, "cSide");
+		requestWar.bSidePlayerNameLabel = s.Child(bSide, "bSidePlayerNameLabel", typeof(UILabel)).GetComponent<UILabel>();
+		requestWar.cSidePlayerNameLabel = s.Child(cSide, "cSidePlayerNameLabel", typeof(UILabel)).GetComponent<UILabel>();
+		requestWar.bSidePlayerName = requestWar.bSidePlayerNameLabel.gameObject;
+		requestWar.cSidePlayerName = requestWar.cSidePlayerNameLabel.gameObject;
+		requestWar.bFrame = s.Child(bSide, "bFrame", typeof(UISprite)).GetComponent<UISprite>();
+		requestWar.bIcon = s.Child(requestWar.bFrame.gameObject, "bIcon", typeof(UISprite)).GetComponent<UISprite>();
+		requestWar.cFrame = s.Child(cSide, "cFrame", typeof(UISprite)).GetComponent<UISprite>();
+		requestWar.cIcon = s.Child(requestWar.cFrame.gameObject, "cIcon", typeof(UISprite)).GetComponent<UISprite>();
+		requestWar.yesButton = YesNo(s, war, "DiplomacyWarYes", true);
+		requestWar.noButton = YesNo(s, war, "DiplomacyWarNo", false);
+		requestWar.proceedButton = YesNo(s, war, "DiplomacyWarOk", true);
+	}
+
+	/// <summary>A button that answers a request: yes (or proceed) or no.</summary>
+	static GameObject YesNo(SceneLoader s, GameObject panel, string name, bool yes)
+	{
+		GameObject go = s.Child(panel, name, typeof(DiplomacyYesNoButton), typeof(BoxCollider));
+		go.GetComponent<DiplomacyYesNoButton>().yes = yes;
+		return go;
 	}
 
 	/// <summary>The actions of one side, by what they offer: the state of the relations, gold, mana, cities.</summary>

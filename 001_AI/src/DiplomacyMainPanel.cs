@@ -62,6 +62,9 @@ public class DiplomacyMainPanel : GenericGUIWindow
         WorldGlobal.gui.activeGUIWindow.Add(this);
         gameObject.SetActive(true);
         tabs.SetActive(false);
+        // The answer is a click, and a turn's start holds the mouse off (only the random events
+        // turned it on): it is turned on, as for a simple window.
+        WorldGlobal.mouseInput.AllowInput = true;
 
         // Answerable requests involving a third lord, and all unanswerable ones, use the war
         // panel.
