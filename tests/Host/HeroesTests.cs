@@ -166,7 +166,8 @@ namespace Tests.Host
         /// gold is answered, and the gold moves exactly when it is accepted (the lord takes a gift
         /// as it likes the giver: a chance). The save is changed to lords that have met, neither of
         /// them undead (an undead lord makes no offers: the race is drawn), and like each other
-        /// neither more nor less (what a threat is worth follows that).
+        /// neither more nor less (what a threat is worth follows that). Then the other lord's own
+        /// request (a truce demanded with a tribute) shows at the player's turn start, and is paid.
         /// </summary>
         [Fact]
         public void DiplomacyOffersGoToTheOtherLord()
@@ -206,6 +207,29 @@ namespace Tests.Host
                 Assert.Equal(Gold(before, true) - moved, Gold(after, true));
                 Assert.Equal(Gold(before, false) + moved, Gold(after, false));
                 Assert.Contains("CurrentState=WAR", after);
+
+                // The other lord's own request: at war, wanting a truce (its war-alliance slider in
+                // the truce's range), hating and fearless (it demands it, with a tribute of all the
+                // player's gold), it sends one at its turn by a chance (the save is loaded again until
+                // it does). The player's turn starts with it: the lord's name, the truce, the tribute
+                // (all the gold, at least the gold saved); yes pays it.
+                string war = host.QuickSaveText();
+                int ai = war.IndexOf("Player=False", StringComparison.Ordinal);
+                string mood = Regex.Replace(war.Substring(ai), @"HATE_LIKE=[^\t\n]*", "HATE_LIKE=-20");
+                mood = Regex.Replace(Regex.Replace(mood, @"AFRAID_NOT=[^\t\n]*", "AFRAID_NOT=60"), @"WAR_ALLIANCE=[^\t\n]*", "WAR_ALLIANCE=-25");
+                for (int load = 2; load < 6 && !host.Output.Contains("requestPanel/bSidePlayerNameLabel: "); load++)
+                {
+                    Load(host, war.Substring(0, ai) + mood, load);
+                    int turns = HostRun.Occurrences(host.Output, "/turnCounterLabel: ");
+                    host.Send(HostJobsTests.EndTurn + "labels\n");
+                    host.WaitFor("/turnCounterLabel: ", turns + 1);
+                }
+                Assert.Equal(shown("playerRelationTemplate(Clone)/Name"), shown("requestPanel/bSidePlayerNameLabel"));
+                Assert.Matches(@"requestPanel/aSideSubjects/\d+/label: TRUCE\n", host.Output);
+                Match tribute = Regex.Match(host.Output, @"requestPanel/bSideSubjects/(\d+)/label: dipSubGoldQ\n.*/bSideSubjects/\1/Input0/Label: (\d+)\n");
+                Assert.True(int.Parse(tribute.Groups[2].Value) >= Gold(after, true), tribute.Value);
+                host.Send("click DiplomacyYes\nframes 50\n");
+                Assert.True(Gold(host.QuickSave(4), true) < Gold(after, true), "the tribute is not paid");
             }
         }
 
@@ -301,12 +325,12 @@ namespace Tests.Host
             return items;
         }
 
-        /// <summary>Writes the text into the quick save, and loads it (F9).</summary>
-        static void Load(HostRun host, string text)
+        /// <summary>Writes the text into the quick save, and loads it (F9): the run's loads-th load.</summary>
+        static void Load(HostRun host, string text, int loads = 1)
         {
             host.WriteQuickSave(text);
             host.Send("key F9\nframes 600\n");
-            host.WaitFor("Load Completed", 1);
+            host.WaitFor("Load Completed", loads);
             host.Send("frames 10\n");
         }
     }
