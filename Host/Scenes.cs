@@ -335,6 +335,7 @@ public static partial class Scenes
 		ArmyInfo armyInfo = armyPanel.GetComponent<ArmyInfo>();
 		armyInfo.armyIconPrefab = UnitSlot(s, s.Prefab("armyIconPrefab")).gameObject;
 		armyInfo.selectedMainUnit = UnitSlot(s, s.Child(armyPanel, "selectedMainUnit"));
+		armyInfo.abilityButtons = AbilityButtons(s, armyPanel);
 		CitiesList(s, gui, guiGO, main);
 		Magic(s, guiGO, gui, main);
 		WorldBattles(s, guiGO, gui);
