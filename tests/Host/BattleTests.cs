@@ -99,17 +99,17 @@ namespace Tests.Host
         }
 
         /// <summary>
-        /// A new game, then the save above loaded in its place (F9): it goes where F9 loads it from,
+        /// A new game (or the game of the run), then the save above loaded in its place (F9): it goes where F9 loads it from,
         /// its text changed first when a change is given.
         /// </summary>
-        internal static void StartBeforeTheCity(HostRun host, Func<string, string> change)
+        internal static void StartBeforeTheCity(HostRun host, Func<string, string> change, string start = HostJobsTests.NewGame)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(host.QuickSaveFile));
             File.Copy(BeforeTheCity, host.QuickSaveFile, true);
             if (change != null) host.WriteQuickSave(change(host.QuickSaveText()));
             // Older than any save the game writes.
             File.SetLastWriteTimeUtc(host.QuickSaveFile, DateTime.UtcNow.AddDays(-1));
-            host.Send(HostJobsTests.NewGame + "key F9\nframes 600\n");
+            host.Send(start + "key F9\nframes 600\n");
             host.WaitFor("Load Completed", 1);
         }
 

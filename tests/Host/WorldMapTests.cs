@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests.Host
 {
     /// <summary>
     /// The jobs of the world map, run through the host as a user plays them: an army of the
-    /// player's moved with `tile` (on the map and in the strategic view), read back from the
-    /// quick save.
+    /// player's moved with `tile` (on the map and in the strategic view), and the army panel's
+    /// abilities (a road, a city founded), read back from the quick save.
     /// </summary>
     [Collection("HostWorldMap")]
     public class WorldMapTests
@@ -78,7 +79,44 @@ namespace Tests.Host
                 var (army, moved, me) = MoveTwoSteps(host, "", ref saves);
                 Assert.InRange(Steps(army.X, army.Y, moved.X, moved.Y), 1, 2);
                 Assert.All(moved.Points, p => Assert.True(p < army.Points.Max(), "the movement points did not drop: " + p));
+
+                // The army panel's abilities, in the battle's save (the insectoids' lord): a builder
+                // joins the army in the city at 20,15 (its leader: the panel's buttons are its own),
+                // a settler the army at 23,32, beside the city at 22,31.
+                BattleTests.StartBeforeTheCity(host, text => Join(Join(text, "0", "73"), "1", "72"), "");
+                // Beside a city the settler's button is refused; its army sets off to 26,32, three
+                // steps away (Space lets an army go). The builder's army steps to 21,16 and starts a road.
+                host.Send("key Space\ntile 23 32\nframes 5\nclick ArmyInfoAbilityButton\nframes 10\ntile 26 32\nframes 200\nkey Space\n"
+                    + "tile 20 15\nframes 5\ntile 21 16\nframes 200\nkey Space\ntile 21 16\nframes 5\nclick ArmyInfoAbilityButton\nframes 10\nkey Space\n");
+                List<string> save = host.QuickSave(++saves);
+                Func<List<string>, string, List<string>> tile = (lines, xy) => lines.Skip(lines.IndexOf(xy) + 1).TakeWhile(l => l != "Tile= {").ToList();
+                Assert.Contains(tile(save, "21\t16"), l => l.StartsWith("RBC="));
+                Assert.Contains(HostJobsTests.Armies(save, "1"), a => a.Units.Contains("72"));
+                // The turns build the road and bring the settler to 26,32 (its order given again each
+                // turn: its points fall short of the next step), where it founds a city.
+                for (int turn = 0; ; turn++)
+                {
+                    Army settler = Armies(save, "1").Single(a => a.Id == "ArmyID=1");
+                    if (tile(save, "21\t16").Contains("Road=true") && settler.X == 26 && settler.Y == 32) break;
+                    Assert.True(turn < 5, "the road or the settler's walk took more than five turns");
+                    host.Send("key Space\ntile " + settler.X + " " + settler.Y + "\nframes 5\ntile 26 32\nframes 200\nkey Space\n" + HostJobsTests.EndTurn);
+                    save = host.QuickSave(++saves);
+                }
+                host.Send("key Space\ntile 26 32\nframes 5\nclick ArmyInfoAbilityButton\nframes 30\n");
+                save = host.QuickSave(++saves);
+                Assert.Contains("Type=WFCity", tile(save, "26\t32"));
+                Assert.Contains("CapturedBy=1", tile(save, "26\t32"));
+                Assert.DoesNotContain(HostJobsTests.Armies(save, "1"), a => a.Units.Contains("72"));
             }
+        }
+
+        /// <summary>The save's text with a unit of the kind joined to the army: a copy of its first unit's entry, the first of the list.</summary>
+        static string Join(string text, string army, string kind)
+        {
+            int start = text.IndexOf("Unit= {", text.IndexOf("\tArmyID=" + army + "\n", StringComparison.Ordinal), StringComparison.Ordinal);
+            string unit = text.Substring(start, text.IndexOf("}\n", start, StringComparison.Ordinal) + 2 - start);
+            unit = Regex.Replace(Regex.Replace(unit, "UnitID=\\d+", "UnitID=" + kind), "UnitUID=\\d+", "UnitUID=9" + kind);
+            return text.Insert(start, unit + "\t\t\t\t\t");
         }
 
         [Fact]
