@@ -348,6 +348,7 @@ public static partial class Scenes
 		armyInfo.healButton = order("healButton", WorldArmyAction.HEAL);
 		armyInfo.fortifyButton = order("fortifyButton", WorldArmyAction.FORTIFY);
 		armyInfo.gotoButton = order("gotoButton", WorldArmyAction.GOTO);
+		armyInfo.abilityButtons = AbilityButtons(s, armyPanel);
 		CitiesList(s, gui, guiGO, main);
 		Magic(s, guiGO, gui, main);
 		WorldBattles(s, guiGO, gui);
