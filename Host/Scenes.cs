@@ -42,6 +42,7 @@ public static partial class Scenes
 		s.extras["WorldFeaturesManager.cityHUDObject"] = new[] { typeof(CityHUD), typeof(CityHUDFollowTarget) };
 		WorldFeaturesManager features = singletons.GetComponentInChildren<WorldFeaturesManager>(true);
 		GameObject city = s.Prefab("City", typeof(WFCity));
+		s.unset.Add("WFCity.cityRange");
 		s.Child(city, "displayParent");
 		s.Child(city, "scriptsParent");
 		features.cityFeatureTemplate = city.GetComponent<WFCity>();
@@ -344,16 +345,16 @@ public static partial class Scenes
 		{
 			{ "featureInfoPanel", typeof(FeatureInfoPanel) }, { "surveyorPanel", typeof(SurveyorPanel) },
 			{ "titansAltarPanel", typeof(AltarOfTitansPanel) }, { "folPanel", typeof(FountainOfLifePanel) }, { "chooseTargetLordPanel", typeof(TargetLordPanel) },
-			{ "winLoseOB", typeof(WinLoseManager) }, { "lordStatusPanel", typeof(LordStatusPanel) },
 		};
 		foreach (KeyValuePair<string, Type> p in panels) s.extras["WorldGUI." + p.Key] = new[] { p.Value };
 		WorldSaves(s, guiGO, gui);
 		WorldOptions(s, guiGO, gui);
 		WorldPBEM(s, guiGO, gui);
+		EndGame(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())
 			if (!f.IsStatic && (typeof(UIPanel).IsAssignableFrom(f.FieldType) || f.Name == "optionsPanel" || f.Name == "loadGamePanel" || f.Name == "saveGamePanel"
-				|| f.Name == "winLoseOB" || f.Name == "simpleDispelPanel" || (f.Name.StartsWith("pbem") && f.Name != "pbemListener")))
+				|| f.Name == "simpleDispelPanel" || (f.Name.StartsWith("pbem") && f.Name != "pbemListener")))
 				s.off.Add("WorldGUI." + f.Name);
 
 		// Popups inside the windows, shown when the game has something to ask.

@@ -1046,7 +1046,7 @@ public class WorldCombatManager : Singleton<WorldCombatManager>, IManager
                 MasterAudioPlaylistManager.PlayJingle("Game_lost");
                 WorldGUI.winLoseManager.Activate(false);
             }
-            else if (WorldGlobal.GameType == GameType.HOT_SEAT)
+            else if (WorldGlobal.GameType == GameType.HOT_SEAT || WorldGlobal.GameType == GameType.SINGLE)
             {
                 // In hot seat, the game goes on while any human lord is still alive. PBEM also
                 // passes the turn if the defeated lord was the one playing.
