@@ -100,9 +100,9 @@ namespace Tests.Host
 
         /// <summary>
         /// A new game, then the save above loaded in its place (F9): it goes where F9 loads it from,
-        /// its text changed first when a change is given.
+        /// its text changed first when a change is given (the loads-th load of the run).
         /// </summary>
-        internal static void StartBeforeTheCity(HostRun host, Func<string, string> change)
+        internal static void StartBeforeTheCity(HostRun host, Func<string, string> change, int loads = 1)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(host.QuickSaveFile));
             File.Copy(BeforeTheCity, host.QuickSaveFile, true);
@@ -110,7 +110,7 @@ namespace Tests.Host
             // Older than any save the game writes.
             File.SetLastWriteTimeUtc(host.QuickSaveFile, DateTime.UtcNow.AddDays(-1));
             host.Send(HostJobsTests.NewGame + "key F9\nframes 600\n");
-            host.WaitFor("Load Completed", 1);
+            host.WaitFor("Load Completed", loads);
         }
 
         /// <summary>The owner line of the city at 22,31.</summary>

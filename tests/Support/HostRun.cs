@@ -178,15 +178,15 @@ namespace Tests.Host
             });
         }
 
-        /// <summary>Writes the text into the quick save.</summary>
-        public void WriteQuickSave(string text)
+        /// <summary>Writes the text into the quick save (or into its other part).</summary>
+        public void WriteQuickSave(string text, string part = "SaveGame")
         {
             Unlocked(() =>
             {
                 using (ZipArchive zip = ZipFile.Open(QuickSaveFile, ZipArchiveMode.Update))
                 {
-                    zip.GetEntry("SaveGame").Delete();
-                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry("SaveGame").Open(), new UTF8Encoding(false))) writer.Write(text);
+                    zip.GetEntry(part).Delete();
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry(part).Open(), new UTF8Encoding(false))) writer.Write(text);
                 }
                 return true;
             });
