@@ -128,8 +128,9 @@ namespace Tests.Host
             if (change != null) host.WriteQuickSave(change(host.QuickSaveText()));
             // Older than any save the game writes.
             File.SetLastWriteTimeUtc(host.QuickSaveFile, DateTime.UtcNow.AddDays(-1));
+            int loads = HostRun.Occurrences(host.Output, "Load Completed");
             host.Send(start + "key F9\nframes 600\n");
-            host.WaitFor("Load Completed", 1);
+            host.WaitFor("Load Completed", loads + 1);
         }
 
         /// <summary>The save with a ruined castle on 21,16, where the capital's army goes, of level 1, guarded by one beast.</summary>
