@@ -363,6 +363,7 @@ public static partial class Scenes
 		deployPanel.unitIconPrefab = icon;
 		s.Child(deploy, "EndDeployButton", typeof(EndDeployButton), typeof(BoxCollider));
 		s.StartOff(deploy);
+		AnimateDead(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (string f in new[] { "escMenuPanel", "controlsPanel", "unitPanel", "abilityPanel", "combatSpellbook", "abilitiesSpellbook", "endMenuPanel", "storyEndMenuPanel", "dispelPanel", "animateDead", "overloadManager" })
 			s.off.Add("BattleGUI." + f);

@@ -38,13 +38,21 @@ public static partial class Scenes
 		GameObject alchemy = s.Child(magic, "alchemyPanel", typeof(AlchemyPanel));
 		split.alchemyPanel = alchemy.GetComponent<AlchemyPanel>();
 		s.StartOff(alchemy);
+		// Its slider tells the panel the share to transmute; the switch turns the direction.
+		AlchemyPanel alchemyPanel = split.alchemyPanel;
+		alchemyPanel.alchemySlider = s.Child(alchemy, "alchemySlider", typeof(UISlider), typeof(BoxCollider)).GetComponent<UISlider>();
+		alchemyPanel.alchemySlider.eventReceiver = alchemy;
+		alchemyPanel.alchemySlider.functionName = "AlchemyBar";
+		s.Child(alchemy, "MagicAlchemySwitchButton", typeof(MagicAlchemySwitchButton), typeof(BoxCollider));
+		s.Child(alchemy, "MagicAlchemyTransmuteButton", typeof(MagicAlchemyTransmuteButton), typeof(BoxCollider));
 
-		// Two tabs: the wizardry (the split, shown on opening) and the enchantments.
+		// Three tabs: the wizardry (the split, shown on opening), the enchantments and the alchemy.
 		GameObject wizardry = s.Child(magic, "wizardryPanel");
 		GameObject enchantments = s.Child(magic, "enchantmentsPanel", typeof(MagicGUIEnchantmentPanel));
 		s.StartOff(enchantments);
-		split.wizardryButton = MagicTab(s, magic, "MagicWizardryTab", wizardry, enchantments);
-		MagicTab(s, magic, "MagicEnchantmentsTab", enchantments, wizardry);
+		split.wizardryButton = MagicTab(s, magic, "MagicWizardryTab", wizardry, enchantments, alchemy);
+		MagicTab(s, magic, "MagicEnchantmentsTab", enchantments, wizardry, alchemy);
+		MagicTab(s, magic, "MagicAlchemyButton", alchemy, wizardry, enchantments).gameObject.AddComponent<MagicAlchemyButton>();
 		split.enchantmentManager = Enchantments(s, enchantments);
 		s.Child(wizardry, "MagicCastingButton", typeof(MagicCastingButton), typeof(BoxCollider));
 		s.Child(wizardry, "MagicResearchButton", typeof(MagicResearchButton), typeof(BoxCollider));
@@ -154,9 +162,24 @@ public static partial class Scenes
 		SpellBindingPanel bindingPanel = binding.GetComponent<SpellBindingPanel>();
 		bindingPanel.grid = s.Child(binding, "grid", typeof(UIGrid)).GetComponent<UIGrid>();
 		bindingPanel.dispelButton = s.Child(binding, "dispelButton", typeof(SpellBindingActionButton), typeof(BoxCollider));
+		s.Child(binding, "SpellBindingCancel", typeof(SpellBindingActionButton), typeof(BoxCollider)).GetComponent<SpellBindingActionButton>().action = SpellBindingWindowEnum.cancel;
 		GameObject bindingRow = s.Prefab("spellBindingTemplate", typeof(SpellBindingTemplate), typeof(UIDragPanelContents), typeof(BoxCollider));
 		bindingPanel.dispelTemplate = bindingRow.GetComponent<SpellBindingTemplate>();
 		bindingPanel.dispelTemplate.dragContents = bindingRow.GetComponent<UIDragPanelContents>();
+	}
+
+	/// <summary>
+	/// The battle's animate-dead window: a row per fallen unit (copies of a template), the button
+	/// that raises the picked one and the one that skips.
+	/// </summary>
+	static void AnimateDead(SceneLoader s, GameObject guiGO, BattleGUI gui)
+	{
+		GameObject go = s.Child(guiGO, "animateDead", typeof(UIPanel), typeof(AnimateDeadPanel));
+		gui.animateDead = go.GetComponent<AnimateDeadPanel>();
+		s.StartOff(go);
+		gui.animateDead.dispelButton = s.Child(go, "dispelButton", typeof(AnimateDeadActionButton), typeof(BoxCollider));
+		s.Child(go, "AnimateDeadSkip", typeof(AnimateDeadActionButton), typeof(BoxCollider)).GetComponent<AnimateDeadActionButton>().action = AnimateDeadWindowEnum.Skip;
+		gui.animateDead.dispelTemplate = s.Prefab("dispelTemplate", typeof(AnimateDeadTemplate), typeof(BoxCollider)).GetComponent<AnimateDeadTemplate>();
 	}
 
 	/// <summary>
@@ -216,11 +239,11 @@ public static partial class Scenes
 	}
 
 	/// <summary>A tab of the magic panel: it shows its own part and hides the other.</summary>
-	static UnitPanelTabButton MagicTab(SceneLoader s, GameObject panel, string name, GameObject shows, GameObject hides)
+	static UnitPanelTabButton MagicTab(SceneLoader s, GameObject panel, string name, GameObject shows, params GameObject[] hides)
 	{
 		UnitPanelTabButton tab = s.Child(panel, name, typeof(UnitPanelTabButton), typeof(BoxCollider)).GetComponent<UnitPanelTabButton>();
 		tab.panelToAtivate = shows;
-		tab.panelsToDeactivate = new List<GameObject> { hides };
+		tab.panelsToDeactivate = hides.ToList();
 		tab.myLabel = s.Child(tab.gameObject, "Label", typeof(UILabel)).GetComponent<UILabel>();
 		tab.myLabel.text = name;
 		tab.glow = s.Child(tab.gameObject, "glow", typeof(UISprite)).GetComponent<UISprite>();

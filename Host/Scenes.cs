@@ -353,7 +353,7 @@ public static partial class Scenes
 		// The windows wait, switched off, until the game opens them.
 		foreach (System.Reflection.FieldInfo f in typeof(WorldGUI).GetFields())
 			if (!f.IsStatic && (typeof(UIPanel).IsAssignableFrom(f.FieldType) || f.Name == "optionsPanel" || f.Name == "loadGamePanel" || f.Name == "saveGamePanel"
-				|| f.Name == "winLoseOB" || f.Name == "simpleDispelPanel" || (f.Name.StartsWith("pbem") && f.Name != "pbemListener")))
+				|| f.Name == "winLoseOB" || f.Name == "simpleDispelPanel" || f.Name == "reportsPanel" || (f.Name.StartsWith("pbem") && f.Name != "pbemListener")))
 				s.off.Add("WorldGUI." + f.Name);
 
 		// Popups inside the windows, shown when the game has something to ask.

@@ -3,5 +3,6 @@
 /// </summary>
 public enum AnimateDeadWindowEnum
 {
-	Use
+	Use,
+	Skip
 }

@@ -3,5 +3,6 @@
 /// </summary>
 public enum SpellBindingWindowEnum
 {
-	dispel
+	dispel,
+	cancel
 }
