@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -62,6 +63,62 @@ namespace Tests.Host
             }
         }
 
+        /// <summary>A hot-seat game of two players (the second takes slot 2).</summary>
+        const string TwoPlayers = "click MainGUIHotSeatButton\nclick HotSeatLordsTab\nclick LordsSlot2\nselect LordsSlot2Control mmHs_Human\nclick HotSeatDone\nframes 300\n";
+
+        /// <summary>
+        /// Casts the spell, found by its name in the casting spellbook (the save, the k-th, waits for
+        /// its list), and takes it to its target: the lord's own spells take effect at once.
+        /// </summary>
+        static void Cast(HostRun host, string spell, int save)
+        {
+            int mark = host.Output.Length;
+            host.Send("key F6\nclick MagicCastingButton\nlabels\n");
+            host.QuickSave(save);
+            Match slot = Regex.Match(Since(host, mark), @"castingPanel/\w+/(CastItem\d)/name: " + spell);
+            Assert.True(slot.Success, "the casting spellbook holds no " + spell + ":\n" + Since(host, mark));
+            host.Send("click " + slot.Groups[1].Value + "\nclick MagicCastingCastButton\n"
+                + "key F6\nclick MagicCastingButton\nclick storedTab\nclick CastItem1\nclick SpellReminderCast\nframes 5\n");
+        }
+
+        /// <summary>The faction whose active enchantments hold the spell in the save.</summary>
+        static string EnchantmentOwner(List<string> save, int spell)
+        {
+            int at = save.IndexOf(save.First(l => l.StartsWith("Spell= " + spell + " ")));
+            return save.Take(at).Last(l => l.StartsWith("FactionID="));
+        }
+
+        [Fact]
+        public void SpellBindingTakesARivalsEnchantmentAndCancellingLeavesIt()
+        {
+            using (HostRun host = new HostRun())
+            {
+                // The first player researches the binding spell; the second casts a lasting enchantment of his own.
+                host.Send(TwoPlayers + "key F8\nlabels\n");
+                host.QuickSave(1);
+                Match slot = Regex.Match(host.Output, @"researchPanel/\w+/(ResearchItem\d)/name: spellSpellSnare");
+                Assert.True(slot.Success, host.Output);
+                host.Send("click " + slot.Groups[1].Value + "\nclick MagicResearchCloseButton\n" + HostJobsTests.EndTurn);
+                Cast(host, "spellClearThought", 2);
+                host.Send(HostJobsTests.EndTurn);
+                string rival = EnchantmentOwner(host.QuickSave(3), 4);
+                Assert.NotEqual("FactionID=0", rival);
+
+                // The binding window lists the rival's enchantment; cancelling leaves it his.
+                Cast(host, "spellSpellSnare", 4);
+                int mark = host.Output.Length;
+                host.Send("labels\nclick spellBindingTemplate(Clone)\nclick SpellBindingCancel\nframes 5\n");
+                Assert.Equal(rival, EnchantmentOwner(host.QuickSave(5), 4));
+                Assert.Equal("spellClearThought", Label(Since(host, mark), "spellBindingTemplate(Clone)/nameLabel"));
+
+                // The next turn's binding takes it.
+                host.Send(HostJobsTests.EndTurn + HostJobsTests.EndTurn);
+                Cast(host, "spellSpellSnare", 6);
+                host.Send("click spellBindingTemplate(Clone)\nclick dispelButton\nframes 5\n");
+                Assert.Equal("FactionID=0", EnchantmentOwner(host.QuickSave(7), 4));
+            }
+        }
+
         [Fact]
         public void CastingAKnownSpellOnACitySpendsManaAndEnchantsItUntilDispelled()
         {
@@ -87,8 +144,23 @@ namespace Tests.Host
                 // A click on the spell offers to dispel it; yes takes it off the list.
                 mark = host.Output.Length;
                 host.Send("click 00/spell\nclick DispelOwnGEYes\nlabels\n");
-                host.QuickSave(4);
+                List<string> save = host.QuickSave(4);
                 Assert.DoesNotContain("playerDragPanel/grid/00/spellName", Since(host, mark));
+
+                // The alchemy tab opens turning mana into gold: the slider at half sets the amounts, the transmute pays them.
+                Func<List<string>, string, double> lord = (s, key) => double.Parse(HostJobsTests.Value(HostJobsTests.Lords(s).Single(l => l.Contains("Player=True")), key), CultureInfo.InvariantCulture);
+                mark = host.Output.Length;
+                host.Send("click MagicAlchemyButton\nslide alchemySlider 0.5\nlabels\nclick MagicAlchemyTransmuteButton\n");
+                List<string> transmuted = host.QuickSave(5);
+                int spent = int.Parse(Label(Since(host, mark), "alchemyLeftAmountLabel")), got = int.Parse(Label(Since(host, mark), "alchemyRightAmountLabel"));
+                Assert.True(spent > 0 && got > 0, Since(host, mark));
+                Assert.Equal(lord(save, "Mana") - spent, lord(transmuted, "Mana"));
+                Assert.Equal(lord(save, "Gold") + got, lord(transmuted, "Gold"), 2);
+
+                // The switch turns gold into mana; a transmute with the slider at 0 changes nothing.
+                host.Send("click MagicAlchemySwitchButton\nslide alchemySlider 0.5\nclick MagicAlchemyTransmuteButton\nclick MagicAlchemyTransmuteButton\n");
+                save = host.QuickSave(6);
+                Assert.True(lord(save, "Gold") < lord(transmuted, "Gold") && lord(save, "Mana") > lord(transmuted, "Mana"));
             }
         }
     }
