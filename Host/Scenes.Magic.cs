@@ -5,8 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// The world GUI's magic: the buttons of the main bar that open the magic windows, the magic panel
-/// (the power split, its sliders and counters, the enchantments tab), the research and casting
-/// spellbooks, the spell reminder, and the dispel and spell binding windows.
+/// (the power split, its sliders and counters, the enchantments and alchemy tabs), the research and casting
+/// spellbooks, the spell reminder, the dispel and spell binding windows, and the battle's animate-dead window.
 /// </summary>
 public static partial class Scenes
 {
@@ -39,10 +39,9 @@ public static partial class Scenes
 		split.alchemyPanel = alchemy.GetComponent<AlchemyPanel>();
 		s.StartOff(alchemy);
 		// Its slider tells the panel the share to transmute; the switch turns the direction.
-		AlchemyPanel alchemyPanel = split.alchemyPanel;
-		alchemyPanel.alchemySlider = s.Child(alchemy, "alchemySlider", typeof(UISlider), typeof(BoxCollider)).GetComponent<UISlider>();
-		alchemyPanel.alchemySlider.eventReceiver = alchemy;
-		alchemyPanel.alchemySlider.functionName = "AlchemyBar";
+		UISlider share = split.alchemyPanel.alchemySlider = s.Child(alchemy, "alchemySlider", typeof(UISlider), typeof(BoxCollider)).GetComponent<UISlider>();
+		share.eventReceiver = alchemy;
+		share.functionName = "AlchemyBar";
 		s.Child(alchemy, "MagicAlchemySwitchButton", typeof(MagicAlchemySwitchButton), typeof(BoxCollider));
 		s.Child(alchemy, "MagicAlchemyTransmuteButton", typeof(MagicAlchemyTransmuteButton), typeof(BoxCollider));
 
@@ -238,7 +237,7 @@ public static partial class Scenes
 		return slider;
 	}
 
-	/// <summary>A tab of the magic panel: it shows its own part and hides the other.</summary>
+	/// <summary>A tab of the magic panel: it shows its own part and hides the others.</summary>
 	static UnitPanelTabButton MagicTab(SceneLoader s, GameObject panel, string name, GameObject shows, params GameObject[] hides)
 	{
 		UnitPanelTabButton tab = s.Child(panel, name, typeof(UnitPanelTabButton), typeof(BoxCollider)).GetComponent<UnitPanelTabButton>();
