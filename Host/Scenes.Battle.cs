@@ -384,6 +384,7 @@ public static partial class Scenes
 		gui.combatSpellbook = combat;
 		s.StartOff(book);
 		combat.castItems = CastingBook<CastItemBattle>(s, book, true, out combat.left, out combat.right, out combat.castTabs, out combat.allTab, out combat.previousSpellbookPage, out combat.nextSpellbookPage);
+		AnimateDead(s, guiGO, gui);
 		// The windows wait, switched off, until the game opens them.
 		foreach (string f in new[] { "escMenuPanel", "controlsPanel", "unitPanel", "abilitiesSpellbook", "endMenuPanel", "storyEndMenuPanel", "dispelPanel", "animateDead", "overloadManager" })
 			s.off.Add("BattleGUI." + f);
