@@ -160,11 +160,12 @@ public static class Program
 
 	/// <summary>
 	/// A click on the map's tile, as the UI kit's camera of the map sends it to the tile's object
-	/// (the map is centred on the tile first when no object shows it).
+	/// (the map is centred on the tile first when no object shows it or it is off screen: the mouse
+	/// at the screen's edge scrolls the map).
 	/// </summary>
 	static void TileClick(WorldTileData tile, int touch, bool twice)
 	{
-		if (tile.tileGO == null || tile.tileGO.Data != tile)
+		if (tile.tileGO == null || tile.tileGO.Data != tile || !new Rect(0.01f, 0.01f, 0.98f, 0.98f).Contains(Camera.main.WorldToViewportPoint(tile.tileGO.transform.position)))
 		{
 			WorldGlobal.mapControl.CenterAt(tile, true);
 			Frames(1);

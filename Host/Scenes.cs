@@ -299,7 +299,21 @@ public static partial class Scenes
 		mapCreator.coastInsideDoubleCornerMeshes = new[] { Grid(2) };
 		mapCreator.coastOutsideCornerMeshes = new[] { Grid(2) };
 
-		generators.GetComponent<WorldMapControl>().camera = camera.GetComponent<Camera>();
+		WorldMapControl mapControl = generators.GetComponent<WorldMapControl>();
+		mapControl.camera = camera.GetComponent<Camera>();
+		// The map's scrolling (keys, glides to a tile, drags), in tiles a second, and its camera: at an
+		// angle (ISO, as it starts) or looking down (TD), placed so that the tile under the view's
+		// centre (the ray through 0.45, 0.45 that ends a glide) is the tile it centres.
+		mapControl.scrollSpeed = mapControl.smoothScrollSpeed = mapControl.dragScrollSpeed = 10f;
+		mapControl.scrollAcc = mapControl.smoothScrollAcc = mapControl.dragScrollAcc = 20f;
+		mapControl.scrollSlowing = mapControl.smoothScrollSlowing = mapControl.dragScrollSlowing = 15f;
+		mapControl.cameraRotISO = new Vector3(50f, 45f, 0f);
+		mapControl.cameraISOOffset = new Vector3(5f, 8f, 3.5f);
+		mapControl.cameraRotTD = new Vector3(90f, 0f, 0f);
+		mapControl.cameraTDOffset = new Vector3(9f, 8f, 8.5f);
+		camera.transform.rotation = Quaternion.Euler(mapControl.cameraRotISO);
+		// The mouse rests in the middle of the screen (at its edges the map scrolls).
+		Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 
 		GameObject guiGO = s.Root("WGUI", typeof(UIRoot), typeof(WorldGUI));
 		WorldGUI gui = guiGO.GetComponent<WorldGUI>();

@@ -85,13 +85,11 @@ namespace Tests.Host
                 Assert.DoesNotContain("Exception", host.Errors);
                 int saves = 2;
 
-                // Locate (twice: the first may only start the map's glide): the map's centre comes
-                // to each army in turn.
+                // Locate (one click: the map glides there): the map's centre comes to each army in turn.
                 HashSet<string> located = new HashSet<string>();
                 for (int i = 0; i < left.Count; i++)
                 {
-                    string locate = "key F1\nclick armiesGrid/" + i.ToString("D2") + "\nclick locateButton\n";
-                    host.Send(locate + locate + "frames 10\n");
+                    host.Send("key F1\nclick armiesGrid/" + i.ToString("D2") + "\nclick locateButton\nframes 300\n");
                     List<string> after = host.QuickSave(++saves);
                     located.UnionWith(left.Where(a => Near(after, a)).Select(a => a.Id));
                 }
@@ -114,7 +112,7 @@ namespace Tests.Host
 
         /// <summary>
         /// Whether the map's centre in the save (its window of patches of 8 tiles, one before the
-        /// centre's, and the camera in it) is within a patch of the army's tile.
+        /// centre's, and the camera in it) is within a tile of the army's tile.
         /// </summary>
         static bool Near(List<string> save, HostJobsTests.Army army)
         {
@@ -123,7 +121,7 @@ namespace Tests.Host
             float x = (int.Parse(HostJobsTests.Value(save, "PatchX")) + 1) % (width / 8) * 8 + camera[0];
             float y = (int.Parse(HostJobsTests.Value(save, "PatchY")) + 1) % (height / 8) * 8 + camera[2];
             float dx = Math.Abs(x - army.X) % width, dy = Math.Abs(y - army.Y) % height;
-            return Math.Min(dx, width - dx) <= 8 && Math.Min(dy, height - dy) <= 8;
+            return Math.Min(dx, width - dx) <= 1 && Math.Min(dy, height - dy) <= 1;
         }
 
         static int Count(string text, string part)
