@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Tests.Support;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Magic
@@ -29,6 +30,34 @@ namespace Tests.Magic
             Assert.Equal(2, second.currentExpenditure);
             Assert.Equal(0, lord.remainingSpellcraftItems);
             Assert.Equal(14, lord.manaCrystals);
+        }
+
+        /// <summary>
+        /// The forge offers the special materials beside the lord's cities that have a smithy (each
+        /// race's, as the data has it) finished, and none beside a city without one.
+        /// </summary>
+        [Fact]
+        public void ALordUsesTheSpecialMaterialsBesideACityWithASmithy()
+        {
+            XMLParser xml = new GameObject("xml").AddComponent<XMLParser>();
+            xml.Init();
+            Dictionary<FactionRace, Dictionary<WFCityBuildingType, WFCityBuildingTemplate>> buildings = xml.GetBuildingsTemplates();
+            foreach (FactionRace race in buildings.Keys)
+            {
+                WorldSorcererLord lord = Make.Lord();
+                lord.AIStats = new AIFactionStats();
+                WFCity city = new GameObject("city").AddComponent<WFCity>();
+                city._AdjacentTileListUsable = new[] { new WorldTileData(0, 0, false) { resource = WorldTileResources.MITHRIL }, new WorldTileData(1, 0, false) { resource = WorldTileResources.GOLD } };
+                lord.cities.Add(city);
+                Assert.Empty(lord.SharedUsableResources);
+
+                WFCityBuilding smithy = new GameObject("smithy").AddComponent<WFCityBuilding>();
+                smithy.abilities = buildings[race][WFCityBuildingType.SMITHY].abilities;
+                city.buildings.Add(smithy);
+                Assert.Empty(lord.SharedUsableResources);
+                smithy.underConstruction = false;
+                Assert.Equal(new[] { WorldTileResources.MITHRIL }, lord.SharedUsableResources);
+            }
         }
     }
 }
