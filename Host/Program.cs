@@ -91,12 +91,7 @@ public static class Program
 					|| (place.Length == 3 && place[2] != "right" && place[2] != "double")) break;
 				int touch = place.Length == 3 && place[2] == "right" ? -2 : -1;
 				bool twice = place.Length == 3 && place[2] == "double";
-				// A battle's tile click goes here, before the world map's (while a battle is shown).
-				if (BattleGlobal.me != null && BattleGlobal.tiles != null) { BattleTileClick(x, y, touch, twice); return true; }
-				WorldTileData tile = MapTile(x, y);
-				if (tile == null) return true;
-				if (StrategicViewGlobal.me != null && StrategicViewGlobal.IsStrategicView) CellClick(tile, touch, twice);
-				else TileClick(tile, touch, twice);
+				OnTile(x, y, touch, twice, false);
 				return true;
 			case "hover":
 				string[] at = Args(words);
@@ -104,11 +99,7 @@ public static class Program
 				// A tile (of the battle's field while a battle is shown, else of the map), or a named object.
 				if (at.Length == 2 && int.TryParse(at[0], out x) && int.TryParse(at[1], out y))
 				{
-					if (BattleGlobal.me != null && BattleGlobal.tiles != null) { BattleTileClick(x, y, -1, false, true); return true; }
-					WorldTileData overTile = MapTile(x, y);
-					if (overTile == null) return true;
-					if (StrategicViewGlobal.me != null && StrategicViewGlobal.IsStrategicView) CellClick(overTile, -1, false, true);
-					else TileClick(overTile, -1, false, true);
+					OnTile(x, y, -1, false, true);
 					return true;
 				}
 				GameObject overObject = Find(string.Join(" ", at));
@@ -178,11 +169,24 @@ public static class Program
 	}
 
 	/// <summary>
+	/// A click (or the mouse's rest) on the tile at X,Y: the battle's while a battle is shown (before
+	/// the world map's), else the map's, or its cell while the strategic view is open.
+	/// </summary>
+	static void OnTile(int x, int y, int touch, bool twice, bool rest)
+	{
+		if (BattleGlobal.me != null && BattleGlobal.tiles != null) { BattleTileClick(x, y, touch, twice, rest); return; }
+		WorldTileData tile = MapTile(x, y);
+		if (tile == null) return;
+		if (StrategicViewGlobal.me != null && StrategicViewGlobal.IsStrategicView) CellClick(tile, touch, twice, rest);
+		else TileClick(tile, touch, twice, rest);
+	}
+
+	/// <summary>
 	/// A click on the map's tile, as the UI kit's camera of the map sends it to the tile's object
 	/// (the map is centred on the tile first when no object shows it or it is off screen: the mouse
 	/// at the screen's edge scrolls the map).
 	/// </summary>
-	static void TileClick(WorldTileData tile, int touch, bool twice, bool rest = false)
+	static void TileClick(WorldTileData tile, int touch, bool twice, bool rest)
 	{
 		if (tile.tileGO == null || tile.tileGO.Data != tile || !new Rect(0.01f, 0.01f, 0.98f, 0.98f).Contains(Camera.main.WorldToViewportPoint(tile.tileGO.transform.position)))
 		{
@@ -204,7 +208,7 @@ public static class Program
 	/// covers the grid) and picks the cell from where the mouse ray meets that collider (x less 20,
 	/// and z, as whole cells): the mouse goes where the view's camera shows that point of the cell.
 	/// </summary>
-	static void CellClick(WorldTileData tile, int touch, bool twice, bool rest = false)
+	static void CellClick(WorldTileData tile, int touch, bool twice, bool rest)
 	{
 		StrategicViewGlobal view = StrategicViewGlobal.me;
 		CellLogic cell = StrategicViewGlobal.FindCell(tile);
@@ -225,7 +229,7 @@ public static class Program
 	/// A click on the battle's tile: the battle's object takes it (the UI kit's fall-through) and
 	/// finds the tile, or the unit on it, under the mouse through the battle's camera.
 	/// </summary>
-	static void BattleTileClick(int x, int y, int touch, bool twice, bool rest = false)
+	static void BattleTileClick(int x, int y, int touch, bool twice, bool rest)
 	{
 		BattleTile[,] tiles = BattleGlobal.tiles;
 		if (x < 0 || y < 0 || x >= tiles.GetLength(0) || y >= tiles.GetLength(1))

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -109,9 +108,8 @@ namespace Tests.Host
                 Assert.Matches(@"WGUI/battleSummaryPanel/rewards/reward\w+\(Clone\)/label0: ", host.Output);
                 host.Send("click BSCloseButton\nframes 100\n");
                 List<string> looted = host.QuickSave(5);
-                Func<List<string>, string, float> lord = (save, key) => float.Parse(HostJobsTests.Value(HostJobsTests.Lords(save).First(l => l.Contains("Player=True")), key), CultureInfo.InvariantCulture);
                 Func<List<string>, int> units = save => HostJobsTests.Armies(save, "1").Single(a => a.X == 21 && a.Y == 16).Units.Count;
-                Assert.True(lord(looted, "Gold") > lord(after, "Gold") && lord(looted, "Mana") > lord(after, "Mana") || units(looted) > units(after), "no reward in the save");
+                Assert.True(HostJobsTests.PlayerNumber(looted, "Gold") > HostJobsTests.PlayerNumber(after, "Gold") && HostJobsTests.PlayerNumber(looted, "Mana") > HostJobsTests.PlayerNumber(after, "Mana") || units(looted) > units(after), "no reward in the save");
                 List<string> castle = looted.Skip(looted.IndexOf("21\t16")).TakeWhile(l => l != "}").ToList();
                 Assert.Equal(new[] { "Looted=True", "AliveGuardians=" }, castle.Where(l => l.StartsWith("Looted=") || l.StartsWith("AliveGuardians=")));
             }

@@ -217,9 +217,9 @@ namespace Tests.Host
                 int ai = war.IndexOf("Player=False", StringComparison.Ordinal);
                 string mood = Regex.Replace(war.Substring(ai), @"HATE_LIKE=[^\t\n]*", "HATE_LIKE=-20");
                 mood = Regex.Replace(Regex.Replace(mood, @"AFRAID_NOT=[^\t\n]*", "AFRAID_NOT=60"), @"WAR_ALLIANCE=[^\t\n]*", "WAR_ALLIANCE=-25");
-                for (int load = 2; load < 6 && !host.Output.Contains("requestPanel/bSidePlayerNameLabel: "); load++)
+                for (int tries = 0; tries < 4 && !host.Output.Contains("requestPanel/bSidePlayerNameLabel: "); tries++)
                 {
-                    Load(host, war.Substring(0, ai) + mood, load);
+                    Load(host, war.Substring(0, ai) + mood);
                     int turns = HostRun.Occurrences(host.Output, "/turnCounterLabel: ");
                     host.Send(HostJobsTests.EndTurn + "labels\n");
                     host.WaitFor("/turnCounterLabel: ", turns + 1);
@@ -325,12 +325,13 @@ namespace Tests.Host
             return items;
         }
 
-        /// <summary>Writes the text into the quick save, and loads it (F9): the run's loads-th load.</summary>
-        static void Load(HostRun host, string text, int loads = 1)
+        /// <summary>Writes the text into the quick save, and loads it (F9).</summary>
+        static void Load(HostRun host, string text)
         {
             host.WriteQuickSave(text);
+            int loads = HostRun.Occurrences(host.Output, "Load Completed");
             host.Send("key F9\nframes 600\n");
-            host.WaitFor("Load Completed", loads);
+            host.WaitFor("Load Completed", loads + 1);
             host.Send("frames 10\n");
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -133,6 +134,12 @@ namespace Tests.Host
                 armies.Add(army);
             }
             return armies;
+        }
+
+        /// <summary>A number of the player's lord (the first, in a game of two) in the save: its gold, its mana ...</summary>
+        internal static double PlayerNumber(List<string> save, string key)
+        {
+            return double.Parse(Value(Lords(save).First(l => l.Contains("Player=True")), key), CultureInfo.InvariantCulture);
         }
 
         internal static string Value(List<string> lines, string key)

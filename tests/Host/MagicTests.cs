@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -148,7 +147,7 @@ namespace Tests.Host
                 Assert.DoesNotContain("playerDragPanel/grid/00/spellName", Since(host, mark));
 
                 // The alchemy tab opens turning mana into gold: the slider at half sets the amounts, the transmute pays them.
-                Func<List<string>, string, double> lord = (s, key) => double.Parse(HostJobsTests.Value(HostJobsTests.Lords(s).Single(l => l.Contains("Player=True")), key), CultureInfo.InvariantCulture);
+                Func<List<string>, string, double> lord = HostJobsTests.PlayerNumber;
                 mark = host.Output.Length;
                 host.Send("click MagicAlchemyButton\nslide alchemySlider 0.5\nlabels\nclick MagicAlchemyTransmuteButton\n");
                 List<string> transmuted = host.QuickSave(5);
