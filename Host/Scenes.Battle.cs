@@ -330,6 +330,7 @@ public static partial class Scenes
 		GameObject guiGO = s.Root("BGUI", typeof(UIRoot), typeof(BattleGUI));
 		BattleGUI gui = guiGO.GetComponent<BattleGUI>();
 		GameObject camera = GuiCamera(s, guiGO);
+		Tooltip(s, guiGO);
 		SimpleWindows(s, camera, null);
 		s.Child(guiGO, "HUD root");
 		GameObject main = s.Child(guiGO, "mainPanel", typeof(UIPanel));

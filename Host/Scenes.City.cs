@@ -68,6 +68,7 @@ public static partial class Scenes
 		GameObject root = s.Root("CGUI", typeof(UIRoot), typeof(CityGUI));
 		CityGUI gui = root.GetComponent<CityGUI>();
 		Tutorials(s, GuiCamera(s, root));
+		Tooltip(s, root);
 		gui.factionAtlases = new[] { s.Child(root, "factionAtlas", typeof(UIAtlas)).GetComponent<UIAtlas>() };
 		gui.sharedAtlas = s.Child(root, "sharedAtlas", typeof(UIAtlas)).GetComponent<UIAtlas>();
 

@@ -97,6 +97,9 @@ public static partial class Scenes
 		// The list's slider, whose collider is sized to the messages, and a message's row height.
 		messages.sliderCollider = s.Child(panel, "slider", typeof(UISlider), typeof(BoxCollider)).GetComponent<BoxCollider>();
 		messages.cellHeight = 100;
+		// A tile's permanent tooltip writes its terrain and its feature on one label, the separator between them in these spaces.
+		gui.worldTooltip = s.Child(guiGO, "worldTooltip", typeof(PermanentTooltip)).GetComponent<PermanentTooltip>();
+		gui.worldTooltip.spaces = 4;
 
 		// One resource of each kind: the sea's fish on the sea, the others on land, on every plane.
 		WorldTileResources[] seaResources = { WorldTileResources.FISH, WorldTileResources.OYSTERS, WorldTileResources.WHALES };

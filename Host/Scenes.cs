@@ -80,6 +80,7 @@ public static partial class Scenes
 		GameObject root = s.Root("MainGUI", typeof(UIRoot));
 		MainGUI gui = s.Get<MainGUI>(root);
 		GameObject menuCamera = GuiCamera(s, root);
+		Tooltip(s, root);
 		Tutorials(s, menuCamera);
 		SimpleWindows(s, menuCamera, singletons.GetComponentInChildren<SimpleWindowsSpawner>(true));
 
@@ -320,6 +321,7 @@ public static partial class Scenes
 		WorldGUI gui = guiGO.GetComponent<WorldGUI>();
 		GameObject guiCamera = GuiCamera(s, guiGO);
 		guiCamera.tag = "UICamera";
+		Tooltip(s, guiGO);
 		Tutorials(s, guiCamera);
 		SimpleWindows(s, guiCamera, null);
 		s.Child(guiGO, "HUD root");
@@ -462,6 +464,13 @@ public static partial class Scenes
 		camera.layer = LayerMask.NameToLayer("UI");
 		camera.GetComponent<Camera>().cullingMask = 1 << camera.layer;
 		return camera;
+	}
+
+	/// <summary>The UI kit's tooltip of a GUI, the one that UITooltip.ShowText fills: its text is a label.</summary>
+	static void Tooltip(SceneLoader s, GameObject root)
+	{
+		GameObject tooltip = s.Child(root, "tooltip", typeof(UITooltip));
+		tooltip.GetComponent<UITooltip>().text = s.Child(tooltip, "text", typeof(UILabel)).GetComponent<UILabel>();
 	}
 
 	/// <summary>

@@ -150,10 +150,11 @@ namespace Tests.Host
         {
             using (HostRun host = new HostRun())
             {
-                // Done with no unit picked starts nothing.
-                host.Send("click MainGUIArenaButton\nclick ArenaDoneButton\nframes 30\nlabels\n");
+                // Done with no unit picked starts nothing; its hint, on hover, says why.
+                host.Send("click MainGUIArenaButton\nclick ArenaDoneButton\nframes 30\nhover ArenaDoneButton\nlabels\n");
                 host.WaitFor("MainGUI/versionLabel: ", 2);
                 Assert.DoesNotContain("BGUI/", host.Output);
+                Assert.Contains("MainGUI/tooltip/text: mmA_VisitOtherPanelsFirst\n", host.Output);
                 // Random armies fill each side with a random race's units; cleared, the sides are picked by hand.
                 host.Send("click ArenaArmiesTab\nclick RandomArmiesLeft\nclick RandomArmiesRight\nlabels\nclick ArenaClearLeft\nclick ArenaClearRight\n");
                 host.WaitFor("MainGUI/versionLabel: ", 3);
@@ -165,8 +166,8 @@ namespace Tests.Host
                 // at 7,13, and the lord casts the battle spell at it: a second cast this turn is refused.
                 host.Send(PickArmies + "labels\n");
                 host.WaitFor("BGUI/deployPanel/textLabel: ", 1);
-                // Escape's menu stops the mouse until Resume closes it.
-                host.Send("click EndDeployButton\nframes 100\nkey Escape\nclick ResumeButton\ntile 7 2\nframes 5\ntile 7 5\nframes 200\n"
+                // Escape's menu stops the mouse until Resume closes it. The spellbook's hint shows on hover.
+                host.Send("click EndDeployButton\nframes 100\nhover Spellbook\nkey Escape\nclick ResumeButton\ntile 7 2\nframes 5\ntile 7 5\nframes 200\n"
                     + "click abilityButton\nclick UseAbilityButton1\nframes 5\ntile 7 13\nframes 100\n"
                     + "click Spellbook\nclick CastItem1\nclick MagicCastingCastButton\ntile 7 13\nframes 100\nclick Spellbook\nframes 5\nlabels\n");
                 host.WaitFor("BGUI/mainPanel/manaLabel: ", 2);
@@ -176,6 +177,7 @@ namespace Tests.Host
                 Assert.Matches(@"unit_0: \d+ Piercing damage\n(.*\n)*unit_0: \d+ Fire damage", magic);
                 Assert.InRange(int.Parse(Regex.Match(magic, @"leftMiniPanel/hpLabel: HP (\d+) / 54").Groups[1].Value), 0, 53);
                 Assert.DoesNotContain("BGUI/combatSpellbook/", magic);
+                Assert.Contains("BGUI/tooltip/text: tooltipBattleMain3\n", host.Output);
 
                 // The enemy comes to meet the first unit in two turns, and it hits the one in front of it.
                 int turns = host.Output.Length;
