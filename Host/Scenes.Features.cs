@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -14,15 +13,23 @@ public static partial class Scenes
 	/// <summary>The kinds that an army takes and holds (their scripts set the owner; the save keeps it).</summary>
 	static readonly Type[] Held = { typeof(WFAncientRuin), typeof(WFGreatLibrary), typeof(WFHowlingMine), typeof(WFShrine), typeof(WFStatueGarden), typeof(WFVolcanicRuins) };
 
+	/// <summary>The plain sites: the kinds whose script adds nothing of its own to a feature's.</summary>
+	static readonly Type[] Sites =
+	{
+		typeof(WFAltarTitans), typeof(WFAncientBattlefield), typeof(WFArena), typeof(WFBanditCamp), typeof(WFCave), typeof(WFDarkHenge), typeof(WFDen),
+		typeof(WFDragonsLair), typeof(WFDungeon), typeof(WFForgottenCamp), typeof(WFGatewayToTheHells), typeof(WFHauntedMine), typeof(WFImprisoningCircle),
+		typeof(WFKeep), typeof(WFLostCaravan), typeof(WFMadProphet), typeof(WFMaelstrom), typeof(WFNecromancersTower), typeof(WFOldLibrary),
+		typeof(WFRuinedCastle), typeof(WFRunestone), typeof(WFShipwreck), typeof(WFTombOfForgottenSorcererLord), typeof(WFVampireCrypt), typeof(WFWitchHut),
+	};
+
 	/// <summary>Kinds of a script of their own whose script tells of their guardians (it draws them, or acts only once they are gone).</summary>
 	static readonly Type[] Guarded = { typeof(WFGhostShip), typeof(WFShrine), typeof(WFWatchtower) };
 
 	/// <summary>
 	/// The manager's levels: a level's experience (levels 0 to 6: none, then 60 to 120 at level 1,
 	/// doubling at each level after), the circles' thresholds (by the lord's tier), the spells' tiers by level, and one pool
-	/// of guardians (the animals). The sites whose script adds nothing to a feature's, and the
-	/// guarded kinds above, are guarded, of level 1 to 6; the sites also give a reward of every
-	/// kind, half gold half mana.
+	/// of guardians (the animals). The sites and the guarded kinds above are guarded, of level 1 to 6;
+	/// the sites also give a reward of every kind, half gold half mana.
 	/// </summary>
 	static void FeatureValues(WorldFeaturesManager features)
 	{
@@ -35,7 +42,7 @@ public static partial class Scenes
 			Type t = f.GetType();
 			f.capturable = Held.Contains(t);
 			f.restorable = f is WorldFeatureRestorable;
-			bool site = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Length == 0;
+			bool site = Sites.Contains(t);
 			if (!site && !Guarded.Contains(t)) continue;
 			f._MinLvl = 1;
 			f._MaxLVLBound = 6;

@@ -124,12 +124,12 @@ namespace Tests.Host
             using (HostRun host = new HostRun())
             {
                 host.Send(HostJobsTests.NewGame);
-                Func<List<string>, int> mana = save => int.Parse(HostJobsTests.Value(HostJobsTests.Lords(save).Single(l => l.Contains("Player=True")), "Mana"));
-                int before = mana(host.QuickSave(1));
+                Func<List<string>, string, double> lord = HostJobsTests.PlayerNumber;
+                double before = lord(host.QuickSave(1), "Mana");
 
                 // The spellbook's first spell (a city's enchantment, known from the start) is cast at once and stored.
                 host.Send("key F6\nclick MagicCastingButton\nclick CastItem1\nclick MagicCastingCastButton\n");
-                Assert.Equal(before - 4, mana(host.QuickSave(2)));
+                Assert.Equal(before - 4, lord(host.QuickSave(2), "Mana"));
 
                 // The stored spell's reminder asks for a city; the next city of the lord takes it.
                 int mark = host.Output.Length;
@@ -147,7 +147,6 @@ namespace Tests.Host
                 Assert.DoesNotContain("playerDragPanel/grid/00/spellName", Since(host, mark));
 
                 // The alchemy tab opens turning mana into gold: the slider at half sets the amounts, the transmute pays them.
-                Func<List<string>, string, double> lord = HostJobsTests.PlayerNumber;
                 mark = host.Output.Length;
                 host.Send("click MagicAlchemyButton\nslide alchemySlider 0.5\nlabels\nclick MagicAlchemyTransmuteButton\n");
                 List<string> transmuted = host.QuickSave(5);
