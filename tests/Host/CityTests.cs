@@ -122,7 +122,8 @@ namespace Tests.Host
         /// F2 lists the player's cities; the taxes slider sets the tax rate, and the gold shown
         /// (per citizen, and each city's) grows with it. The first city, opened from the list,
         /// recruits a unit (the list names it, and the turn goes on) and switches its lists' side;
-        /// of its buildings, NO on the removal keeps the second and YES removes it.
+        /// of its buildings, NO on the removal keeps the second and YES removes it; back on the
+        /// world map, an army's order shows its hint.
         /// </summary>
         [Fact]
         public void TaxesSliderChangesTheGoldIncomeShown()
@@ -159,6 +160,11 @@ namespace Tests.Host
                 host.Send(open + "click CityCurrentBuildingsTab\nclick currentBuildingsEntries/11/button\nframes 2\nclick NO\nframes 2\n"
                     + "click currentBuildingsEntries/11/button\nframes 2\nclick YES\nframes 2\nclick backButton\nframes 5\n");
                 Assert.Equal(Buildings(City(save, name)).Take(1), Buildings(City(host.QuickSave(4), name)));
+                // Back on the world map, a world control's hint shows in the world's tooltip again.
+                int shownWorld = HostRun.Occurrences(host.Output, "WGUI/mainPanel/goldLabel: ");
+                host.Send("key T\nhover waitButton\nlabels\n");
+                host.WaitFor("WGUI/mainPanel/goldLabel: ", shownWorld + 1);
+                Assert.Equal("army_info_WAIT", Last(host.Output, "WGUI/tooltip/text"));
                 Assert.DoesNotContain("host: no active object", host.Errors);
             }
         }

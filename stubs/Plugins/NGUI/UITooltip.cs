@@ -15,7 +15,7 @@ public class UITooltip : MonoBehaviour
 	float mCurrent = 0f;
 	UIWidget[] mWidgets;
 
-	void Awake()
+	void OnEnable()
 	{
 		mInstance = this;
 	}
