@@ -15,8 +15,6 @@ namespace AI.Conditions
 
     public override bool Execute(DecisionGraphResult result)
     {
-      base.Execute(result);
-
       var ownFaction = WorldTurnManager.currentFaction as WorldSorcererLord;
       // Only factions both at war and flagged as sorcerers are kept; an empty list makes both
       // checks below false.
