@@ -19,9 +19,6 @@ namespace AI.Conditions
 
         public override bool Execute(DecisionGraphResult result)
         {
-            // base.Execute runs here before any check, so it runs even when the method returns
-            // false, and runs a second time on a match.
-            base.Execute(result);
             if ((WorldTurnManager.currentFaction as WorldSorcererLord).capital == null)
                 return false;
             var enemies = (WorldTurnManager.currentFaction as WorldSorcererLord).AIStats.diplomacyStats.Values.Where(a => a.AtWar).Select(b => b.owner).ToList();
@@ -34,9 +31,9 @@ namespace AI.Conditions
                 var enemyUnits = new List<WorldUnitData>();
                 foreach (var army in enemy.armies)
                     enemyUnits.AddRange(army.units);
-                // Halving both sides cancels out, so this is a plain count comparison. An enemy
+                // The Draconian count is compared against half the army size. An enemy
                 // with no units passes, since 0 >= 0.
-                if (enemyUnits.Count (a => a.stats.race == FactionRace.DRACONIANS) / 2.0f >= enemyUnits.Count / 2.0f)
+                if (enemyUnits.Count (a => a.stats.race == FactionRace.DRACONIANS) >= enemyUnits.Count / 2.0f)
                 {
                     base.Execute(result);
                     return true;
