@@ -19,9 +19,6 @@ namespace AI.Conditions
 
         public override bool Execute(DecisionGraphResult result)
         {
-            // base.Execute runs before any check, so it runs even when the method returns false,
-            // and a second time on a match.
-            base.Execute(result);
             if ((WorldTurnManager.currentFaction as WorldSorcererLord).capital == null)
                 return false;
             var enemies = (WorldTurnManager.currentFaction as WorldSorcererLord).AIStats.diplomacyStats.Values.Where(a => a.AtWar).Select(b => b.owner).ToList();
@@ -35,7 +32,7 @@ namespace AI.Conditions
                 foreach (var army in enemy.armies)
                     enemyUnits.AddRange(army.units);
                 // An enemy with no units matches, since 0 >= 0.
-                if (enemyUnits.Count(a => a.stats.HasAbility(SpecialAbility.Flying)) / 2.0f >= enemyUnits.Count / 2.0f)
+                if (enemyUnits.Count(a => a.stats.HasAbility(SpecialAbility.Flying)) >= enemyUnits.Count / 2.0f)
                 {
                     base.Execute(result);
                     return true;
