@@ -81,10 +81,10 @@ namespace AI
                     return new AtWarHostileMagic();
                 case ConditionType.EnemyCastUpheaval:
                     return new EnemyCastUpheaval();
-                // This case builds an EnemyCastUpheaval node, so its Type and Title are
-                // EnemyCastUpheaval rather than EnemyCastGravity.
+                // This case builds an EnemyCastGravity node, so its Type and Title are
+                // EnemyCastGravity.
                 case ConditionType.EnemyCastGravity:
-                    return new EnemyCastUpheaval();
+                    return new EnemyCastGravity();
                 case ConditionType.EnemyCastUnchangingWorld:
                     return new EnemyCastUnchangingWorld();
                 case ConditionType.EnemyCastPerpetualDarkness:
