@@ -827,9 +827,9 @@ public class AIArmiesOrdersCommander
 							enemyAttackedCities.Add(fieldArmy.AIStats.CurrentOrder.target.worldFeature as WFCity);
 						}
 					}
-					// Removes cities already targeted by FIELD or FIELD_PLUS_SIEGE armies. The
+					// Keeps only cities already targeted by FIELD or FIELD_PLUS_SIEGE armies. The
 					// loop below then searches for FIELD attackers on the cities left over.
-					enemyCities.RemoveAll((WFCity ec) => enemyAttackedCities.Contains(ec));
+					enemyCities.RemoveAll((WFCity ec) => !enemyAttackedCities.Contains(ec));
 					if (enemyCities.Count > 0)
 					{
 						foreach (WFCity enemyCity in enemyCities)
@@ -941,7 +941,7 @@ public class AIArmiesOrdersCommander
 						if (!found)
 						{
 							List<WorldFeature> features = (from f in Singleton<WorldFeaturesManager>.Me.GetFeaturesInRange(army.Tile, (float)army.faction.AIStats.GetPatrolAttackFeaturesRange())
-							where !f.AIDoesntUseThis && !f.Looted && f.tile.army != null && !f.IsCity && !(f.CapturedBy == army.faction)
+							where !f.AIDoesntUseThis && !f.Looted && f.tile.army == null && !f.IsCity && !(f.CapturedBy == army.faction)
 							orderby WorldTileData.Distance(army.Tile, f.tile, false)
 							select f).ToList<WorldFeature>();
 							if (features.Count > 0)
