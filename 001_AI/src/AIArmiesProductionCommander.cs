@@ -519,7 +519,7 @@ public class AIArmiesProductionCommander {
         if (!armyTypesToAvoid.Contains(AIArmyType.FIELD) && (float)armies / (float)garrisons < s.AIStats.GetFieldArmiesRatio()) {
           return AIArmyType.FIELD;
         }
-        if (!armyTypesToAvoid.Contains(AIArmyType.SETTLERS) && s.cities.Average(c => c.CurrentPopulation) > s.AIStats.GetMinimumAverageCitiesPopulation() && Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SETTLERS, faction, true) < s.cities.Count) {
+        if (!armyTypesToAvoid.Contains(AIArmyType.SETTLERS) && s.cities.Count > 0 && s.cities.Average(c => c.CurrentPopulation) > s.AIStats.GetMinimumAverageCitiesPopulation() && Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SETTLERS, faction, true) < s.cities.Count) {
           return AIArmyType.SETTLERS;
         }
         if (s.race == FactionRace.UNHALLOWED) {
@@ -583,7 +583,7 @@ public class AIArmiesProductionCommander {
       if (!armyTypesToAvoid.Contains(AIArmyType.GARRISON) && (float)garrisons1 / (float)citiesCount1 < s.AIStats.GetGarrisonsCitiesRatio()) {
         return AIArmyType.GARRISON;
       }
-      if (!armyTypesToAvoid.Contains(AIArmyType.SETTLERS) && s.cities.Average(c => c.CurrentPopulation) > s.AIStats.GetMinimumAverageCitiesPopulation() && Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SETTLERS, faction, true) < s.cities.Count) {
+      if (!armyTypesToAvoid.Contains(AIArmyType.SETTLERS) && s.cities.Count > 0 && s.cities.Average(c => c.CurrentPopulation) > s.AIStats.GetMinimumAverageCitiesPopulation() && Singleton<WorldArmyManager>.Me.GetAIArmiesOfTypeCount(AIArmyType.SETTLERS, faction, true) < s.cities.Count) {
         return AIArmyType.SETTLERS;
       }
       if (s.race == FactionRace.UNHALLOWED) {
@@ -641,7 +641,7 @@ public class AIArmiesProductionCommander {
       if (garrisons == 0) {
         garrisons = 1;
       }
-      if (WorldTurnManager.Sorcerers.Sum(s => s.cities.Count(c => c.WallLevel != -1 && c.tile.plane == faction.cities[0].tile.plane)) > 0 && (float)sieges / (float)armies < 0.25f) {
+      if (faction.cities.Count > 0 && WorldTurnManager.Sorcerers.Sum(s => s.cities.Count(c => c.WallLevel != -1 && c.tile.plane == faction.cities[0].tile.plane)) > 0 && (float)sieges / (float)armies < 0.25f) {
         return AIArmyType.FIELD_PLUS_SIEGE;
       }
       // Past the siege check, a neutral faction returns SCOUT 60% of the time. Field armies are
