@@ -301,6 +301,7 @@ public class AIAutoBattle {
         }
         // Mana is reserved only when no battle is running. Up to MaxBattlemapMana moves from the
         // crystal pool into battlemap mana, and a banished ruler gets none.
+        bool wasBattleNow = BattleGlobal.isBattleNow;
         if(!BattleGlobal.isBattleNow && includeSpells) {
 			if(attackerFaction.IsSorcerer) {
 				if(AttackerSorcerer.banished) {
@@ -464,33 +465,31 @@ public class AIAutoBattle {
 					var attackerMoreFirst = (attackerFirst && !defenderNegateFirst && !defenderFirst);
 					var defenderMoreFirst = (defenderFirst && !attackerNegateFirst && !attackerFirst);
 					// A flying target hit by a unit that cannot reach flyers takes the thrown and
-					// main attacks but does not strike back. MeleeNormal is recorded so the
-					// pairing still ends the same way.
+					// main attacks but does not strike back. Custom is recorded so no counter
+					// follows.
 					var defenderCantStrickBack = defender.unit.HasFlying && !attacker.unit.CanHitFlyingUnits;
 					
 					//first throw
-					Attack(attacker, defender, true, attacker.SquadCount, defender.SquadCount, attacker.attacker ? attackMod : defenseMod, attacker.attacker ? attackAdd : defenseAdd, false);
+					Attack(attacker, defender, true, attacker.SquadCount, defender.SquadCount, (attacker.attacker ? attackMod : defenseMod) * thisMod, attacker.attacker ? attackAdd : defenseAdd, false);
 					AttackType atType = AttackType.Custom;
 					if(attackerMoreFirst || defenderMoreFirst) {
 						if(attackerMoreFirst) {
-							if(!defenderCantStrickBack)
-								atType = Attack(attacker, defender, false, attacker.SquadCount, defender.SquadCount, attacker.attacker ? attackMod : defenseMod, attacker.attacker ? attackAdd : defenseAdd, false);
-							else
-								atType = AttackType.MeleeNormal;
+							atType = Attack(attacker, defender, false, attacker.SquadCount, defender.SquadCount, (attacker.attacker ? attackMod : defenseMod) * thisMod, attacker.attacker ? attackAdd : defenseAdd, false);
+							if(defenderCantStrickBack)
+								atType = AttackType.Custom;
 							if(defender.HP > 0 && atType == AttackType.MeleeNormal)
 								Attack(defender, attacker, false, attacker.SquadCount, defender.SquadCount, defender.attacker ? attackMod : defenseMod, defender.attacker ? attackAdd : defenseAdd, true);
 						} else {
 							atType = Attack(defender, attacker, false, attacker.SquadCount, defender.SquadCount, defender.attacker ? attackMod : defenseMod, defender.attacker ? attackAdd : defenseAdd, true);
 							if(attacker.HP > 0 && atType == AttackType.MeleeNormal)
-								Attack(attacker, defender, false, attacker.SquadCount, defender.SquadCount, attacker.attacker ? attackMod : defenseMod, attacker.attacker ? attackAdd : defenseAdd, false);
+								Attack(attacker, defender, false, attacker.SquadCount, defender.SquadCount, (attacker.attacker ? attackMod : defenseMod) * thisMod, attacker.attacker ? attackAdd : defenseAdd, false);
 						}
 					} else {
 						var aSq = attacker.SquadCount;
 						var dSq = defender.SquadCount;
-						if(!defenderCantStrickBack)
-							atType = Attack(attacker, defender, false, aSq, dSq, attacker.attacker ? attackMod : defenseMod, attacker.attacker ? attackAdd : defenseAdd, false);
-						else
-							atType = AttackType.MeleeNormal;
+						atType = Attack(attacker, defender, false, aSq, dSq, (attacker.attacker ? attackMod : defenseMod) * thisMod, attacker.attacker ? attackAdd : defenseAdd, false);
+						if(defenderCantStrickBack)
+							atType = AttackType.Custom;
 						// A counter follows only a melee exchange, so ranged attacks draw no
 						// return fire.
 						if(atType == AttackType.MeleeNormal) {
@@ -562,9 +561,9 @@ public class AIAutoBattle {
 			if(ships && turn == 2)
 				break;
 		} while(!result.AttackersIsDead && !result.DefenderIsDead);
-		if(includeSpells)
+		if(includeSpells && !wasBattleNow)
 			RestoreAutoMana();
-		BattleGlobal.isBattleNow = false;
+		BattleGlobal.isBattleNow = wasBattleNow;
 	}
 	AttackType Attack(AIAutoBattleUnit attacker, AIAutoBattleUnit defender, bool thrown, int aSQ, int dSQ, float mod, int add, bool counter) {
 		AttackType type = AttackType.Custom;
