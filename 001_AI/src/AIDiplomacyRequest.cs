@@ -110,7 +110,7 @@ public class AIDiplomacyRequest {
 		// which subjects are turn-based.
 		bool turnBasedReq = TurnBased;
 
-		if( (turnBasedReq && (state != AIDiplomacyRequestState.BROKEN || state != AIDiplomacyRequestState.ENDED)) || !turnBasedReq) {
+		if( (turnBasedReq && (state != AIDiplomacyRequestState.BROKEN && state != AIDiplomacyRequestState.ENDED)) || !turnBasedReq) {
 			if(state != AIDiplomacyRequestState.FAILURE) {
 				Logger.Log("Make live: " + ToStringShort(), WorldGlobal.ai, 2);
 				foreach(KeyValuePair<AIDiplomacySide, HashSet<AIDiplomacySubject>> request in requestBody) {
