@@ -544,9 +544,9 @@ public class AIDiplomacyRequestsCommander {
             {
                 int truceNoAttack = stat.owner.AIStats.GetTruceNoAttackTurnCount();
 
-                // Fires only when attacks exist and every one falls within the last truceNoAttack
+                // Fires only when attacks exist and none falls within the last truceNoAttack
                 // turns; with none recorded, no truce is chosen this way.
-                if (stat.AttacksInfos.Count > 0 && stat.AttacksInfos.Count((a) => a.turn + truceNoAttack < WorldTurnManager.turnCounter) == 0)
+                if (stat.AttacksInfos.Count > 0 && stat.AttacksInfos.Count((a) => a.turn + truceNoAttack >= WorldTurnManager.turnCounter) == 0)
                 {
                     changeStateTo = AIRelationsState.TRUCE;
                     Logger.Log("NO ATTACK in X turns TRUCE: ", WorldGlobal.ai, 1);
