@@ -141,12 +141,17 @@ public class AIDiplomacySubject
 
         bool turnBased = TurnBased;
 
-        // The first resolve of a finite turn-based subject is swallowed, and no side lookup
-        // happens on that call. Infinite subjects (turnCount -1) resolve right away and clear the
-        // flag afterwards.
+        // The first resolve of a finite turn-based subject is swallowed, except that world
+        // resources are shared on that call. Infinite subjects (turnCount -1) resolve right away
+        // and clear the flag afterwards.
         if (turnBased)
             if (skipFirstResolve && !Infinity)
             {
+                if (subject == AIDiplomacySubjectType.WORLD_RESOURCE)
+                {
+                    CheckSide(request, side, out sideA, out sideB);
+                    Resolve(request, sideA, sideB);
+                }
                 skipFirstResolve = false;
                 return;
             }
@@ -344,10 +349,10 @@ public class AIDiplomacySubject
                 break;
             case AIDiplomacySubjectType.WORLD_RESOURCE:
                 // World resources are shared only while skipFirstResolve is still true.
-                // MakeSubjectLive consumes that flag before resolving finite turn-based subjects,
-                // so for those this branch adds nothing. For non-turn-based and infinite subjects
-                // it adds the resources once, because the infinite path clears the flag after
-                // resolving.
+                // For finite turn-based subjects MakeSubjectLive runs this branch on the otherwise
+                // swallowed first call, before clearing the flag. For non-turn-based and infinite
+                // subjects it adds the resources once, because the infinite path clears the flag
+                // after resolving.
                 if (request.state == AIDiplomacyRequestState.ACCEPTED && skipFirstResolve)
                     lordA.sharedResources.AddRange(worldResources);
                 break;
