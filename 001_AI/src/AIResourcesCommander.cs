@@ -597,13 +597,13 @@ public class AIResourcesCommander {
 				}
 				
 				// Cuts the live queue to the entry in progress before appending. For units this
-				// keeps all entries with the same AIID, even ones that are not units; the copy
-				// above removed only unit entries with that AIID.
+				// keeps only the unit entries with the same AIID, matching the ones the copy above
+				// removed.
 				if(city.buildQueue[0].building != null) {
 					city.buildQueue.RemoveRange(1, city.buildQueue.Count - 1);
 				} else if(city.buildQueue[0].unit != null) {
 					int id = city.buildQueue[0].AIID;
-					city.buildQueue.RemoveAll(e => e.AIID != id);
+					city.buildQueue.RemoveAll(e => e.unit == null || e.AIID != id);
 				}	
 				
 				// apply new queue
