@@ -43,9 +43,10 @@ public class AbilitiesSpellbook : GenericGUIWindow {
 		List<TacticalSpell> spells = BattleUnitsMenager.selectedUnit.Stats.loadedTacticalSpells;
 		// For example, 9 entries give 2 pages and 8 give 1.
 		availablePages = Mathf.CeilToInt(BattleUnitsMenager.selectedUnit.Stats.ATACount / 8f);
-		// Added on every call, including page turns, so the window can appear in the list more
-		// than once.
-		BattleGlobal.battleGUI.activeGUIWindow.Add(BattleGlobal.battleGUI.abilitiesSpellbook.gameObject.GetComponent<GenericGUIWindow>());
+		// Added only when missing, so page turns do not list the window more than once.
+		GenericGUIWindow spellbookWindow = BattleGlobal.battleGUI.abilitiesSpellbook.gameObject.GetComponent<GenericGUIWindow>();
+		if (!BattleGlobal.battleGUI.activeGUIWindow.Contains(spellbookWindow))
+			BattleGlobal.battleGUI.activeGUIWindow.Add(spellbookWindow);
 		lord = (WorldSorcererLord) WorldGlobal.currentPlayerFaction;
 		int iter = 0, j = 0;
 
@@ -136,8 +137,7 @@ public class AbilitiesSpellbook : GenericGUIWindow {
 			castItems[j].isAbility = false;
 			castItems[j].isUnitSpell = true;
 			castItems[j].tacticalSpell = spel;
-			// This assumes at least one circle. The second circle is forced on a few lines below
-			// whatever the count.
+			// This assumes at least one circle. The second circle shows only when there are two.
 			castItems[j].firstCircle.spriteName = "small_" + spel.spellCircles[0].ToString().ToLower();
 			if(spel.spellCircles.Length == 2) {
 				castItems[j].secondCircle.enabled = true;
@@ -145,7 +145,6 @@ public class AbilitiesSpellbook : GenericGUIWindow {
 			}
 			else
 				castItems[j].secondCircle.enabled = false;
-			castItems[j].secondCircle.enabled = true;
 			castItems[j].progressBar.SetActive(false);
 			castItems[j].description.gameObject.SetActive(true);
 			castItems[j].infoButton.SetActive(true);
