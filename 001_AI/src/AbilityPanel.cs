@@ -10,7 +10,7 @@ public class AbilityPanel : MonoBehaviour {
 			aButtons[i].abilityID = BattleUnitsMenager.selectedUnit.Stats.activeTacticalAbilities[i].ID;
             IconsManager.SetIcon(BattleUnitsMenager.selectedUnit.Stats.activeTacticalAbilities[i], aButtons[i].gameObject.transform.GetChild(0).GetComponent<UISprite>());
 			// Shown if the unit can pay the mana or the ability has any charge capacity. Refresh
-			// checks mana only.
+			// checks the same.
 			if(BattleUnitsMenager.selectedUnit.Stats.activeTacticalAbilities[i].castCost <= BattleUnitsMenager.selectedUnit.Stats.remainingMana || BattleUnitsMenager.selectedUnit.Stats.activeTacticalAbilities[i].charges > 0)
 				aButtons[i].gameObject.SetActive(true);
 			else
@@ -34,7 +34,7 @@ public class AbilityPanel : MonoBehaviour {
 		// Uses lastSelectedUnit, not selectedUnit like OnEnable.
 		for(int i = 0; i < BattleUnitsMenager.lastSelectedUnit.Stats.activeTacticalAbilities.Count && i < 3; i++){
 			aButtons[i].abilityID = BattleUnitsMenager.lastSelectedUnit.Stats.activeTacticalAbilities[i].ID;
-            if (BattleUnitsMenager.lastSelectedUnit.Stats.activeTacticalAbilities[i].castCost <= BattleUnitsMenager.lastSelectedUnit.Stats.remainingMana)
+            if (BattleUnitsMenager.lastSelectedUnit.Stats.activeTacticalAbilities[i].castCost <= BattleUnitsMenager.lastSelectedUnit.Stats.remainingMana || BattleUnitsMenager.lastSelectedUnit.Stats.activeTacticalAbilities[i].charges > 0)
 				aButtons[i].gameObject.SetActive(true);
 			else
 				aButtons[i].gameObject.SetActive(false);
