@@ -25,7 +25,7 @@ public class AddActiveAbilityEffect : SpellEffect
         if (!added && targetTile.unit != null)
         {
             //if there is a target, AND we didnt resist the spell
-            if (!targetTile.resolutionResults.Saved || (targetTile.resolutionResults.Saved && (this.savedBehaviour == SavingThrowEffect.Negetaion || this.savedBehaviour == SavingThrowEffect.HalfDamage)))
+            if (!targetTile.resolutionResults.Saved || (targetTile.resolutionResults.Saved && this.savedBehaviour == SavingThrowEffect.HalfDamage))
             {
                 if (!targetTile.unit.Stats.tacticalAbilities.Contains(this.id))
                 {
