@@ -14,8 +14,8 @@ public class AddBleedingEffect : SpellEffect
 		if (targetTile.unit != null && SpellManager.CheckResolution(targetTile.unit, targetTile.resolutionResults, savedBehaviour))
 		{
 			// A successful save halves the die count using integer division, so 3 dice become 1
-			// and 1 die becomes 0. When saves only halve damage, the full die is added.
-			if (targetTile.resolutionResults.Saved && savedBehaviour != SavingThrowEffect.HalfDamage)
+			// and 1 die becomes 0. This applies when saves halve damage.
+			if (targetTile.resolutionResults.Saved && savedBehaviour == SavingThrowEffect.HalfDamage)
 			{
 				BleedingDie newDie = new BleedingDie();
 				newDie.duration = BattleGlobal.currentSpell.duration;
@@ -26,9 +26,12 @@ public class AddBleedingEffect : SpellEffect
 			}
 			else
 			{
-				// The configured die object is added itself, so every target shares that single
+				// A copy of the configured die is added, so every target gets its own
 				// instance.
-				targetTile.unit.Stats.bleedingDice.Add(damageDies);
+				BleedingDie fullDie = new BleedingDie();
+				fullDie.duration = damageDies.duration;
+				fullDie.damageDie = damageDies.damageDie;
+				targetTile.unit.Stats.bleedingDice.Add(fullDie);
 			}
 		}
 		FinishApplying();
