@@ -74,10 +74,10 @@ public class AnimateDeadPanel : MonoBehaviour
 		yield return StartCoroutine(WaitForButtonClick());
 
 		// Check which button
-		if (lastAction == AnimateDeadWindowEnum.Use)
+		if (lastAction == AnimateDeadWindowEnum.Use && lastSpell != null)
 		{
-			// Assumes a unit was selected; choosing Use with nothing selected leaves lastSpell
-			// null here.
+			// Reached only with a unit selected; choosing Use with nothing selected is handled
+			// as skip.
 			List<WorldUnitData> attackerUnits = new List<WorldUnitData>();
 			attackerUnits.Add(lastSpell.unit.worldUnit);
 
@@ -203,14 +203,14 @@ public class AnimateDeadPanel : MonoBehaviour
 			BattleTile t = aTile;
 			// A deployment tile scores higher the farther it lies on average from the other side's
 			// free tiles.
-			aTile.avgDeployLength = (float)defenderTiles.Average(p => BattleTile.Distance(p, t));
+			aTile.avgDeployLength = defenderTiles.Count == 0 ? 0f : (float)defenderTiles.Average(p => BattleTile.Distance(p, t));
 		}
 
 		// Calculate preferences for defender
 		foreach (BattleTile aTile in defenderTiles)
 		{
 			BattleTile t = aTile;
-			aTile.avgDeployLength = (float)attackerTiles.Average(p => BattleTile.Distance(p, t));
+			aTile.avgDeployLength = attackerTiles.Count == 0 ? 0f : (float)attackerTiles.Average(p => BattleTile.Distance(p, t));
 		}
 
 		// Order tiles by distance
@@ -222,8 +222,8 @@ public class AnimateDeadPanel : MonoBehaviour
 		List<BattleTile> attackerBig = attackerTiles.Where(t => t.up != null && t.up.AttackerDeployEnabled &&
 			t.upRight != null && t.upRight.AttackerDeployEnabled && t.right != null && t.right.AttackerDeployEnabled).ToList<BattleTile>();
 
-		List<BattleTile> defenderBig = defenderTiles.Where(t => t.up != null && t.up.AttackerDeployEnabled &&
-			t.upRight != null && t.upRight.AttackerDeployEnabled && t.right != null && t.right.AttackerDeployEnabled).ToList<BattleTile>();
+		List<BattleTile> defenderBig = defenderTiles.Where(t => t.up != null && t.up.DefenderDeployEnabled &&
+			t.upRight != null && t.upRight.DefenderDeployEnabled && t.right != null && t.right.DefenderDeployEnabled).ToList<BattleTile>();
 
 
 		// The attacker index is shared by ranged and melee big units, so melee continues after the
@@ -238,11 +238,13 @@ public class AnimateDeadPanel : MonoBehaviour
 			// Get current tile
 			tile = attackerBig[count];
 			// Invalid tile
-			if (tile.up.unit != null || tile.upRight.unit != null || tile.right.unit != null)
+			while (tile.up.unit != null || tile.upRight.unit != null || tile.right.unit != null)
 			{
 				count++;
-				continue;
+				if (count > attackerBig.Count - 1) break;
+				tile = attackerBig[count];
 			}
+			if (count > attackerBig.Count - 1) break;
 
 			BattleGlobal.unitsMenager.CreateUnit(uData, tile.x, tile.y, false, false, forAttacker);
 			count++;
@@ -257,11 +259,13 @@ public class AnimateDeadPanel : MonoBehaviour
 			// Get current tile
 			tile = defenderBig[count2];
 			// Invalid tile
-			if (tile.up.unit != null || tile.upRight.unit != null || tile.right.unit != null)
+			while (tile.up.unit != null || tile.upRight.unit != null || tile.right.unit != null)
 			{
 				count2++;
-				continue;
+				if (count2 > defenderBig.Count - 1) break;
+				tile = defenderBig[count2];
 			}
+			if (count2 > defenderBig.Count - 1) break;
 
 			BattleGlobal.unitsMenager.CreateUnit(uData, tile.x, tile.y, false, false, forAttacker);
 			count2++;
@@ -275,11 +279,13 @@ public class AnimateDeadPanel : MonoBehaviour
 			// Get current tile
 			tile = attackerBig[count];
 			// Invalid tile
-			if (tile.up.unit != null || tile.upRight.unit != null || tile.right.unit != null)
+			while (tile.up.unit != null || tile.upRight.unit != null || tile.right.unit != null)
 			{
 				count++;
-				continue;
+				if (count > attackerBig.Count - 1) break;
+				tile = attackerBig[count];
 			}
+			if (count > attackerBig.Count - 1) break;
 
 			BattleGlobal.unitsMenager.CreateUnit(uData, tile.x, tile.y, false, false, forAttacker);
 			count++;
@@ -293,11 +299,13 @@ public class AnimateDeadPanel : MonoBehaviour
 			// Get current tile
 			tile = defenderBig[count2];
 			// Invalid tile
-			if (tile.up.unit != null || tile.upRight.unit != null || tile.right.unit != null)
+			while (tile.up.unit != null || tile.upRight.unit != null || tile.right.unit != null)
 			{
 				count2++;
-				continue;
+				if (count2 > defenderBig.Count - 1) break;
+				tile = defenderBig[count2];
 			}
+			if (count2 > defenderBig.Count - 1) break;
 
 			BattleGlobal.unitsMenager.CreateUnit(uData, tile.x, tile.y, false, false, forAttacker);
 			count2++;
