@@ -383,9 +383,9 @@ public class ArmyInfo : MonoBehaviour
 	{
 		foreach (ArmyInfoUnit aiu in mainArmyGrid.GetComponentsInChildren<ArmyInfoUnit>(true))
 		{
-			// Only the icon matching the leader slot stays active. Inactive icons still count in
-			// RefreshMainBG.
-			aiu.gameObject.SetActive(aiu.unit == selectedMainUnit.unit);
+			// Every icon except the one matching the leader slot stays active. Inactive icons still
+			// count in RefreshMainBG.
+			aiu.gameObject.SetActive(aiu.unit != selectedMainUnit.unit);
 		}
 		
 		mainArmyGrid.Reposition();
