@@ -42,6 +42,7 @@ public class Aura
 			if (target.Stats.aurasAffectingMe.Any(a => a.aura == auraType)) continue;
 
 			target.Stats.aurasAffectingMe.Add(new AuraPlusCaster(auraType, owner));
+			if (!currentTargets.Contains(target)) currentTargets.Add(target);
 			foreach (var spellEffect in Items)
 			{
 				spellEffect.AuraApply(target);
@@ -66,7 +67,7 @@ public class Aura
 
 	public void Deactivate()
 	{
-		var targets = GetAuraTargets();
+		var targets = GetAuraTargets().Union(currentTargets).ToList();
 		foreach (var target in targets)
 		{
 			var aura = target.Stats.aurasAffectingMe.Find(a => a.caster == owner);
@@ -79,6 +80,7 @@ public class Aura
 			}
 			target.Stats.aurasAffectingMe.Remove(aura);
 		}
+		currentTargets.Clear();
 	}
 
 	public List<BattleUnit> GetAuraTargets()
@@ -189,6 +191,8 @@ public class BuffAttributesEffect : SpellEffect
 	public EffectTargetEnum effectTarget = EffectTargetEnum.unit;
 	[System.Xml.Serialization.XmlIgnoreAttribute()]
 	public D20Stats d20Target;
+	[XmlIgnoreAttribute()]
+	private Dictionary<BattleUnit, int> auraPowers = new Dictionary<BattleUnit, int>();
 
 	public BuffAttributesEffect()
 	{
@@ -214,9 +218,9 @@ public class BuffAttributesEffect : SpellEffect
 					power = flatValue;
 				}
 				ModifyAttribute(targetUnit.stats, power);
+				d20Target = targetUnit.stats;
+				d20Target.RefreshStats();
 			}
-			d20Target = targetUnit.stats;
-			d20Target.RefreshStats();
 		}
 		added = true;
 		FinishApplying();
@@ -487,17 +491,18 @@ public class BuffAttributesEffect : SpellEffect
 			}
 			this.effectDescription.args.Clear();
 			this.effectDescription.key = "effect" + targetAttribute.ToString();
+			int shownPower = power;
 			if (this.increase == IncreaseDecrease.Decrease)
 			{
-				power = -power;
+				shownPower = -power;
 			}
-			if (power > 0)
+			if (shownPower > 0)
 			{
-				effectDescription.args.Add("+" + power.ToString());
+				effectDescription.args.Add("+" + shownPower.ToString());
 			}
 			else
 			{
-				effectDescription.args.Add(power.ToString());
+				effectDescription.args.Add(shownPower.ToString());
 			}
 			return true;
 		}
@@ -630,12 +635,16 @@ public class BuffAttributesEffect : SpellEffect
 			power = flatValue;
 		}
 
+		auraPowers[unit] = power;
 		ModifyAttribute(unit.Stats, power);		
 	}
 
 	public override void AuraRemove(BattleUnit unit)
 	{
-		ModifyAttribute(unit.Stats, -power);		
+		int appliedPower;
+		if (!auraPowers.TryGetValue(unit, out appliedPower)) appliedPower = power;
+		auraPowers.Remove(unit);
+		ModifyAttribute(unit.Stats, -appliedPower);		
 	}
 }
 
@@ -815,7 +824,7 @@ public class DoubleCriticalChanceEffect : SpellEffect
             foreach (var attack in targetTile.unit.Stats.attacks)
             {
                 int temp = attack.criticalRange - (21 - attack.criticalRange);
-                changedAttacks[attack] = 20 - temp;
+                changedAttacks[attack] = attack.criticalRange - temp;
                 attack.criticalRange = temp;
             }
 		}
@@ -832,7 +841,7 @@ public class DoubleCriticalChanceEffect : SpellEffect
             foreach (var attack in targetTile.unit.Stats.attacks)
             {
                 int temp = attack.criticalRange - (21 - attack.criticalRange);
-                changedAttacks[attack] = 21 - temp;
+                changedAttacks[attack] = attack.criticalRange - temp;
                 attack.criticalRange = temp;
             }
         }
