@@ -34,9 +34,11 @@ public class BCBarrierEdge : GenericBattleFeature {
     if (disabledUnit != null && enabled) {
       tile.unit = disabledUnit;
       disabledUnit.Stats.localFlags[(int)Flags.HasSpecialMove]--;
+      disabledUnit = null;
     }
 		if (enabled) {
 			enabled = false;
+			tile.graphNode.walkable = originalWalkable;
 		}
     foreach (var particle in particles) {
       particle.enableEmission = false;
