@@ -28,6 +28,7 @@ public class BCBarrierInterior : GenericBattleFeature {
     if (disabledUnit != null) {
       tile.unit = disabledUnit;
       disabledUnit.Stats.localFlags[(int)Flags.HasSpecialMove]--;
+      disabledUnit = null;
     }
     enabled = false;
   }
