@@ -40,8 +40,8 @@ using System.Collections.Generic;
 			GameObject.Instantiate(explosion, transform.position, Quaternion.identity);
 			AttackResults ar = D20CombatEngine.Attack(damageDies, u.Stats);
 
-			StartCoroutine(u.PlayMembersHit(0.0f, 0, ar, null));
-			StartCoroutine(u.TakeDamage(ar.totalDamage, ar.damageReducedAmount));
+			u.StartCoroutine(u.PlayMembersHit(0.0f, 0, ar, null));
+			u.StartCoroutine(u.TakeDamage(ar.totalDamage, ar.damageReducedAmount));
 
 			// Clears the tile's placed flag so the tile can hold something again.
 			if (destroyOnTrigger)
