@@ -86,7 +86,7 @@ public class BattlePosition
 	}
 
 	/// <summary>
-	/// With full set, returns true only if none of the given tiles lie in this position; an empty
+	/// With full set, returns true only if all of the given tiles lie in this position; an empty
 	/// list gives true with full and false without.
 	/// </summary>
 	public bool Contains(List<BattleTile> tiles, bool full)
@@ -97,8 +97,8 @@ public class BattlePosition
 			if (this.tiles.Contains(tile))
 			{
 				if (!full) return true;
-				atLeastOne = false;
 			}
+			else atLeastOne = false;
 		}
 		return full ? atLeastOne : false;
 	}
