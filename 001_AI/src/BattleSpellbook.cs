@@ -78,6 +78,7 @@ public class BattleSpellbook : GenericGUIWindow
         int i = 0;
         foreach (var v in this.lord.tacticalSpellbook)
         {
+            if (i >= this.castItems.Length) break;
             bool found = false;
             NGUITools.SetActive(this.castItems[i].gameObject, true);
             if (!getAll)
