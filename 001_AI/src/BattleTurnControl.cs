@@ -109,7 +109,7 @@ public class BattleTurnControl : MonoBehaviour
             if (currentFaction.factionFlags[2] > 0 && turnCounter % 2 != 0)
             {
                 BattleEOT.clickOnce = false;
-                StartCoroutine(BattleGlobal.turnMenager.NextFaction());
+                yield return StartCoroutine(BattleGlobal.turnMenager.NextFaction());
             }
             else if (!IsPlayerTurn)
             {
