@@ -658,7 +658,7 @@ public class BattleUnit : MonoBehaviour
 			
 			// After one successful save the flag stays set, so every remaining attacker in the
 			// list is skipped too.
-			if (rUnit.Stats.HasAbility(SpecialAbility.Acrobat) && D20Utils.MakeSaveRoll(SavingThrowEnum.Reflex, worldUnit.stats)>0)
+			if (Stats.HasAbility(SpecialAbility.Acrobat) && D20Utils.MakeSaveRoll(SavingThrowEnum.Reflex, worldUnit.stats)>0)
 			{
 				acrobat = true;
 			}
@@ -1141,6 +1141,8 @@ public class BattleUnit : MonoBehaviour
 				
 				if(!ok)
 				{
+					isAttacking = false;
+					BattleUnitsMenager.someoneIsAttacking = false;
 					yield break;
 				}
 				
@@ -1173,7 +1175,7 @@ public class BattleUnit : MonoBehaviour
 				}
 			}
 		
-			if(position.IsNeighbour(rUnit.position) && CurrentMovementPoints > Stats.meleeAttackPoints)
+			if(position.IsNeighbour(rUnit.position) && CurrentMovementPoints > Stats.meleeAttackPoints && !Stats.HasAbility(SpecialAbility.Teleporting) && !Stats.HasAbility(SpecialAbility.Merging))
 			{
 				if(makeVisible)
 				{
@@ -3011,6 +3013,8 @@ public class BattleUnit : MonoBehaviour
 		lastHitFrom = null;
 		
 		SetSleepTimes();
+		
+		hitEnd = 0;
 		
 		// A negative result means healing. Healing is capped at the maximum, and the logged amount
 		// is the amount actually restored.
