@@ -13,8 +13,8 @@ public class BilboardFlag : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
     {
-        // The result is a direction, yet LookAt treats it as a world point.
+        // The result is a direction, so it is added back to the position to give LookAt a world point.
         Vector3 targetPos = Camera.main.transform.position - transform.position;
-        transform.LookAt(targetPos);  
+        transform.LookAt(transform.position + targetPos);  
 	}
 }
