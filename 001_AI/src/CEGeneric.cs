@@ -63,7 +63,7 @@ public class CEGeneric : SpellEffect
                 targetCity.religiousBuildingMultiplier += temp;
                 break;
             case cityAttribute.MaxPopulation:
-                targetCity.maxPopulationBonus += (int)temp;
+                targetCity.maxPopulationBonus += Mathf.RoundToInt(temp * 100);
                 break;
         }
     }
