@@ -129,12 +129,12 @@ public class CLCityListPanel : GenericGUIWindow
 				entry.producingLabel.text = string.Format(Localization.Localize("cl_Producing"), Localization.Localize(entry.city.CurrentBuildEntry.unit.battleStats.name.ToString()));
 				// Turns left is the remaining cost divided by production per turn, rounded up,
 				// e.g. 45 / 10 gives 5. Zero production gives no finite turn count.
-				entry.turnsLabel.text = string.Format(Localization.Localize("cl_Turns"), Mathf.CeilToInt(entry.city.CurrentConstructionCost / entry.city.productionFromCity).ToString()); 
+				entry.turnsLabel.text = string.Format(Localization.Localize("cl_Turns"), entry.city.productionFromCity > 0 ? Mathf.CeilToInt(entry.city.CurrentConstructionCost / entry.city.productionFromCity).ToString() : "-"); 
 			}
 			else if (entry.city.CurrentBuildEntry.building != null)
 			{
 				entry.producingLabel.text = string.Format(Localization.Localize("cl_Producing"), Localization.Localize("building_" + entry.city.CurrentBuildEntry.building.spawnId.ToString()));
-				entry.turnsLabel.text = string.Format(Localization.Localize("cl_Turns"), Mathf.CeilToInt(entry.city.CurrentConstructionCost / entry.city.productionFromCity).ToString()); 
+				entry.turnsLabel.text = string.Format(Localization.Localize("cl_Turns"), entry.city.productionFromCity > 0 ? Mathf.CeilToInt(entry.city.CurrentConstructionCost / entry.city.productionFromCity).ToString() : "-"); 
 			}
 			else 
               {
