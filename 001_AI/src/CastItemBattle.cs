@@ -80,7 +80,7 @@ public class CastItemBattle : CastItem
     /// </summary>
     void OnDoubleClick()
     {
-        if(!isAbility && !isUnitSpell) {
+        if(!isAbility && !isUnitSpell && !isStored && icon.gameObject.activeSelf) {
             BattleGlobal.battleGUI.combatSpellbook.SetCast();
             selected = true;
         }
