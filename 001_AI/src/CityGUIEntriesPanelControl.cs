@@ -290,7 +290,7 @@ public class CityGUIEntriesPanelControl : MonoBehaviour
         // Forces ClaimControl to recount pages for the new page size; the page also resets to 0.
         currentPanel = null; //to refresh state if switch back
         ClaimControl(temp);
-        currentPanel.ReShowEntries();
+        if (currentPanel != null) currentPanel.ReShowEntries();
     }
     /// <summary>
     /// Обновляем кнопку смены стороны
