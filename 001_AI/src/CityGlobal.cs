@@ -179,7 +179,7 @@ public class CityGlobal : MonoBehaviour
 
         currentCityIndex--;
         // Wraps backward, so index 0 goes to the last city.
-        if (currentCityIndex == -1)
+        if (currentCityIndex < 0)
         {
             currentCityIndex = (WorldGlobal.currentPlayerFaction.cities.Count - 1);
         }
