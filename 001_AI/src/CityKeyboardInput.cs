@@ -16,9 +16,10 @@ public class CityKeyboardInput : MonoBehaviour
       
         if(Input.GetKeyDown(KeyCode.X) && CityGlobal.selectedPlace != null)
         {
-            // Expects the selected plot to hold a spawned building model; a plot with an
+            // The selected plot may hold a spawned building model; a plot with an
             // unfinished building has only underC.
-            Destroy(CityGlobal.selectedPlace.buildingSpawn.gameObject);
+            if(CityGlobal.selectedPlace.buildingSpawn != null)
+                Destroy(CityGlobal.selectedPlace.buildingSpawn.gameObject);
             CityGlobal.showedCity.buildings.Remove(CityGlobal.selectedPlace.building);
             CityGlobal.showedCity.RefreshAvaliableUnits(false);
         }
