@@ -94,5 +94,6 @@ public class CityLocalFlagSetValueEffect : SpellEffect
         flagValue = System.Convert.ToInt32(saveData[1]);
         resetWhenEnds = System.Convert.ToBoolean(saveData[2]);
         targetCity.localFlags[flagID] = flagValue;
+        appliedOnce = true;
     }
 }
