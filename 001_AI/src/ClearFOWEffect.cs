@@ -78,7 +78,7 @@ public class ClearFOWEffect : SpellEffect
         targetTile.activeSpells[targetTile.activeSpells.Count - 1].effects.Add(this);
         foreach (WorldTileData item in revealedTiles)
         {
-            item.SetVisibleBy(WorldTurnManager.currentFaction, true, true);
+            item.SetVisibleBy(owner, true, true);
         }
         WorldGlobal.mapControl.RefreshVisibilityPlanes();
         added = true;
