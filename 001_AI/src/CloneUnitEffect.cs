@@ -25,6 +25,12 @@ public class CloneUnitEffect : SpellEffect {
         {
             WorldUnitData tempUnit = null;
             BattleTile tempTile = FindNearestTile(targetTile, targetTile.unit.Stats.size);
+            if (tempTile == null)
+            {
+                BattleGlobal.unitsMenager.RefreshAuras();
+                FinishApplying();
+                yield break;
+            }
 
             tempUnit = new WorldUnitData(targetTile.unit.worldUnit);
 
