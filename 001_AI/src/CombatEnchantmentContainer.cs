@@ -67,13 +67,9 @@ public class CombatEnchantmentContainer : GlobalEnchantmentContainer
 				case BattleTargetEnum.CETile:
 					foreach (var kvp in managedTileSpells)
 					{
-						// The effect loop variable is unused, so ApplyEffects runs once per effect
-						// on the tile; a tile spell with three effects applies them all three
-						// times per turn.
-						foreach (var ef in kvp.Value.effects)
-						{
-							kvp.Value.ApplyEffects(kvp.Key);
-						}
+						// ApplyEffects applies all of the tile spell's effects, so it runs once per
+						// tile each turn.
+						kvp.Value.ApplyEffects(kvp.Key);
 					}
 					break;
 			}
@@ -209,7 +205,7 @@ public class CombatEnchantmentContainer : GlobalEnchantmentContainer
 				{
 					u.position.Tile.resolutionResults = D20SpellEngine.ResolveSpell(u.Stats, originalCombatSpell.PrepareSpellInformation());
 				}
-				// Only the all-units case is free here; the enemy and own-unit cases pass false.
+				// City casts are free in every case.
 				BattleGlobal.unitsMenager.StartCoroutine(Cast(BattleUnitsMenager.AllAliveUnits, true));
 				break;
 			case BattleTargetEnum.CEEnemyUnits:
@@ -217,14 +213,14 @@ public class CombatEnchantmentContainer : GlobalEnchantmentContainer
 				{
 					u.position.Tile.resolutionResults = D20SpellEngine.ResolveSpell(u.Stats, originalCombatSpell.PrepareSpellInformation());
 				}
-				BattleGlobal.unitsMenager.StartCoroutine(Cast(BattleUnitsMenager.GetOppositeUnits(cityFaction), false));
+				BattleGlobal.unitsMenager.StartCoroutine(Cast(BattleUnitsMenager.GetOppositeUnits(cityFaction), true));
 				break;
 			case BattleTargetEnum.CEMyUnits:
 				foreach (var u in BattleUnitsMenager.GetFactionUnits(cityFaction))
 				{
 					u.position.Tile.resolutionResults = D20SpellEngine.ResolveSpell(u.Stats, originalCombatSpell.PrepareSpellInformation());
 				}
-				BattleGlobal.unitsMenager.StartCoroutine(Cast(BattleUnitsMenager.GetFactionUnits(cityFaction), false));
+				BattleGlobal.unitsMenager.StartCoroutine(Cast(BattleUnitsMenager.GetFactionUnits(cityFaction), true));
 				break;
 			case BattleTargetEnum.CEBattlefield:
 				BattleGlobal.unitsMenager.StartCoroutine(BattlefieldCast(true));
