@@ -34,7 +34,8 @@ public class CombatFlagChangeValueEffect : SpellEffect
 
   public override IEnumerator RemoveC(BattleTile targetTile, bool unitDied = false)
   {
-    BattleGlobal.me.combatFlags[this.flagID] -= this.flagValue;
+    if (this.resetWhenEnds && this.appliedOnce)
+      BattleGlobal.me.combatFlags[this.flagID] -= this.flagValue;
     yield break;
   }
 
