@@ -119,10 +119,10 @@ public class Constants {
 
 	public void LoadDictionaries()
 	{
-		// The array is sized by the entry count but indexed by the enum value, so every info.type
-		// must be below the count. For example, 12 entries must cover types 0 to 11. If two
+		// The array is sized by the number of tile types and indexed by the enum value, so a type
+		// without an entry stays null. If two
 		// entries share a type, the later one wins.
-		Constants.DefaultTilesValuesSorted = new WorldTileDefaultInfo[defaultTilesValues.Count];
+		Constants.DefaultTilesValuesSorted = new WorldTileDefaultInfo[System.Enum.GetValues(typeof(WorldTileType)).Length];
 		foreach (WorldTileDefaultInfo info in DefaultTilesValues)
 		{
 			DefaultTilesValuesSorted[(int)info.type] = info;
