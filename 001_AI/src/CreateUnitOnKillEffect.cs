@@ -44,13 +44,13 @@ public class CreateUnitOnKillEffect : SpellEffect{
         {
             yield return new WaitForSeconds(0.1f);
         }
-        D20Stats tempStats = targetUnit.Stats;
+        D20Stats tempStats = targetUnit != null ? targetUnit.Stats : default(D20Stats);
         if (targetUnit != null)
         {
             yield return BattleGlobal.unitsMenager.StartCoroutine(targetUnit.WaitForHitEnd(targetUnit));
         }
         yield return new WaitForSeconds(1f);
-        if (tempStats.hitPoints <= 0)
+        if (targetUnit != null && tempStats.hitPoints <= 0)
         {
             targetUnit.corspeUsed = true;
             WorldUnitData tempUnit = null;
