@@ -13,7 +13,8 @@ public class CreateVolcanoEffect : SpellEffect
 		if (targetTile.resource != WorldTileResources.NONE)
 		{
 			targetTile.resource = WorldTileResources.NONE;
-			targetTile.tileGO.Refresh(false);
+			if (targetTile.tileGO != null)
+				targetTile.tileGO.Refresh(false);
 		}
 
 		WorldGlobal.mapGenerator.ChangeTileType(targetTile, WorldTileType.PLAIN, true, false);
