@@ -201,12 +201,15 @@ public class D20CombatEngine
 		{
 			// Magical weapon immunity or Death Ward blocks every gaze attack. Otherwise each gaze
 			// attack produces one result that rolls separately for every defending figure.
+			int defenderMaxSquadCount = currentDefender.maxSquadCount;
 			if(!currentDefender.weaponImunities.Contains(WeaponType.Magical) && !currentDefender.HasAbility(SpecialAbility.DeathWard))
 			{
 				foreach( Attack attack in currentAttacker.attacks.Where(a => a.attackType == phase))
 				{ 
 					attackResults.results.Add(MakeGazeAttack(currentAttacker, attack, currentDefender));
 				}
+				
+				if(!logEnabled) currentDefender.maxSquadCount = defenderMaxSquadCount;
 			} 
 		}
 		else
@@ -476,7 +479,7 @@ public class D20CombatEngine
 		// Is attacker blind
 		if(attacker.localFlags[UnitLocalFlag.Blided] > 0)
 		{
-			additionalAttackPenalty += 4;
+			additionalAttackPenalty -= 4;
 		}
 		
 		// Keeps the base roll at least 1 before any modifiers.
@@ -1087,7 +1090,7 @@ public class D20CombatEngine
 			}
 			else
 			{   
-				if(!currentDefender.damageImunities.Contains(currentDamageDie.damageType) && !currentDefender.weaponImunities.Contains(currentDamageDie.weaponType)) // Check for damage and weapon immunities.  
+				if(!currentDefender.damageImunities.Contains(currentDamageDie.damageType) && !currentDefender.weaponImunities.Contains(singleDamageResult.weaponType)) // Check for damage and weapon immunities.  
 				{ 
 					for(int indexDamage=0; indexDamage < currentDamageDie.count; indexDamage++)
 					{
@@ -1105,7 +1108,7 @@ public class D20CombatEngine
 					
 					float outWeaponVulnerability;
 					
-					if(currentDefender.GetWeaponVulnerability(currentDamageDie.weaponType, out outWeaponVulnerability))
+					if(currentDefender.GetWeaponVulnerability(singleDamageResult.weaponType, out outWeaponVulnerability))
 					{
 						singleDamageResult.vulnerable = true;
 					}
