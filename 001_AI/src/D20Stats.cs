@@ -570,12 +570,12 @@ public class D20Stats : ICloneable
 
         cloned.tacticalAbilities = new List<int>(this.tacticalAbilities);
         cloned.strategicAbilities = new List<int>(this.strategicAbilities);
-        cloned.auras = this.auras;
+        cloned.auras = new List<Aura>(this.auras);
         cloned.defaultMana = this.defaultMana;
         cloned.maxAmmo = this.maxAmmo;
-        cloned.lvlUpAbilities = this.lvlUpAbilities;
-        cloned.tacticalSpells = this.tacticalSpells;
-        cloned.lvlUpSpells = this.lvlUpSpells;
+        cloned.lvlUpAbilities = new List<int>(this.lvlUpAbilities);
+        cloned.tacticalSpells = new List<int>(this.tacticalSpells);
+        cloned.lvlUpSpells = new List<int>(this.lvlUpSpells);
         cloned.fameReq = this.fameReq;
 
         return cloned;
@@ -686,7 +686,7 @@ public class D20Stats : ICloneable
         this.RenewResistances();
         hitPoints += this.MaxHitPointsPerFigure;
         maxSquadCount = squadCount;
-        hitPoints = maxHitPointsPerFigure * squadCount;
+        hitPoints = MaxHitPointsPerFigure * squadCount;
         meleeAttackPoints = Mathf.CeilToInt(this.movementSpeed / 2f);
         currentAmmo = this.maxAmmo;
     }
@@ -849,7 +849,7 @@ public class D20Stats : ICloneable
                         }
                         break;
                     case BaseAttackProgressions.Average:
-                        if (x - 1 != 0)
+                        if ((x - 1) % 4 != 0)
                         {
                             this.baseAttackBonus++;
                         }
