@@ -71,9 +71,7 @@ public class DispelEffect : SpellEffect
 							gec.owner.temporaryUnitEnchantments.RemoveAt(i - 1);
 					}
 				}
-				FinishApplying();
-
-				yield break;
+				continue;
 			}
 
 			//remove tactical enchantments
@@ -83,9 +81,7 @@ public class DispelEffect : SpellEffect
 
 				if (lastSpell.isCE)
 				{
-					FinishApplying();
-
-					yield break;
+					continue;
 				}
 
 				if (UnityEngine.Random.Range(1, 101) <= DispelPanel.GetDispelChance(dispellerCost, u.currentTacticalSpells[i - 1].manaCastCost, dispelModifier,
@@ -104,13 +100,11 @@ public class DispelEffect : SpellEffect
 				// remove local buffs only
 				if (lastSpell.isGlobal)
 				{
-					FinishApplying();
-
-					yield break;
+					continue;
 				}
 
-				if (UnityEngine.Random.Range(1, 101) <= DispelPanel.GetDispelChance(dispellerCost, originalSpell.manaCastCost, dispelModifier,
-					BattleTurnControl.currentFaction as WorldSorcererLord, originalSpell.spellOwner))
+				if (UnityEngine.Random.Range(1, 101) <= DispelPanel.GetDispelChance(dispellerCost, lastSpell.manaCastCost, dispelModifier,
+					BattleTurnControl.currentFaction as WorldSorcererLord, lastSpell.container.owner))
 				{
 					lastSpell.container.Remove();
 					for (int j = lastSpell.container.owner.globalUnitEnchantments.Count; j > 0; --j)
