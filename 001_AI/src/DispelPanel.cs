@@ -113,7 +113,7 @@ public class DispelPanel : MonoBehaviour
         // Asks UIGrid to lay the new rows out on its next update.
         grid.repositionNow = true;
         yield return StartCoroutine(WaitForButtonClick());
-        if (lastAction == DispelWindowEnum.dispel)
+        if (lastAction == DispelWindowEnum.dispel && lastSpell != null)
         {
             // Range with int arguments excludes the upper bound, giving 1..100; a 37% chance
             // succeeds on rolls 1 to 37.
@@ -156,6 +156,9 @@ public class DispelPanel : MonoBehaviour
                         }
                         num--;
                     }
+
+                    x.globalNodeEnchantments.RemoveAll(e => e.killMe);
+                    x.globalTileEnchantments.RemoveAll(e => e.killMe);
                 }
                 StartCoroutine(SimpleWindowsSpawner.SpawnSimpleWindow(0, SimpleWindowType.OK, Vector2.one/2, "dispelSuccess"));
             }
@@ -306,7 +309,7 @@ public class DispelPanel : MonoBehaviour
         }
         grid.repositionNow = true;
         yield return StartCoroutine(WaitForButtonClick());
-        if (lastAction == DispelWindowEnum.dispel)
+        if (lastAction == DispelWindowEnum.dispel && lastSpell != null)
         {
             if (UnityEngine.Random.Range(1, 101) <= lastSpell.dispelChance)
             {
