@@ -81,6 +81,7 @@ public class DomainofStormsEffect : SpellEffect
 						if (unit.stats.hitPoints <= 0)
 						{
 							Singleton<WorldArmyManager>.Me.RemoveUnit(unit, UnitRemoveCause.DAMAGE, true);
+							allValidUnits.Remove(unit);
 						}
 					}
 				}
@@ -110,6 +111,12 @@ public class DomainofStormsEffect : SpellEffect
 			{
 				AttackResults dmg = D20SpellEngine.CalculateSpellDamage(unit.stats, SpellManager.DieConverter(damageDies), resResults);
 				unit.stats.WorldSpellDamage(dmg);
+
+				if (unit.stats.hitPoints <= 0)
+				{
+					Singleton<WorldArmyManager>.Me.RemoveUnit(unit, UnitRemoveCause.DAMAGE, true);
+					allValidUnits.Remove(unit);
+				}
 			}
 		}
 	}
