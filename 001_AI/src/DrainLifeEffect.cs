@@ -22,7 +22,7 @@ public class DrainLifeEffect : SpellEffect
         {
             yield return new WaitForSeconds(0.1f);
         }
-        int damagePool = BattleGlobal.lastSpellDamage;
+        int damagePool = Mathf.RoundToInt(BattleGlobal.lastSpellDamage * power);
         List<BattleUnit> potentialUnits = BattleUnitsMenager.GetFactionUnits(BattleTurnControl.currentFaction, true).Where(a => (a.Stats.hitPoints < a.Stats.MaxHitPoints) && a.Stats.HasAbility(SpecialAbility.Undead)).ToList();
 
         List<BattleUnit> unitsToHeal = potentialUnits.OrderBy(a => ((float)a.Stats.hitPoints/a.Stats.MaxHitPoints)).ToList();
@@ -39,6 +39,7 @@ public class DrainLifeEffect : SpellEffect
             else
             {
                 currentUnit.Stats.hitPoints += damagePool;
+                damagePool = 0;
             }
             yield return currentUnit.UpdateSquadCount(0);
             potentialUnits = BattleUnitsMenager.GetFactionUnits(BattleTurnControl.currentFaction, true).Where(a => (a.Stats.hitPoints < a.Stats.MaxHitPoints) && a.Stats.HasAbility(SpecialAbility.Undead)).ToList();
