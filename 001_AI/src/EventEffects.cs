@@ -231,7 +231,7 @@ using UnityEngine;
                         (tempTile.plane.Distance(target.tile, tempTile, false) >= WorldGlobal.eventManager.currentEvent.minRange))
                     {
 
-                        WorldUnitTemplate template = WorldGlobal.heroesManager.GetRandomHeroNoType(tempFaction.Fame, (int)tempFaction.Gold);
+                        WorldUnitTemplate template = SummonHeroPreparations.chosenHero;
                         if (template != null) {
                             var result = WorldArmyManager.Me.CreateUnit(SummonHeroPreparations.chosenHero.id, tempTile, tempFaction,
                                 false, WorldAI.groupID++, AIArmyType.FIELD, true);
@@ -438,8 +438,11 @@ using UnityEngine;
                      (tempTile.plane.Distance(target.tile, tempTile, false) >= WorldGlobal.eventManager.currentEvent.minRange)) {
                          for (int i = 0; i < finalBonus; i++) {
 
-                             spawnedUnits.Add(WorldArmyManager.Me.CreateUnit(id.GetRandom(), tempTile, WorldGlobal.roamingsFaction, 
-                                 false, -1, AIArmyType.EMPTY, true));
+                             var spawned = WorldArmyManager.Me.CreateUnit(id.GetRandom(), tempTile, WorldGlobal.roamingsFaction, 
+                                 false, -1, AIArmyType.EMPTY, true);
+                             if (spawned != null) {
+                                 spawnedUnits.Add(spawned);
+                             }
 
                          }
 
