@@ -144,7 +144,7 @@ public class EventPanel : MonoBehaviour
                 // Weighted pick over the choices: with chances 30, 50, 20 and roll 65, y goes 30
                 // then 80, so x = 2. Chances should sum to 100 or the loop runs past the array.
                 var roll = Random.Range(0, 100);
-                int x = 0;
+                int x = 1;
                 int y = e.eventAction[1].aiActionChance;
                 while (y < roll)
                 {
