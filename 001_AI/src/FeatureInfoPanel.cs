@@ -64,6 +64,7 @@ public class FeatureInfoPanel : GenericGUIWindow
             && feature.tile.army.IsCurrentPlayer)
             interactButton.gameObject.SetActive(true);
         else if (feature.interactionType == FeatureInteractionType.SamePlayerInteraction
+            && feature.tile.army != null
             && feature.tile.army.faction == feature.CapturedBy)
             interactButton.gameObject.SetActive(true);
         else if (feature.interactionType == FeatureInteractionType.AnyPlayerInteraction)
