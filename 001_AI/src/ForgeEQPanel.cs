@@ -108,9 +108,9 @@ public class ForgeEQPanel : MonoBehaviour
         int start = Mathf.Clamp(startIndex, 0, Mathf.Max(items.Count - 1, 0));
         int end = Mathf.Clamp(start + 103, 0, items.Count);
 
-        // times caps how many cells get filled and counts from the first item, e.g. 50 items in
+        // times caps how many cells get filled and counts from start, e.g. 50 items in
         // hero mode fill 35 cells.
-        int times = Mathf.Min((heroModeEnabled?35:103), items.Count);
+        int times = Mathf.Min((heroModeEnabled?35:103), end - start);
 
         int row = 0;
         int i2 = 0;
@@ -130,11 +130,12 @@ public class ForgeEQPanel : MonoBehaviour
                 ItemsDragableItemForge itemCell = null;
                 itemCell = itemsGrid.transform.FindChild(row.ToString() + i2.ToString("D2")).gameObject.GetComponent<ItemsDragableItemForge>();
 
-                itemCell.item = items[iCount];
-                itemCell.itemSprite.spriteName = "item_" + items[iCount].spawnId;
+                itemCell.blockDrag = false;
+                itemCell.item = items[start + iCount];
+                itemCell.itemSprite.spriteName = "item_" + items[start + iCount].spawnId;
                 itemCell.itemSprite.enabled = true;
 
-                if (items[iCount].IsEquiped) {
+                if (items[start + iCount].IsEquiped) {
                     itemCell.glowSprite.enabled = true;
                 } else {
                     itemCell.glowSprite.enabled = false;
