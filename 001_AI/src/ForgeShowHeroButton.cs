@@ -44,8 +44,10 @@ public class ForgeShowHeroButton : MonoBehaviour {
             WorldGUI.equipmentPanel.heroPanel.SetActive(false);
         }
 
-        // Selecting the first hero after toggling turns hero mode back on through SelectHero, even
-        // when it was just switched off.
-        WorldGUI.equipmentPanel.heroButtons[0].OnClick();
+        // Selecting the first hero turns hero mode on through SelectHero, so it is only done
+        // when hero mode was just switched on.
+        if (mode) {
+            WorldGUI.equipmentPanel.heroButtons[0].OnClick();
+        }
     }
 }
