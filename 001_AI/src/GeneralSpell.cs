@@ -266,12 +266,10 @@ public class GeneralSpell{
 					DamageDie[] damagePerOverload = ((effect.Item as OverloadDamageBoost).damageDies);
 					DamageDie[] overloadDamageDies = new DamageDie[damagePerOverload.Length*overloadCount];
 					
-					for(int j=0;j<overloadCount*damagePerOverload.Length;j++){
+					for(int j=0;j<overloadCount*damagePerOverload.Length;){
 						foreach(DamageDie die in damagePerOverload){
 							overloadDamageDies[j] = die;
-							if(damagePerOverload.Length!=1){
-								j++;
-							}
+							j++;
 						}
 					}
 					foreach(var componentEffect in effects){
@@ -408,6 +406,9 @@ public class GeneralSpell{
 				spelIds.AddRange(world.tacticalSpellbook.Keys);
 				spelIds=spelIds.Distinct().ToList();
 				foreach(int i in spelIds){
+					if(i==this.id){
+						continue;
+					}
 					if(world.strategicSpellbook.ContainsKey(i)){
 						result-=world.strategicSpellbook[i].ModifiedResearchCost/2;
 					}else{
@@ -437,9 +438,9 @@ public class GeneralSpell{
 		}else if(str){
 			result+="\n"+Localization.Localize("spellTooltip_strategic");
 		}
-		if(str){
+		if(this is StrategicSpell){
 			result+="\n"+string.Format(Localization.Localize("spellTooltip_cost"),(this as StrategicSpell).ModifiedCastingCost.ToString());
-		}else{
+		}else if(this is TacticalSpell){
 			result+="\n"+string.Format(Localization.Localize("spellTooltip_cost"),(this as TacticalSpell).ModifiedCastingCost.ToString());
 		}
 		foreach(var effect in this.effects){
