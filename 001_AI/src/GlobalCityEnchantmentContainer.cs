@@ -120,9 +120,9 @@ public class GlobalCityEnchantmentContainer : GlobalEnchantmentContainer {
 			// The visual is started for each city without waiting for it.
 			Singleton<SpellManager>.Me.StartCoroutine(SpellManager.ApplyVisual(spell.spellVisualType, city.tile, spell));
 			// Overload is handled on this clone, which becomes the parent of the applied effects.
-			GeneralSpell temporarySpell = spell.Clone();
+			StrategicSpell temporarySpell = spell.Clone();
 			temporarySpell.HandleOverload();
-			SpellResolutionInformation spellToResolve = spell.PrepareSpellInformation();
+			SpellResolutionInformation spellToResolve = temporarySpell.PrepareSpellInformation();
 			SpellResolutionResults res = D20SpellEngine.ResolveSpell(city, spellToResolve);
 			// An empty entry is added first; if it still has no effects afterwards, the spell did
 			// not hold.
