@@ -112,14 +112,14 @@ public class GlobalTileEnchantmentContainer : GlobalEnchantmentContainer
         foreach (WorldTileData tile in targets)
         {
             SpellManager.Me.StartCoroutine(SpellManager.ApplyVisual(VisualType.Instant, tile, spell));
-            GeneralSpell temporarySpell = spell.Clone();
+            StrategicSpell temporarySpell = (StrategicSpell)spell.Clone();
             temporarySpell.HandleOverload();
 
-            SpellResolutionInformation spellToResolve = spell.PrepareSpellInformation();
+            SpellResolutionInformation spellToResolve = temporarySpell.PrepareSpellInformation();
 
-            tile.activeSpells.Add(spell.EmptyClone());
+            tile.activeSpells.Add(temporarySpell.EmptyClone());
             List<SpellEffect> tempList = new List<SpellEffect>();
-            foreach (SpellEffect ef in spell.effects)
+            foreach (SpellEffect ef in temporarySpell.effects)
             {
                 tempList.Add(ef.Clone());
             }
