@@ -71,8 +71,8 @@ public class GlobalUnitEnchantmentContainer : GlobalEnchantmentContainer {
 
 	public IEnumerator Cast(List<WorldUnitData> units, bool applyVisuals = true) {
 
-		// units[0] anchors the visual, so units must not be empty here.
-		if (!SpellManager.ignoreVisuals && !BattleGlobal.isBattleNow && applyVisuals)
+		// units[0] anchors the visual, which is skipped when units is empty.
+		if (!SpellManager.ignoreVisuals && !BattleGlobal.isBattleNow && applyVisuals && units.Count > 0)
 		{
 			Singleton<SpellManager>.Me.StartCoroutine(SpellManager.ApplyVisual(spell.spellVisualType, units[0].army.Tile, spell));
 		}
@@ -84,9 +84,9 @@ public class GlobalUnitEnchantmentContainer : GlobalEnchantmentContainer {
 			// nor managed.
 			if (!SpellManager.GetSpecialRestriction(spell.abilityRestriction, unit.stats)) continue;
 
-			GeneralSpell temporarySpell = spell.Clone();
+			StrategicSpell temporarySpell = spell.Clone();
 			temporarySpell.HandleOverload();
-			SpellResolutionInformation spellToResolve = spell.PrepareSpellInformation();
+			SpellResolutionInformation spellToResolve = temporarySpell.PrepareSpellInformation();
 			SpellResolutionResults res = D20SpellEngine.ResolveSpell(unit.stats, spellToResolve);
 			unit.defaultStrategicSpells.Add(spell.EmptyClone());
 			List<SpellEffect> tempList = new List<SpellEffect>();
