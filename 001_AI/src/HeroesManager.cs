@@ -11,7 +11,7 @@ using JsonFx.Json;
 
 /// <summary>
 /// Keeps the pool of heroes still on offer, the heroes already handed out, and each hero's level-up
-/// progress keyed by unit id.
+/// progress keyed by template id.
 /// </summary>
 public class HeroesManager : MonoBehaviour
 {
@@ -122,17 +122,17 @@ public class HeroesManager : MonoBehaviour
 	/// </summary>
 	public void RestoreHero(WorldUnitData unit)
 	{
-		WorldUnitTemplate mTemplate = usedHeroTemplates.Find(a =>a.id == unit.id);
+		WorldUnitTemplate mTemplate = usedHeroTemplates.Find(a =>a.id == unit.template.id);
 		if(mTemplate != null)
 		{
 			Debug.Log("restoring hero");
 			usedHeroTemplates.Remove(mTemplate);
 			heroesTemplates.Add(mTemplate);
 			// The lists are kept as the same objects the unit holds, not copies.
-			heroProgession[unit.id] = new HeroProgressionContainer();
-			heroProgession[unit.id].level = unit.stats.level - unit.stats.defaultLevel;
-			heroProgession[unit.id].levelUpAbilities = unit.stats.lvlUpAbilities;
-			heroProgession[unit.id].levelUpSpells = unit.stats.lvlUpSpells;
+			heroProgession[unit.template.id] = new HeroProgressionContainer();
+			heroProgession[unit.template.id].level = unit.stats.level - unit.stats.defaultLevel;
+			heroProgession[unit.template.id].levelUpAbilities = unit.stats.lvlUpAbilities;
+			heroProgession[unit.template.id].levelUpSpells = unit.stats.lvlUpSpells;
 		}
 	}
 	
