@@ -60,7 +60,7 @@ public class HotSeatPanel : MainGUITopMenuPanel, UnityPBEMClientListener
 
         // Put Human players on top of the list (order is required for Hot Seat)
         if (!pbem)
-            sorcererLordsParams = sorcererLordsParams.OrderBy(s => s.controledByPlayer).ToList();
+            sorcererLordsParams = sorcererLordsParams.OrderByDescending(s => s.controledByPlayer).ToList();
 
         // Create game params
         if (pbem)
