@@ -24,7 +24,11 @@ public class HypnoticFlameEffect : OngoingEffect
 			target.currentTacticalSpells[target.currentTacticalSpells.Count - 1].effects.Add(this);
 			originalTarget = target;
 		}
-		ApplyEffect();
+		IEnumerator applying = ApplyEffect();
+		while (applying.MoveNext())
+		{
+			yield return applying.Current;
+		}
 		if (duration-- <= 0)
 		{
 			Remove(target);
@@ -36,7 +40,7 @@ public class HypnoticFlameEffect : OngoingEffect
 	{
 		foreach (BattleTile spellTarget in SpellManager.GetSpellTargets(originalTarget, aoe))
 		{
-			if (originalTarget.unit != null)
+			if (originalTarget.unit != null && spellTarget.unit != null)
 			{
 				res = D20SpellEngine.ResolveSpell(spellTarget.unit.Stats, spellToResolveForLater);
 				if (SpellManager.CheckResolution(originalTarget.unit, res, savedBehaviour))
@@ -46,7 +50,6 @@ public class HypnoticFlameEffect : OngoingEffect
 				}
 			}
 		}
-		FinishApplying();
 		yield break;
 	}
 	public override bool AppliedEffectInfo()
