@@ -363,7 +363,7 @@ public class InfoMessagesManager : MonoBehaviour
         }
 
 
-        if (msg.executeOnAdd && faction == WorldTurnManager.currentFaction)
+        if (msg.executeOnAdd && (faction == null || faction == WorldTurnManager.currentFaction))
         {
             StartCoroutine(msg.Execute());
         }
