@@ -14,21 +14,21 @@ public class InnPanelUnitButton : MonoBehaviour {
 	/// </summary>
 	public void OnClick() {
 		if (WorldGUI.armiesRoster.currentMode == 0) {
-			if (WorldGUI.armiesRoster.currentUnitButton != null && WorldGUI.armiesRoster.currentUnitButton.unit == unit)
+			if (WorldGUI.innGUI.currentUnitButton != null && WorldGUI.innGUI.currentUnitButton.unit == unit)
 				return;
 
 			// The previous selection's frame is reset to the normal sprite of its tab before this
 			// one glows.
-			if (WorldGUI.armiesRoster.currentUnitButton != null)
-				WorldGUI.armiesRoster.currentUnitButton.frame.spriteName = "frame";
+			if (WorldGUI.innGUI.currentUnitButton != null)
+				WorldGUI.innGUI.currentUnitButton.frame.spriteName = "frame";
 			frame.spriteName = "frame_glow";
 			WorldGUI.innGUI.currentUnitButton = this;
 		} else {
-			if (WorldGUI.armiesRoster.currentHeroButton != null && WorldGUI.armiesRoster.currentHeroButton.unit == unit)
+			if (WorldGUI.innGUI.currentHeroButton != null && WorldGUI.innGUI.currentHeroButton.unit == unit)
 				return;
 
-			if (WorldGUI.armiesRoster.currentHeroButton != null)
-				WorldGUI.armiesRoster.currentHeroButton.frame.spriteName = "frame_heros";
+			if (WorldGUI.innGUI.currentHeroButton != null)
+				WorldGUI.innGUI.currentHeroButton.frame.spriteName = "frame_heros";
 			frame.spriteName = "frame_heros_glow";
 			WorldGUI.innGUI.currentHeroButton = this;
 		}
