@@ -75,8 +75,8 @@ public abstract class Item
 		if(specialAbilities.Contains(ItemSpecialAbility.PlanarTravel))
 		{
 			stats.AddAbility (SpecialAbility.PlanarTravel);
-			// Only PlanarTravel reloads the active abilities here, and Remove does not call this
-			// again when the ability is taken off.
+			// Only PlanarTravel reloads the active abilities here, and Remove calls this again
+			// when the ability is taken off.
 			stats.LoadActiveAbilities ();
 		}
 		if(specialAbilities.Contains(ItemSpecialAbility.Regeneration))
@@ -242,8 +242,11 @@ public abstract class Item
 		{
 			stats.RemoveAbility (SpecialAbility.DrainLife);
 		}
-		// Remove has no PlanarTravel branch, so the ability added in Equip stays on the unit after
-		// the item comes off.
+		if(specialAbilities.Contains(ItemSpecialAbility.PlanarTravel))
+		{
+			stats.RemoveAbility (SpecialAbility.PlanarTravel);
+			stats.LoadActiveAbilities ();
+		}
 		if(specialAbilities.Contains(ItemSpecialAbility.Regeneration))
 		{
 			stats.RemoveAbility (SpecialAbility.Regeneration);
