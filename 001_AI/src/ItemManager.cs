@@ -422,10 +422,9 @@ public class ItemManager : MonoBehaviour {
 		// Post-increment: the first item created gets id 0. Ids are shared with the random-item
 		// builders.
 		it.itemId = ItemManager.lastId++;
+		// A saved item's list already holds its material abilities, so those are not added twice.
 		if(template.specialAbility != null)
-			it.specialAbilities = template.specialAbility.ToList();
-		else
-			it.specialAbilities = new List<ItemSpecialAbility>();
+			it.specialAbilities.AddRange(template.specialAbility.Where(a => !it.specialAbilities.Contains(a)).ToList());
 		// A template keeps its own spawn id instead of looking one up, so no matching preview
 		// spawn is needed.
 		it.spawnId = template.spawnID;
