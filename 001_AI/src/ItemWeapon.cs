@@ -150,10 +150,14 @@ public class ItemWeapon : Item
 		}
 		base.Equip(stats, refreshStats);
 		// With no normal melee attack left, the backup's melee attack is put back; Find gives null
-		// if the backup has none, and that null is added.
+		// if the backup has none, and nothing is added then.
 		if (stats.attacks.Where(a => a.attackType == AttackType.MeleeNormal).Count() == 0)
 		{
-			stats.attacks.Add(stats.attacksBackup.Find(a => a.attackType == AttackType.MeleeNormal));
+			Attack backupMelee = stats.attacksBackup.Find(a => a.attackType == AttackType.MeleeNormal);
+			if (backupMelee != null)
+			{
+				stats.attacks.Add(backupMelee);
+			}
 		}
 	}
 
@@ -215,9 +219,10 @@ public class ItemWeapon : Item
 			total -= perk;
 		}
 
-		// This writes the shown value back into criticalRange, so each call moves it again and
-		// also changes what the Attack getter builds if it is not yet cached.
-		criticalRange = total;
+		if (abilitys == 0)
+		{
+			total = criticalRange;
+		}
 
 		return total.ToString();
 	}
