@@ -265,8 +265,8 @@ public class ItemWithResistances : Item
 					weaponVulnerability.amount = 10;
 					weaponVulnerabilitiesAbilities.Add(weaponVulnerability);
 					break;
-				// Added to stats directly rather than through a list, so Remove does not take this
-				// bonus back.
+				// Added to stats directly rather than through a list; Remove takes this bonus back
+				// separately.
 				case ItemSpecialAbility.SpellResistance:
 					stats.spellResistance += spellResistanceBonus;
 					break; 
@@ -334,6 +334,13 @@ public class ItemWithResistances : Item
 		foreach (WeaponType weaponImunitie in WeaponImmunities)
 		{
 			stats.weaponImunities.Remove(weaponImunitie);
+		}
+		foreach (ItemSpecialAbility ability in specialAbilities)
+		{
+			if (ability == ItemSpecialAbility.SpellResistance)
+			{
+				stats.spellResistance -= spellResistanceBonus;
+			}
 		}
 		base.Remove (stats, refreshStats);
 	}
