@@ -47,9 +47,8 @@ public class ItemsContainer
         {
             if (IsSlotTypeFitToContainer(this, slotType))
             {
-                // HasSlot is true only for a slot holding an item, so an existing empty slot of
-                // this type gets a second empty duplicate added.
-                if (!HasSlot(slotType))
+                // Add a slot only when none of this type exists yet, empty or not.
+                if (!slots.Any(s => s.type == slotType))
                     slots.Add(new ItemSlot(slotType, null, this));
             }
         }
