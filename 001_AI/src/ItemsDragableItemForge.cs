@@ -124,6 +124,10 @@ public class ItemsDragableItemForge : MonoBehaviour
                     trans.GetComponent<Collider>().enabled = true;
                 }
 
+                foreach (ItemsSortButtonForge btn in WorldGUI.equipmentPanel.sortButtons) {
+                    btn.GetComponent<Collider>().enabled = true;
+                }
+
                 wasDragging = false;
 
                 foreach (ItemsDragableSlotForge slot in WorldGUI.equipmentPanel.slots) {
