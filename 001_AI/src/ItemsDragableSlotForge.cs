@@ -135,8 +135,7 @@ public class ItemsDragableSlotForge : MonoBehaviour {
 
     void OnDrop(GameObject obj)
     {
-        // container stays null with no hero selected, and the equip calls below use it without
-        // checking.
+        // container stays null with no hero selected; a grid item dropped then goes back.
         ItemsContainer container = null;
         if (WorldGUI.equipmentPanel.currentHero != null) {
             container = WorldGUI.equipmentPanel.currentHero.stats.itemsContainer;
@@ -151,7 +150,7 @@ public class ItemsDragableSlotForge : MonoBehaviour {
             Item item = obj.GetComponent<ItemsDragableItemForge>().item;
             
             // equip item from ForgeEQ
-            if (item != null && ItemSlot.IsWeaponTypeFitToSlot(slot, item)) {
+            if (item != null && container != null && ItemSlot.IsWeaponTypeFitToSlot(slot, item)) {
                 container.EquipSlot(slot.type, item);
                 this.GetComponent<UISprite>().spriteName = "item_" + item.spawnId;
 
