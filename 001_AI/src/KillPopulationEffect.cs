@@ -31,7 +31,7 @@ public class KillPopulationEffect : SpellEffect {
     public override IEnumerator Apply(WFCity targetCity, SpellResolutionResults res) {
         if (res.Successful && !added) {
             if (percentage) {
-                targetCity.CurrentPopulation *= power / 100.0f;
+                targetCity.CurrentPopulation *= 1.0f - power / 100.0f;
             } else {
                 targetCity.CurrentPopulation -= (int)power;
             }
