@@ -468,6 +468,7 @@ public class LateInfoSaver : SaverLoaderTemplate
                         }
 
                         message.request = request;
+                        NextLine();
                     }
 
 
