@@ -285,6 +285,7 @@ public class LoadGamePanel : MonoBehaviour {
 		// Deletes the save file from disk, which cannot be undone, before the grid item is
 		// removed.
 		save.SaveInfo.Delete();
+		saveInfos.RemoveAll(s => s.FullName == save.SaveInfo.FullName);
 		
 		UnityEngine.Object.Destroy(save.gameObject);
 
