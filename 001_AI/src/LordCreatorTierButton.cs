@@ -237,7 +237,7 @@ public class LordCreatorTierButton : UnityEngine.MonoBehaviour
         this.dragStart = true;
         // One tier per 10 units of horizontal drag from the press start, rounded: 24 units moves 2
         // tiers, 26 moves 3.
-        int tierOffset = UnityEngine.Mathf.RoundToInt((this.currentXZ.x + this.xz.x) / 10f);
+        int tierOffset = UnityEngine.Mathf.RoundToInt((this.currentXZ.x - this.xz.x) / 10f);
         int tier = this.tier;
         this.tier = this.startTier + tierOffset;
         // RemainingPoints is read before Set applies the new tier, so a drag can reach the budget
