@@ -73,9 +73,8 @@ public class LvlUpPanel : GenericGUIWindow {
 		pressed=false;
 
 		WorldUnitData rUnit=GetHeroOwner(cont.owner);
-		// rUnit itself is null when no sorcerer owns these stats, and this line then throws before
-		// the check is reached.
-		if (rUnit.army.faction==null) {
+		// rUnit itself is null when no sorcerer owns these stats.
+		if (rUnit==null || rUnit.army.faction==null) {
 			Debug.LogError(Localization.Localize(cont.newLevel.name)+" has no onwer! Skipping...");
 			yield break;
 		}
