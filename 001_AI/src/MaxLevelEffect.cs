@@ -73,7 +73,6 @@ public class MaxLevelEffect : SpellEffect
 		originalLevel = Convert.ToInt32(saveData[0]);
 		AddItself(targetUnit);
 		added = true;
-		originalLevel = targetUnit.stats.level;
 		while (targetUnit.CanLevelUp)
 		{
 			targetUnit.stats.LevelUp();
