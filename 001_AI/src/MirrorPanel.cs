@@ -136,17 +136,17 @@ public class MirrorPanel : GenericGUIWindow
 	{
 		int num = 0;
 		int disciplineIndex = start;
-		for (int disciplinePosition = start; disciplinePosition < 19; disciplinePosition++)
+		for (int disciplinePosition = 0; disciplinePosition < 19; disciplinePosition++)
 		{
-			if (disciplinePosition >= this.positiveDisciplines.Count)
+			if (disciplineIndex >= this.positiveDisciplines.Count)
 			{
 				break;
 			}
 			this.positiveLabels[disciplinePosition].key = "discipline" + this.positiveDisciplines[disciplineIndex].ToString();
 			this.positiveLabels[disciplinePosition].translate = true;
 			this.positiveLabels[disciplinePosition].Localize();
-			this.positiveLabels[disciplineIndex].gameObject.GetComponent<MirrorDisciplineObject>().discipline = this.positiveDisciplines[disciplineIndex];
-			this.positiveLabels[disciplineIndex].gameObject.GetComponent<UnityEngine.Collider>().enabled = true;
+			this.positiveLabels[disciplinePosition].gameObject.GetComponent<MirrorDisciplineObject>().discipline = this.positiveDisciplines[disciplineIndex];
+			this.positiveLabels[disciplinePosition].gameObject.GetComponent<UnityEngine.Collider>().enabled = true;
 			num++;
 			disciplineIndex++;
 		}
@@ -165,15 +165,15 @@ public class MirrorPanel : GenericGUIWindow
 		int disciplineIndex = start;
 		for (int disciplinePosition = 0; disciplinePosition < 19; disciplinePosition++)
 		{
-			if (disciplinePosition >= this.negativeDisciplines.Count)
+			if (disciplineIndex >= this.negativeDisciplines.Count)
 			{
 				break;
 			}
 			this.negativeLabels[disciplinePosition].translate = true;
 			this.negativeLabels[disciplinePosition].key = "discipline" + this.negativeDisciplines[disciplineIndex].ToString();
 			this.negativeLabels[disciplinePosition].Localize();
-			this.negativeLabels[disciplineIndex].gameObject.GetComponent<MirrorDisciplineObject>().discipline = this.negativeDisciplines[disciplineIndex];
-			this.negativeLabels[disciplineIndex].gameObject.GetComponent<UnityEngine.Collider>().enabled = true;
+			this.negativeLabels[disciplinePosition].gameObject.GetComponent<MirrorDisciplineObject>().discipline = this.negativeDisciplines[disciplineIndex];
+			this.negativeLabels[disciplinePosition].gameObject.GetComponent<UnityEngine.Collider>().enabled = true;
 			num++;
 			disciplineIndex++;
 		}
@@ -211,12 +211,12 @@ public class MirrorPanel : GenericGUIWindow
 		{
 			if (this.lastNStart + 1 <= this.negativeDisciplines.Count - this.maxDisciplines)
 			{
-				this.FillPositiveDisciplines(++this.lastNStart);
+				this.FillNegativeDisciplines(++this.lastNStart);
 			}
 		}
 		else if (this.lastNStart - 1 >= 0)
 		{
-			this.FillPositiveDisciplines(--this.lastNStart);
+			this.FillNegativeDisciplines(--this.lastNStart);
 		}
 		this.lastNValue = sb.scrollValue;
 	}
