@@ -29,7 +29,7 @@ public class MoveBackEffect : SpellEffect
             power = 0;
             for (int i = 0; i < rangeDieCount; i++)
             {
-                power += Random.Range(1, rangeDie);
+                power += Random.Range(1, rangeDie + 1);
             }
             MoveBack(targetTile.unit);
             added = true;
