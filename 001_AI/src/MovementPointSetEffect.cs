@@ -35,7 +35,7 @@ public class MovementPointSetEffect : SpellEffect {
 	}
 
 	public override void Remove(BattleTile targetTile, bool unitDied = false) {
-		if (added)
+		if (added && targetTile.unit != null)
 			targetTile.unit.Stats.movementPointsFlatValue.Remove(power);
 	}
 
