@@ -69,7 +69,7 @@ public class PermanentCombatEnchantmentEffect : SpellEffect
         spellID = Convert.ToInt32(saveData[0]);
         pcet = new PermanentCombatEnchantmentTemplate();
         pcet.spellID = spellID;
-        pcet.spellOwner = (WorldTurnManager.currentFaction as WorldSorcererLord);
+        pcet.spellOwner = targetLord;
         WorldUniverse.planes.Find((WorldPlaneData a) => a.id == selectedPlaneID).CombatEnchantmentsToCast.Add(pcet);
         added = true;
     }
