@@ -43,7 +43,9 @@ public class PlanesChooserChooseButton : MonoBehaviour
         this.nameLabel.key = this.planeType.ToString();
         this.nameLabel.Localize();
 
-        // Buttons without both lists skip the list setup, and also skip setting the tick.
+        this.tick.enabled = this.selected;
+
+        // Buttons without both lists skip the list setup.
         if (this.mapType == null || this.landCov == null)
         {
             return;
@@ -56,8 +58,6 @@ public class PlanesChooserChooseButton : MonoBehaviour
             this.landCov.items.Add("landCoverage_" + key);
         }
         this.landCov.selection = this.landCov.items[1];
-
-        this.tick.enabled = this.selected;
     }
 
     public void OnClick()
