@@ -442,6 +442,7 @@ public class PowerSplitManager : GenericGUIWindow
         int index = 0;
         foreach (KeyValuePair<int, StrategicSpell> spell in lord.strategicSpellbook)
         {
+            if (index >= castItems.Length) break;
             bool add = false;
             NGUITools.SetActive(castItems[index].gameObject, true);
             if (!getAll)
@@ -461,13 +462,12 @@ public class PowerSplitManager : GenericGUIWindow
             castItems[index].name.Localize();
             index++;
         }
-        // The loops after CastingTab toggle researchItems, not castItems, so unused cast slots
-        // stay as they were.
+        // The loops after CastingTab toggle castItems, so unused cast slots are hidden.
         for (int j = 0; j < index; j++)
-            NGUITools.SetActive(researchItems[j].gameObject, true);
-        for (int i = index; i < researchItems.Length; i++)
+            NGUITools.SetActive(castItems[j].gameObject, true);
+        for (int i = index; i < castItems.Length; i++)
         {
-            NGUITools.SetActive(researchItems[i].gameObject, false);
+            NGUITools.SetActive(castItems[i].gameObject, false);
         }
     }
 
