@@ -161,11 +161,11 @@ public class Projectile : CustomBehaviour {
                             StartCoroutine(BattleGlobal.damageHUD.SpawnParticles(target.unit, ar));
                         }
                         //play "hit" anim
-                        if (ar.Hit)
+                        if (ar != null && ar.Hit)
                         {
 							target.Unit.StartCoroutine(target.Unit.PlayMembersHit());
                         }
-                        else//play dodge anim
+                        else if (ar != null)//play dodge anim
                         {
 							target.Unit.StartCoroutine(target.Unit.PlayMembersDodge());
                         }
@@ -178,7 +178,7 @@ public class Projectile : CustomBehaviour {
                     }
                     else
                     {
-                        Debug.Log("target null hit end" + target.Unit.hitEnd);
+                        Debug.Log("target null hit end");
                     }
                 }
                 
