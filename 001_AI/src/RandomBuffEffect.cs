@@ -68,6 +68,8 @@ public class RandomBuffEffect : SpellEffect {
 				} else {
 					power = flatValue;
 				}
+				if (targetTile.resolutionResults.Saved && savedBehaviour == SavingThrowEffect.SaveForHalf)
+					power /= 2;
 				ModifyAttribute(targetTile.unit.Stats, power);
                 BattleGlobal.combatLog.LogStatsBuff(targetTile, chosenAttribute, power);
                 added = true;
