@@ -85,6 +85,7 @@ public class RecallToSummoningCircleEffect: SpellEffect
 			sCircle.tile.army.Position = sCircle.tile.Position;
 			unit.worldUnit.army = sCircle.tile.army;
 			ok = true;
+			sCircle.tile.army.faction.armies.Add(sCircle.tile.army);
 		}
 		else if (sCircle.tile.army != null && sCircle.tile.army.units.Count < 16)
 		{
@@ -101,7 +102,7 @@ public class RecallToSummoningCircleEffect: SpellEffect
 					t.army = new WorldArmyData();
 					t.army.faction = attacker ? BattleTurnControl.attackerFaction : BattleTurnControl.defenderFaction;
 					t.army.Plane = sCircle.tile.plane;
-					t.army.Tile = sCircle.tile;
+					t.army.Tile = t;
 					t.army.units.Add(unit.worldUnit);
 					unit.worldUnit.army = t.army;
 					ok = true;
@@ -127,7 +128,7 @@ public class RecallToSummoningCircleEffect: SpellEffect
 					t.army = new WorldArmyData();
 					t.army.faction = attacker ? BattleTurnControl.attackerFaction : BattleTurnControl.defenderFaction;
 					t.army.Plane = sCircle.tile.plane;
-					t.army.Tile = sCircle.tile;
+					t.army.Tile = t;
 					t.army.units.Add(unit.worldUnit);
 					unit.worldUnit.army = t.army;
 					t.army.faction.armies.Add(t.army);
@@ -143,8 +144,11 @@ public class RecallToSummoningCircleEffect: SpellEffect
 				}
 			}
 		}
-		unit.worldUnit.army = sCircle.tile.army;
-		sCircle.tile.army.FindLeader();
+		if (!ok)
+		{
+			unit.worldUnit.army = sCircle.tile.army;
+		}
+		unit.worldUnit.army.FindLeader();
 		UnityEngine.Object.Destroy(unit.gameObject);
 		if (BattleUnitsMenager.AttackerIsDead || BattleUnitsMenager.DefenderIsDead)
 		{
@@ -189,7 +193,7 @@ public class RecallToSummoningCircleEffect: SpellEffect
 					t.army = new WorldArmyData();
 					t.army.faction = unit.army.faction;
 					t.army.Plane = sCircle.tile.plane;
-					t.army.Tile = sCircle.tile;
+					t.army.Tile = t;
 					t.army.units.Add(unit);
 					unit.army = t.army;
 					t.army.faction.armies.Add(t.army);
@@ -215,9 +219,10 @@ public class RecallToSummoningCircleEffect: SpellEffect
 					t.army = new WorldArmyData();
 					t.army.faction = unit.army.faction;
 					t.army.Plane = sCircle.tile.plane;
-					t.army.Tile = sCircle.tile;
+					t.army.Tile = t;
 					t.army.units.Add(unit);
 					unit.army = t.army;
+					t.army.faction.armies.Add(t.army);
 					ok = true;
 					break;
 				}
@@ -230,8 +235,11 @@ public class RecallToSummoningCircleEffect: SpellEffect
 				}
 			}
 		}
-		unit.army = sCircle.tile.army;
-		sCircle.tile.army.FindLeader();
+		if (!ok)
+		{
+			unit.army = sCircle.tile.army;
+		}
+		unit.army.FindLeader();
 		oldArmy.units.Remove(unit);
 		if (oldArmy.units.Count <= 0)
 		{
