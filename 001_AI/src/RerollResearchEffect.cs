@@ -13,10 +13,10 @@ public class RerollResearchEffect : SpellEffect
 {
     public override IEnumerator Apply(WorldSorcererLord lord)
     {
-        if ((WorldTurnManager.currentFaction as WorldSorcererLord).currentlyResearchedSpell != null)
+        if (lord.currentlyResearchedSpell != null)
         {
-            (WorldTurnManager.currentFaction as WorldSorcererLord).potentialSpells[(WorldTurnManager.currentFaction as WorldSorcererLord).currentlyResearchedSpell.id].currentResearchCost = 0;
-            (WorldTurnManager.currentFaction as WorldSorcererLord).currentlyResearchedSpell = null;
+            lord.potentialSpells[lord.currentlyResearchedSpell.id].currentResearchCost = 0;
+            lord.currentlyResearchedSpell = null;
         }
         lord.spellsToResearch.Clear();
         lord.ReloadSpellsToResearch();
