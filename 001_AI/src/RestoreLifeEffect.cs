@@ -59,11 +59,11 @@ public class RestoreLifeEffect : SpellEffect {
         }
         foreach (BattleTile deployTile in attackerTiles) {
             BattleTile tile = deployTile;
-            tile.avgDeployLength = (float)Enumerable.Average<BattleTile>((IEnumerable<BattleTile>)defenderTiles, (Func<BattleTile, int>)(t => BattleTile.Distance(t, tile)));
+            tile.avgDeployLength = defenderTiles.Count == 0 ? 0f : (float)Enumerable.Average<BattleTile>((IEnumerable<BattleTile>)defenderTiles, (Func<BattleTile, int>)(t => BattleTile.Distance(t, tile)));
         }
         foreach (BattleTile deployTile in defenderTiles) {
             BattleTile tile = deployTile;
-            tile.avgDeployLength = (float)Enumerable.Average<BattleTile>((IEnumerable<BattleTile>)attackerTiles, (Func<BattleTile, int>)(t => BattleTile.Distance(t, tile)));
+            tile.avgDeployLength = attackerTiles.Count == 0 ? 0f : (float)Enumerable.Average<BattleTile>((IEnumerable<BattleTile>)attackerTiles, (Func<BattleTile, int>)(t => BattleTile.Distance(t, tile)));
         }
         attackerTiles = Enumerable.ToList<BattleTile>(Enumerable.OrderByDescending<BattleTile, float>((IEnumerable<BattleTile>)attackerTiles, (Func<BattleTile, float>)(t => t.avgDeployLength)));
         defenderTiles = Enumerable.ToList<BattleTile>(Enumerable.OrderByDescending<BattleTile, float>((IEnumerable<BattleTile>)defenderTiles, (Func<BattleTile, float>)(t => t.avgDeployLength)));
@@ -82,6 +82,8 @@ public class RestoreLifeEffect : SpellEffect {
         int attackerLargeIndex = 0;
         foreach (WorldUnitData data in attackerRangedLarge)
         {
+            while (attackerLargeIndex <= attackerLargeTiles.Count - 1 && !this.IsLargeTileFree(attackerLargeTiles[attackerLargeIndex]))
+                ++attackerLargeIndex;
             if (attackerLargeIndex <= attackerLargeTiles.Count - 1) {
                 BattleTile battleTile = attackerLargeTiles[attackerLargeIndex];
                 if ((UnityEngine.Object)battleTile.up.unit == (UnityEngine.Object)null && (UnityEngine.Object)battleTile.upRight.unit == (UnityEngine.Object)null && (UnityEngine.Object)battleTile.right.unit == (UnityEngine.Object)null) {
@@ -94,6 +96,8 @@ public class RestoreLifeEffect : SpellEffect {
         }
         int defenderLargeIndex = 0;
         foreach (WorldUnitData data in defenderRangedLarge) {
+            while (defenderLargeIndex <= defenderLargeTiles.Count - 1 && !this.IsLargeTileFree(defenderLargeTiles[defenderLargeIndex]))
+                ++defenderLargeIndex;
             if (defenderLargeIndex <= defenderLargeTiles.Count - 1)
             {
                 BattleTile battleTile = defenderLargeTiles[defenderLargeIndex];
@@ -106,6 +110,8 @@ public class RestoreLifeEffect : SpellEffect {
                 break;
         }
         foreach (WorldUnitData data in attackerMeleeLarge) {
+            while (attackerLargeIndex <= attackerLargeTiles.Count - 1 && !this.IsLargeTileFree(attackerLargeTiles[attackerLargeIndex]))
+                ++attackerLargeIndex;
             if (attackerLargeIndex <= attackerLargeTiles.Count - 1) {
                 BattleTile battleTile = attackerLargeTiles[attackerLargeIndex];
                 if ((UnityEngine.Object)battleTile.up.unit == (UnityEngine.Object)null && (UnityEngine.Object)battleTile.upRight.unit == (UnityEngine.Object)null && (UnityEngine.Object)battleTile.right.unit == (UnityEngine.Object)null) {
@@ -117,6 +123,8 @@ public class RestoreLifeEffect : SpellEffect {
                 break;
         }
         foreach (WorldUnitData data in defenderMeleeLarge) {
+            while (defenderLargeIndex <= defenderLargeTiles.Count - 1 && !this.IsLargeTileFree(defenderLargeTiles[defenderLargeIndex]))
+                ++defenderLargeIndex;
             if (defenderLargeIndex <= defenderLargeTiles.Count - 1) {
                 BattleTile battleTile = defenderLargeTiles[defenderLargeIndex];
                 if ((UnityEngine.Object)battleTile.up.unit == (UnityEngine.Object)null && (UnityEngine.Object)battleTile.upRight.unit == (UnityEngine.Object)null && (UnityEngine.Object)battleTile.right.unit == (UnityEngine.Object)null)
@@ -179,6 +187,10 @@ public class RestoreLifeEffect : SpellEffect {
             } else
                 break;
         }
+    }
+
+    private bool IsLargeTileFree(BattleTile battleTile) {
+        return (UnityEngine.Object)battleTile.unit == (UnityEngine.Object)null && (UnityEngine.Object)battleTile.up.unit == (UnityEngine.Object)null && (UnityEngine.Object)battleTile.upRight.unit == (UnityEngine.Object)null && (UnityEngine.Object)battleTile.right.unit == (UnityEngine.Object)null;
     }
 
     public override MultiKeyContainer DefaultEffectInfo() {
