@@ -31,7 +31,7 @@ public class SavageWeatherEffect : SpellEffect
             }
         }
         int i = city.buildings.Count - 1;
-        while (i > 0)
+        while (i >= 0)
         {
             if (!city.buildings[i].underConstruction && UnityEngine.Random.Range(0, 100) <= chance)
             {
