@@ -360,6 +360,7 @@ public class SaveGamePanel : GenericGUIWindow
 		save.transform.parent = null;
 		savesGrid.repositionNow = true;
 		save.SaveInfo.Delete();
+		saveInfos.RemoveAll(s => s.FullName == save.SaveInfo.FullName);
 		Destroy(save.gameObject);
 		yield break;
 	}
