@@ -43,13 +43,14 @@ public class SiphonDescendAnimation : MonoBehaviour {
     {
         if (animate)
         {
-            // Lerp clamps at 1, so the exact equality check becomes true once the descent is over.
+            // Lerp clamps at 1, so the descent is over once the fraction reaches 1.
             float disCovered = (Time.time - startTime) * speed;
             float fracJourney = disCovered / journeyLength;
             siphon.transform.localPosition = Vector3.Lerp(startMarker, endMarker, fracJourney);
 
-            if (Vector3.Distance(siphon.transform.localPosition, endMarker) == 0)
+            if (fracJourney >= 1f)
             {
+                siphon.transform.localPosition = endMarker;
                 animate = false;
             }
 
