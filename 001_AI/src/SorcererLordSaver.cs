@@ -1044,7 +1044,7 @@ public class SorcererLordSaver : SaverLoaderTemplate {
                 for (int i = 1; i < currentSplitLine.Length; i++)
                 {
                     name += currentSplitLine[i];
-                    if(i!=1 && i!=currentSplitLine.Length-1)
+                    if(i!=currentSplitLine.Length-1)
                         name+=" ";
                 }
                 item.itemName = name;
@@ -1102,7 +1102,7 @@ public class SorcererLordSaver : SaverLoaderTemplate {
                 for (int i = 1; i < currentSplitLine.Length; i++)
                 {
                     name += currentSplitLine[i];
-                    if (i != 1 && i != currentSplitLine.Length - 1)
+                    if (i != currentSplitLine.Length - 1)
                         name += " ";
                 }
                 item.itemName = name;
