@@ -50,6 +50,10 @@ public class SpawnRandomFeatureEvent : BaseEventEffect
 
     public override void EventInfo(MultiKeyLabelManager manager, BaseRandomEvent ev = null)
     {
+        if (spawnedFeature == null)
+        {
+            return;
+        }
         MultiKeyContainer container = new MultiKeyContainer();
         container.key = "event_SpawnRandomFeature_desc";
         container.args.Clear();
