@@ -69,14 +69,15 @@ public class SpellBindingPanel : MonoBehaviour
 
         grid.repositionNow = true;
         yield return StartCoroutine(WaitForButtonClick());
-        if (lastAction == SpellBindingWindowEnum.dispel)
+        if (lastAction == SpellBindingWindowEnum.dispel && lastSpell != null)
         {
             // The chosen container passes to the current faction at once, without any roll.
             lastSpell.gec.ChangeOwner(WorldTurnManager.currentFaction as WorldSorcererLord);
         }
         else
         {
-            // Cancelling sets skipRemoval so SpellManager does not carry out its removal step.
+            // Cancelling (or confirming with no row chosen) sets skipRemoval so SpellManager does
+            // not carry out its removal step.
             SpellManager.skipRemoval = true;
             gameObject.SetActive(false);
         }
