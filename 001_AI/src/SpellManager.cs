@@ -318,13 +318,14 @@ public class SpellManager : Singleton<SpellManager>, IManager
             if (selectedSpells.Count == 0)
             {
                 ignoredTiers.Add(chosenTier);
+                loop = Enumerable.Range(1, 8).All(ignoredTiers.Contains);
                 continue;
             }
 
             int randomed = UnityEngine.Random.Range(0, selectedSpells.Count);
             return selectedSpells[randomed].id;
         }
-        // The loop leaves only through the return inside it.
+        // Reached only when tiers 1 to 8 hold no spells.
         return -1;
     }
 
