@@ -430,8 +430,8 @@ public class SpellReminder : MonoBehaviour {
 		IconsManager.SetIcon(spell, reminderSprite);
         NGUITools.SetActive(gameObject, true);
 	    nameLabel.text = string.Format(Localization.Localize(nameLabel.key), Localization.Localize(spell.spellName));
-	    // Called before the terraforming check, which then overrides the cast button that
-	    // PrepareLabel set.
+	    // Called before the terraforming check, which hides the cast button when it applies and
+	    // otherwise keeps what PrepareLabel set.
 	    PrepareLabel();
 
         // Terraforming spells are blocked while world flag 16 is positive; a warning is shown
@@ -443,7 +443,6 @@ public class SpellReminder : MonoBehaviour {
         }
         else
         {
-            castButton.SetActive(true);
             warningLabel.SetActive(false);
         }
 		
