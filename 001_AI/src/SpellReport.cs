@@ -150,10 +150,11 @@ public class SpellReport : MonoBehaviour
 				item.spell.spell = spells[i].spell;
 				IconsManager.SetIcon(item.spell.spell, item.spell.icon);
 
-				// Only infinite spells get an upkeep text, so a reused slot keeps the previous
-				// label otherwise.
+				// Only infinite spells get an upkeep text; other spells get an empty label.
 				if (item.gec.spell.infinite)
 					item.upkeepCost.text = item.gec.spell.manaUpkeepCost.ToString();
+				else
+					item.upkeepCost.text = string.Empty;
 
 				index = j;
 			}
