@@ -17,14 +17,13 @@ public class SpellcastingAI : MonoBehaviour
 		WorldSorcererLord currentLord = WorldTurnManager.currentFaction as WorldSorcererLord;
 
 		// The enemy list filled in the loop below is a new local that shadows the static field.
-		// Because the combined list is built first, only the caster's own cities enter the
-		// scoring.
+		// The combined list is built after that loop, so both the caster's own cities and the
+		// visible enemy cities enter the scoring.
 		List<WFCity> myCities = new List<WFCity>(currentLord.cities);
 		List<WFCity> visibleEnemyCities = new List<WFCity>();
 		
 		List<WFCity> cities = new List<WFCity>();
 		cities.AddRange(myCities);
-		cities.AddRange(visibleEnemyCities);
 
 		foreach (WorldSorcererLord lord in WorldTurnManager.Sorcerers)
 		{
@@ -34,6 +33,7 @@ public class SpellcastingAI : MonoBehaviour
 			}
 			visibleEnemyCities.AddRange(from a in lord.cities where a.tile.IsVisibleBy(currentLord) select a);
 		}
+		cities.AddRange(visibleEnemyCities);
 
 		// Every city's per-spell maxima and chosen spells are reset before scoring, so values left
 		// by an earlier call cannot win again.
@@ -200,9 +200,8 @@ public class SpellcastingAI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// This resets the per-stat best spell and its value on each city. Gold, production, NE,
-	/// research, religion and resource spells are set to null, but the population spell keeps its
-	/// previous reference.
+	/// This resets the per-stat best spell and its value on each city. Gold, production,
+	/// population, NE, research, religion and resource spells are set to null.
 	/// </summary>
 	public void ClearCitiesCalculations(List<WFCity> cities)
 	{
@@ -224,6 +223,7 @@ public class SpellcastingAI : MonoBehaviour
 			city.researchSpell = null;
 			city.religiousSpell = null;
 			city.resourceSpell = null;
+			city.populationSpell = null;
 		}
 	}
 
@@ -692,11 +692,11 @@ public class SpellcastingAI : MonoBehaviour
 
 				foreach (WorldFaction f in WorldTurnManager.ActiveFactions)
 				{
-					// Meeting the guardians faction ends the whole method, so units gathered up to
-					// that point are never enchanted.
+					// The guardians faction is skipped, and units of the other factions are still
+					// gathered.
 					if (f == WorldGlobal.guardiansFaction)
 					{
-						return;
+						continue;
 					}
 
 					foreach (WorldArmyData armies in f.armies)
@@ -786,10 +786,10 @@ public class SpellcastingAI : MonoBehaviour
 
 				foreach (WorldFaction f in WorldTurnManager.ActiveFactions)
 				{
-					// As with all units, reaching the guardians faction returns without casting.
+					// As with all units, the guardians faction is skipped.
 					if (f == WorldGlobal.guardiansFaction)
 					{
-						return;
+						continue;
 					}
 
 					if (f != WorldTurnManager.currentFaction)
@@ -997,11 +997,10 @@ public class SpellcastingAI : MonoBehaviour
 
 				foreach (WorldFaction f in WorldTurnManager.ActiveFactions)
 				{
-					// The guardians faction ends the method here too, before any enemy unit is
-					// chosen.
+					// The guardians faction is skipped here too.
 					if (f == WorldGlobal.guardiansFaction)
 					{
-						return;
+						continue;
 					}
 
 					if (f == WorldTurnManager.currentFaction)
