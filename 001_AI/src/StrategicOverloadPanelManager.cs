@@ -29,9 +29,10 @@ public class StrategicOverloadPanelManager : MonoBehaviour {
 	public void Init(StrategicSpell target)
 	{
 		spell = target;
-		// Resets the overload count, but counter and totalCost keep the values from the last
-		// submit until new input arrives.
+		// Resets the overload count, counter and totalCost.
 		spell.overloadCount = 0;
+		counter = 0;
+		totalCost = spell.modifiedCastingCost;
 		
 		spellName.text = spell.spellName;
 		spellTotalCost.text = spell.modifiedCastingCost.ToString();
