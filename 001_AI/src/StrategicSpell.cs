@@ -480,9 +480,9 @@ public class StrategicSpell : GeneralSpell
         towns.Add(targetCity);
         if(targetCity.localFlags[8] > 0 && character < 0 && targetCity.CapturedBy.IsSorcerer)
         {
-            GlobalCityEnchantmentContainer container = ((WorldSorcererLord)targetCity.CapturedBy).globalCityEnchantments.Find(a => a.managedSpells[targetCity].id == 293);
-            ConsecrationEffect effec =  (ConsecrationEffect)container.managedSpells[targetCity].effects.Find(a => a.GetType() == typeof(ConsecrationEffect));
-            if(!effec.Counterspell(this, container))
+            GlobalCityEnchantmentContainer container = ((WorldSorcererLord)targetCity.CapturedBy).globalCityEnchantments.Find(a => a.managedSpells.ContainsKey(targetCity) && a.managedSpells[targetCity].id == 293);
+            ConsecrationEffect effec = container == null ? null : (ConsecrationEffect)container.managedSpells[targetCity].effects.Find(a => a.GetType() == typeof(ConsecrationEffect));
+            if(effec != null && !effec.Counterspell(this, container))
             {
                 towns.Remove(targetCity);
             }
@@ -582,7 +582,7 @@ public class StrategicSpell : GeneralSpell
                     spellInformation.SpellDC = 10;
                 }
 
-                if (descriptors.Contains(descriptorType.MindAffecting) && (BattleTurnControl.currentFaction as WorldSorcererLord).disciplines.Contains(DisciplineEnum.Hypnotist))
+                if (descriptors.Contains(descriptorType.MindAffecting) && BattleTurnControl.currentFaction.IsSorcerer && (BattleTurnControl.currentFaction as WorldSorcererLord).disciplines.Contains(DisciplineEnum.Hypnotist))
                 {
                     spellInformation.SpellDC += Constants.DisciplineConsts.disciplineHypnotistDCBonus;
                 }
