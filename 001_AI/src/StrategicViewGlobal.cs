@@ -305,7 +305,7 @@ public class StrategicViewGlobal : GLMonoBehaviour
                 var cell1 = me.grid.GetCell(new RectPoint(tile.x + BonusBuffer + WorldMapControl.controledPlane.width, 1 + tile.y)) as CellLogic;
                 cell1.__UpdatePresentation(true);
             }
-            else if (tile.x > WorldMapControl.controledPlane.width - BonusBuffer)
+            if (tile.x >= WorldMapControl.controledPlane.width - BonusBuffer)
             {
                 var cell2 = me.grid.GetCell(new RectPoint(tile.x + BonusBuffer - WorldMapControl.controledPlane.width, 1 + tile.y)) as CellLogic;
                 cell2.__UpdatePresentation(true);
