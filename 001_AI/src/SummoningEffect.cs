@@ -35,9 +35,10 @@ public class SummoningEffect : SpellEffect
 
 	public override IEnumerator Apply(BattleTile targetTile)
 	{
-		// When this combat flag is set, nothing is summoned and FinishApplying is never reached.
+		// When this combat flag is set, nothing is summoned and the effect finishes at once.
 		if(BattleGlobal.me.combatFlags[1] > 0)
 		{
+			FinishApplying();
 			yield break;
 		}
 		WorldUnitData tempUnit = null;
