@@ -138,7 +138,7 @@ public class TacticalAbility : GeneralAbility
 			SpellResolutionInformation spellToResolve = new SpellResolutionInformation();
 			spellToResolve.SpellName = temporarySpell.spellName;
 			spellToResolve.CasterLevel = 1;
-			spellToResolve.ResistanceAllowed = true;
+			spellToResolve.ResistanceAllowed = allowsSpellResistance;
 			spellToResolve.SavingThrowAllowed = allowsSavingThrow;
 			spellToResolve.ApplicableSavingThrow = savingThrowTypes;
 			spellToResolve.SpellDC = BattleGlobal.abilityCaster.Stats.CalculateUnitSpellDC(BattleGlobal.AbilityCaster.Stats);
