@@ -34,6 +34,7 @@ public class TacticalOverloadPanelManager : MonoBehaviour
 		spellTotalCost.text = spell.modifiedCastingCost.ToString();
 		spellOverloadCost.text = spell.increaseManaCost.ToString();
 		overloadCount.text = 0.ToString();
+		counter = 0;
 	}
 
 	public void Cast()
