@@ -116,6 +116,9 @@ public class TacticalSpell : GeneralSpell
 	[XmlIgnore]
 	public WorldSorcererLord spellOwner;
 
+	[System.NonSerialized]
+	private int durationOverloadApplied;
+
 	public int HeroCastingCost {
 		get {
 			float modifier = 1f;
@@ -410,8 +413,11 @@ public class TacticalSpell : GeneralSpell
 				    if ((BattleTurnControl.currentFaction as WorldSorcererLord).isControledByPlayer) {
 					    StatsAndAchievements.UpdateStat ("MANA_ON_SPELLS", temporarySpell.totalCastCost, -1, false);
 				    }
-				    if (!PassedCountermagic())
+				    if (!PassedCountermagic()) {
 					    CounterMe (true);
+					    BattleGlobal.currentSpell = null;
+					    yield break;
+				    }
 			    } else {
 				    BattleGlobal.abilityCaster.Stats.remainingMana -= GetHeroCastingCost;
 				    BattleGlobal.abilityCaster.CurrentMovementPoints = 0;
@@ -709,6 +715,7 @@ public class TacticalSpell : GeneralSpell
 		tempSpell.manaResearchCost = this.manaResearchCost;
 		tempSpell.manaUpkeepCost = this.manaUpkeepCost;
 		tempSpell.overloadCount = this.overloadCount;
+		tempSpell.durationOverloadApplied = this.durationOverloadApplied;
 		tempSpell.overloadEffect = this.overloadEffect;
 		tempSpell.savingThrowTypes = this.savingThrowTypes;
 		tempSpell.tacticalSpellAOE = this.tacticalSpellAOE;
@@ -758,6 +765,7 @@ public class TacticalSpell : GeneralSpell
 		tempSpell.manaResearchCost = this.manaResearchCost;
 		tempSpell.manaUpkeepCost = this.manaUpkeepCost;
 		tempSpell.overloadCount = this.overloadCount;
+		tempSpell.durationOverloadApplied = this.durationOverloadApplied;
 		tempSpell.overloadEffect = this.overloadEffect;
 		tempSpell.savingThrowTypes = this.savingThrowTypes;
 		tempSpell.tacticalSpellAOE = this.tacticalSpellAOE;
@@ -1141,7 +1149,7 @@ public class TacticalSpell : GeneralSpell
             if (target.Stats.localFlags[(int)FactionLocalFlagTypeEnum.ImmuneToTacticalSpells] > 0)
                 return false;
 
-            if (target.worldUnit.army.faction == BattleTurnControl.currentFaction) {
+            if (target.worldUnit.army.faction == BattleTurnControl.currentFaction && target.Stats.IsHero) {
 					if (!target.currentTacticalSpells.Any (a => a.id == this.id) && !target.worldUnit.defaultStrategicSpells.Any(a => a.id == this.id)) {
 						return true;
 					}
@@ -1266,12 +1274,13 @@ public class TacticalSpell : GeneralSpell
 				}
 			}
 			if(ef.Item.GetType() == typeof(OverloadDurationBoost)) {
-				duration += (ef.Item as OverloadDurationBoost).power * overloadCount;
+				duration += (ef.Item as OverloadDurationBoost).power * (overloadCount - durationOverloadApplied);
 			}
 			if(ef.Item.GetType() == typeof(OverloadHarderToResistBoost)) {
 				spellDC = overloadCount;
 			}
 		}
+		durationOverloadApplied = overloadCount;
 	}
 
 	public bool PassedCountermagic()
