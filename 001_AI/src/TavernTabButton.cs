@@ -39,6 +39,8 @@ public class TavernTabButton : MonoBehaviour
 		{
 			player.color			= passiveColor;
 		});
+		if (myLabel != null)
+			myLabel.color			= activeColor;
 		// how to activate specific textures - END
 	}
 	
