@@ -165,16 +165,18 @@ public class TerrainRuntimeTools : MonoBehaviour {
 
         TerrainCoord normalizeMin = new TerrainCoord();
         TerrainCoord normalizeMax = new TerrainCoord();
-        normalizeMin.x    = coord.x - radious;
-        normalizeMin.y    = coord.y - radious;
-        normalizeMax.x    = coord.x + radious;
-        normalizeMax.y    = coord.y + radious;
+        normalizeMin.x    = Mathf.Max(coord.x - radious, 0);
+        normalizeMin.y    = Mathf.Max(coord.y - radious, 0);
+        normalizeMax.x    = Mathf.Min(coord.x + radious, terrain.terrainData.alphamapWidth);
+        normalizeMax.y    = Mathf.Min(coord.y + radious, terrain.terrainData.alphamapHeight);
 
-        float[,,] alphaMaps = terrain.terrainData.GetAlphamaps(normalizeMin.x, normalizeMin.y, radious * 2, radious * 2);
-        for(int i = 0; i < radious * 2; i++) {
-            for(int j = 0; j < radious * 2; j++) {
-                Vector2 point = new Vector2(i, j);
-                Vector2 center = new Vector2(radious, radious);
+        int width = normalizeMax.x - normalizeMin.x;
+        int height = normalizeMax.y - normalizeMin.y;
+        float[,,] alphaMaps = terrain.terrainData.GetAlphamaps(normalizeMin.x, normalizeMin.y, width, height);
+        for(int i = 0; i < height; i++) {
+            for(int j = 0; j < width; j++) {
+                Vector2 point = new Vector2(normalizeMin.x + j, normalizeMin.y + i);
+                Vector2 center = new Vector2(coord.x, coord.y);
                 if(Vector2.Distance(point, center) < radious) {
                     alphaMaps[i, j, layer] = alpha;
                 }
