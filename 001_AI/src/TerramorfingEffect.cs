@@ -40,11 +40,10 @@ public class TerramorfingEffect : SpellEffect
             added = true;
 			AddItself(targetCity);
 			FinishApplying();
-			if (chance < 100 && UnityEngine.Random.Range(1, 101) >= chance) yield break;
 			foreach (WorldTileData t in targetCity.AdjacentTileList)
 			{
-				if (!from.Contains(t.Type)) yield break;
-				if (chance < 100 && UnityEngine.Random.Range(1, 101) >= chance) yield break;
+				if (!from.Contains(t.Type)) continue;
+				if (chance < 100 && UnityEngine.Random.Range(1, 101) >= chance) continue;
 
 				if (t.resource != WorldTileResources.NONE && WorldMapGenerator.resourcesDictionary[t.plane.type][to].Find((WorldResource a) => { return a.resource == t.resource; }) == null)
 				{
