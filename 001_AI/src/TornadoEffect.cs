@@ -77,32 +77,40 @@ public class TornadoEffect : SpellEffect {
                     yield return SpellManager.Me.StartCoroutine(MoveObject(tornado.tile, tornado.tile.up, 1));
                     RefreshTornadoParent(tornado.tile.up);
                 }
-                else
+                else {
                     yield return SpellManager.Me.StartCoroutine(MoveStep());
+                    yield break;
+                }
                 break;
             case 1:
                 if (tornado.tile.right.GetTilePatch() == tornado.tile.GetTilePatch()) {
                     yield return SpellManager.Me.StartCoroutine(MoveObject(tornado.tile, tornado.tile.right, 1));
                     RefreshTornadoParent(tornado.tile.right);
                 }
-                else
+                else {
                     yield return SpellManager.Me.StartCoroutine(MoveStep());
+                    yield break;
+                }
                 break;
             case 2:
                 if (tornado.tile.down.GetTilePatch() == tornado.tile.GetTilePatch()) {
                     yield return SpellManager.Me.StartCoroutine(MoveObject(tornado.tile, tornado.tile.down, 1));
                     RefreshTornadoParent(tornado.tile.down);
                 }
-                else
+                else {
                     yield return SpellManager.Me.StartCoroutine(MoveStep());
+                    yield break;
+                }
                 break;
             case 3:
                 if (tornado.tile.left.GetTilePatch() == tornado.tile.GetTilePatch()) {
                     yield return SpellManager.Me.StartCoroutine(MoveObject(tornado.tile, tornado.tile.left, 1));
                     RefreshTornadoParent(tornado.tile.left);
                 }
-                else
+                else {
                     yield return SpellManager.Me.StartCoroutine(MoveStep());
+                    yield break;
+                }
                 break;
         }
         if (tornado.tile.army != null)
@@ -158,8 +166,13 @@ public class TornadoEffect : SpellEffect {
 
     public override void Remove(WorldTileData targetTile) {
         Debug.Log("removing");
-        foreach (var particle in tornado.particles)
+        tornado.tile.ssoNotifier -= OnTileArmyEnter;
+        float maxLifetime = 0f;
+        foreach (var particle in tornado.particles) {
             particle.enableEmission = false;
+            maxLifetime = Mathf.Max(maxLifetime, particle.startLifetime);
+        }
+        Object.Destroy(tornado.gameObject, maxLifetime);
     }
 
     public override string Save()
