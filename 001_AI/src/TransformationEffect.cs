@@ -46,7 +46,7 @@ public class TransformationEffect : SpellEffect {
             worldArmyData.UpdateGraphForMe(false);
         }
         else {
-            worldUnitData = Singleton<WorldArmyManager>.Me.CreateUnit(this.id, tile, WorldTurnManager.currentFaction, false, -1, AIArmyType.EMPTY, true);
+            worldUnitData = Singleton<WorldArmyManager>.Me.CreateUnit(this.id, tile, faction, false, -1, AIArmyType.EMPTY, true);
             worldUnitData.army.FindLeader();
             worldUnitData.army.isVisible = true;
             worldUnitData.army.UpdateArmySpawn();
