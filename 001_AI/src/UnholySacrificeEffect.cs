@@ -18,6 +18,8 @@ public class UnholySacrificeEffect : SpellEffect {
     [XmlIgnoreAttribute()]
     public EffectTargetEnum effectTarget = EffectTargetEnum.unit;
 
+    private BattleUnit sacrificedUnit;
+
     public UnholySacrificeEffect() {
     }
 
@@ -28,6 +30,7 @@ public class UnholySacrificeEffect : SpellEffect {
             if (!added)
             {
                 added = true;                
+                sacrificedUnit = targetTile.unit;
                 UnholySacrifice(targetTile.unit.Stats.hitPoints, targetTile.unit.worldUnit.army.faction);
                 BattleGlobal.unitsMenager.StartCoroutine(targetTile.unit.Kill());
             }
@@ -41,7 +44,7 @@ public class UnholySacrificeEffect : SpellEffect {
     {
         int healAmount = (int)((float)hp * healthMultiplier);
 
-        List<BattleUnit> x = BattleUnitsMenager.GetFactionUnits(fac).OrderBy(a => a.Stats.HitPointsPercentage).ToList<BattleUnit>();
+        List<BattleUnit> x = BattleUnitsMenager.GetFactionUnits(fac).Where(a => a != sacrificedUnit).OrderBy(a => a.Stats.HitPointsPercentage).ToList<BattleUnit>();
         foreach (BattleUnit item in x)
         {
             if (healAmount <= 0)
