@@ -403,8 +403,17 @@ public class UnityPBEMClient : Singleton<UnityPBEMClient>, IManager
   {
     if (saveSemaphore) 
       return;
-    while (actions.Count != 0)
-      actions.Dequeue().Do();
+    while (true)
+    {
+      UnityPBEMClientAction action;
+      lock (actions)
+      {
+        if (actions.Count == 0)
+          break;
+        action = actions.Dequeue();
+      }
+      action.Do();
+    }
   }
 
   /// <summary>
@@ -413,7 +422,8 @@ public class UnityPBEMClient : Singleton<UnityPBEMClient>, IManager
   public void EnqueueAction(ActionType actionType, params object[] obj)
   {
     saveSemaphore = true;
-    actions.Enqueue(new UnityPBEMClientAction(actionType, obj));
+    lock (actions)
+      actions.Enqueue(new UnityPBEMClientAction(actionType, obj));
     saveSemaphore = false;
   }
 
