@@ -69,7 +69,7 @@ public class VengefulWrathEffect : SpellEffect
 		int thresholdsReached;
 		// hpThreshold must be positive. At zero the step never shrinks hpPercentage, and the loop
 		// never ends while health is above zero.
-		for (thresholdsReached = 0; hpPercentage > 0f && hpPercentage >= hpThreshold / 100f; hpPercentage -= hpThreshold, thresholdsReached++)
+		for (thresholdsReached = 0; hpPercentage > 0f && hpPercentage >= hpThreshold / 100f; hpPercentage -= hpThreshold / 100f, thresholdsReached++)
 		{
 		}
 		if (thresholdsReached == lastThreshold)
