@@ -24,7 +24,9 @@ public class ViewRangeMultiplierEffect : SpellEffect {
             if (!this.added) {
                 this.added = true;
                 this.AddItself(targetUnit);
+                targetUnit.army.UpdateVisibleTilesBeforeChange(-1);
                 targetUnit.viewDistanceMultipliers.Add(this.power);
+                targetUnit.army.UpdateVisibleTilesAfterChange(-1);
             }
         }
         yield break;
@@ -32,7 +34,9 @@ public class ViewRangeMultiplierEffect : SpellEffect {
     
     public override void Remove(WorldUnitData targetUnit) {
         if (this.added) {
+            targetUnit.army.UpdateVisibleTilesBeforeChange(-1);
             targetUnit.viewDistanceMultipliers.Remove(this.power);
+            targetUnit.army.UpdateVisibleTilesAfterChange(-1);
         }
     }
     
