@@ -70,6 +70,9 @@ public class VortexEffect : SpellEffect
     }
     public IEnumerator MoveStep()
     {
+        if ((tornado.tile.up == null || !tornado.tile.up.graphNode.walkable) && (tornado.tile.right == null || !tornado.tile.right.graphNode.walkable)
+            && (tornado.tile.down == null || !tornado.tile.down.graphNode.walkable) && (tornado.tile.left == null || !tornado.tile.left.graphNode.walkable))
+            yield break;
         switch (UnityEngine.Random.Range(0, 4))
         {
             case 0: //Go Up
@@ -78,7 +81,7 @@ public class VortexEffect : SpellEffect
                     yield return BattleGlobal.unitsMenager.StartCoroutine(MoveObject(tornado.tile, tornado.tile.up, 1, 0));
                     RefreshTornadoParent(tornado.tile.up);
                 }
-                else yield return BattleGlobal.unitsMenager.StartCoroutine(MoveStep());
+                else { yield return BattleGlobal.unitsMenager.StartCoroutine(MoveStep()); yield break; }
                 break;
             case 1: //Go Right
                 if (tornado.tile.right != null && tornado.tile.right.graphNode.walkable)
@@ -86,7 +89,7 @@ public class VortexEffect : SpellEffect
                     yield return BattleGlobal.unitsMenager.StartCoroutine(MoveObject(tornado.tile, tornado.tile.right, 1, 1));
                     RefreshTornadoParent(tornado.tile.right);
                 }
-                else yield return BattleGlobal.unitsMenager.StartCoroutine(MoveStep());
+                else { yield return BattleGlobal.unitsMenager.StartCoroutine(MoveStep()); yield break; }
                 break;
             case 2: //Go Down
                 if (tornado.tile.down != null && tornado.tile.down.graphNode.walkable)
@@ -94,7 +97,7 @@ public class VortexEffect : SpellEffect
                     yield return BattleGlobal.unitsMenager.StartCoroutine(MoveObject(tornado.tile, tornado.tile.down, 1, 2));
                     RefreshTornadoParent(tornado.tile.down);
                 }
-                else yield return BattleGlobal.unitsMenager.StartCoroutine(MoveStep());
+                else { yield return BattleGlobal.unitsMenager.StartCoroutine(MoveStep()); yield break; }
 
                 break;
             case 3: //Go Left
@@ -103,7 +106,7 @@ public class VortexEffect : SpellEffect
                     yield return BattleGlobal.unitsMenager.StartCoroutine(MoveObject(tornado.tile, tornado.tile.left, 1, 3));
                     RefreshTornadoParent(tornado.tile.left);
                 }
-                else yield return BattleGlobal.unitsMenager.StartCoroutine(MoveStep());
+                else { yield return BattleGlobal.unitsMenager.StartCoroutine(MoveStep()); yield break; }
                 break;
         }
         if (tornado.tile.unit != null)
