@@ -2932,7 +2932,7 @@ public class WFCity : WorldFeature
 		// taken away here.
 		foodFromCity = foodBaseIncome * foodBonus + foodFeaturesIncome + foodTileIncome + foodBuildingIncome +foodResourceIncome + foodIncomeFromSpells - MenCount;
 		neFromCity = neBaseIncome * neBonus + neFeaturesIncome + neTileIncome + neBuildingIncome + neResourceIncome - MenCount;
-		powerFromCity = powerBaseIncome * powerBonus + powerFeaturesIncome + powerFromDisciplines + powerTileIncome + powerBuildingIncome + powerResourceIncome + powerFromSpells;
+		powerFromCity = powerBaseIncome * powerBonus + powerFeaturesIncome + powerTileIncome + powerBuildingIncome + powerResourceIncome + powerFromSpells;
 		// Research from buildings is scaled by the research multiplier, like base research. The
 		// total is rounded half away from zero, so 2.5 becomes 3.
 		researchFromCity = (int)Math.Round (researchBaseIncome * researchBonus + researchFeaturesIncome + researchTileIncome + researchBuildingIncome * researchBonus + researchResourceIncome, MidpointRounding.AwayFromZero);
