@@ -413,7 +413,7 @@ public class WFNode : WorldFeature
         {
             if(additionalRange != null)
             {
-                Destroy(additionalRange);
+                Destroy(additionalRange.gameObject);
                 additionalRange = null;
             }
         }
@@ -447,7 +447,7 @@ public class WFNode : WorldFeature
             }
             else
             {
-                Destroy(additionalRange);
+                Destroy(additionalRange.gameObject);
                 additionalRange = null;
             }
         }
