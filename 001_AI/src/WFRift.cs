@@ -49,22 +49,22 @@ public class WFRift : WorldFeature
             yield break;
 		}
 		
-		// When the exit is blocked, a free land neighbour only permits the move; the army is still
-		// placed on riftExit itself.
+		// When the exit is blocked, the army is placed on a free land neighbour
+		// of riftExit instead.
 		foreach(var exit in riftExit.Neighbours8)
 		{
 			if(exit.army == null && exit.IsLand)
 			{
-				army.Plane = riftExit.plane;
-				army.Position = riftExit.Position;
+				army.Plane = exit.plane;
+				army.Position = exit.Position;
 				
 				tile.army = null;
-				army.Tile = riftExit;
-				riftExit.army = army;
+				army.Tile = exit;
+				exit.army = army;
 				
                 army.UpdateGraphForMe(false);
 
-                WorldGlobal.mapControl.CenterAt(riftExit, false);
+                WorldGlobal.mapControl.CenterAt(exit, false);
                 yield break;
 			}
 		}
