@@ -98,6 +98,7 @@ public class WallTile : MonoBehaviour
 		// Picks rubble by the defender's race and the city's wall level. This assumes the battle
 		// tile's world feature is a WFCity. If no entry matches, it falls back to the HIGH_MEN
 		// level 0 set.
+		if(go != null) Destroy(go);
 		DestroyedWall wallGO = BattleGlobal.me.destroyedWallsGOs.Find(a => a.race == BattleTurnControl.defenderFaction.race && a.rubbleLevel == (WorldCombatManager.battleTile.worldFeature as WFCity).WallLevel);
 		if(wallGO == null)
 		{
@@ -193,6 +194,7 @@ public class WallTile : MonoBehaviour
 			return;
 		}
 		
+		if(go != null) Destroy(go);
 		DestroyedWall wallGO = BattleGlobal.me.destroyedWallsGOs.Find(a => a.race == BattleUnitsMenager.attacker.units[0].stats.race && a.rubbleLevel == BattleGlobal.me.fakeWallsLevel);
 		if(wallGO == null)
 		{
