@@ -193,8 +193,8 @@ public class WorldArmy : MonoBehaviour
 			        {
 			            var materialsArr = new List<Material>(mRenderer.sharedMaterials);
 			            materialsArr.Add(outlineMat);
-			            // Setting materials makes per-renderer copies of the shared materials.
-			            mRenderer.materials = materialsArr.ToArray();
+			            // Setting sharedMaterials keeps the original material references on the renderer.
+			            mRenderer.sharedMaterials = materialsArr.ToArray();
 			        }
 			    }
 			    else
@@ -206,7 +206,7 @@ public class WorldArmy : MonoBehaviour
 			            {
 			                var materialsArr = new List<Material>(mRenderer.sharedMaterials);
 			                materialsArr.Add(outlineMat);
-			                mRenderer.materials = materialsArr.ToArray();
+			                mRenderer.sharedMaterials = materialsArr.ToArray();
 						
 			            }
 			        }
@@ -233,7 +233,7 @@ public class WorldArmy : MonoBehaviour
 			            materialsArr.RemoveAll((Material m) => m == Data.faction.outlineConstMaterial);
 			            materialsArr.RemoveAll((Material m) => m == Data.faction.outlineSelectedMaterial);
 			            materialsArr.RemoveAll((Material m) => m == Data.faction.outlineHoverMaterial);
-			            mRenderer.materials = materialsArr.ToArray();
+			            mRenderer.sharedMaterials = materialsArr.ToArray();
 			        }
 			    }
 			    else
@@ -247,7 +247,7 @@ public class WorldArmy : MonoBehaviour
 			                materialsArr.RemoveAll((Material m) => m == Data.faction.outlineConstMaterial);
 			                materialsArr.RemoveAll((Material m) => m == Data.faction.outlineSelectedMaterial);
 			                materialsArr.RemoveAll((Material m) => m == Data.faction.outlineHoverMaterial);
-			                mRenderer.materials = materialsArr.ToArray();
+			                mRenderer.sharedMaterials = materialsArr.ToArray();
 			            }
 			        }
 			    }
