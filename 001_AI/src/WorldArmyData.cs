@@ -790,7 +790,7 @@ public class WorldArmyData
 						WorldArmyData newArmy = Singleton<WorldArmyManager>.Me.SplitArmy (this, currentTilePath [1], splitUnits);
 
 						if (newArmy != null) {
-							yield return Singleton<WorldArmyManager>.Me.StartCoroutine (newArmy.Move (Target, false));
+							yield return Singleton<WorldArmyManager>.Me.StartCoroutine (newArmy.Move (tile, false));
 						}
 					}
 
