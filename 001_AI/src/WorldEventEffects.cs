@@ -94,6 +94,7 @@ public class DispelEnchantment : BaseEventEffect
 
     public override IEnumerator Apply(WFCity target)
     {
+        finalBonus = WorldRandomEventManager.GetEventPower(power);
         WorldGlobal.eventManager.currentLord.Gold += finalBonus;
         WorldGlobal.eventManager.canContinue = true;
         yield break;
@@ -105,8 +106,6 @@ public class DispelEnchantment : BaseEventEffect
 
     public override void EventInfo(MultiKeyLabelManager manager, BaseRandomEvent ev = null)
     {
-        finalBonus = WorldRandomEventManager.GetEventPower(power);
-
         MultiKeyContainer mkc = new MultiKeyContainer();
         mkc.key = "event_" + this.ToString() + "_desc";
         mkc.args.Add(finalBonus.ToString());
@@ -585,6 +584,7 @@ public class LocalFlagChangeValue : BaseEventEffect
     public override void Load(string[] saveData, WFCity target)
     {
         (WorldTurnManager.currentFaction as WorldSorcererLord).flags[flagID] += flagValue;
+        this.appliedOnce = true;
     }
 }
 
