@@ -12,8 +12,8 @@ public class WFGateway : WorldFeature {
 			yield break;
 		}
 
-		// The move needs a free exit tile. A blocked gateway refuses travel only in that case.
-		if (connectedWorldFeature.tile.army == null) {
+		// The move needs a free exit tile. A blocked gateway refuses travel in every case.
+		if (connectedWorldFeature.tile.army == null || blocked) {
 			if (!blocked) {
 				if (army.faction.isControledByPlayer) {
 					yield return WorldGUI.me.StartCoroutine(SimpleWindowsSpawner.SpawnSimpleWindow(
