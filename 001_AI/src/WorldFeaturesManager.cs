@@ -158,14 +158,13 @@ public class WorldFeaturesManager : Singleton<WorldFeaturesManager>, IManager
             }
 
             // Nothing builds up before turn 40. Example for level 2 at turn 100: 60 turns past
-            // gives totalTurns = 60 / 25 = 2 and turnsAmount = 6, so heldExp = 600 + 6 * 100 =
+            // gives totalTurns = 60 and turnsAmount = 6, so heldExp = 600 + 6 * 100 =
             // 1200.
             if (WorldTurnManager.turnCounter > 40)
             {
                 turnsAmount = WorldTurnManager.turnCounter - 40;
-                // turnsAmount / turnsTreshold is integer division, so FloorToInt only receives an
-                // already-truncated value.
-                totalTurns = Mathf.FloorToInt(turnsAmount / turnsTreshold);
+                // The next roaming spawn is allowed from the current turn offset onward.
+                totalTurns = turnsAmount;
                 turnsAmount = Mathf.FloorToInt(turnsAmount / 10f);
                 
                 heldExp += turnsAmount * stepExp;
@@ -3603,8 +3602,8 @@ public class WorldFeaturesManager : Singleton<WorldFeaturesManager>, IManager
             currentCityIndex = WorldGlobal.currentPlayerFaction.cities.Count - 1;
         }
 
-        // This loop stops above index 0, so city 0 is reached only from the wrap-around search.
-        for (int i = currentCityIndex; i > 0; i--)
+        // This loop runs down to index 0 inclusive.
+        for (int i = currentCityIndex; i >= 0; i--)
         {
             if (WorldGlobal.currentPlayerFaction.cities[i] != WorldGlobal.selectedFeature)
             {
