@@ -41,9 +41,8 @@ public class WorldKeyboardInput : MonoBehaviour
         }
 
         // With input blocked, the cancel key is the only way out: it runs the same
-        // close/deselect/menu chain as the normal branch and then re-enables input. Because
-        // allowInput becomes true here, the normal block below runs in the same frame too, and its
-        // own cancel check can fire again on this key press.
+        // close/deselect/menu chain as the normal branch and then re-enables input. The frame ends
+        // right after, so the normal block below does not act on this same key press.
         if (!allowInput && WorldGlobal.gui != null && GetKeyDown(WorldKeyboardInputType.CANCEL_SELECTION))
         {
             // Cancel peels back one layer per press: topmost open window first, then the selected
@@ -70,6 +69,7 @@ public class WorldKeyboardInput : MonoBehaviour
             }
 
             allowInput = true;
+            return;
         }
 
         if (allowInput)
