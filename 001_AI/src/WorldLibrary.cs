@@ -55,7 +55,7 @@ public class WFGreatLibrary : WorldFeature {
 			additionalRange.SetColor(CapturedBy.factionColor);
 		} else {
 			if (additionalRange != null) {
-				Destroy(additionalRange);
+				Destroy(additionalRange.gameObject);
 				additionalRange = null;
 			}
 		}
@@ -79,7 +79,7 @@ public class WFGreatLibrary : WorldFeature {
 					additionalRange.SetColor(Color.grey);
 				}
 			} else {
-				Destroy(additionalRange);
+				Destroy(additionalRange.gameObject);
 				additionalRange = null;
 			}
 		}
