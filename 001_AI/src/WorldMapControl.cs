@@ -161,7 +161,7 @@ public class WorldMapControl : MonoBehaviour {
 	}
 
 	public IEnumerator WaitForMoveEnd() {
-		if(smoothMove)
+		while(smoothMove)
 			yield return null;
 	}
 
@@ -469,7 +469,7 @@ public class WorldMapControl : MonoBehaviour {
 
 		bool found = false;
 		
-		if(Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(0.45f, 0.45f, 0)), out hit, float.MaxValue, ~LayerMask.NameToLayer("Terrain"))) {	
+		if(Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(0.45f, 0.45f, 0)), out hit, float.MaxValue, ~(1 << LayerMask.NameToLayer("Terrain")))) {	
 
 			WorldTile tile = hit.collider.GetComponent<WorldTile>();
 
@@ -492,7 +492,7 @@ public class WorldMapControl : MonoBehaviour {
 		}
 		
 		if(!found) {	
-			if(Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(0.4f, 0.4f, 0)), out hit, float.MaxValue, ~LayerMask.NameToLayer("Terrain"))) {	
+			if(Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(0.4f, 0.4f, 0)), out hit, float.MaxValue, ~(1 << LayerMask.NameToLayer("Terrain")))) {	
 
 				WorldTile tile = hit.collider.GetComponent<WorldTile>();
 				if(tile != null) {
@@ -514,7 +514,7 @@ public class WorldMapControl : MonoBehaviour {
 		}
 
 		if(!found) {	
-			if(Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(0.35f, 0.35f, 0)), out hit, float.MaxValue, ~LayerMask.NameToLayer("Terrain"))) {	
+			if(Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(0.35f, 0.35f, 0)), out hit, float.MaxValue, ~(1 << LayerMask.NameToLayer("Terrain")))) {	
 
 				WorldTile tile = hit.collider.GetComponent<WorldTile>();
 				if(tile != null) {
@@ -1109,7 +1109,7 @@ public class WorldMapControl : MonoBehaviour {
 
 		// A single tile in the same patch as the previous call reuses the existing root; patches
 		// is then left empty, so no shore colliders are rebuilt even if withShores is set, while
-		// hill colliders are added again under the old root.
+		// hill colliders are replaced under the old root.
 		if(!(tiles.Count == 1 && tiles[0].GetTilePatch() == lastPatch && testHightParent != null)) {
 
 			foreach(WorldTileData t in tiles) {
@@ -1135,6 +1135,10 @@ public class WorldMapControl : MonoBehaviour {
 			// Only the first tile's patch is remembered, so the reuse shortcut above applies only
 			// to a later single-tile call.
 			lastPatch = tiles[0].GetTilePatch();
+		} else {
+			foreach(Transform child in testHightParent.transform)
+				if(child.gameObject.layer == LayerMask.NameToLayer("WorldMapHeightTests"))
+					UnityEngine.Object.Destroy(child.gameObject);
 		}
 
 		foreach(WorldPatchData p in patches) {
