@@ -1258,11 +1258,13 @@ public class WorldMapCreator : MonoBehaviour {
 	}
 	
 	private void SetPatchMountains(WorldPatchData patch, PlaneCreationInfo info) {
+		PlaneCreationInfo baseInfo = info;
 		for (int x = 0; x < patchSizeX; x++) {
 			for (int y = 0; y < patchSizeY; y++) {
 				if (patch.tiles[x, y].Type == WorldTileType.MOUNTAIN) {
 					WorldTileData tile = patch.tiles[x, y];
 
+					info = baseInfo;
 					if (tile.Corrupted) {
 						// Corrupted mountains take their meshes from the SHADOW creation info.
 						info = WorldGlobal.mapGenerator.GetCreationInfo (PlaneType.SHADOW);
@@ -1550,6 +1552,12 @@ public class WorldMapCreator : MonoBehaviour {
 		if (aa) {
 			if (explored[1] && explored[3] && explored[7] && explored[5]) {
 				SetFOWMask (29, uv2, 8f);
+			} else if (explored[1] && explored[3] && explored[5]) {
+				SetFOWMask (25, uv2, 8f);
+			} else if (explored[3] && explored[5] && explored[7]) {
+				SetFOWMask (26, uv2, 8f);
+			} else if (explored[1] && explored[5] && explored[7]) {
+				SetFOWMask (27, uv2, 8f);
 			} else if (explored[1]) {
 				if (explored[3] && explored[7]) {
 					SetFOWMask (28, uv2, 8f);
@@ -1561,7 +1569,7 @@ public class WorldMapCreator : MonoBehaviour {
 							SetFOWMask (24, uv2, 8f);
 						} else {
 							if (explored[3]) {
-								SetFOWMask (28, uv2, 8f);
+								SetFOWMask (21, uv2, 8f);
 							} else {
 								SetFOWMask (15, uv2, 8f);
 							}
