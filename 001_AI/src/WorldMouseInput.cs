@@ -498,9 +498,9 @@ public class WorldMouseInput : MonoBehaviour {
                 {
                     if (tile.worldFeature.interactionType == FeatureInteractionType.SamePlayerInteraction)
                     {
-                        // The "as" cast gives null for a feature that is not a WFCity, and reading
-                        // CapturedBy then throws.
-                        if ((tile.worldFeature as WFCity).CapturedBy == WorldTurnManager.currentFaction)
+                        // Only a city captured by the current faction shows the City cursor; other
+                        // features show Normal.
+                        if (tile.worldFeature.IsCity && (tile.worldFeature as WFCity).CapturedBy == WorldTurnManager.currentFaction)
                         {
                             SetCursor(CursorType.City);
                         }
