@@ -318,12 +318,12 @@ public class WorldPlaneData
                             else
                             {
                                 tiles[x, 0].down = tiles[x, height - 1];
-                                tiles[x, 0].downLeft = tiles[x, height - 1];
+                                tiles[x, 0].downLeft = tiles[x - 1, height - 1];
                                 tiles[x, 0].downRight = tiles[x + 1, height - 1];
 
                                 tiles[x, height - 1].up = tiles[x, 0];
                                 tiles[x, height - 1].upLeft = tiles[x - 1, 0];
-                                tiles[x, height - 1].upRight = tiles[x, 0];
+                                tiles[x, height - 1].upRight = tiles[x + 1, 0];
                             }
                         }
 
