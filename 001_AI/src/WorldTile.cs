@@ -733,7 +733,7 @@ public class WorldTile : MonoBehaviour {
             if (!momSpellBreak && WorldGlobal.selectedArmy != null && WorldGlobal.selectedArmy.IsCurrentPlayer) {
                 if (data.army != null && data.army.IsCurrentPlayer && data.army.Tile.IsNeighbour(WorldGlobal.selectedArmy.Tile)) {
                     Singleton<WorldArmyManager>.Me.MergeArmy(data.army, WorldGlobal.selectedArmy, false);
-                } else if (data.IsExploredByCurrentPlayer && data.army != null && !data.army.IsCurrentPlayer) {
+                } else if (data.IsExploredByCurrentPlayer && data.army != null && !data.army.IsCurrentPlayer && !data.army.IsInvisible) {
                     WorldGlobal.me.StartCoroutine(Singleton<WorldCombatManager>.Me.Attack(WorldGlobal.selectedArmy, data));
                 } else if ((data.IsExploredByCurrentPlayer && data.army != null && !data.army.IsCurrentPlayer && !data.army.IsInvisible) ||
                         (data.IsExploredByCurrentPlayer && data.worldFeature != null && data.worldFeature.IsCity && data.worldFeature.CapturedBy != WorldGlobal.selectedArmy.faction)) {
