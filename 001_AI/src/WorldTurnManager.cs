@@ -386,8 +386,8 @@ public class WorldTurnManager : MonoBehaviour
                 // Patch for Planar Seal enchantment
                 bool canContinue = true;
                 while (canContinue) {
-                    // When the flag and enchantment are present, the AI branch also returns after
-                    // paying upkeep, so this coroutine ends without moving to the next faction.
+                    // When the flag and enchantment are present, the AI takes another turn after
+                    // paying upkeep; otherwise the loop ends and play moves to the next faction.
                     yield return WorldGlobal.me.StartCoroutine(WorldGlobal.ai.ControlFaction(currentFaction));
                     if (currentFaction.IsSorcerer && ((WorldSorcererLord)currentFaction).flags[12] > 0) {
                         WorldSorcererLord lord = currentFaction as WorldSorcererLord;
@@ -404,7 +404,7 @@ public class WorldTurnManager : MonoBehaviour
                                 lord.manaCrystals -= gpec.spell.manaUpkeepCost;
                             }
                             Singleton<WorldArmyManager>.Me.OnTurnStart();
-                            yield break;
+                            continue;
                         }
                     } else {
                         canContinue = false;
