@@ -45,7 +45,7 @@ this.additionalRange.SetColor(Color.grey);
 else
 {
 // The ring is removed as soon as the feature has no owner.
-UnityEngine.Object.Destroy(this.additionalRange);
+UnityEngine.Object.Destroy(this.additionalRange.gameObject);
 this.additionalRange = null;
 }
 }
@@ -79,7 +79,7 @@ this.additionalRange.SetColor(this.CapturedBy.factionColor);
 }
 else if (this.additionalRange != null)
 {
-UnityEngine.Object.Destroy(this.additionalRange);
+UnityEngine.Object.Destroy(this.additionalRange.gameObject);
 this.additionalRange = null;
 }
 	}
@@ -391,7 +391,7 @@ this.additionalRange.SetColor(this.CapturedBy.factionColor);
 }
 else if (this.additionalRange != null)
 {
-UnityEngine.Object.Destroy(this.additionalRange);
+UnityEngine.Object.Destroy(this.additionalRange.gameObject);
 this.additionalRange = null;
 }
 	}
@@ -425,7 +425,7 @@ this.additionalRange = null;
 			}
 			else
 			{
-				UnityEngine.Object.Destroy(this.additionalRange);
+				UnityEngine.Object.Destroy(this.additionalRange.gameObject);
 				this.additionalRange = null;
 			}
 		}
