@@ -390,6 +390,10 @@ namespace ZenleNo
           //recieving completed
 
         }
+        else if (state.receiveTimeoutCallback != null)
+        {
+          state.receiveTimeoutCallback();
+        }
         if (recieveCompleted)
         {
           //work with recived data
@@ -527,7 +531,7 @@ namespace ZenleNo
     }
     private static byte[] GetPackageInternal(byte head, object data, byte end)
     {
-      string temp = JsonConvert.SerializeObject(data);
+      string temp = JsonConvert.SerializeObject(data, new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii });
       if (onVerbose != null)
         onVerbose("JSON length: " + temp.Length);
       byte[] json = Encoding.ASCII.GetBytes(temp);
