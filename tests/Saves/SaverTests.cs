@@ -96,5 +96,19 @@ namespace Tests.Saves
             loaded.Remove(city);
             Assert.Equal(0, city.localFlags[2]);
         }
+
+        [Fact]
+        public void CitySetFlagEffectLoadedFromItsSaveClearsTheFlagWhenItEnds()
+        {
+            CityLocalFlagSetValueEffect saved = new CityLocalFlagSetValueEffect { flagID = 2, flagValue = 3, resetWhenEnds = true };
+            WFCity city = City(Make.Faction(), new WorldTileData(0, 0, false));
+
+            CityLocalFlagSetValueEffect loaded = new CityLocalFlagSetValueEffect();
+            loaded.Load(city, saved.Save().Split(' ').ToList());
+            Assert.Equal(3, city.localFlags[2]);
+
+            loaded.Remove(city);
+            Assert.Equal(0, city.localFlags[2]);
+        }
     }
 }
