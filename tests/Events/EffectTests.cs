@@ -42,6 +42,18 @@ namespace Tests.Events
         }
 
         [Fact]
+        public void CityMaxPopulationEffectAddsItsPowerAndRemoveTakesItBack()
+        {
+            WFCity city = City();
+            CEGeneric effect = new CEGeneric { power = 5, targetAttribute = cityAttribute.MaxPopulation, increase = IncreaseDecrease.Increase };
+
+            Run(effect.Apply(city, null));
+            Assert.Equal(5, city.maxPopulationBonus);
+            effect.Remove(city);
+            Assert.Equal(0, city.maxPopulationBonus);
+        }
+
+        [Fact]
         public void PlaneFlagEffectRemoveGivesTheControlledPlanesFlagBackExactly()
         {
             WorldPlaneData plane = new WorldPlaneData { id = 7 };
