@@ -119,5 +119,26 @@ namespace Tests.Battle
             veteran.ReceiveExperience(1000000, null);
             Assert.Equal(6, veteran.level);
         }
+
+        [Fact]
+        public void ACloneSpellWithNoFreeTileBesideItsTargetStillFinishes()
+        {
+            if (BattleGlobal.unitsMenager == null) BattleGlobal.unitsMenager = battle.gameObject.AddComponent<BattleUnitsMenager>();
+            BattleTile target = new GameObject("tile").AddComponent<BattleTile>();
+            BattleTile blocked = new GameObject("tile").AddComponent<BattleTile>();
+            target.graphNode = new Pathfinding.Node();
+            blocked.graphNode = new Pathfinding.Node { walkable = false };
+            blocked.x = 1;
+            target.right = blocked;
+            blocked.left = target;
+            target.unit = Unit();
+            BattleUnitsMenager.attackerUnits.Add(target.unit);
+            SpellManager.activeEffectCounter = 1;
+
+            System.Collections.IEnumerator routine = new CloneUnitEffect().Apply(target);
+            while (routine.MoveNext()) { }
+
+            Assert.Equal(0, SpellManager.activeEffectCounter);
+        }
     }
 }
