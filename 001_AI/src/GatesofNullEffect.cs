@@ -68,8 +68,7 @@ public class GatesofNullEffect : SpellEffect {
 
                 if (lastSpell.isCE)
                 {
-                    FinishApplying();
-                    yield break;
+                    continue;
                 }
 
                 if (UnityEngine.Random.Range(1, 101) <= DispelPanel.GetDispelChance(dispellerCost, targetTile.unit.currentTacticalSpells[i - 1].manaCastCost, dispelModifier, BattleTurnControl.currentFaction as WorldSorcererLord, targetTile.unit.currentTacticalSpells[i - 1].spellOwner))
@@ -83,7 +82,7 @@ public class GatesofNullEffect : SpellEffect {
                 StrategicSpell lastSpell = targetTile.unit.worldUnit.defaultStrategicSpells[i - 1];
 
                 if (lastSpell.isGlobal)
-                    break;
+                    continue;
 
                 if (UnityEngine.Random.Range(1, 101) <= DispelPanel.GetDispelChance(dispellerCost, lastSpell.manaCastCost, dispelModifier, BattleTurnControl.currentFaction as WorldSorcererLord, lastSpell.container.owner))
                 {
