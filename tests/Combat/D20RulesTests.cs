@@ -153,6 +153,19 @@ namespace Tests.Combat
         }
 
         [Fact]
+        public void MagicalDamageFlagHitsADefenderImmuneToMundaneWeapons()
+        {
+            D20Stats attacker = Make.Unit().stats;
+            attacker.localFlags[UnitLocalFlag.ProMagicalDamage] = 1;
+            D20Stats defender = Make.Unit().stats;
+            defender.weaponImunities.Add(WeaponType.Mundane);
+
+            SingleDamageResult hit = D20CombatEngine.RollDamage(attacker, null, defender, Make.Dice(6, DamageType.Slashing, WeaponType.Mundane)[0]);
+            Assert.False(hit.immune);
+            Assert.Equal(6, hit.damageRoll);
+        }
+
+        [Fact]
         public void StrengthFollowsTheGripAndFeatsAddDamage()
         {
             D20Stats s = WithBonuses(Make.Unit(SpecialAbility.Mauler, SpecialAbility.Sharpshooter).stats, 0, 0, 0, 0, str: 3);
@@ -193,6 +206,17 @@ namespace Tests.Combat
             Assert.Equal(8 + 3 * 4, s.MaxHitPointsPerFigure);
             Assert.Equal(4, s.savingThrows.fortitude);
             Assert.Equal(1, s.savingThrows.reflex);
+            Assert.Equal(3, s.baseAttackBonus);
+        }
+
+        [Fact]
+        public void AverageBaseAttackSkipsEveryFourthLevel()
+        {
+            D20Stats s = Make.Unit().stats;
+            s.characterClasses = new List<CharacterClass> { new CharacterClass { hitDie = 8, baseAttackProgression = BaseAttackProgressions.Average } };
+
+            s.SetLevel(5);
+
             Assert.Equal(3, s.baseAttackBonus);
         }
     }
