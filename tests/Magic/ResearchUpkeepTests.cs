@@ -49,6 +49,22 @@ namespace Tests.Magic
             Assert.Equal(cost, spell.ManaResearchCost);
         }
 
+        [Fact]
+        public void EachInfusionAddsEveryBoostDieToTheSpellDamage()
+        {
+            StrategicSpell spell = Spell();
+            DamageEffect damage = new DamageEffect { damageDies = Make.Dice(1, DamageType.Fire).ToArray() };
+            spell.effects.Add(damage);
+            DamageDie[] boost = Make.Dice(1, DamageType.Fire).Concat(Make.Dice(1, DamageType.Cold)).ToArray();
+            spell.overloadEffect = new[] { new GeneralSpellOverloadEffect { Item = new OverloadDamageBoost { damageDies = boost } } };
+            spell.overloadCount = 2;
+            BattleGlobal.abilityCaster = null;
+
+            spell.HandleOverload();
+
+            Assert.Equal(new[] { DamageType.Fire, DamageType.Fire, DamageType.Cold, DamageType.Fire, DamageType.Cold }, damage.damageDies.Select(d => d.damageType));
+        }
+
         /// <summary>The lord's enchantment of itself: its effect raises the lord's research while it lasts.</summary>
         GlobalPlayerEnchantmentContainer Enchantment(int upkeep)
         {
