@@ -61,7 +61,7 @@ public class WFShrine : WorldFeature
             }
             else
             {
-                Destroy(additionalRange);
+                Destroy(additionalRange.gameObject);
                 additionalRange = null;
             }
         }
@@ -304,7 +304,7 @@ public class WFShrine : WorldFeature
         {
             if (additionalRange != null)
             {
-                Destroy(additionalRange);
+                Destroy(additionalRange.gameObject);
                 additionalRange = null;
             }
         }
