@@ -103,7 +103,7 @@ public class WFHowlingMine : CityAffectingWorldFeature
 		}
 		else if (this.additionalRange != null)
 		{
-			UnityEngine.Object.Destroy(this.additionalRange);
+			UnityEngine.Object.Destroy(this.additionalRange.gameObject);
 			this.additionalRange = null;
 		}
 	}
@@ -135,7 +135,7 @@ public class WFHowlingMine : CityAffectingWorldFeature
 			}
 			else
 			{
-				UnityEngine.Object.Destroy(this.additionalRange);
+				UnityEngine.Object.Destroy(this.additionalRange.gameObject);
 				this.additionalRange = null;
 			}
 		}
