@@ -55,7 +55,7 @@ public class WFAncientRuin : WorldFeatureRestorable
         {
             if (additionalRange != null)
             {
-                UnityEngine.Object.Destroy(additionalRange);
+                UnityEngine.Object.Destroy(additionalRange.gameObject);
                 additionalRange = null;
             }
         }
@@ -90,7 +90,7 @@ public class WFAncientRuin : WorldFeatureRestorable
             }
             else
             {
-                UnityEngine.Object.Destroy(additionalRange);
+                UnityEngine.Object.Destroy(additionalRange.gameObject);
                 additionalRange = null;
             }
         }
