@@ -107,6 +107,33 @@ namespace Tests.Battle
             Assert.Equal(0, capped.Stats.totalExperience);
         }
 
+        /// <summary>
+        /// A summoning that the battle's flag forbids summons nothing, yet finishes its part, so the
+        /// spell's resolution that waits for its effects goes on.
+        /// </summary>
+        [Fact]
+        public void ASummoningTheBattleForbidsStillFinishes()
+        {
+            BattleGlobal before = BattleGlobal.me;
+            BattleGlobal.me = battle;
+            battle.combatFlags[1] = 1;
+            SpellManager.activeEffectCounter = 0;
+            try
+            {
+                SummoningEffect summoning = new SummoningEffect();
+                summoning.StartApplying();
+                System.Collections.IEnumerator apply = summoning.Apply((BattleTile)null);
+                while (apply.MoveNext()) { }
+
+                Assert.Equal(0, SpellManager.activeEffectCounter);
+            }
+            finally
+            {
+                battle.combatFlags[1] = 0;
+                BattleGlobal.me = before;
+            }
+        }
+
         [Fact]
         public void ExperienceLevelsUpAtLevelTimesAThousandUpToFiveLevelsAboveTheStart()
         {
