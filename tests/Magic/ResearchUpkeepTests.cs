@@ -121,6 +121,29 @@ namespace Tests.Magic
             Assert.Equal(upkeep, lord.TotalMagicUpkeep);
         }
 
+        /// <summary>
+        /// A battle spell's duration overload is added once: handling the overload again, or on the
+        /// copy that a combat enchantment keeps, leaves the duration as the first handling made it.
+        /// </summary>
+        [Fact]
+        public void AnOverloadedDurationIsAddedOnceHoweverOftenTheOverloadIsHandled()
+        {
+            BattleGlobal.abilityCaster = null;
+            TacticalSpell spell = new TacticalSpell
+            {
+                spellCircles = new[] { SpellCircle.LIFE }, descriptors = new descriptorType[0], effects = new List<SpellEffect>(), duration = 3, overloadCount = 1,
+                overloadEffect = new[] { new GeneralSpellOverloadEffect { Item = new OverloadDurationBoost { power = 2 } } },
+            };
+
+            spell.HandleOverload();
+            spell.HandleOverload();
+            TacticalSpell kept = spell.EmptyClone();
+            kept.HandleOverload();
+
+            Assert.Equal(5, spell.duration);
+            Assert.Equal(5, kept.duration);
+        }
+
         [Fact]
         public void SpellbookSpellsHaveTheEffectsTheirDataNames()
         {
