@@ -1272,7 +1272,7 @@ public class WorldFeature : WorldDetail
 				// affected.
 				List<Material> tempMaterials = new List<Material>(ren.sharedMaterials);
 				tempMaterials.Add(outlineMat);
-				ren.materials = tempMaterials.ToArray();
+				ren.sharedMaterials = tempMaterials.ToArray();
 			}
 		}
 		else
@@ -1284,7 +1284,7 @@ public class WorldFeature : WorldDetail
 					List<Material> tempMaterials = new List<Material>(child.GetComponent<Renderer>().sharedMaterials);
 					tempMaterials.Add(outlineMat);
 
-					child.GetComponent<Renderer>().materials = tempMaterials.ToArray();
+					child.GetComponent<Renderer>().sharedMaterials = tempMaterials.ToArray();
 				}
 			}
 		}
@@ -1301,7 +1301,7 @@ public class WorldFeature : WorldDetail
 				// materials.
 				tempMaterials.RemoveAll(m => m == WorldFeaturesManager.Me.constOutline);
 				tempMaterials.RemoveAll(m => m == WorldFeaturesManager.Me.hoverOutline);
-				ren.materials = tempMaterials.ToArray();
+				ren.sharedMaterials = tempMaterials.ToArray();
 			}
 		}
 		else
@@ -1313,7 +1313,7 @@ public class WorldFeature : WorldDetail
 					List<Material> tempMaterials = new List<Material>(child.GetComponent<Renderer>().sharedMaterials);
 					tempMaterials.RemoveAll(m => m == WorldFeaturesManager.Me.constOutline);
 					tempMaterials.RemoveAll(m => m == WorldFeaturesManager.Me.hoverOutline);
-					child.GetComponent<Renderer>().materials = tempMaterials.ToArray();
+					child.GetComponent<Renderer>().sharedMaterials = tempMaterials.ToArray();
 				}
 			}
 		}
