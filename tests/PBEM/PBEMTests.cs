@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using PBEM;
 using Xunit;
 using ZenleNo;
@@ -158,6 +159,32 @@ namespace Tests.PBEM
             Ask<FullPlayerInfo>((r, t) => PBEMClient.LoginPlayerToGameServer(code, LoginType.WASTELANDS_INTERACTIVE, "bob", "b-secret", GameType.WOM, 0, r, t));
             claimed = Ask<SessionInfoPacket>((r, t) => PBEMClient.LockSession(code, session, r, t)).sessionDetail;
             Assert.Equal(turnSave, Fetch(claimed.ftpLink));
+        }
+
+        [Fact]
+        public void AConnectionThatTheServerClosesBeforeItsReplyEndsTheRequestAsATimeout()
+        {
+            // A server that reads the request and hangs up: the request ends at once, as a timeout,
+            // rather than waiting with no answer.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                PBEMClient.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, err => answers.Add(err));
+                using (TcpClient peer = listener.AcceptTcpClient())
+                {
+                    Assert.Equal(GeneralErrorCode.OK, Assert.IsType<GeneralErrorCode>(Next()));
+                    PBEMClient.LoginToServer((data, type) => answers.Add(data), () => answers.Add(new TimeoutException("receive timeout")));
+                    Assert.True(peer.GetStream().Read(new byte[1024], 0, 1024) > 0);
+                }
+                object answer;
+                Assert.True(answers.TryTake(out answer, Wait), "no answer within " + Wait + " ms");
+                Assert.IsType<TimeoutException>(answer);
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]
