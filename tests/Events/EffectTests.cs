@@ -77,6 +77,27 @@ namespace Tests.Events
         }
 
         [Fact]
+        public void DispelEnchantmentGrantsTheGoldThatItsDescriptionShows()
+        {
+            WorldSorcererLord lord = Make.Lord();
+            WorldRandomEventManager manager = new GameObject("WOther").AddComponent<WorldRandomEventManager>();
+            manager.currentLord = lord;
+            WorldGlobal.eventManager = manager;
+            float gold = lord.Gold;
+            Random.InitState(5);
+            DispelEnchantment effect = new DispelEnchantment { power = new ValueRandomness { Item = new eventRandomValue { min = 10, max = 1000 } } };
+
+            // Applied, then described, as the event panel does.
+            Run(effect.Apply(City()));
+            MultiKeyLabelManager labels = new MultiKeyLabelManager();
+            effect.EventInfo(labels);
+
+            int shown = int.Parse((string)Assert.Single(Assert.Single(labels.descriptions).args));
+            Assert.InRange(shown, 10, 999);
+            Assert.Equal(gold + shown, lord.Gold);
+        }
+
+        [Fact]
         public void EventDurationIsDrawnBetweenMinAndMaxOrFixedOrEndsByChance()
         {
             Random.InitState(11);
