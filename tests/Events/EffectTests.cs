@@ -77,6 +77,22 @@ namespace Tests.Events
         }
 
         [Fact]
+        public void ALordFlagEventLoadedFromASaveIsRevertedWhenItEnds()
+        {
+            WorldSorcererLord lord = Make.Lord();
+            WorldTurnManager.currentFaction = lord;
+            lord.flags[3] = 1;
+            LocalFlagChangeValue effect = new LocalFlagChangeValue { flagID = 3, flagValue = 2, revertable = true };
+
+            effect.Load(new string[0], null);
+            Run(effect.Apply(null));
+            Assert.Equal(3, lord.flags[3]);
+            effect.Remove(null);
+
+            Assert.Equal(1, lord.flags[3]);
+        }
+
+        [Fact]
         public void DispelEnchantmentGrantsTheGoldThatItsDescriptionShows()
         {
             WorldSorcererLord lord = Make.Lord();
