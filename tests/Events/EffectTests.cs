@@ -114,6 +114,31 @@ namespace Tests.Events
         }
 
         [Fact]
+        public void DoubleCriticalChanceRemoveGivesTheCriticalRangeBackExactly()
+        {
+            BattleUnit unit = new GameObject("unit").AddComponent<BattleUnit>();
+            unit.worldUnit = Make.Unit();
+            unit.currentTacticalSpells.Add(new TacticalSpell { effects = new List<SpellEffect>() });
+            Attack sword = new Attack { criticalRange = 19 };
+            unit.Stats.attacks.Add(sword);
+            BattleTile tile = new GameObject("tile").AddComponent<BattleTile>();
+            tile.unit = unit;
+
+            DoubleCriticalChanceEffect cast = new DoubleCriticalChanceEffect();
+            Run(cast.Apply(tile));
+            Assert.Equal(17, sword.criticalRange);
+            cast.Remove(tile);
+            Assert.Equal(19, sword.criticalRange);
+
+            sword.criticalRange = 20;
+            DoubleCriticalChanceEffect auto = new DoubleCriticalChanceEffect();
+            auto.AutoApply(tile);
+            Assert.Equal(19, sword.criticalRange);
+            auto.Remove(tile);
+            Assert.Equal(20, sword.criticalRange);
+        }
+
+        [Fact]
         public void EventDurationIsDrawnBetweenMinAndMaxOrFixedOrEndsByChance()
         {
             Random.InitState(11);
