@@ -35,6 +35,23 @@ namespace Tests.Diplomacy
         }
 
         [Fact]
+        public void AWorldResourceDealForSomeTurnsSharesTheResourcesOnceAndRunsItsTurns()
+        {
+            AIDiplomacySubject resources = new AIDiplomacySubject { subject = AIDiplomacySubjectType.WORLD_RESOURCE, turnCount = 2 };
+            resources.worldResources.Add(WorldTileResources.ADAMANTINE);
+            AIDiplomacyRequest r = Request(resources);
+            r.state = AIDiplomacyRequestState.ACCEPTED;
+
+            for (int turn = 0; turn < 3; turn++)
+                resources.MakeSubjectLive(r, AIDiplomacySide.GIVE);
+
+            // What the sender gives goes to the recipient.
+            Assert.Equal(new[] { WorldTileResources.ADAMANTINE }, r.recipient.sharedResources);
+            Assert.Empty(r.sender.sharedResources);
+            Assert.Equal(AIDiplomacySubjectState.ENDED, resources.state);
+        }
+
+        [Fact]
         public void AWarDeclarationCannotBeAnsweredUnlessAThirdPartyIsNamed()
         {
             Assert.True(Request(StateChange(AIRelationsState.PEACE)).Answerable);
