@@ -41,7 +41,7 @@ public class MovementPointsMultiplierEffect : SpellEffect
 	}
 	public override void Remove(BattleTile targetTile, bool unitDied = false)
 	{
-		if (added)
+		if (added && targetTile.unit != null)
 		{
 			targetTile.unit.Stats.statsModificationsIndicator[6]++;
 			if (power < 1f)
