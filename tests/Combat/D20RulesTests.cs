@@ -83,6 +83,23 @@ namespace Tests.Combat
         }
 
         [Fact]
+        public void AnItemsSpellResistanceComesOffWithTheItem()
+        {
+            D20Stats s = Make.Stats();
+            s.itemsContainer = new ItemsContainer { slots = new List<ItemSlot>() };
+            ItemMisc ring = new ItemMisc { spellResistanceBonus = 5 };
+            ring.specialAbilities.Add(ItemSpecialAbility.SpellResistance);
+
+            ring.Equip(s, false);
+            Assert.Equal(5, s.spellResistance);
+            ring.Remove(s, false);
+            ring.Equip(s, false);
+            Assert.Equal(5, s.spellResistance);
+            ring.Remove(s, false);
+            Assert.Equal(0, s.spellResistance);
+        }
+
+        [Fact]
         public void MindSpellsFailOnTheMindlessAndCharmsOnTheCharmImmune()
         {
             SpellResolutionResults onUndead = D20SpellEngine.ResolveSpell(Make.Unit(SpecialAbility.Undead).stats, Spell(5, descriptors: descriptorType.MindAffecting));
