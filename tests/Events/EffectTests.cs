@@ -139,6 +139,18 @@ namespace Tests.Events
         }
 
         [Fact]
+        public void KillPopulationEffectTakesItsPercentOfThePeople()
+        {
+            WFCity city = City();
+            city.currentPopulation = 10000f;
+            city.lastGrowthLevel = city.GrowthLevel;
+            KillPopulationEffect effect = new KillPopulationEffect { power = 20 };
+
+            Run(effect.Apply(city, new SpellResolutionResults { Successful = true }));
+            Assert.Equal(8000f, city.CurrentPopulation);
+        }
+
+        [Fact]
         public void EventDurationIsDrawnBetweenMinAndMaxOrFixedOrEndsByChance()
         {
             Random.InitState(11);
