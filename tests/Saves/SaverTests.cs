@@ -110,5 +110,20 @@ namespace Tests.Saves
             loaded.Remove(city);
             Assert.Equal(0, city.localFlags[2]);
         }
+
+        [Fact]
+        public void MaxLevelEffectLoadedFromItsSaveGivesTheSavedLevelBackOnRemove()
+        {
+            WorldUnitData unit = Make.Unit();
+            unit.stats.level = 6;
+            unit.defaultStrategicSpells.Add(new StrategicSpell { effects = new List<SpellEffect>() });
+
+            MaxLevelEffect loaded = new MaxLevelEffect();
+            loaded.Load(unit, new MaxLevelEffect { originalLevel = 2 }.Save().Split(' ').ToList());
+            Assert.Equal("2", loaded.Save());
+
+            loaded.Remove(unit);
+            Assert.Equal(2, unit.stats.level);
+        }
     }
 }
