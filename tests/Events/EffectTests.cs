@@ -41,6 +41,26 @@ namespace Tests.Events
             Assert.Equal(4, city.localFlags[2]);
         }
 
+        /// <summary>Savage weather at a sure chance destroys every finished building, the first one too.</summary>
+        [Fact]
+        public void SavageWeatherAtASureChanceDestroysEveryFinishedBuilding()
+        {
+            WFCity city = City();
+            city.CapturedBy = Make.Faction();
+            city.CapturedBy.isControledByPlayer = false;
+            for (int i = 0; i < 2; i++)
+            {
+                WFCityBuilding building = new GameObject("building").AddComponent<WFCityBuilding>();
+                building.underConstruction = false;
+                building.abilities = new List<WFCityBuildingAbility>();
+                city.buildings.Add(building);
+            }
+
+            Run(new SavageWeatherEffect { chance = 100 }.OnTurnStart(city));
+
+            Assert.Empty(city.buildings);
+        }
+
         [Fact]
         public void CityMaxPopulationEffectAddsItsPowerAndRemoveTakesItBack()
         {
