@@ -110,11 +110,15 @@ namespace Tests.Host
                 Assert.Equal(rival, EnchantmentOwner(host.QuickSave(5), 4));
                 Assert.Equal("spellClearThought", Label(Since(host, mark), "spellBindingTemplate(Clone)/nameLabel"));
 
-                // The next turn's binding takes it.
+                // The next turn's binding takes it; confirmed with no row chosen, the window closes
+                // as a cancel does and the stored spell binds it after.
                 host.Send(HostJobsTests.EndTurn + HostJobsTests.EndTurn);
                 Cast(host, "spellSpellSnare", 6);
-                host.Send("click spellBindingTemplate(Clone)\nclick dispelButton\nframes 5\n");
-                Assert.Equal("FactionID=0", EnchantmentOwner(host.QuickSave(7), 4));
+                host.Send("click dispelButton\nframes 5\n");
+                Assert.Equal(rival, EnchantmentOwner(host.QuickSave(7), 4));
+                host.Send("key F6\nclick MagicCastingButton\nclick storedTab\nclick CastItem1\nclick SpellReminderCast\nframes 5\n"
+                    + "click spellBindingTemplate(Clone)\nclick dispelButton\nframes 5\n");
+                Assert.Equal("FactionID=0", EnchantmentOwner(host.QuickSave(8), 4));
             }
         }
 
