@@ -156,6 +156,15 @@ namespace Tests.Host
                 host.Send("drag SlotCHEST itemsCatcher\n");
                 List<string> off = host.QuickSave(4);
                 Assert.DoesNotContain(off, l => l.StartsWith("Items=") && l.Contains(id + " CHEST"));
+
+                // A name of several words (as one typed for the item) keeps its spaces through a load.
+                string text = host.QuickSaveText();
+                int item = text.IndexOf("\tID=" + id + "\n", text.IndexOf("ItemsVault= {", text.IndexOf("Player=True", StringComparison.Ordinal), StringComparison.Ordinal), StringComparison.Ordinal);
+                int name = text.IndexOf("\tName=", item, StringComparison.Ordinal);
+                text = text.Substring(0, name) + "\tName=Old Quilted Coat" + text.Substring(text.IndexOf('\n', name));
+                host.Send("click forgeButton\nframes 5\n");
+                Load(host, text);
+                Assert.Equal("Old Quilted Coat", HostJobsTests.Value(Vault(Player(host.QuickSave(8))).Single(i => HostJobsTests.Value(i, "ID") == id), "Name"));
             }
         }
 
