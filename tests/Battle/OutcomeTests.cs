@@ -107,6 +107,33 @@ namespace Tests.Battle
             Assert.Equal(0, capped.Stats.totalExperience);
         }
 
+        /// <summary>
+        /// A summoning that the battle's flag forbids summons nothing, yet finishes its part, so the
+        /// spell's resolution that waits for its effects goes on.
+        /// </summary>
+        [Fact]
+        public void ASummoningTheBattleForbidsStillFinishes()
+        {
+            BattleGlobal before = BattleGlobal.me;
+            BattleGlobal.me = battle;
+            battle.combatFlags[1] = 1;
+            SpellManager.activeEffectCounter = 0;
+            try
+            {
+                SummoningEffect summoning = new SummoningEffect();
+                summoning.StartApplying();
+                System.Collections.IEnumerator apply = summoning.Apply((BattleTile)null);
+                while (apply.MoveNext()) { }
+
+                Assert.Equal(0, SpellManager.activeEffectCounter);
+            }
+            finally
+            {
+                battle.combatFlags[1] = 0;
+                BattleGlobal.me = before;
+            }
+        }
+
         [Fact]
         public void ExperienceLevelsUpAtLevelTimesAThousandUpToFiveLevelsAboveTheStart()
         {
@@ -118,6 +145,27 @@ namespace Tests.Battle
             D20Stats veteran = Make.Unit().stats;
             veteran.ReceiveExperience(1000000, null);
             Assert.Equal(6, veteran.level);
+        }
+
+        [Fact]
+        public void ACloneSpellWithNoFreeTileBesideItsTargetStillFinishes()
+        {
+            if (BattleGlobal.unitsMenager == null) BattleGlobal.unitsMenager = battle.gameObject.AddComponent<BattleUnitsMenager>();
+            BattleTile target = new GameObject("tile").AddComponent<BattleTile>();
+            BattleTile blocked = new GameObject("tile").AddComponent<BattleTile>();
+            target.graphNode = new Pathfinding.Node();
+            blocked.graphNode = new Pathfinding.Node { walkable = false };
+            blocked.x = 1;
+            target.right = blocked;
+            blocked.left = target;
+            target.unit = Unit();
+            BattleUnitsMenager.attackerUnits.Add(target.unit);
+            SpellManager.activeEffectCounter = 1;
+
+            System.Collections.IEnumerator routine = new CloneUnitEffect().Apply(target);
+            while (routine.MoveNext()) { }
+
+            Assert.Equal(0, SpellManager.activeEffectCounter);
         }
     }
 }

@@ -41,6 +41,38 @@ namespace Tests.Events
             Assert.Equal(4, city.localFlags[2]);
         }
 
+        /// <summary>Savage weather at a sure chance destroys every finished building, the first one too.</summary>
+        [Fact]
+        public void SavageWeatherAtASureChanceDestroysEveryFinishedBuilding()
+        {
+            WFCity city = City();
+            city.CapturedBy = Make.Faction();
+            city.CapturedBy.isControledByPlayer = false;
+            for (int i = 0; i < 2; i++)
+            {
+                WFCityBuilding building = new GameObject("building").AddComponent<WFCityBuilding>();
+                building.underConstruction = false;
+                building.abilities = new List<WFCityBuildingAbility>();
+                city.buildings.Add(building);
+            }
+
+            Run(new SavageWeatherEffect { chance = 100 }.OnTurnStart(city));
+
+            Assert.Empty(city.buildings);
+        }
+
+        [Fact]
+        public void CityMaxPopulationEffectAddsItsPowerAndRemoveTakesItBack()
+        {
+            WFCity city = City();
+            CEGeneric effect = new CEGeneric { power = 5, targetAttribute = cityAttribute.MaxPopulation, increase = IncreaseDecrease.Increase };
+
+            Run(effect.Apply(city, null));
+            Assert.Equal(5, city.maxPopulationBonus);
+            effect.Remove(city);
+            Assert.Equal(0, city.maxPopulationBonus);
+        }
+
         [Fact]
         public void PlaneFlagEffectRemoveGivesTheControlledPlanesFlagBackExactly()
         {
@@ -62,6 +94,80 @@ namespace Tests.Events
 
             Assert.Equal(1, plane.planeFlags[0]);
             Assert.Equal(0, WorldUniverse.planes[0].planeFlags[0]);
+        }
+
+        [Fact]
+        public void ALordFlagEventLoadedFromASaveIsRevertedWhenItEnds()
+        {
+            WorldSorcererLord lord = Make.Lord();
+            WorldTurnManager.currentFaction = lord;
+            lord.flags[3] = 1;
+            LocalFlagChangeValue effect = new LocalFlagChangeValue { flagID = 3, flagValue = 2, revertable = true };
+
+            effect.Load(new string[0], null);
+            Run(effect.Apply(null));
+            Assert.Equal(3, lord.flags[3]);
+            effect.Remove(null);
+
+            Assert.Equal(1, lord.flags[3]);
+        }
+
+        [Fact]
+        public void DispelEnchantmentGrantsTheGoldThatItsDescriptionShows()
+        {
+            WorldSorcererLord lord = Make.Lord();
+            WorldRandomEventManager manager = new GameObject("WOther").AddComponent<WorldRandomEventManager>();
+            manager.currentLord = lord;
+            WorldGlobal.eventManager = manager;
+            float gold = lord.Gold;
+            Random.InitState(5);
+            DispelEnchantment effect = new DispelEnchantment { power = new ValueRandomness { Item = new eventRandomValue { min = 10, max = 1000 } } };
+
+            // Applied, then described, as the event panel does.
+            Run(effect.Apply(City()));
+            MultiKeyLabelManager labels = new MultiKeyLabelManager();
+            effect.EventInfo(labels);
+
+            int shown = int.Parse((string)Assert.Single(Assert.Single(labels.descriptions).args));
+            Assert.InRange(shown, 10, 999);
+            Assert.Equal(gold + shown, lord.Gold);
+        }
+
+        [Fact]
+        public void DoubleCriticalChanceRemoveGivesTheCriticalRangeBackExactly()
+        {
+            BattleUnit unit = new GameObject("unit").AddComponent<BattleUnit>();
+            unit.worldUnit = Make.Unit();
+            unit.currentTacticalSpells.Add(new TacticalSpell { effects = new List<SpellEffect>() });
+            Attack sword = new Attack { criticalRange = 19 };
+            unit.Stats.attacks.Add(sword);
+            BattleTile tile = new GameObject("tile").AddComponent<BattleTile>();
+            tile.unit = unit;
+
+            DoubleCriticalChanceEffect cast = new DoubleCriticalChanceEffect();
+            Run(cast.Apply(tile));
+            Assert.Equal(17, sword.criticalRange);
+            cast.Remove(tile);
+            Assert.Equal(19, sword.criticalRange);
+
+            sword.criticalRange = 20;
+            DoubleCriticalChanceEffect auto = new DoubleCriticalChanceEffect();
+            auto.AutoApply(tile);
+            Assert.Equal(19, sword.criticalRange);
+            auto.Remove(tile);
+            Assert.Equal(20, sword.criticalRange);
+        }
+
+        [Fact]
+        public void KillPopulationEffectTakesItsPercentOfThePeople()
+        {
+            WFCity city = City();
+            city.currentPopulation = 10000f;
+            city.lastGrowthLevel = city.GrowthLevel;
+            KillPopulationEffect effect = new KillPopulationEffect { power = 20 };
+
+            Run(effect.Apply(city, new SpellResolutionResults { Successful = true }));
+            Assert.Equal(8000f, city.CurrentPopulation);
         }
 
         [Fact]

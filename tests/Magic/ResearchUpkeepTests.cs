@@ -49,6 +49,22 @@ namespace Tests.Magic
             Assert.Equal(cost, spell.ManaResearchCost);
         }
 
+        [Fact]
+        public void EachInfusionAddsEveryBoostDieToTheSpellDamage()
+        {
+            StrategicSpell spell = Spell();
+            DamageEffect damage = new DamageEffect { damageDies = Make.Dice(1, DamageType.Fire).ToArray() };
+            spell.effects.Add(damage);
+            DamageDie[] boost = Make.Dice(1, DamageType.Fire).Concat(Make.Dice(1, DamageType.Cold)).ToArray();
+            spell.overloadEffect = new[] { new GeneralSpellOverloadEffect { Item = new OverloadDamageBoost { damageDies = boost } } };
+            spell.overloadCount = 2;
+            BattleGlobal.abilityCaster = null;
+
+            spell.HandleOverload();
+
+            Assert.Equal(new[] { DamageType.Fire, DamageType.Fire, DamageType.Cold, DamageType.Fire, DamageType.Cold }, damage.damageDies.Select(d => d.damageType));
+        }
+
         /// <summary>The lord's enchantment of itself: its effect raises the lord's research while it lasts.</summary>
         GlobalPlayerEnchantmentContainer Enchantment(int upkeep)
         {
@@ -103,6 +119,29 @@ namespace Tests.Magic
             lord.currentlyCastSpell.currentCastCost = paid;
 
             Assert.Equal(upkeep, lord.TotalMagicUpkeep);
+        }
+
+        /// <summary>
+        /// A battle spell's duration overload is added once: handling the overload again, or on the
+        /// copy that a combat enchantment keeps, leaves the duration as the first handling made it.
+        /// </summary>
+        [Fact]
+        public void AnOverloadedDurationIsAddedOnceHoweverOftenTheOverloadIsHandled()
+        {
+            BattleGlobal.abilityCaster = null;
+            TacticalSpell spell = new TacticalSpell
+            {
+                spellCircles = new[] { SpellCircle.LIFE }, descriptors = new descriptorType[0], effects = new List<SpellEffect>(), duration = 3, overloadCount = 1,
+                overloadEffect = new[] { new GeneralSpellOverloadEffect { Item = new OverloadDurationBoost { power = 2 } } },
+            };
+
+            spell.HandleOverload();
+            spell.HandleOverload();
+            TacticalSpell kept = spell.EmptyClone();
+            kept.HandleOverload();
+
+            Assert.Equal(5, spell.duration);
+            Assert.Equal(5, kept.duration);
         }
 
         [Fact]
