@@ -334,22 +334,22 @@ public class AIArmyElementalOrder
                 break;
 
             case AIArmyElementalOrderType.CORRUPT_PURIFY:
-                WorldUnitData misiek = army.units.Find(u => u.template.AITypes.Contains(AIUnitType.CORRUPT) || u.template.AITypes.Contains(AIUnitType.PURIFY));
-                if (misiek != null)
+                WorldUnitData corruptOrPurifyUnit = army.units.Find(u => u.template.AITypes.Contains(AIUnitType.CORRUPT) || u.template.AITypes.Contains(AIUnitType.PURIFY));
+                if (corruptOrPurifyUnit != null)
                 {
                     // Ability 3 is tried before ability 4; the step resolves even if neither
                     // exists.
-                    if (misiek.stats.strategicAbilities.Contains(3))
+                    if (corruptOrPurifyUnit.stats.strategicAbilities.Contains(3))
                     {
-                        WorldGlobal.abilityCaster = misiek;
-                        StrategicAbility sd = misiek.stats.activeStrategicAbilities.Find(ab => ab.ID == 3);
-                        if (sd != null) WorldGlobal.me.StartCoroutine(sd.Cast(misiek.army.Tile));
+                        WorldGlobal.abilityCaster = corruptOrPurifyUnit;
+                        StrategicAbility sd = corruptOrPurifyUnit.stats.activeStrategicAbilities.Find(ab => ab.ID == 3);
+                        if (sd != null) WorldGlobal.me.StartCoroutine(sd.Cast(corruptOrPurifyUnit.army.Tile));
                     }
-                    else if (misiek.stats.strategicAbilities.Contains(4))
+                    else if (corruptOrPurifyUnit.stats.strategicAbilities.Contains(4))
                     {
-                        WorldGlobal.abilityCaster = misiek;
-                        StrategicAbility sd = misiek.stats.activeStrategicAbilities.Find(ab => ab.ID == 4);
-                        if (sd != null) WorldGlobal.me.StartCoroutine(sd.Cast(misiek.army.Tile));
+                        WorldGlobal.abilityCaster = corruptOrPurifyUnit;
+                        StrategicAbility sd = corruptOrPurifyUnit.stats.activeStrategicAbilities.Find(ab => ab.ID == 4);
+                        if (sd != null) WorldGlobal.me.StartCoroutine(sd.Cast(corruptOrPurifyUnit.army.Tile));
                     }
                 }
                 resolved = true;
@@ -431,8 +431,8 @@ public class AIArmyElementalOrder
                 else if (!settler.stats.strategicAbilities.Contains(0)) toRet = true; break;
 
             case AIArmyElementalOrderType.CORRUPT_PURIFY:
-                WorldUnitData misiek = army.units.Find(u => u.template.AITypes.Contains(AIUnitType.CORRUPT) || u.template.AITypes.Contains(AIUnitType.PURIFY));
-                if (misiek == null) toRet = true; break;
+                WorldUnitData corruptOrPurifyUnit = army.units.Find(u => u.template.AITypes.Contains(AIUnitType.CORRUPT) || u.template.AITypes.Contains(AIUnitType.PURIFY));
+                if (corruptOrPurifyUnit == null) toRet = true; break;
 
             case AIArmyElementalOrderType.BUILD_SIPHON:
                 if (Target.worldFeature == null || (Target.worldFeature != null && Target.worldFeature.GetType() != typeof(WFNode) || !army.units.Any(u => u.template.AITypes.Contains(AIUnitType.SIPHON) && u.stats.strategicAbilities.Contains(1))))

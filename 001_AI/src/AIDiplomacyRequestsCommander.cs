@@ -718,10 +718,10 @@ public class AIDiplomacyRequestsCommander {
                 return oAwD > sAwD;
             }
         case AIDiplomacyKey.ASKFOR:
-            int anwed = (AIDiplomacyRequestMaker.GetSubjectsGoldValue(AIDiplomacySide.EXCHANGE_FOR, request, request.recipient));
+            int askedValue = (AIDiplomacyRequestMaker.GetSubjectsGoldValue(AIDiplomacySide.EXCHANGE_FOR, request, request.recipient));
             // The recipient must be able to give more than the asked value, with no earlier ASKFOR
             // from this sender within askForFailTurnCount turns.
-            bool able = anwed < request.RecipientSideStats.HowMuchICanGive();
+            bool able = askedValue < request.RecipientSideStats.HowMuchICanGive();
 
             bool compare = request.recipient.AIStats.GetHistoryEntries((e) => (e.senderID == request.sender.factionID) && (e.turn + AIConstants.Diplomacy.askForFailTurnCount > WorldTurnManager.turnCounter) && (e.key == AIDiplomacyKey.ASKFOR)) == 0;
 

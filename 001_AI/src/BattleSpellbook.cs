@@ -399,8 +399,8 @@ public class BattleSpellbook : GenericGUIWindow
             item.gameObject.SetActive(false);
         }
 
-        CastItem ieeeeem = side.items.Cast<CastItem>().Where(a => a.spell == spell).First();
-        CastItem info = GameObject.Instantiate(ieeeeem.gameObject).GetComponent<CastItem>();
+        CastItem sourceItem = side.items.Cast<CastItem>().Where(a => a.spell == spell).First();
+        CastItem info = GameObject.Instantiate(sourceItem.gameObject).GetComponent<CastItem>();
         info.transform.parent = side.other.transform;
         info.transform.localScale = Vector3.one;
         info.gameObject.transform.localPosition = side.other.items[0].transform.localPosition;

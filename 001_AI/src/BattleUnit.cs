@@ -464,16 +464,16 @@ public class BattleUnit : MonoBehaviour
 				i++;
 			}
 			
-			int doesnit = 0;
+			int finishedCount = 0;
 			foreach(bool b in membersMoveFinish)
 			{
 				if(b)
-					doesnit++;
+					finishedCount++;
 			}
 			
 			// Once every member has finished, members are snapped back to their formation slots
 			// under membersParent and the stored final facing is applied.
-			if(doesnit==members.Length)
+			if(finishedCount==members.Length)
 			{
 				membersMoving = false;
 				int c=0;

@@ -263,7 +263,7 @@ public class WorldMapCreator : MonoBehaviour {
 				WorldTileData t = plane.tiles[x, y];
 				// Alpha flag for tile tint. On SHADOW planes it is false for sea and shore,
 				// otherwise true for uncorrupted tiles. On other planes it is simply Corrupted.
-				bool gpvpbp2 = plane.type == PlaneType.SHADOW ? t.Type == WorldTileType.SEA || t.Type == WorldTileType.SHORE ? false : ! t.Corrupted : t.Corrupted;
+				bool tinted = plane.type == PlaneType.SHADOW ? t.Type == WorldTileType.SEA || t.Type == WorldTileType.SHORE ? false : ! t.Corrupted : t.Corrupted;
 				
 				// The texture number is packed as a cell in an 8x8 atlas. Number 19 gives r = 3/8
 				// = 0.375 and g = 2/8 = 0.25. Blue carries current visibility.
@@ -271,7 +271,7 @@ public class WorldMapCreator : MonoBehaviour {
 					(t.textureNumber % 8) / 8f,
 					(Mathf.Floor(t.textureNumber / 8)) / 8f,
 					t.IsVisibleByCurrentPlayer ? 1f : 0f,
-					(gpvpbp2) ? 1f : 0f
+					(tinted) ? 1f : 0f
 					);
 				// Both mask numbers are packed the same way, UR into r/g and DL into b/a, so each
 				// must stay below 64.
@@ -332,13 +332,13 @@ public class WorldMapCreator : MonoBehaviour {
 	/// call Apply once.
 	/// </summary>
 	public void RefreshInfoTexturesForTile(WorldTileData tile, bool skipApply = false) {
-		bool gpvpbp2 = tile.plane.type == PlaneType.SHADOW ? tile.Type == WorldTileType.SEA || tile.Type == WorldTileType.SHORE ? false : ! tile.Corrupted : tile.Corrupted;
+		bool tinted = tile.plane.type == PlaneType.SHADOW ? tile.Type == WorldTileType.SEA || tile.Type == WorldTileType.SHORE ? false : ! tile.Corrupted : tile.Corrupted;
 				
 		Color c1 = new Color (
 			(tile.textureNumber % 8) / 8f,
 			(Mathf.Floor(tile.textureNumber / 8)) / 8f,
 			tile.IsVisibleByCurrentPlayer ? 1f : 0f,
-			(gpvpbp2) ? 1f : 0f
+			(tinted) ? 1f : 0f
 			);
 		Color c2 = new Color (
 			(tile.maskURNumber % 8) / 8f,
@@ -1811,12 +1811,12 @@ public class WorldMapCreator : MonoBehaviour {
 		Mesh m = new Mesh ();
 		m.name = "Coast " + patch.startX + ", " + patch.startY;
 		List<Vector2> mo = new List<Vector2> ();
-		bool dsfv = false;
+		bool hasCoast = false;
 		for (int y = 0; y < patchSizeY; y++) {
 			for (int x = 0; x < patchSizeX; x++) {
 				
 				if (patch.tiles[x, y].IsCoast) {
-					dsfv = true;
+					hasCoast = true;
 					
 					WorldTileData tile = patch.tiles[x, y];
 					byte singleLine = tile.coastTypes[0];
@@ -1923,7 +1923,7 @@ public class WorldMapCreator : MonoBehaviour {
 			}
 		}
 
-		if (!dsfv) {
+		if (!hasCoast) {
 			patch.meshHolder.cachedCoastMesh = null;
 			patch.meshHolder.refreshRequiredCoast = false;
 			return null;
