@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Klasa obs≈ÇugujƒÖca wej≈õcie z klawiatury na mapie bitwy.
+/// Klasa obsługująca wejście z klawiatury na mapie bitwy.
 /// </summary>
 public class BattleKeyboardInput : MonoBehaviour
 {
@@ -21,34 +21,34 @@ public class BattleKeyboardInput : MonoBehaviour
     private int counter;
 
     /// <summary>
-    /// Metoda odpowiedzialna za prze≈ÇƒÖczanie miedzy perspektywƒÖ
-    /// ortogonalnƒÖ i izometrycznƒÖ.
+    /// Metoda odpowiedzialna za przełączanie miedzy perspektywą
+    /// ortogonalną i izometryczną.
     /// </summary>
     private void Update()
     {
         //Zmiana perspektywy na mapie bitwy.
 		if(GetKeyDown(CombatKeyboardInputType.COMBAT_VIEW))
         {
-            // Przejd≈∫ z widoku perspektywicznego na widok izometryczny
+            // Przejdź z widoku perspektywicznego na widok izometryczny
             if (BattleGlobal.cameraControl.isPerspectiveView)
             {
                 BattleGlobal.cameraControl.isPerspectiveView = false;
             }
-            // Przejd≈∫ z widoku izometrycznego na widok perspektywiczny
+            // Przejdź z widoku izometrycznego na widok perspektywiczny
             else
             {
                 BattleGlobal.cameraControl.isPerspectiveView = true;
             }
         }
 
-        //Nauczenie wsszystkich zaklƒôƒá.
+        //Nauczenie wsszystkich zaklęć.
         if (WorldGlobal.devMode && Input.GetKeyDown(KeyCode.U)  && BattleTurnControl.currentFaction.IsSorcerer 
             && BattleTurnControl.currentFaction.isControledByPlayer)
         {
             ((WorldSorcererLord)BattleTurnControl.currentFaction).LearnAllAvailableSpells();
         }
 
-        //Wy≈ÇƒÖczenie/w≈ÇƒÖczenie interface'u na bitwie.
+        //Wyłączenie/włączenie interface'u na bitwie.
 		if (WorldGlobal.devMode && Input.GetKeyDown(KeyCode.Backslash))
         {
             guiVisible = !guiVisible;
@@ -63,7 +63,7 @@ public class BattleKeyboardInput : MonoBehaviour
             }
         }
 
-        //Dodaje ledwie mo≈ºliwy do przywo≈Çania manƒô w celach deweloperskich.
+        //Dodaje ledwie możliwy do przywołania manę w celach deweloperskich.
 		if (WorldGlobal.devMode && Input.GetKeyDown (KeyCode.S)) 
 		{
 			// Clear the per-turn spell flag so the player can cast again this turn after getting
@@ -76,7 +76,7 @@ public class BattleKeyboardInput : MonoBehaviour
 			BattleGUI.UpdateManabar();
 		}
 
-        //W≈ÇƒÖcz/wy≈ÇƒÖcz castowanie zakle√Ø dla AI w celach deweloperskich.
+        //Włącz/wyłącz castowanie zaklęć dla AI w celach deweloperskich.
         if (WorldGlobal.devMode && Input.GetKeyDown(KeyCode.C))
         {
             BattleAI.spellCastingOn = !BattleAI.spellCastingOn;
@@ -109,7 +109,7 @@ public class BattleKeyboardInput : MonoBehaviour
             }
          }
 
-        #region Zmiana detali wiadomo≈õci w loggerze bitwy.
+        #region Zmiana detali wiadomości w loggerze bitwy.
         if (GetKeyDown(CombatKeyboardInputType.COMBAT_LOG_DETAIL_LEVEL))
         {
             if (Settings.combatLogDetailLevel == CombatLogSettings.DETAILED)
@@ -127,10 +127,10 @@ public class BattleKeyboardInput : MonoBehaviour
         #endregion
 
         #region Wybieranie kolejnych i poprzednich jednostek.
-        //Kliknij aby zaznaczyƒá kolejnƒÖ jednostkƒô na mapie.
+        //Kliknij aby zaznaczyć kolejną jednostkę na mapie.
         if (GetKeyDown(CombatKeyboardInputType.COMBAT_NEXT_UNIT))
         {
-            //Bez odstƒôpstw, wybieraj kolejnƒÖ mo≈ºliwƒÖ jednostkƒô.
+            //Bez odstępstw, wybieraj kolejną możliwą jednostkę.
             BattleGlobal.unitsMenager.SelectNextUnit(false);
         }
 
@@ -143,7 +143,7 @@ public class BattleKeyboardInput : MonoBehaviour
         #endregion
 
         #region Koniec tury.
-        //Je≈õli naci≈õniƒôty, wywo≈Çuje logikƒô kt√≥ra odpowiada za przej≈õcie do kolejnej tury.
+        //Jeśli naciśnięty, wywołuje logikę która odpowiada za przejście do kolejnej tury.
         if (GetKeyDown(CombatKeyboardInputType.COMBAT_END_TURN))
         {
             // Go through the end-turn button's own handler so the key and a click share one code
@@ -153,7 +153,7 @@ public class BattleKeyboardInput : MonoBehaviour
         #endregion
 
         #region Cancelling selection, opening ESC meny (general cancellation logic).
-        //Je≈õli nacisniƒôty to zamknij menu.
+        //Jeśli nacisnięty to zamknij menu.
         if (GetKeyDown(CombatKeyboardInputType.COMBAT_CANCEL_SELECTION))
         {
             //Close panel with combat commands.
@@ -210,10 +210,10 @@ public class BattleKeyboardInput : MonoBehaviour
     }
 
     /// <summary>
-    /// Metoda sprawdzajƒÖca czy aktualnie jest naci≈õniƒôty wskazany klawisz.
+    /// Metoda sprawdzająca czy aktualnie jest naciśnięty wskazany klawisz.
     /// </summary>
     /// <param name="type">Dziaanie wykonywane na mapie bitwy którego klawisz nale≈ºy sprawdziƒá.</param>
-    /// <returns>True je≈õli aktualnie naci≈õniƒôty jest we≈õcie z klawiatury dedykowane dla wskazanego dzia≈Çania.</returns>
+    /// <returns>True jeśli aktualnie naciśnięty jest weście z klawiatury dedykowane dla wskazanego działania.</returns>
     public bool GetKeyDown(CombatKeyboardInputType type)
     {
         // Unity skips Update on a disabled component, so this check matters for other scripts that

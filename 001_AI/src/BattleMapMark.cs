@@ -60,7 +60,7 @@ public class BattleMapMark : MonoBehaviour
                 MyLight.intensity = 1;
                 MyLight.spotAngle = 50;
 
-                //Ustaw odpowiedni offset dla wiƒôkszych stworze≈Ñ i budujƒÖc.
+                //Ustaw odpowiedni offset dla większych stworzeń i budując.
                 if (BattleUnitsMenager.selectedUnit != null && BattleUnitsMenager.selectedUnit.Stats.size == UnitSize.S2x2)
                 {
                     // A 2x2 unit covers four tiles, so the marker moves to their shared corner (4,
