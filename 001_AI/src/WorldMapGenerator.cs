@@ -1663,16 +1663,16 @@ public class WorldMapGenerator : MonoBehaviour
                 continue;
             }
             WorldTileData endTile = null;
-            int jeb = 1;
+            int ringRadius = 1;
             // Searches outward in growing square rings for the nearest mountain. It wraps around
             // the edges and only checks the top and left ring edges, because y2 and x2 equal y1
             // and x1.
-            while (jeb < Mathf.Max(plane.width / 2, plane.height / 2))
+            while (ringRadius < Mathf.Max(plane.width / 2, plane.height / 2))
             {
-                bool gg = false;
-                for (int tempX = x - jeb; tempX < x + jeb; tempX++)
+                bool found = false;
+                for (int tempX = x - ringRadius; tempX < x + ringRadius; tempX++)
                 {
-                    int s = tempX, y1 = y - jeb, y2 = y - jeb;
+                    int s = tempX, y1 = y - ringRadius, y2 = y - ringRadius;
                     if (tempX < 0)
                     {
                         s = plane.width + tempX;
@@ -1700,19 +1700,19 @@ public class WorldMapGenerator : MonoBehaviour
                     if (plane.tiles[s, y1].Type == WorldTileType.MOUNTAIN)
                     {
                         endTile = plane.tiles[s, y1];
-                        gg = true;
+                        found = true;
                         break;
                     }
                     if (plane.tiles[s, y2].Type == WorldTileType.MOUNTAIN)
                     {
                         endTile = plane.tiles[s, y2];
-                        gg = true;
+                        found = true;
                         break;
                     }
                 }
-                for (int tempY = y - jeb; tempY < y + jeb; tempY++)
+                for (int tempY = y - ringRadius; tempY < y + ringRadius; tempY++)
                 {
-                    int s = tempY, x1 = x - jeb, x2 = x - jeb;
+                    int s = tempY, x1 = x - ringRadius, x2 = x - ringRadius;
                     if (tempY < 0)
                     {
                         s = plane.height + tempY;
@@ -1740,19 +1740,19 @@ public class WorldMapGenerator : MonoBehaviour
                     if (plane.tiles[x1, s].Type == WorldTileType.MOUNTAIN)
                     {
                         endTile = plane.tiles[x1, s];
-                        gg = true;
+                        found = true;
                         break;
                     }
                     if (plane.tiles[x2, s].Type == WorldTileType.MOUNTAIN)
                     {
                         endTile = plane.tiles[x2, s];
-                        gg = true;
+                        found = true;
                         break;
                     }
                 }
-                if (gg)
+                if (found)
                     break;
-                jeb++;
+                ringRadius++;
             }
             if (endTile == null)
             {
