@@ -112,7 +112,7 @@ public class GlobalTileEnchantmentContainer : GlobalEnchantmentContainer
         foreach (WorldTileData tile in targets)
         {
             SpellManager.Me.StartCoroutine(SpellManager.ApplyVisual(VisualType.Instant, tile, spell));
-            StrategicSpell temporarySpell = (StrategicSpell)spell.Clone();
+            StrategicSpell temporarySpell = spell.Clone();
             temporarySpell.HandleOverload();
 
             SpellResolutionInformation spellToResolve = temporarySpell.PrepareSpellInformation();
