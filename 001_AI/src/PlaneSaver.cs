@@ -2295,6 +2295,7 @@ public class PlaneSaver : SaverLoaderTemplate
 			worldUnitData.stats.SpecialFlags = specialFlags;
 		}
 		worldUnitData.currentMovementPoints = movementPoints;
+		worldUnitData.escaped = escaped;
 		this.NextLine();
 		if (this.currentSplitLine[0] == "Items")
 		{

@@ -52,6 +52,53 @@ namespace Tests.Saves
         }
 
         [Fact]
+        public void AUnitThatEscapedABattleIsStillEscapedAfterSaveAndLoad()
+        {
+            // The load runs on the save manager's coroutines; its folders go to a HOME of the test's own.
+            string home = System.Environment.GetEnvironmentVariable("HOME");
+            DirectoryInfo ownHome = Directory.CreateTempSubdirectory();
+            System.Environment.SetEnvironmentVariable("HOME", ownHome.FullName);
+            if (Singleton<SaveLoadManager>.Me == null) new GameObject("saves").AddComponent<SaveLoadManager>();
+            System.Environment.SetEnvironmentVariable("HOME", home);
+            ownHome.Delete(true);
+            if (Singleton<WorldArmyManager>.Me == null) new GameObject("armies").AddComponent<WorldArmyManager>();
+            DLCManager.Init(new List<DLCType>());
+            if (AIConstants.Other == null)
+                AIConstants.Other = new AIOtherConstants { armySquadInfos = System.Enum.GetValues<AIArmyType>().Select(t => new AIArmySquadInfo { armyType = t, availableUnitTypes = new[] { AIUnitType.MELEE } }).ToList() };
+            WorldPlaneData plane = new WorldPlaneData { id = 0, width = 1, height = 1, tiles = new WorldTileData[1, 1] };
+            // A tile copy holds its army without a map around it.
+            plane.tiles[0, 0] = new WorldTileData(new WorldTileData(0, 0, false) { plane = plane });
+            WorldSorcererLord lord = Make.Lord(4);
+            WorldTurnManager.factions = new List<WorldFaction> { lord };
+            WorldUnitData unit = Make.Unit(Make.Stats(), lord);
+            unit.template.AITypes = new List<AIUnitType> { AIUnitType.MELEE };
+            Singleton<WorldArmyManager>.Me.unitsTemplate = new Dictionary<int, WorldUnitTemplate> { { unit.id, unit.template } };
+            unit.army.units.Add(unit);
+            plane.tiles[0, 0].army = unit.army;
+            unit.escaped = true;
+            WorldUniverse.planes.Clear();
+            WorldUniverse.planes.Add(plane);
+            WorldMapControl.controledPlane = plane;
+
+            List<string> contents = new List<string>();
+            new PlaneSaver(null).SavePlanes(contents);
+            plane.tiles[0, 0].army = null;
+            Load(contents);
+            SaveLoadManager.linePointer = contents.IndexOf("PlaneDetails= {");
+            WorldGlobal.isLoadGame = true;
+            try
+            {
+                Singleton<SaveLoadManager>.Me.StartCoroutine(Singleton<SaveLoadManager>.Me.planeSaver.LoadPlanes());
+            }
+            finally
+            {
+                WorldGlobal.isLoadGame = false;
+            }
+
+            Assert.True(Assert.Single(plane.tiles[0, 0].army.units).escaped);
+        }
+
+        [Fact]
         public void GlobalEventsKeepTheirDurationThroughSaveAndLoad()
         {
             WorldRandomEventManager events = new GameObject("events").AddComponent<WorldRandomEventManager>();
