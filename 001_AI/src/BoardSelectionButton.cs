@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Relies on the UIButton tweenTarget; Select uses it, so list buttons that skip Start's assignment
-/// would fail there.
+/// Relies on the UIButton tweenTarget, which Start takes for image and list buttons alike; Select
+/// tints it.
 /// </summary>
 [RequireComponent(typeof(UIButton))]
 public class BoardSelectionButton : MonoBehaviour
@@ -16,11 +16,11 @@ public class BoardSelectionButton : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        tweenTarget = transform.GetComponent<UIButton>().tweenTarget;
         // Image buttons fade to gray when idle; list buttons instead show the board name in their
         // Label child.
         if (!listButton)
         {
-            tweenTarget = transform.GetComponent<UIButton>().tweenTarget;
             TweenColor.Begin(tweenTarget, 0.2f, Color.gray);
         }
         else
