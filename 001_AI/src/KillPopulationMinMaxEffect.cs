@@ -25,6 +25,10 @@ public class KillPopulationMinMaxEffect : SpellEffect {
     }
 
     public override IEnumerator Apply(WFCity targetCity, SpellResolutionResults res) {
+        if (!res.Successful) {
+            FinishApplying();
+            yield break;
+        }
         if (!added) {
             added = true;
             AddItself(targetCity);

@@ -170,6 +170,22 @@ namespace Tests.Events
             Assert.Equal(8000f, city.CurrentPopulation);
         }
 
+        /// <summary>A resisted cast takes no people and leaves no enchantment on the city; one that lands takes between min and max.</summary>
+        [Fact]
+        public void KillPopulationMinMaxEffectTakesNoPeopleWhenTheCityResists()
+        {
+            WFCity city = City();
+            city.currentPopulation = 10000f;
+            city.lastGrowthLevel = city.GrowthLevel;
+
+            Run(new KillPopulationMinMaxEffect { min = 100, max = 200 }.Apply(city, new SpellResolutionResults { Successful = false, Resisted = true }));
+            Assert.Equal(10000f, city.CurrentPopulation);
+            Assert.Empty(city.activeSpells.Last().effects);
+
+            Run(new KillPopulationMinMaxEffect { min = 100, max = 200 }.Apply(city, new SpellResolutionResults()));
+            Assert.InRange(city.CurrentPopulation, 9800f, 9900f);
+        }
+
         [Fact]
         public void EventDurationIsDrawnBetweenMinAndMaxOrFixedOrEndsByChance()
         {
