@@ -20,9 +20,8 @@ public class CityGUIRecruitmentPanel : CityGUIEntriesPanel
         
         int z = 10;
         entries = new List<CityGUIUnitEntry>();
-        // This is the city's own list, so AddRange below appends to it in place; the refresh above
-        // presumably rebuilds it each time.
-        List<WorldUnitTemplate> toShow = CityGlobal.showedCity.avaliableUnits;
+        // A copy of the city's list, so the locked units added below stay out of the city's own.
+        List<WorldUnitTemplate> toShow = new List<WorldUnitTemplate>(CityGlobal.showedCity.avaliableUnits);
         // Adds the race's regular units and ships that are not yet available, so the player can
         // see what is locked.
         var newUnits = Singleton<WorldArmyManager>.Me.unitsTemplate
@@ -38,8 +37,7 @@ public class CityGUIRecruitmentPanel : CityGUIEntriesPanel
         
         if (count > 0)
         {
-            // The list is sliced here instead of the city's list being changed, but Clear below
-            // empties the city's own list.
+            // The list is sliced here instead of the city's list being changed.
             toShow = toShow.GetRange(skip, count);
         }
         else
