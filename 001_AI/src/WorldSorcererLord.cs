@@ -1761,8 +1761,8 @@ public class WorldSorcererLord : WorldFaction
 
         this.remainingSpellcraftItems = this.spellcraft;
         this.remainingSpellcraftSpells = this.spellcraft;
-        // The crafting budget, min(mana, spellcraft), is fixed before casting spends mana.
-        // Crafting can therefore spend mana that casting has already used.
+        // The crafting budget, min(mana, spellcraft), is fixed before casting spends mana; it is
+        // cut to the mana that casting leaves before the queue is paid.
         float spellWithPointsInThisTurn =
             (float) ((this.manaCrystals > (float) this.spellcraft) ? this.spellcraft : this.manaCrystals);
         this.showSpellReminder = false;
@@ -1833,6 +1833,7 @@ public class WorldSorcererLord : WorldFaction
         // A head item that fits within the budget is finished, what it took leaves the budget, and
         // the loop continues. Otherwise what is left of the budget goes into that item and the
         // loop stops.
+        spellWithPointsInThisTurn = Mathf.Min(spellWithPointsInThisTurn, this.manaCrystals);
         while (this.itemsCraftingQueue.Count > 0 && this.remainingSpellcraftItems > 0)
         {
             Item item = this.itemsCraftingQueue.First();

@@ -32,6 +32,26 @@ namespace Tests.Magic
             Assert.Equal(14, lord.manaCrystals);
         }
 
+        [Fact]
+        public void TheQueueGetsOnlyTheManaThatTheCastLeft()
+        {
+            WorldSorcererLord lord = Make.Lord();
+            lord.isControledByPlayer = false;
+            lord.masteries = new bool[14];
+            WorldTurnManager.currentFaction = lord;
+            lord.spellcraft = 6;
+            lord.manaCrystals = 8;
+            lord.currentlyCastSpell = new StrategicSpell { spellCircles = new[] { SpellCircle.LIFE }, descriptors = new descriptorType[0], manaCastCost = 20 };
+            Item item = new ItemMisc { cost = 10 };
+            lord.itemsCraftingQueue.Add(item);
+
+            lord.PaySorcererUpkeep();
+
+            Assert.Equal(6, lord.currentlyCastSpell.currentCastCost);
+            Assert.Equal(2, item.currentExpenditure);
+            Assert.Equal(0, lord.manaCrystals);
+        }
+
         /// <summary>
         /// The forge offers the special materials beside the lord's cities that have a smithy (each
         /// race's, as the data has it) finished, and none beside a city without one.
