@@ -449,9 +449,8 @@ public class WorldSorcererLord : WorldFaction
                 .Where(a => !a.targetsAllPlayers));
         }
 
-        // tiers holds the template's own array and is not a copy, so the AI bonus below also
-        // raises the template's tiers.
-        this.tiers = template.tiers;
+        // tiers is a copy of the template's array, so the AI bonus below leaves the template as it is.
+        this.tiers = template.tiers?.Clone() as int[];
 
         // AI lords get extra circle tiers. Each pass raises one random circle below 10, and the
         // loop stops early once every circle has reached 10.

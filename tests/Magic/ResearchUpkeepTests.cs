@@ -158,5 +158,30 @@ namespace Tests.Magic
             // Every spell can be researched (its id is below 1000) and acts.
             Assert.All(SpellManager.strategicSpellDictionary.Values, s => { Assert.True(s.id < 1000); Assert.NotEmpty(s.effects); });
         }
+
+        /// <summary>The circle tiers that an AI lord gets above its template's are its own: the template keeps its tiers for the next lord.</summary>
+        [Fact]
+        public void AnAILordsExtraTiersLeaveItsTemplateAsItWas()
+        {
+            Dictionary<int, AICheatConsts> cheats = AIConstants.cheatConsts;
+            int level = AIConstants.currentAILevel;
+            AIConstants.cheatConsts = new Dictionary<int, AICheatConsts> { { 0, new AICheatConsts { tiersAdd = 2 } } };
+            AIConstants.currentAILevel = 0;
+            try
+            {
+                SorcererLordTemplate template = new SorcererLordTemplate { tiers = new int[12], disciplines = new List<DisciplineEnum>() };
+                WorldSorcererLord first = new WorldSorcererLord(Color.red, FactionRace.HIGH_MEN, template, false, true);
+                WorldSorcererLord second = new WorldSorcererLord(Color.blue, FactionRace.HIGH_MEN, template, false, true);
+
+                Assert.Equal(new int[12], template.tiers);
+                Assert.Equal(2, first.tiers.Sum());
+                Assert.Equal(2, second.tiers.Sum());
+            }
+            finally
+            {
+                AIConstants.cheatConsts = cheats;
+                AIConstants.currentAILevel = level;
+            }
+        }
     }
 }
