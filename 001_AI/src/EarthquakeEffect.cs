@@ -110,7 +110,12 @@ public class EarthquakeEffect : SpellEffect {
         return effectDescription;
     }
 
+    public override string Save() {
+        return selectedPlaneID.ToString();
+    }
+
     public override void Load(WorldSorcererLord targetLord, System.Collections.Generic.List<string> saveData) {
+        selectedPlaneID = Convert.ToInt32(saveData[0]);
         AddItself(targetLord);
         added = true;
     }

@@ -66,5 +66,18 @@ namespace Tests.Saves
             Assert.True(loaded.AppliedEffectInfo());
             Assert.Equal(Localization.Localize(PlaneType.SHADOW.ToString()), loaded.effectDescription.args[1]);
         }
+
+        [Fact]
+        public void EarthquakeLoadedFromItsSaveStrikesThePlaneItWasCastOn()
+        {
+            WorldSorcererLord lord = World(out WorldPlaneData struck, out WFCity city);
+            EarthquakeEffect loaded = new EarthquakeEffect { destructionChance = 100, damageDice = new DamageDie[0] };
+            Enchant(lord, loaded);
+
+            loaded.Load(lord, new EarthquakeEffect { selectedPlaneID = struck.id }.Save().Split(' ').ToList());
+            Run(loaded.Apply(lord));
+
+            Assert.Empty(city.buildings);
+        }
     }
 }
