@@ -148,8 +148,14 @@ public class MeteorStormEffect : SpellEffect
 		return this.effectDescription;
 	}
 
+	public override string Save()
+	{
+		return selectedPlaneID.ToString();
+	}
+
 	public override void Load(WorldSorcererLord targetLord, List<string> saveData)
 	{
+		selectedPlaneID = Convert.ToInt32(saveData[0]);
 		AddItself(targetLord);
 		added = true;
 	}

@@ -79,5 +79,18 @@ namespace Tests.Saves
 
             Assert.Empty(city.buildings);
         }
+
+        [Fact]
+        public void MeteorStormLoadedFromItsSaveStrikesThePlaneItWasCastOn()
+        {
+            WorldSorcererLord lord = World(out WorldPlaneData struck, out WFCity city);
+            MeteorStormEffect loaded = new MeteorStormEffect { destructionChance = 100, damageDies = new DamageDie[0] };
+            Enchant(lord, loaded);
+
+            loaded.Load(lord, new MeteorStormEffect { selectedPlaneID = struck.id }.Save().Split(' ').ToList());
+            Run(loaded.Apply(lord));
+
+            Assert.Empty(city.buildings);
+        }
     }
 }
