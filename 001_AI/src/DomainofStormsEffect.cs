@@ -164,8 +164,14 @@ public class DomainofStormsEffect : SpellEffect
 		return effectDescription;
 	}
 
+	public override string Save()
+	{
+		return selectedPlaneID.ToString();
+	}
+
 	public override void Load(WorldSorcererLord targetLord, List<string> saveData)
 	{
+		selectedPlaneID = Convert.ToInt32(saveData[0]);
 		AddItself(targetLord);
 		strategicSpellParent = targetLord.spellsAffectingLord[targetLord.spellsAffectingLord.Count - 1];
 		added = true;

@@ -92,5 +92,20 @@ namespace Tests.Saves
 
             Assert.Empty(city.buildings);
         }
+
+        [Fact]
+        public void DomainOfStormsLoadedFromItsSaveGivesBackTheFlagOfThePlaneItWasCastOn()
+        {
+            WorldSorcererLord lord = World(out WorldPlaneData struck, out WFCity city);
+            struck.planeFlags[(int)PlaneFlags.Flags.DomainofStorms] = 1;
+            DomainofStormsEffect loaded = new DomainofStormsEffect();
+            Enchant(lord, loaded);
+
+            loaded.Load(lord, new DomainofStormsEffect { selectedPlaneID = struck.id }.Save().Split(' ').ToList());
+            loaded.Remove(lord);
+
+            Assert.Equal(0, struck.planeFlags[(int)PlaneFlags.Flags.DomainofStorms]);
+            Assert.Equal(0, WorldUniverse.planes[0].planeFlags[(int)PlaneFlags.Flags.DomainofStorms]);
+        }
     }
 }
