@@ -71,7 +71,7 @@ public class MeteorStormEffect : SpellEffect
 									{
 										WorldGUI.infoMessagesManager.CreateNewMessage_BuildingDestroyed(fCity, fCity.buildings[w - 1], null);
 									}
-									fCity.buildings.RemoveAt(w - 1);
+									fCity.RemoveBuilding(fCity.buildings[w - 1], true);
 								}
 							}
 							else
@@ -80,7 +80,7 @@ public class MeteorStormEffect : SpellEffect
 								{
 									WorldGUI.infoMessagesManager.CreateNewMessage_BuildingDestroyed(fCity, fCity.buildings[w - 1], null);
 								}
-								fCity.buildings.RemoveAt(w - 1);
+								fCity.RemoveBuilding(fCity.buildings[w - 1], true);
 							}
 						}
 					}

@@ -94,6 +94,23 @@ namespace Tests.Saves
         }
 
         [Fact]
+        public void MeteorStormDropsFromTheQueueWhatNeedsTheBuildingItDestroyed()
+        {
+            WorldSorcererLord lord = World(out WorldPlaneData struck, out WFCity city);
+            city.buildings[0].type = WFCityBuildingType.ALTAR;
+            city.buildQueue.Add(new WFCityBuildQueueEntry { housing = true });
+            city.buildQueue.Add(new WFCityBuildQueueEntry { building = new WFCityBuildingTemplate { requiredBuildings = new List<WFCityBuildingType> { WFCityBuildingType.ALTAR } } });
+            MeteorStormEffect loaded = new MeteorStormEffect { destructionChance = 100, damageDies = new DamageDie[0] };
+            Enchant(lord, loaded);
+
+            loaded.Load(lord, new MeteorStormEffect { selectedPlaneID = struck.id }.Save().Split(' ').ToList());
+            Run(loaded.Apply(lord));
+
+            Assert.Empty(city.buildings);
+            Assert.Single(city.buildQueue);
+        }
+
+        [Fact]
         public void DomainOfStormsLoadedFromItsSaveGivesBackTheFlagOfThePlaneItWasCastOn()
         {
             WorldSorcererLord lord = World(out WorldPlaneData struck, out WFCity city);
