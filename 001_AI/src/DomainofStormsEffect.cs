@@ -172,6 +172,16 @@ public class DomainofStormsEffect : SpellEffect
 	public override void Load(WorldSorcererLord targetLord, List<string> saveData)
 	{
 		selectedPlaneID = Convert.ToInt32(saveData[0]);
+		WorldUniverse.planes.Find(a => a.id == selectedPlaneID).planeFlags[(int)PlaneFlags.Flags.DomainofStorms]++;
+
+		foreach (WorldFaction f in WorldTurnManager.ActiveFactions)
+		{
+			if (f.factionID != targetLord.factionID)
+			{
+				f.factionFlags[(int)FactionFlags.Flags.DomainofStorms]++;
+			}
+		}
+
 		AddItself(targetLord);
 		strategicSpellParent = targetLord.spellsAffectingLord[targetLord.spellsAffectingLord.Count - 1];
 		added = true;

@@ -114,15 +114,18 @@ namespace Tests.Saves
         public void DomainOfStormsLoadedFromItsSaveGivesBackTheFlagOfThePlaneItWasCastOn()
         {
             WorldSorcererLord lord = World(out WorldPlaneData struck, out WFCity city);
-            struck.planeFlags[(int)PlaneFlags.Flags.DomainofStorms] = 1;
             DomainofStormsEffect loaded = new DomainofStormsEffect();
             Enchant(lord, loaded);
 
             loaded.Load(lord, new DomainofStormsEffect { selectedPlaneID = struck.id }.Save().Split(' ').ToList());
+            Assert.Equal(1, struck.planeFlags[(int)PlaneFlags.Flags.DomainofStorms]);
+            Assert.Equal(1, city.CapturedBy.factionFlags[(int)FactionFlags.Flags.DomainofStorms]);
+            Assert.Equal(0, lord.factionFlags[(int)FactionFlags.Flags.DomainofStorms]);
             loaded.Remove(lord);
 
             Assert.Equal(0, struck.planeFlags[(int)PlaneFlags.Flags.DomainofStorms]);
             Assert.Equal(0, WorldUniverse.planes[0].planeFlags[(int)PlaneFlags.Flags.DomainofStorms]);
+            Assert.Equal(0, city.CapturedBy.factionFlags[(int)FactionFlags.Flags.DomainofStorms]);
         }
     }
 }
