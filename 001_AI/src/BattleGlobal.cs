@@ -1655,7 +1655,7 @@ public class BattleGlobal : MonoBehaviour
 		{
 			if (BattleUnitsMenager.attacker.Tile.plane != null)
 			{
-				foreach (PermanentCombatEnchantmentTemplate p in BattleUnitsMenager.defender.Tile.plane.CombatEnchantmentsToCast)
+				foreach (PermanentCombatEnchantmentTemplate p in BattleUnitsMenager.attacker.Tile.plane.CombatEnchantmentsToCast)
 				{
 					yield return StartCoroutine(SpellManager.tacticalSpellDictionary[p.spellID].Clone().Cast(tiles[7, 7], p.spellOwner, true));
 				}

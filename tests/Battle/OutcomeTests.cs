@@ -78,6 +78,25 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void TheStartSpellsOfAnAttackerOnATileFaceADefenderWithNone()
+        {
+            WorldArmyData attacker = BattleUnitsMenager.attacker, defender = BattleUnitsMenager.defender;
+            WorldTileData tile = new WorldTileData(new WorldTileData()) { plane = new WorldPlaneData() };
+            BattleUnitsMenager.attacker = new WorldArmyData { Tile = tile };
+            BattleUnitsMenager.defender = new WorldArmyData();
+            try
+            {
+                System.Collections.IEnumerator routine = battle.CastStartSpells();
+                while (routine.MoveNext()) { }
+            }
+            finally
+            {
+                BattleUnitsMenager.attacker = attacker;
+                BattleUnitsMenager.defender = defender;
+            }
+        }
+
+        [Fact]
         public void DefendersShareTheFallensYieldScaledByTheSquadThatStarted()
         {
             BattleUnitsMenager.attackerDefeatedUnits.Add(Fallen(100, 2, 3, 4));
