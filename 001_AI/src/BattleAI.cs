@@ -1447,6 +1447,8 @@ public class BattleAI : MonoBehaviour
                         else
                             continue;
                     }
+                    else
+                        enemy.EffectivenessAgainstMe(friendly);
                 }
                 else if (BattleGlobal.isDefendCityBattle && currentAIFaction == BattleTurnControl.attackerFaction)
                 {

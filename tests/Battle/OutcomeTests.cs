@@ -97,6 +97,45 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ACitysMeleeDefendersCountAmongItsKillersOnceTheWallIsBreached()
+        {
+            WorldArmyData attacker = BattleUnitsMenager.attacker, defender = BattleUnitsMenager.defender;
+            if (Singleton<WorldCombatManager>.Me == null) new GameObject("combat").AddComponent<WorldCombatManager>();
+            bool automatic = Singleton<WorldCombatManager>.Me.automatic;
+            BattleUnitsMenager.attacker = new WorldArmyData { faction = BattleTurnControl.attackerFaction };
+            BattleUnitsMenager.defender = new WorldArmyData { faction = BattleTurnControl.defenderFaction };
+            BattleTurnControl.currentFaction = BattleTurnControl.defenderFaction;
+            BattleGlobal.isDefendCityBattle = true;
+            BattleGlobal.wallBreached = true;
+            Singleton<WorldCombatManager>.Me.automatic = true;
+            BattleUnit guard = Unit(), foe = Unit();
+            guard.position = new BattlePosition(guard, new GameObject("tile").AddComponent<BattleTile>());
+            BattleTile beside = new GameObject("tile").AddComponent<BattleTile>();
+            beside.x = 1;
+            foe.position = new BattlePosition(foe, beside);
+            guard.Stats.attacks.Add(new Attack { attackType = AttackType.MeleeNormal, attackBonus = 100, criticalRange = 20, criticalMultiplier = 2, diceList = Make.Dice(100, DamageType.Slashing, WeaponType.Mundane) });
+            guard.CurrentMovementPoints = 5000;
+            foe.Stats.hitPoints = 1;
+            BattleUnitsMenager.defenderUnits.Add(guard);
+            BattleUnitsMenager.attackerUnits.Add(foe);
+            BattleAI ai = new GameObject("ai").AddComponent<BattleAI>();
+            ai.currentAIFaction = BattleTurnControl.defenderFaction;
+            try
+            {
+                Assert.True(ai.RefreshOHKOTargets());
+                Assert.Same(guard, foe.unitsThatCanKillMe[0].attacker);
+            }
+            finally
+            {
+                BattleUnitsMenager.attacker = attacker;
+                BattleUnitsMenager.defender = defender;
+                BattleGlobal.isDefendCityBattle = false;
+                BattleGlobal.wallBreached = false;
+                Singleton<WorldCombatManager>.Me.automatic = automatic;
+            }
+        }
+
+        [Fact]
         public void DefendersShareTheFallensYieldScaledByTheSquadThatStarted()
         {
             BattleUnitsMenager.attackerDefeatedUnits.Add(Fallen(100, 2, 3, 4));
