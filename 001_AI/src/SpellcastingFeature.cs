@@ -27,11 +27,11 @@ public class SpellcastingFeature : GenericBattleFeature {
 		List<BattleTile> possibleTargets = new List<BattleTile>();
 		if (BattleTurnControl.currentFaction == BattleTurnControl.attackerFaction) {
 			possibleTargets = tile.NeighboursXxX (range)
-				.Where ((BattleTile a) => a.unit != null && !BattleUnitsMenager.defenderUnits.Contains (a.unit)).ToList ();
+				.Where ((BattleTile a) => a.unit != null && !BattleUnitsMenager.attackerUnits.Contains (a.unit)).ToList ();
 		}
 		else {
 			possibleTargets = tile.NeighboursXxX (range)
-				.Where ((BattleTile a) => a.unit != null && !BattleUnitsMenager.attackerUnits.Contains (a.unit)).ToList ();
+				.Where ((BattleTile a) => a.unit != null && !BattleUnitsMenager.defenderUnits.Contains (a.unit)).ToList ();
 		}
 		// With no enemy in range nothing is spawned and no spell is cast this turn.
 		if (possibleTargets.Count == 0) {

@@ -136,6 +136,44 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ASpellcastingFeatureCastsAtTheEnemiesOfTheSideWhoseTurnStarts()
+        {
+            BattleGlobal before = BattleGlobal.me;
+            BattleAI ai = BattleGlobal.ai;
+            Dictionary<int, TacticalSpell> spells = SpellManager.tacticalSpellDictionary;
+            if (Singleton<WorldCombatManager>.Me == null) new GameObject("combat").AddComponent<WorldCombatManager>();
+            SpellcastingFeature feature = new GameObject("feature").AddComponent<SpellcastingFeature>();
+            feature.range = 3;
+            feature.particlesRoot = feature.transform;
+            feature.particlesToSpawn = new GameObject("particles");
+            feature.tile = new GameObject("tile").AddComponent<BattleTile>();
+            feature.tile.left = new GameObject("tile").AddComponent<BattleTile>();
+            feature.tile.right = new GameObject("tile").AddComponent<BattleTile>();
+            feature.tile.left.right = feature.tile.right.left = feature.tile;
+            BattleUnit own = feature.tile.left.unit = Unit(), enemy = feature.tile.right.unit = Unit();
+            BattleUnitsMenager.attackerUnits.Add(own);
+            BattleUnitsMenager.defenderUnits.Add(enemy);
+            BattleTurnControl.currentFaction = BattleTurnControl.attackerFaction;
+            BattleGlobal.me = battle;
+            BattleGlobal.ai = new GameObject("ai").AddComponent<BattleAI>();
+            SpellManager.tacticalSpellDictionary = new Dictionary<int, TacticalSpell> { { feature.spellID, new TacticalSpell { effects = new List<SpellEffect>(), spellVisualType = VisualType.None, character = 1 } } };
+            try
+            {
+                System.Collections.IEnumerator routine = feature.OnTurnStart();
+                while (routine.MoveNext()) { }
+
+                Assert.Equal(1, enemy.enchantmentsCharacter);
+                Assert.Equal(0, own.enchantmentsCharacter);
+            }
+            finally
+            {
+                SpellManager.tacticalSpellDictionary = spells;
+                BattleGlobal.me = before;
+                BattleGlobal.ai = ai;
+            }
+        }
+
+        [Fact]
         public void DefendersShareTheFallensYieldScaledByTheSquadThatStarted()
         {
             BattleUnitsMenager.attackerDefeatedUnits.Add(Fallen(100, 2, 3, 4));
