@@ -463,7 +463,7 @@ public class BaseRandomEvent
             }
         }
 
-        if (affectOnlyCitiesOfRace && affectedRace.Contains(city.race))
+        if (affectOnlyCitiesOfRace && !affectedRace.Contains(city.race))
             return false;
 
         if (onlyTargetCitiesWhereBuildingIsBeingBuilt)

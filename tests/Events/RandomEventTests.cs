@@ -111,5 +111,24 @@ namespace Tests.Events
             }
             Assert.Equal(0, active.finalDuration);
         }
+
+        [Fact]
+        public void AnEventForTheCitiesOfARaceTargetsThoseCitiesOnly()
+        {
+            WorldSorcererLord lord = Make.Lord();
+            WFCity dwarven = new GameObject("city").AddComponent<WFCity>();
+            dwarven.race = FactionRace.DWARVES;
+            WFCity orcish = new GameObject("city").AddComponent<WFCity>();
+            orcish.race = FactionRace.ORCS;
+            lord.cities.Add(dwarven);
+            lord.cities.Add(orcish);
+            WorldTurnManager.currentFaction = lord;
+            BaseRandomEvent ev = Data()[0];
+            ev.targets = EventTargetsEnum.AllCities;
+            ev.affectOnlyCitiesOfRace = true;
+            ev.affectedRace = new[] { FactionRace.DWARVES };
+
+            Assert.Equal(new[] { dwarven }, ev.GetPotentialCities());
+        }
     }
 }
