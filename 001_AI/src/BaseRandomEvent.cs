@@ -253,6 +253,9 @@ public class BaseRandomEvent
             List<BaseRandomEvent> removedEvents = WorldGlobal.eventManager.disabledGlobalEvents.Where(a => a.eventFamily.Equals(eventFamily)).ToList();
            
             WorldGlobal.eventManager.possibleGlobalEvents.AddRange(removedEvents);
+
+            foreach (BaseRandomEvent ev in removedEvents)
+                WorldGlobal.eventManager.disabledGlobalEvents.Remove(ev);
             
         }
         else

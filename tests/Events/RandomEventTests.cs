@@ -130,5 +130,47 @@ namespace Tests.Events
 
             Assert.Equal(new[] { dwarven }, ev.GetPotentialCities());
         }
+
+        /// <summary>The world's messages as the host builds them: an event's end leaves one.</summary>
+        static void Messages()
+        {
+            GameObject go = new GameObject("infoMessagesPanel");
+            go.SetActive(false);
+            InfoMessagesManager messages = go.AddComponent<InfoMessagesManager>();
+            messages.grid = new GameObject("grid").AddComponent<UIGrid>();
+            messages.waitGrid = new GameObject("waitGrid").AddComponent<UIGrid>();
+            messages.messageTemplate = new GameObject("messageTemplate");
+            InfoMessage message = messages.messageTemplate.AddComponent<InfoMessage>();
+            message.defaultSprite = new GameObject("defaultSprite").AddComponent<UISprite>();
+            message.defaultFrame = new GameObject("defaultFrame").AddComponent<UISprite>();
+            message.secondarySprite = new GameObject("secondarySprite").AddComponent<UISprite>();
+            message.secondaryFrame = new GameObject("secondaryFrame").AddComponent<UISprite>();
+            WorldGUI.infoMessagesManager = messages;
+        }
+
+        [Fact]
+        public void AGlobalEventOfAFamilyThatEndsMakesItsFamilyPossibleOnceAgain()
+        {
+            List<BaseRandomEvent> data = Data();
+            foreach (BaseRandomEvent each in data)
+            {
+                each.targetsAllPlayers = true;
+                each.eventFamily = "gold";
+            }
+            WorldTurnManager.currentFaction = Make.Lord();
+            Messages();
+            WorldRandomEventManager manager = new GameObject("WOther").AddComponent<WorldRandomEventManager>();
+            manager.possibleGlobalEvents.AddRange(data);
+            WorldGlobal.eventManager = manager;
+
+            for (int time = 0; time < 2; time++)
+            {
+                BaseRandomEvent ev = manager.GetGlobalEvent(true);
+                Assert.Empty(manager.possibleGlobalEvents);
+                ev.Remove();
+                Assert.Equal(2, manager.possibleGlobalEvents.Count);
+                Assert.Empty(manager.disabledGlobalEvents);
+            }
+        }
     }
 }
