@@ -412,14 +412,14 @@ public class WorldRandomEventManager : MonoBehaviour
 					if ((int) circle == (int) (SpellCircle) Enum.Parse(typeof(SpellCircle), cond.@params[0]))
 						return 1;
 				return 0;
-			case eventConditionEnum.CurrentPlayerIsCastingSpellName: return Convert.ToInt32((WorldTurnManager.currentFaction as WorldSorcererLord).currentlyCastSpell.Equals(cond.@params[0]));
+			case eventConditionEnum.CurrentPlayerIsCastingSpellName: return Convert.ToInt32((WorldTurnManager.currentFaction as WorldSorcererLord).currentlyCastSpell.spellName.Equals(cond.@params[0]));
 			case eventConditionEnum.CurrentPlayerIsCastingSpellTier: return (WorldTurnManager.currentFaction as WorldSorcererLord).currentlyCastSpell.tier;
 			case eventConditionEnum.CurrentPlayerIsResearchingSpellCircle:
 				foreach (var circle in (WorldTurnManager.currentFaction as WorldSorcererLord).currentlyResearchedSpell.spellCircles)
 					if ((int) circle == (int) (SpellCircle) Enum.Parse(typeof(SpellCircle), cond.@params[0]))
 						return 1;
 				return 0;
-			case eventConditionEnum.CurrentPlayerIsResearchingSpellName: return Convert.ToInt32((WorldTurnManager.currentFaction as WorldSorcererLord).currentlyResearchedSpell.Equals(cond.@params[0]));
+			case eventConditionEnum.CurrentPlayerIsResearchingSpellName: return Convert.ToInt32((WorldTurnManager.currentFaction as WorldSorcererLord).currentlyResearchedSpell.spellName.Equals(cond.@params[0]));
 			case eventConditionEnum.CurrentPlayerIsResearchingAnySpell:
 				if ((WorldTurnManager.currentFaction as WorldSorcererLord).currentlyResearchedSpell != null)
 				{
@@ -492,14 +492,14 @@ public class WorldRandomEventManager : MonoBehaviour
 					if ((int) circle == (int) (SpellCircle) Enum.Parse(typeof(SpellCircle), cond.@params[0]))
 						return 1;
 				return 0;
-			case eventConditionEnum.EnemyPlayerIsCastingSpellName: return Convert.ToInt32((WorldTurnManager.ActiveFactions.Where(f => f.factionID != WorldTurnManager.currentFaction.factionID).ToList()[0] as WorldSorcererLord).currentlyCastSpell.Equals(cond.@params[0]));
+			case eventConditionEnum.EnemyPlayerIsCastingSpellName: return Convert.ToInt32((WorldTurnManager.ActiveFactions.Where(f => f.factionID != WorldTurnManager.currentFaction.factionID).ToList()[0] as WorldSorcererLord).currentlyCastSpell.spellName.Equals(cond.@params[0]));
 			case eventConditionEnum.EnemyPlayerIsCastingSpellTier: return (WorldTurnManager.ActiveFactions.Where(f => f.factionID != WorldTurnManager.currentFaction.factionID).ToList()[0] as WorldSorcererLord).currentlyCastSpell.tier;
 			case eventConditionEnum.EnemyPlayerIsResearchingSpellCircle:
 				foreach (var circle in (WorldTurnManager.ActiveFactions.Where(f => f.factionID != WorldTurnManager.currentFaction.factionID).ToList()[0] as WorldSorcererLord).currentlyResearchedSpell.spellCircles)
 					if ((int) circle == (int) (SpellCircle) Enum.Parse(typeof(SpellCircle), cond.@params[0]))
 						return 1;
 				return 0;
-			case eventConditionEnum.EnemyPlayerIsResearchingSpellName: return Convert.ToInt32((WorldTurnManager.ActiveFactions.Where(f => f.factionID != WorldTurnManager.currentFaction.factionID).ToList()[0] as WorldSorcererLord).currentlyResearchedSpell.Equals(cond.@params[0]));
+			case eventConditionEnum.EnemyPlayerIsResearchingSpellName: return Convert.ToInt32((WorldTurnManager.ActiveFactions.Where(f => f.factionID != WorldTurnManager.currentFaction.factionID).ToList()[0] as WorldSorcererLord).currentlyResearchedSpell.spellName.Equals(cond.@params[0]));
 			case eventConditionEnum.EnemyPlayerIsResearchingSpellTier: return (WorldTurnManager.ActiveFactions.Where(f => f.factionID != WorldTurnManager.currentFaction.factionID).ToList()[0] as WorldSorcererLord).currentlyResearchedSpell.tier;
 
 			case eventConditionEnum.FlagValue: return WorldGlobal.flags[Convert.ToInt32(cond.@params[0])];

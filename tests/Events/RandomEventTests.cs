@@ -172,5 +172,31 @@ namespace Tests.Events
                 Assert.Empty(manager.disabledGlobalEvents);
             }
         }
+
+        /// <summary>Whether an event whose one condition is "the method's value equals 1" may come.</summary>
+        static bool Holds(eventConditionEnum method, string param)
+        {
+            Condition condition = new Condition
+            {
+                firstArgument = new[] { new eventConditionMethod { method = method, @params = new[] { param } } },
+                @operator = new[] { eventOperatorEnum.EQUAL },
+                secondArgument = new[] { new eventConditionMethod { method = eventConditionEnum.constant, @params = new[] { "1" } } },
+            };
+            return WorldRandomEventManager.CheckConditions(new BaseRandomEvent { conditions = new[] { new EventCondition { eventCondition = new[] { condition } } } });
+        }
+
+        [Fact]
+        public void AnEventOnTheNameOfTheSpellResearchedOrCastHoldsForThatSpellOnly()
+        {
+            WorldSorcererLord lord = Make.Lord();
+            lord.currentlyResearchedSpell = new GeneralSpell { spellName = "spellHearthWard" };
+            lord.currentlyCastSpell = new StrategicSpell { spellName = "spellEmberDart" };
+            WorldTurnManager.currentFaction = lord;
+
+            Assert.True(Holds(eventConditionEnum.CurrentPlayerIsResearchingSpellName, "spellHearthWard"));
+            Assert.False(Holds(eventConditionEnum.CurrentPlayerIsResearchingSpellName, "spellEmberDart"));
+            Assert.True(Holds(eventConditionEnum.CurrentPlayerIsCastingSpellName, "spellEmberDart"));
+            Assert.False(Holds(eventConditionEnum.CurrentPlayerIsCastingSpellName, "spellHearthWard"));
+        }
     }
 }
