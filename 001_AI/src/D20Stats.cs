@@ -1017,6 +1017,43 @@ public class D20Stats : ICloneable
         specialAbilitiesArray[(int)SpecialAbility.CurseOfIlls] = 0;
         specialAbilitiesArray[(int)SpecialAbility.Deafen] = 0;
         specialAbilitiesArray[(int)SpecialAbility.Blind] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.AcidImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.BludgeoningImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ColdImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ElectricalImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.FireImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.NegativeEnergyImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.PiercingImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.PositiveEnergyImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.SlashingImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ElementalImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.MundaneImmunity] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.AcidResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.BludgeoningResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ColdResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ElectricalResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.FireResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.NegativeEnergyResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.PiercingResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.PositiveEnergyResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.SlashingResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ElementalResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.MundaneResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.AcidVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.BludgeoningVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ColdVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ElectricalVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.FireVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.NegativeEnergyVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.PiercingVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.PositiveEnergyVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.SlashingVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ElementalVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.MundaneVulnerability] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.SpellResistance] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.Venomous] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.DeathGaze] = 0;
+        specialAbilitiesArray[(int)SpecialAbility.ThrownWeapons] = 0;
 
         if (HasDamageImmunity(DamageType.Acid))
         {

@@ -100,6 +100,21 @@ namespace Tests.Combat
         }
 
         [Fact]
+        public void AnItemsImmunityAbilityComesOffWithTheItemAfterRefreshes()
+        {
+            D20Stats s = Make.Unit().stats;
+            s.itemsContainer = new ItemsContainer { slots = new List<ItemSlot>() };
+            ItemMisc ring = new ItemMisc();
+            ring.specialAbilities.Add(ItemSpecialAbility.FireImmunity);
+
+            ring.Equip(s, true);
+            s.SetLevel(3);
+            Assert.Equal(1, s.AbTier(SpecialAbility.FireImmunity));
+            ring.Remove(s, true);
+            Assert.False(s.HasAbility(SpecialAbility.FireImmunity));
+        }
+
+        [Fact]
         public void MindSpellsFailOnTheMindlessAndCharmsOnTheCharmImmune()
         {
             SpellResolutionResults onUndead = D20SpellEngine.ResolveSpell(Make.Unit(SpecialAbility.Undead).stats, Spell(5, descriptors: descriptorType.MindAffecting));
