@@ -722,8 +722,6 @@ public class D20SpellEngine
             return results;
         }
 
-        // This is an else-if chain, so a target with SpellResistance never gets a saving throw
-        // here, even when ResistanceAllowed is false.
         if (Target.HasAbility(SpecialAbility.SpellResistance))
         {
             int bonus = 0;
@@ -748,7 +746,7 @@ public class D20SpellEngine
                 results.Successful = false;
             }
         }
-        else if (!results.Resisted && spellInformation.SavingThrowAllowed)
+        if (!results.Resisted && spellInformation.SavingThrowAllowed)
         {
             int saveRoll = D20Utils.MakeSaveRoll(spellInformation.ApplicableSavingThrow, Target);
             // Requiring more than 1 makes a natural save roll of 1 fail whatever the DC.
@@ -776,7 +774,7 @@ public class D20SpellEngine
                 results.Successful = true;
             }
         }
-        else
+        else if (!results.Resisted)
         {
             results.Successful = true;
         }

@@ -78,8 +78,8 @@ namespace Tests.Combat
             Assert.False(resisted.Successful);
             SpellResolutionResults unresistable = D20SpellEngine.ResolveSpell(target, Spell(5, resistance: false));
             Assert.False(unresistable.Resisted);
-            Assert.False(unresistable.Saved);
-            Assert.True(unresistable.Successful);
+            Assert.True(unresistable.Saved);
+            Assert.False(unresistable.Successful);
         }
 
         [Fact]
