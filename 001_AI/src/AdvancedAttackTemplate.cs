@@ -65,8 +65,8 @@ public class AdvancedAttackTemplate : MonoBehaviour {
 					var bleedingDice = at.diceList.Where (di => di.weaponType == WeaponType.Mundane);
 					foreach (DamageDie die in bleedingDice) {
 						BleedingDie newBleedingDie = new BleedingDie ();
-						// This holds the attack's own die, so the halving below changes
-						// at.diceList itself and repeats on every fill.
+						// DamageDie is a struct, so this is a copy and the halving below
+						// leaves at.diceList as it is.
 						newBleedingDie.damageDie = die;
 						// Several dice halve the count, and a single die halves its faces instead.
 						// For example, 3d6 becomes 2d6 and 1d8 becomes 1d4.
