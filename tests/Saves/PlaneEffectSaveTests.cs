@@ -81,20 +81,7 @@ namespace Tests.Saves
         }
 
         [Fact]
-        public void MeteorStormLoadedFromItsSaveStrikesThePlaneItWasCastOn()
-        {
-            WorldSorcererLord lord = World(out WorldPlaneData struck, out WFCity city);
-            MeteorStormEffect loaded = new MeteorStormEffect { destructionChance = 100, damageDies = new DamageDie[0] };
-            Enchant(lord, loaded);
-
-            loaded.Load(lord, new MeteorStormEffect { selectedPlaneID = struck.id }.Save().Split(' ').ToList());
-            Run(loaded.Apply(lord));
-
-            Assert.Empty(city.buildings);
-        }
-
-        [Fact]
-        public void MeteorStormDropsFromTheQueueWhatNeedsTheBuildingItDestroyed()
+        public void MeteorStormLoadedFromItsSaveStrikesItsPlaneAndDropsFromTheQueueWhatNeededTheBuilding()
         {
             WorldSorcererLord lord = World(out WorldPlaneData struck, out WFCity city);
             city.buildings[0].type = WFCityBuildingType.ALTAR;
