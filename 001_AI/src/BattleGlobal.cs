@@ -1025,6 +1025,7 @@ public class BattleGlobal : MonoBehaviour
 				newArmy.units.Clear();
 				for(int i = insertMax; i < toInsert.Count; i++)
 				{
+					toInsert[i].worldUnit.army = newArmy;
 					newArmy.units.Add(toInsert[i].worldUnit);
 				}
 			}

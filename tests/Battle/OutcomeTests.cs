@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -241,6 +242,54 @@ namespace Tests.Battle
             D20Stats veteran = Make.Unit().stats;
             veteran.ReceiveExperience(1000000, null);
             Assert.Equal(6, veteran.level);
+        }
+
+        /// <summary>
+        /// The battle's fallen raised as undead for an army on a tile with a free tile beside it,
+        /// every fallen rising (the chance is one): the army's free slots, then a new army beside it.
+        /// </summary>
+        static WorldArmyData RaiseUndead(int freeSlots, params BattleUnit[] fallen)
+        {
+            if (Singleton<WorldArmyManager>.Me == null) new GameObject("armies").AddComponent<WorldArmyManager>();
+            DLCManager.Init(new List<DLCType>());
+            if (AIConstants.Other == null)
+                AIConstants.Other = new AIOtherConstants { armySquadInfos = System.Enum.GetValues<AIArmyType>().Select(t => new AIArmySquadInfo { armyType = t, availableUnitTypes = new[] { AIUnitType.MELEE } }).ToList() };
+            WorldUnitData template = Make.Unit();
+            template.template.AITypes = new List<AIUnitType> { AIUnitType.MELEE };
+            Singleton<WorldArmyManager>.Me.unitsTemplate = new Dictionary<int, WorldUnitTemplate> { { 0, template.template } };
+            WorldPlaneData plane = new WorldPlaneData();
+            WorldTileData tile = new WorldTileData(new WorldTileData(0, 0, false) { plane = plane });
+            WorldTileData beside = new WorldTileData(new WorldTileData(1, 0, false) { plane = plane });
+            tile.left = tile.upLeft = tile.up = tile.upRight = tile.downRight = tile.down = tile.downLeft = tile;
+            tile.right = beside;
+            WorldArmyData army = new WorldArmyData { faction = Make.Faction(), Tile = tile };
+            army.units.Add(Make.Unit());
+            army.capacity = army.units.Count + freeSlots;
+            if (Constants.Other == null) Constants.Other = new OtherConsts();
+            float chance = Constants.Other.createUndeadChance;
+            Constants.Other.createUndeadChance = 1f;
+            try
+            {
+                typeof(BattleGlobal).GetMethod("CreateUndead", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(battle, new object[] { army, new List<BattleUnit>(fallen) });
+            }
+            finally
+            {
+                Constants.Other.createUndeadChance = chance;
+            }
+            return army;
+        }
+
+        [Fact]
+        public void UndeadBeyondTheFreeSlotsBelongToTheArmyBeside()
+        {
+            BattleUnit a = Unit(false), b = Unit(false);
+            WorldArmyData army = RaiseUndead(1, a, b);
+
+            Assert.Same(army, a.worldUnit.army);
+            WorldArmyData beside = army.Tile.right.army;
+            Assert.Equal(new[] { b.worldUnit }, beside.units);
+            Assert.Same(beside, b.worldUnit.army);
         }
 
         [Fact]
