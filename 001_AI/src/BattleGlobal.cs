@@ -993,7 +993,7 @@ public class BattleGlobal : MonoBehaviour
 			bu.Stats.hitPoints = bu.Stats.MaxHitPoints;
 			bu.Stats.FullHeal();
 		}
-		if (army.capacity - army.units.Count > toInsert.Count)
+		if (army.capacity - army.units.Count >= toInsert.Count)
 		{
 			foreach (BattleUnit bu in toInsert)
 			{

@@ -281,6 +281,17 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void UndeadThatFillTheFreeSlotsExactlyMakeNoArmyBeside()
+        {
+            BattleUnit a = Unit(false), b = Unit(false);
+            WorldArmyData army = RaiseUndead(2, a, b);
+
+            Assert.Same(army, a.worldUnit.army);
+            Assert.Same(army, b.worldUnit.army);
+            Assert.Null(army.Tile.right.army);
+        }
+
+        [Fact]
         public void UndeadBeyondTheFreeSlotsBelongToTheArmyBeside()
         {
             BattleUnit a = Unit(false), b = Unit(false);
