@@ -275,10 +275,6 @@ public class D20SpellEngine
                     else
                     {
                         calculatedDamageRoll = RollDamage(Target, TheDamageDieList[i], castingResults);
-                        if (castingResults.Saved)
-                        {
-                            calculatedDamageRoll.damageRoll = Mathf.FloorToInt(calculatedDamageRoll.damageRoll * .5f);
-                        }
                     }
                 }
 
@@ -297,10 +293,6 @@ public class D20SpellEngine
                     {
                         calculatedDamageRoll = RollDamage(Target, TheDamageDieList[i], castingResults);
                         calculatedDamageRoll.damageRoll = -calculatedDamageRoll.damageRoll;
-                        if (castingResults.Saved)
-                        {
-                            calculatedDamageRoll.damageRoll = -Mathf.FloorToInt(calculatedDamageRoll.damageRoll * .5f);
-                        }
                     }
                 }
 

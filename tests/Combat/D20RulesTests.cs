@@ -165,6 +165,12 @@ namespace Tests.Combat
         }
 
         [Fact]
+        public void SpellDamagePerFigureHalvesASavedEnergyDieOnce()
+        {
+            Assert.Equal(5, D20SpellEngine.CalculateSpellDamagePerFigure(Make.Unit().stats, Make.Dice(10, DamageType.NegativeEnergy), new SpellResolutionResults { Saved = true }).totalDamage);
+        }
+
+        [Fact]
         public void EveryFigureAttacksAndOneResistancePoolSoaksTheWholeAttack()
         {
             D20Stats attacker = Make.Unit().stats;
