@@ -263,7 +263,6 @@ public class D20SpellEngine
                     if (Target.HasAbility(SpecialAbility.Undead))
                     {
                         calculatedDamageRoll = RollDamage(Target, TheDamageDieList[i], castingResults);
-                        calculatedDamageRoll.damageRoll = -calculatedDamageRoll.damageRoll;
                     }
 
                     else if (Target.HasAbility(SpecialAbility.Construct))

@@ -165,9 +165,10 @@ namespace Tests.Combat
         }
 
         [Fact]
-        public void SpellDamagePerFigureHalvesASavedEnergyDieOnce()
+        public void SpellDamagePerFigureHalvesASavedEnergyDieOnceAndHealsUndead()
         {
             Assert.Equal(5, D20SpellEngine.CalculateSpellDamagePerFigure(Make.Unit().stats, Make.Dice(10, DamageType.NegativeEnergy), new SpellResolutionResults { Saved = true }).totalDamage);
+            Assert.Equal(-10, D20SpellEngine.CalculateSpellDamagePerFigure(Make.Unit(SpecialAbility.Undead).stats, Make.Dice(10, DamageType.NegativeEnergy), new SpellResolutionResults()).totalDamage);
         }
 
         [Fact]
