@@ -291,7 +291,6 @@ public class D20SpellEngine
                     else
                     {
                         calculatedDamageRoll = RollDamage(Target, TheDamageDieList[i], castingResults);
-                        calculatedDamageRoll.damageRoll = -calculatedDamageRoll.damageRoll;
                     }
                 }
 

@@ -165,10 +165,11 @@ namespace Tests.Combat
         }
 
         [Fact]
-        public void SpellDamagePerFigureHalvesASavedEnergyDieOnceAndHealsUndead()
+        public void SpellDamagePerFigureHalvesASavedEnergyDieOnceAndHealsWhatEnergyHeals()
         {
             Assert.Equal(5, D20SpellEngine.CalculateSpellDamagePerFigure(Make.Unit().stats, Make.Dice(10, DamageType.NegativeEnergy), new SpellResolutionResults { Saved = true }).totalDamage);
             Assert.Equal(-10, D20SpellEngine.CalculateSpellDamagePerFigure(Make.Unit(SpecialAbility.Undead).stats, Make.Dice(10, DamageType.NegativeEnergy), new SpellResolutionResults()).totalDamage);
+            Assert.Equal(-10, D20SpellEngine.CalculateSpellDamagePerFigure(Make.Unit().stats, Make.Dice(10, DamageType.PositiveEnergy), new SpellResolutionResults()).totalDamage);
         }
 
         [Fact]
