@@ -427,7 +427,6 @@ public class D20SpellEngine
                 if (Target.HasAbility(SpecialAbility.Undead))
                 {
                     calculatedDamageRoll = RollDamage(Target, TheDamageDieList[i]);
-                    calculatedDamageRoll.damageRoll = -calculatedDamageRoll.damageRoll;
                 }
 
                 else if (Target.HasAbility(SpecialAbility.Construct))

@@ -173,6 +173,12 @@ namespace Tests.Combat
         }
 
         [Fact]
+        public void SpellDamageWithoutCastingResultsHealsWhatEnergyHeals()
+        {
+            Assert.Equal(-10, D20SpellEngine.CalculateSpellDamage(Make.Unit(SpecialAbility.Undead).stats, Make.Dice(10, DamageType.NegativeEnergy)).totalDamage);
+        }
+
+        [Fact]
         public void EveryFigureAttacksAndOneResistancePoolSoaksTheWholeAttack()
         {
             D20Stats attacker = Make.Unit().stats;
