@@ -454,7 +454,6 @@ public class D20SpellEngine
                 }
                 else{
                     calculatedDamageRoll = RollDamage(Target, TheDamageDieList[i]);
-                    calculatedDamageRoll.damageRoll = -calculatedDamageRoll.damageRoll;
                 }
             }
 

@@ -176,6 +176,7 @@ namespace Tests.Combat
         public void SpellDamageWithoutCastingResultsHealsWhatEnergyHeals()
         {
             Assert.Equal(-10, D20SpellEngine.CalculateSpellDamage(Make.Unit(SpecialAbility.Undead).stats, Make.Dice(10, DamageType.NegativeEnergy)).totalDamage);
+            Assert.Equal(-10, D20SpellEngine.CalculateSpellDamage(Make.Unit().stats, Make.Dice(10, DamageType.PositiveEnergy)).totalDamage);
         }
 
         [Fact]
