@@ -730,6 +730,9 @@ public class AddFoodProductionMultiplier : BaseEventEffect
     [XmlIgnore]
     public int finalBonus;
 
+    [XmlIgnore]
+    public bool appliedOnce;
+
     public AddFoodProductionMultiplier()
     {
     }
@@ -738,7 +741,11 @@ public class AddFoodProductionMultiplier : BaseEventEffect
     public override IEnumerator Apply(WFCity target)
     {
 
-        finalBonus = WorldRandomEventManager.GetEventPower(power);
+        if (appliedOnce == false)
+        {
+            finalBonus = WorldRandomEventManager.GetEventPower(power);
+            appliedOnce = true;
+        }
        
         
         target.foodMultiplierEvents += ((float)finalBonus / 100f);
@@ -752,6 +759,7 @@ public class AddFoodProductionMultiplier : BaseEventEffect
     public override void Remove(WFCity target)
     {
         target.foodMultiplierEvents -= ((float)finalBonus / 100f);
+        appliedOnce = false;
         WorldGlobal.eventManager.canContinue = true;
     }
 

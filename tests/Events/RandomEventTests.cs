@@ -131,6 +131,39 @@ namespace Tests.Events
             Assert.Equal(new[] { dwarven }, ev.GetPotentialCities());
         }
 
+        [Fact]
+        public void AFoodEventOnSeveralCitiesGivesEachTheSameBonusAndTakesItAllBack()
+        {
+            WorldSorcererLord lord = Make.Lord();
+            lord.isControledByPlayer = false;
+            WFCity first = new GameObject("city").AddComponent<WFCity>();
+            WFCity second = new GameObject("city").AddComponent<WFCity>();
+            lord.cities.Add(first);
+            lord.cities.Add(second);
+            WorldTurnManager.currentFaction = lord;
+            Panel();
+            WorldRandomEventManager manager = new GameObject("WOther").AddComponent<WorldRandomEventManager>();
+            manager.currentLord = lord;
+            WorldGlobal.eventManager = manager;
+            AddFoodProductionMultiplier food = new AddFoodProductionMultiplier { power = new ValueRandomness { Item = new eventRandomValue { min = 10, max = 90 } } };
+            BaseRandomEvent ev = new BaseRandomEvent
+            {
+                name = "harvest",
+                targets = EventTargetsEnum.AllCities,
+                eventAction = new[] { new eventAction { actionEffects = new eventActionActionEffects { Items = new BaseEventEffect[] { food } } } },
+            };
+
+            Random.InitState(3);
+            manager.StartCoroutine(ev.Apply());
+            for (int frame = 0; frame < 3; frame++) EngineLoop.RunFrame();
+            Assert.NotEqual(0f, first.foodMultiplierEvents);
+            Assert.Equal(first.foodMultiplierEvents, second.foodMultiplierEvents);
+
+            Assert.Single(lord.activeEvents).Remove(false);
+            Assert.Equal(0f, first.foodMultiplierEvents);
+            Assert.Equal(0f, second.foodMultiplierEvents);
+        }
+
         /// <summary>The world's messages as the host builds them: an event's end leaves one.</summary>
         static void Messages()
         {
