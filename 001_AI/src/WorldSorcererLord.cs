@@ -56,6 +56,7 @@ public class WorldSorcererLord : WorldFaction
     bool geologistChecked = false;
     bool piousChecked = false;
     bool hasPious = false;
+    bool readingParasiteTargets = false;
     bool hereticChecked = false;
     bool hasHeretic = false;
     bool opulentChecked = false;
@@ -897,15 +898,18 @@ public class WorldSorcererLord : WorldFaction
                                                        (this.researchFromDisciplines + this.researchFromFeatures +
                                                         this.researchFromCities + this.researchFromHeroes +
                                                         this.PowerOnResearch));
-            // Each parasite target gives a tenth of its own total research, truncated. Two lords
-            // that target each other would recurse without end.
+            // Each parasite target gives a tenth of its own total research, truncated. A target
+            // that is itself reading this lord leaves it out, so two lords that target each other
+            // do not recurse without end.
+            this.readingParasiteTargets = true;
             foreach (WorldSorcererLord target in this.arcaneParasiteTargets)
             {
-                if (target != null)
+                if (target != null && !target.readingParasiteTargets)
                 {
                     this.researchFromSpells += (int) (target.TotalResearch / 10f);
                 }
             }
+            this.readingParasiteTargets = false;
 
             return this.researchFromDisciplines + this.researchFromFeatures + this.researchFromCities +
                    this.researchFromHeroes + this.researchFromEvents + this.researchFromSpells;
@@ -923,13 +927,15 @@ public class WorldSorcererLord : WorldFaction
         {
             this.spellcraftFromDisciplines = 0;
             this.spellcraftFromSpells = 0;
+            this.readingParasiteTargets = true;
             foreach (WorldSorcererLord target in this.arcaneParasiteTargets)
             {
-                if (target != null)
+                if (target != null && !target.readingParasiteTargets)
                 {
                     this.spellcraftFromSpells += (int) (target.TotalSpellcraft / 10f);
                 }
             }
+            this.readingParasiteTargets = false;
 
             if (this.disciplines.Contains(DisciplineEnum.Archmage))
             {

@@ -159,6 +159,33 @@ namespace Tests.Magic
             Assert.All(SpellManager.strategicSpellDictionary.Values, s => { Assert.True(s.id < 1000); Assert.NotEmpty(s.effects); });
         }
 
+        /// <summary>A lord whose power goes to research and spellcraft as given, from a node's fixed power.</summary>
+        static void Power(WorldSorcererLord lord, int research, int spellcraft)
+        {
+            WFNode node = new GameObject("node").AddComponent<WFNode>();
+            node.isOverridden = true;
+            node.overriddenValue = research + spellcraft;
+            lord.nodes.Add(node);
+            lord.realPowerOnResearch = research;
+            lord.realPowerOnSpellcraft = spellcraft;
+        }
+
+        /// <summary>Two lords whose parasites drain each other take a tenth of what the other makes of its own.</summary>
+        [Fact]
+        public void TwoLordsDrainingEachOtherTakeATenthOfWhatTheOtherMakesOfItsOwn()
+        {
+            WorldSorcererLord other = Make.Lord(2);
+            Power(lord, 50, 20);
+            Power(other, 100, 40);
+            lord.arcaneParasiteTargets.Add(other);
+            other.arcaneParasiteTargets.Add(lord);
+
+            Assert.Equal(60, lord.TotalResearch);
+            Assert.Equal(105, other.TotalResearch);
+            Assert.Equal(24, lord.TotalSpellcraft);
+            Assert.Equal(42, other.TotalSpellcraft);
+        }
+
         /// <summary>The circle tiers that an AI lord gets above its template's are its own: the template keeps its tiers for the next lord.</summary>
         [Fact]
         public void AnAILordsExtraTiersLeaveItsTemplateAsItWas()
