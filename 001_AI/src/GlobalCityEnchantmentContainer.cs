@@ -128,7 +128,7 @@ public class GlobalCityEnchantmentContainer : GlobalEnchantmentContainer {
 			// not hold.
 			city.activeSpells.Add(spell.EmptyClone());
 			List<SpellEffect> tempList = new List<SpellEffect>();
-			foreach (SpellEffect effect in spell.effects) tempList.Add(effect.Clone());
+			foreach (SpellEffect effect in temporarySpell.effects) tempList.Add(effect.Clone());
 			foreach (SpellEffect effect in tempList)
 			{
 				effect.strategicSpellParent = temporarySpell as StrategicSpell;

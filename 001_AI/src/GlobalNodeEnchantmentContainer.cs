@@ -85,7 +85,7 @@ public class GlobalNodeEnchantmentContainer : GlobalEnchantmentContainer
             // entry as this cast's result.
             node.activeSpells.Add(spell.EmptyClone());
             List<SpellEffect> tempList = new List<SpellEffect>();
-            foreach (SpellEffect ef in spell.effects)
+            foreach (SpellEffect ef in temporarySpell.effects)
             {
                 tempList.Add(ef.Clone());
             }

@@ -103,7 +103,7 @@ public class GlobalPlayerEnchantmentContainer : GlobalEnchantmentContainer
             // list; the checks below read it as the last entry.
             lord.spellsAffectingLord.Add(spell.EmptyClone());
             List<SpellEffect> tempList = new List<SpellEffect>();
-            foreach (SpellEffect ef in spell.effects)
+            foreach (SpellEffect ef in temporarySpell.effects)
             {
                 tempList.Add(ef.Clone());
             }

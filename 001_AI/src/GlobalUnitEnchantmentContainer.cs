@@ -90,7 +90,7 @@ public class GlobalUnitEnchantmentContainer : GlobalEnchantmentContainer {
 			SpellResolutionResults res = D20SpellEngine.ResolveSpell(unit.stats, spellToResolve);
 			unit.defaultStrategicSpells.Add(spell.EmptyClone());
 			List<SpellEffect> tempList = new List<SpellEffect>();
-			foreach (SpellEffect effect in spell.effects) tempList.Add(effect.Clone());
+			foreach (SpellEffect effect in temporarySpell.effects) tempList.Add(effect.Clone());
 			foreach (SpellEffect effect in tempList)
 			{
 				Singleton<WorldArmyManager>.Me.StartCoroutine(effect.Apply(unit, res));

@@ -627,6 +627,7 @@ public class StrategicSpell : GeneralSpell
         spell.effects = new List<SpellEffect>(this.effects);
         for (int i = 0; i < effects.Count; i++)
         {
+            spell.effects[i] = this.effects[i].Clone();
             spell.effects[i].added = this.effects[i].added;
         }
         spell.isBeingCast = false;

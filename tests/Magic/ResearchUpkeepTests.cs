@@ -186,6 +186,43 @@ namespace Tests.Magic
             Assert.Equal(42, other.TotalSpellcraft);
         }
 
+        /// <summary>The save of one lord's parasite on the target, as the game writes it.</summary>
+        static SavedLordEnchantmentContainer SavedParasite(WorldSorcererLord owner, WorldSorcererLord target)
+        {
+            SingleManagedLordEnchantment on = new SingleManagedLordEnchantment { lord = target };
+            on.savedSpells.Add(new EfectLocalID_SavedEffectPair { localID = 1, savedEffect = new List<string> { owner.factionID.ToString() } });
+            SavedLordEnchantmentContainer saved = new SavedLordEnchantmentContainer { spellID = 900 };
+            saved.managedSpells.Add(on);
+            return saved;
+        }
+
+        /// <summary>Two lords loaded draining each other keep a parasite each: ending one lord's leaves the other's.</summary>
+        [Fact]
+        public void TwoLoadedParasitesOfOneSpellKeepEachItsOwnLord()
+        {
+            WorldSorcererLord other = Make.Lord(2);
+            lord.active = other.active = true;
+            WorldTurnManager.factions = new List<WorldFaction> { lord, other };
+            StrategicSpell parasite = Spell();
+            parasite.effects.Add(new ArcaneParasiteEffect { localID = 1 });
+            Dictionary<int, StrategicSpell> spells = SpellManager.strategicSpellDictionary;
+            SpellManager.strategicSpellDictionary = new Dictionary<int, StrategicSpell> { { 900, parasite } };
+            try
+            {
+                lord.LoadLordEnchantments(new List<SavedLordEnchantmentContainer> { SavedParasite(lord, other) });
+                other.LoadLordEnchantments(new List<SavedLordEnchantmentContainer> { SavedParasite(other, lord) });
+
+                lord.globalPlayerEnchantments[0].Remove();
+
+                Assert.Empty(lord.arcaneParasiteTargets);
+                Assert.Equal(new[] { lord }, other.arcaneParasiteTargets);
+            }
+            finally
+            {
+                SpellManager.strategicSpellDictionary = spells;
+            }
+        }
+
         /// <summary>The circle tiers that an AI lord gets above its template's are its own: the template keeps its tiers for the next lord.</summary>
         [Fact]
         public void AnAILordsExtraTiersLeaveItsTemplateAsItWas()
