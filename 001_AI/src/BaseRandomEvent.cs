@@ -84,7 +84,7 @@ public class BaseRandomEvent
     public List<WFCity> affectedCities;
 
     [XmlIgnore]
-    int choice;
+    public int choice;
 
     [XmlIgnore]
     public BaseRandomEvent originalEvent;

@@ -595,6 +595,7 @@ public class WorldRandomEventManager : MonoBehaviour
 			currentEvent.finalDuration = evSaveEvent.durationValue;
 			// interruptChance is also set from durationValue.
 			currentEvent.interruptChance = evSaveEvent.durationValue;
+			currentEvent.choice = evSaveEvent.choice;
 			currentEvent.originalEvent = WorldGlobal.eventManager.possibleEvents[(int)evSaveEvent.id];
 			activeGlobalEvents.Add(currentEvent);
 			var index = 0;

@@ -2782,6 +2782,7 @@ public class WorldSorcererLord : WorldFaction
             eventPreset.finalDuration = savedEvent.durationValue;
             // interruptChance is filled from the saved duration value.
             eventPreset.interruptChance = savedEvent.durationValue;
+            eventPreset.choice = savedEvent.choice;
             eventPreset.originalEvent = WorldGlobal.eventManager.possibleEvents[savedEvent.id];
             activeEvents.Add(eventPreset);
             int k = 0;

@@ -164,6 +164,24 @@ namespace Tests.Events
             Assert.Equal(0f, second.foodMultiplierEvents);
         }
 
+        [Fact]
+        public void AnEventLoadedFromItsSaveEndsTheActionThatWasChosen()
+        {
+            WorldSorcererLord lord = Make.Lord();
+            WFCity city = new GameObject("city").AddComponent<WFCity>();
+            WorldTurnManager.currentFaction = lord;
+            WorldRandomEventManager manager = new GameObject("WOther").AddComponent<WorldRandomEventManager>();
+            WorldGlobal.eventManager = manager;
+            eventAction Action() => new eventAction { actionEffects = new eventActionActionEffects { Items = new BaseEventEffect[] { new AddFoodProductionMultiplier() } } };
+            manager.possibleEvents = new List<BaseRandomEvent> { new BaseRandomEvent { name = "harvest", eventFamily = "food", eventAction = new[] { Action(), Action() } } };
+
+            lord.LoadActiveEvents(new List<SavedEvent> { new SavedEvent { choice = 1, durationType = 1, durationValue = 2, savedEffects = { new[] { "30" } }, affectedCities = { city } } });
+            Assert.Equal(0.3f, city.foodMultiplierEvents, 4);
+
+            Assert.Single(lord.activeEvents).Remove(false);
+            Assert.Equal(0f, city.foodMultiplierEvents, 4);
+        }
+
         /// <summary>The world's messages as the host builds them: an event's end leaves one.</summary>
         static void Messages()
         {
