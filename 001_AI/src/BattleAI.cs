@@ -434,9 +434,9 @@ public class BattleAI : MonoBehaviour
                 spells[u] = finalSpell;
             }
         }
-        // The lord picks the cheapest of each target's chosen spells, whereas unit casters pick
-        // the most effective.
-        var tempContainer = spells.Values.OrderBy(a => a.totalCost).FirstOrDefault();
+        // The lord picks the cheapest of each target's chosen spells that scores above zero, whereas
+        // unit casters pick the most effective.
+        var tempContainer = spells.Values.Where(a => a.effectiveness > 0).OrderBy(a => a.totalCost).FirstOrDefault();
         if (tempContainer != null && tempContainer.spell != null)
         {
             localSpell = tempContainer.spell;
