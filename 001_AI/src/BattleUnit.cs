@@ -3282,8 +3282,8 @@ public class BattleUnit : MonoBehaviour
             averageDamage *= 50;    //WALLS HAVE TOO MUCH HP
         }
 
-        // Three samples are summed but divided by 10.
-        UnitEffectivenessAgainst ueal = new UnitEffectivenessAgainst(attacker, (averageDamage/ 10) / (float)Stats.hitPoints);
+        // The three samples are averaged.
+        UnitEffectivenessAgainst ueal = new UnitEffectivenessAgainst(attacker, (averageDamage/ 3) / (float)Stats.hitPoints);
 
         if (ueal.totalEffectiveness >= 1)
         {

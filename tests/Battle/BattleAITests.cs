@@ -24,6 +24,8 @@ namespace Tests.Battle
             {
                 new GameObject("BGUI");
                 battle = new GameObject("battle").AddComponent<BattleGlobal>();
+                battle.walls = new List<BattleUnit>();
+                battle.gates = new List<BattleUnit>();
             }
             if (Singleton<WorldCombatManager>.Me == null) new GameObject("combat").AddComponent<WorldCombatManager>();
             BattleGlobal.me = battle;
@@ -73,6 +75,19 @@ namespace Tests.Battle
             ai.StartCoroutine(ai.DamageSpellcasting());
 
             Assert.Equal(10f, lord.battlemapMana);
+        }
+
+        [Fact]
+        public void AnAttackerThatKillsWithItsAverageHitIsRecordedAsAThreat()
+        {
+            BattleTurnControl.currentFaction = ai.currentAIFaction = BattleTurnControl.defenderFaction;
+            BattleUnit own = Unit(BattleTurnControl.defenderFaction), foe = Unit(lord);
+            foe.position.Tile.x = 1;
+            own.Stats.attacks.Add(new Attack { attackType = AttackType.MeleeNormal, attackBonus = 100, criticalRange = 21, criticalMultiplier = 2, diceList = Make.Dice(10, DamageType.Slashing, WeaponType.Mundane) });
+            own.CurrentMovementPoints = 5000;
+
+            Assert.True(ai.RefreshOHKOTargets());
+            Assert.Same(own, foe.unitsThatCanKillMe[0].attacker);
         }
     }
 }
