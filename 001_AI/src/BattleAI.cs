@@ -349,14 +349,14 @@ public class BattleAI : MonoBehaviour
                     .BaseSliders[AIBaseSliderType.ENCHANTMENTS_INSTANTS].value;
         if (lordIE < 0)
         {
-            if (temp <= lordIE)
+            if (temp >= lordIE)
                 yield return StartCoroutine(EnchantmentSpellcasting());
             else
                 yield return StartCoroutine(DamageSpellcasting());
         }
         else
         {
-            if (temp >= lordIE)
+            if (temp <= lordIE)
                 yield return StartCoroutine(DamageSpellcasting());
             else
                 yield return StartCoroutine(EnchantmentSpellcasting());

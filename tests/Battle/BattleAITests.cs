@@ -61,8 +61,8 @@ namespace Tests.Battle
             return u;
         }
 
-        [Fact]
-        public void ALordCastsNoDamageSpellAtAnEnemyItCannotHurt()
+        /// <summary>The lord's one battle spell: 10 fire damage to an enemy, for 5 of its 10 mana.</summary>
+        void LearnFireBolt()
         {
             lord.tacticalSpellbook[1] = new TacticalSpell
             {
@@ -70,6 +70,12 @@ namespace Tests.Battle
                 tacticalSpellAOE = SpellAreaOfEffect.SINGLE, tacticalTarget = BattleTargetEnum.Enemy,
                 effects = new List<SpellEffect> { new DamageEffect { damageDies = Make.Dice(10, DamageType.Fire).ToArray() } },
             };
+        }
+
+        [Fact]
+        public void ALordCastsNoDamageSpellAtAnEnemyItCannotHurt()
+        {
+            LearnFireBolt();
             Unit(BattleTurnControl.defenderFaction).Stats.damageImunities.Add(DamageType.Fire);
 
             ai.StartCoroutine(ai.DamageSpellcasting());
@@ -88,6 +94,24 @@ namespace Tests.Battle
 
             Assert.True(ai.RefreshOHKOTargets());
             Assert.Same(own, foe.unitsThatCanKillMe[0].attacker);
+        }
+
+        [Fact]
+        public void ThePositiveEndOfTheEnchantmentSliderCastsDamageAndTheNegativeEndEnchantments()
+        {
+            if (BattleGlobal.unitsMenager == null) BattleGlobal.unitsMenager = battle.gameObject.AddComponent<BattleUnitsMenager>();
+            LearnFireBolt();
+            Unit(BattleTurnControl.defenderFaction);
+            AIBaseSlider slider = new AIBaseSlider { type = AIBaseSliderType.ENCHANTMENTS_INSTANTS, value = 100 };
+            lord.AIStats = new AIFactionStats { baseSliders = new Dictionary<AIBaseSliderType, AIBaseSlider> { { slider.type, slider }, { AIBaseSliderType.WEAK_STRONG_TARGET, new AIBaseSlider() } } };
+
+            ai.StartCoroutine(ai.AISpellcasting());
+            Assert.Equal(5f, lord.battlemapMana);
+
+            // The fire bolt enchants nothing.
+            slider.value = -100;
+            ai.StartCoroutine(ai.AISpellcasting());
+            Assert.Equal(5f, lord.battlemapMana);
         }
     }
 }
