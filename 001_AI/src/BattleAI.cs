@@ -28,7 +28,8 @@ public class BattleAI : MonoBehaviour
             var me = u.position.tiles[0].transform.position;
             var t = target.position.tiles[0].transform.position;
             // The flee step moves one tile away from the target on each axis, clamped to the 0..15
-            // grid; an axis with no step ends at 0.
+            // grid; an axis with no step stays where it is.
+            x = me.x;
             if (me.z > 0 && t.z > me.z)
             {
                 z = me.z - 1;
@@ -37,7 +38,7 @@ public class BattleAI : MonoBehaviour
                 if (me.x > 0 && t.x > me.x)
                     x = me.x - 1;
             }
-            else if (me.z == 0 && t.z > me.z)
+            else if (me.z == 0 && t.z > me.z || t.z == me.z)
             {
                 z = me.z;
                 if (me.x < 15 && t.x < me.x)

@@ -15,6 +15,8 @@ namespace Tests.Battle
     {
         static BattleGlobal battle;
         readonly BattleGlobal before = BattleGlobal.me;
+        readonly BattleTile[,] tiles = BattleGlobal.tiles;
+        readonly BattleProjector projector = BattleGlobal.battleProjector;
         readonly WorldSorcererLord lord = Make.Lord();
         readonly BattleAI ai = new GameObject("ai").AddComponent<BattleAI>();
 
@@ -48,6 +50,8 @@ namespace Tests.Battle
         public void Dispose()
         {
             BattleGlobal.me = before;
+            BattleGlobal.tiles = tiles;
+            BattleGlobal.battleProjector = projector;
         }
 
         static BattleUnit Unit(WorldFaction side, int hitPoints = 10)
@@ -108,10 +112,52 @@ namespace Tests.Battle
             ai.StartCoroutine(ai.AISpellcasting());
             Assert.Equal(5f, lord.battlemapMana);
 
-            // The fire bolt enchants nothing.
+            // The negative end goes for an enchantment, and the fire bolt is none.
             slider.value = -100;
             ai.StartCoroutine(ai.AISpellcasting());
             Assert.Equal(5f, lord.battlemapMana);
+        }
+
+        /// <summary>A unit of the side on the field's tile x,y, ready to walk.</summary>
+        static BattleUnit Placed(WorldFaction side, int x, int y)
+        {
+            BattleUnit u = Unit(side);
+            u.position = new BattlePosition(u, BattleGlobal.tiles[x, y]);
+            u.transform.position = BattleGlobal.tiles[x, y].transform.position;
+            u.unitCollider = u.gameObject.AddComponent<BoxCollider>();
+            u.sounds = u.gameObject.AddComponent<UnitSounds>();
+            u.CurrentMovementPoints = 3000;
+            return u;
+        }
+
+        [Fact]
+        public void AConfusedUnitFleesOneTileFromAFoeInItsColumnOrItsRow()
+        {
+            BattleGlobal.tiles = new BattleTile[16, 16];
+            for (int i = 0; i < 16; i++)
+                for (int j = 0; j < 16; j++)
+                {
+                    BattleTile tile = BattleGlobal.tiles[i, j] = new GameObject("BTile [" + i + ", " + j + "]").AddComponent<BattleTile>();
+                    tile.x = i;
+                    tile.y = j;
+                    tile.transform.position = new Vector3(i, 0, j);
+                    tile.graphNode = new Pathfinding.Node();
+                }
+            GameObject grid = new GameObject("projector");
+            grid.SetActive(false);
+            BattleGlobal.battleProjector = grid.AddComponent<BattleProjector>();
+            foreach (System.Reflection.FieldInfo f in typeof(BattleProjector).GetFields().Where(f => f.FieldType == typeof(Texture2D)))
+                f.SetValue(BattleGlobal.battleProjector, new Texture2D(f.Name == "battleGrid" ? 16 * 64 : 128, f.Name == "battleGrid" ? 16 * 64 : 128));
+            grid.SetActive(true);
+            BattleUnit fleeing = Placed(lord, 5, 5), foe = Placed(BattleTurnControl.defenderFaction, 5, 8);
+
+            ai.StartCoroutine(ai.Flee(fleeing));
+            Assert.Same(BattleGlobal.tiles[5, 4], fleeing.target);
+
+            foe.transform.position = BattleGlobal.tiles[8, 5].transform.position;
+            foe.position = new BattlePosition(foe, BattleGlobal.tiles[8, 5]);
+            ai.StartCoroutine(ai.Flee(fleeing));
+            Assert.Same(BattleGlobal.tiles[4, 5], fleeing.target);
         }
     }
 }
