@@ -326,8 +326,8 @@ public class BattleAI : MonoBehaviour
                 var temp5 =
                     temp4.Where(a => a.isInvisible && me.Stats.CanSeeInvisible || !a.isInvisible)
                         .OrderBy(o => Vector3.Distance(o.transform.position, me.transform.position)).ToList();
-                target = temp5[0];
-                return true;
+                target = temp5.FirstOrDefault();
+                return target != null;
         }
         return targetFound;
     }
