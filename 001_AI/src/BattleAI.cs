@@ -1291,35 +1291,32 @@ public class BattleAI : MonoBehaviour
 
                         else
                         {
-                            foreach (var bTile in
+                            foreach (var tile in
                                 (friendliesInMelee.OrderBy(
                                     a => Vector3.Distance(a.position.tiles[0].LogicPosition,
                                         currentBatchOfFriendlies[i].position.tiles[0].LogicPosition)) as
                                     IEnumerable<BattleUnit>).ToList()[0].position.Neighbours)
                             {
-                                foreach (var tile in friendliesInMelee[0].position.Neighbours)
+                                if (tile.unit != null &&
+                                    !friendlies.Contains(tile.unit) &&
+                                    Vector3.Distance(tile.LogicPosition,
+                                        currentBatchOfFriendlies[i].position.tiles[0].LogicPosition) <=
+                                    currentBatchOfFriendlies[i].CurrentMovementPoints)
                                 {
-                                    if (tile.unit != null &&
-                                        !friendlies.Contains(tile.unit) &&
-                                        Vector3.Distance(tile.LogicPosition,
-                                            currentBatchOfFriendlies[i].position.tiles[0].LogicPosition) <=
-                                        currentBatchOfFriendlies[i].CurrentMovementPoints)
-                                    {
-                                        enemiesToConsider.Add(AEffectivenessAgainstB(currentBatchOfFriendlies[i],
-                                            tile.unit));
-                                    }
+                                    enemiesToConsider.Add(AEffectivenessAgainstB(currentBatchOfFriendlies[i],
+                                        tile.unit));
                                 }
+                            }
+                            if (enemiesToConsider.Count > 0)
+                            {
+                                //filter out units that can not get to their enemies
+                                enemiesToConsider = enemiesToConsider.Where(a => a.attacker.position.Neighbours.Any(b => b.unit == null)).ToList();
                                 if (enemiesToConsider.Count > 0)
-                                {
-                                    //filter out units that can not get to their enemies
-                                    enemiesToConsider = enemiesToConsider.Where(a => a.attacker.position.Neighbours.Any(b => b.unit == null)).ToList();
-                                    if (enemiesToConsider.Count > 0)
-                                        yield return
-                                            StartCoroutine(
-                                                currentBatchOfFriendlies[i].Attack(
-                                                    (enemiesToConsider.OrderByDescending(a => a.totalEffectiveness) as
-                                                        IEnumerable<UnitEffectivenessAgainst>).ToList()[0].attacker));
-                                }
+                                    yield return
+                                        StartCoroutine(
+                                            currentBatchOfFriendlies[i].Attack(
+                                                (enemiesToConsider.OrderByDescending(a => a.totalEffectiveness) as
+                                                    IEnumerable<UnitEffectivenessAgainst>).ToList()[0].attacker));
                             }
                         }
                     }

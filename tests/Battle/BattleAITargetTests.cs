@@ -86,6 +86,14 @@ namespace Tests.Battle
             return u;
         }
 
+        void SafePhase(float aggressivePassive)
+        {
+            lord.AIStats = new AIFactionStats { baseSliders = new Dictionary<AIBaseSliderType, AIBaseSlider> { { AIBaseSliderType.AGGRESIVE_PASSIVE, new AIBaseSlider { type = AIBaseSliderType.AGGRESIVE_PASSIVE, value = aggressivePassive } } } };
+            ai.enemies = BattleUnitsMenager.GetOppositeUnits(lord);
+            IEnumerator routine = ai.SafePhase();
+            while (routine.MoveNext()) { }
+        }
+
         /// <summary>A confused unit alone on its side, facing an invisible foe, has no one to strike.</summary>
         [Fact]
         public void AConfusedUnitThatSeesNoOtherUnitDoesNothing()
@@ -97,6 +105,29 @@ namespace Tests.Battle
             while (routine.MoveNext()) { }
 
             Assert.True(confused.cantDoAnythingElse);
+        }
+
+        /// <summary>
+        /// A dazed melee unit of the lord's at 7,0; two allies fight foes at 7,11 and 7,3 (the far
+        /// one listed first), each foe with another beside it: an aggressive lord's unit goes for
+        /// the foe beside the nearer melee, not the far one.
+        /// </summary>
+        [Fact]
+        public void AnAggressiveLordsUnitHelpsTheNearestMelee()
+        {
+            Unit(true, 7, 10);
+            Unit(true, 7, 2);
+            BattleUnit helper = Unit(true, 7, 0, movement: 12000);
+            helper.Stats.localFlags[(int)StatsLocalFlags.Dazed] = 1;
+            Unit(false, 7, 11);
+            BattleUnit far = Unit(false, 8, 12);
+            Unit(false, 7, 3);
+            BattleUnit near = Unit(false, 8, 4);
+
+            SafePhase(-100);
+
+            Assert.Same(helper.position.Tile, near.target);
+            Assert.Null(far.target);
         }
     }
 }
