@@ -1349,33 +1349,32 @@ public class BattleAI : MonoBehaviour
                                                 IEnumerable<UnitEffectivenessAgainst>).ToList()[0].attacker));
                         }
                         else
-                            foreach (var bTile in
+                        {
+                            foreach (var tile in
                                 (threathsToRanged.OrderBy(
                                     a => Vector3.Distance(a.position.tiles[0].LogicPosition,
                                         currentBatchOfFriendlies[i].position.tiles[0].LogicPosition)) as
                                     IEnumerable<BattleUnit>).ToList()[0].position.Neighbours)
                             {
-                                foreach (var tile in threathsToRanged[0].position.Neighbours)
+                                if (tile != null && tile.unit != null &&
+                                    !friendlies.Contains(tile.unit) &&
+                                    Vector3.Distance(tile.LogicPosition,
+                                        currentBatchOfFriendlies[i].position.tiles[0].LogicPosition) <=
+                                    currentBatchOfFriendlies[i].CurrentMovementPoints)
                                 {
-                                    if (tile != null && tile.unit != null &&
-                                        !friendlies.Contains(tile.unit) &&
-                                        Vector3.Distance(tile.LogicPosition,
-                                            currentBatchOfFriendlies[i].position.tiles[0].LogicPosition) <=
-                                        currentBatchOfFriendlies[i].CurrentMovementPoints)
-                                    {
-                                        enemiesToConsider.Add(AEffectivenessAgainstB(currentBatchOfFriendlies[i],
-                                            tile.unit));
-                                    }
-                                }
-                                if (enemiesToConsider.Count > 0)
-                                {
-                                    yield return
-                                        StartCoroutine(
-                                            currentBatchOfFriendlies[i].Attack(
-                                                (enemiesToConsider.OrderByDescending(a => a.totalEffectiveness) as
-                                                    IEnumerable<UnitEffectivenessAgainst>).ToList()[0].attacker));
+                                    enemiesToConsider.Add(AEffectivenessAgainstB(currentBatchOfFriendlies[i],
+                                        tile.unit));
                                 }
                             }
+                            if (enemiesToConsider.Count > 0)
+                            {
+                                yield return
+                                    StartCoroutine(
+                                        currentBatchOfFriendlies[i].Attack(
+                                            (enemiesToConsider.OrderByDescending(a => a.totalEffectiveness) as
+                                                IEnumerable<UnitEffectivenessAgainst>).ToList()[0].attacker));
+                            }
+                        }
                     }
                 }
             }

@@ -129,5 +129,27 @@ namespace Tests.Battle
             Assert.Same(helper.position.Tile, near.target);
             Assert.Null(far.target);
         }
+
+        /// <summary>
+        /// A dazed melee unit of the lord's at 7,0; two ranged allies at 7,10 and 7,2 (the far one
+        /// listed first), each beset by a foe: a passive lord's unit goes for the foe of the nearer.
+        /// </summary>
+        [Fact]
+        public void APassiveLordsUnitProtectsTheNearestThreatenedRangedAlly()
+        {
+            Unit(true, 7, 10, ranged: true);
+            Unit(true, 7, 2, ranged: true);
+            BattleUnit helper = Unit(true, 7, 0, movement: 12000);
+            helper.Stats.localFlags[(int)StatsLocalFlags.Dazed] = 1;
+            BattleUnit far = Unit(false, 7, 11, movement: 2000);
+            BattleUnit near = Unit(false, 7, 3, movement: 2000);
+            far.RefreshEnemiesInSight();
+            near.RefreshEnemiesInSight();
+
+            SafePhase(100);
+
+            Assert.Same(helper.position.Tile, near.target);
+            Assert.Null(far.target);
+        }
     }
 }
