@@ -1177,6 +1177,7 @@ public class BattleAI : MonoBehaviour
         friendlies = BattleUnitsMenager.GetFactionUnits(BattleTurnControl.currentFaction);
         for (var i = 0; i < friendlies.Count; i++)
         {
+            friendlies[i].threatens.Clear();
             yield return StartCoroutine(FindThreats(friendlies[i], false));
         }
         var tempList = new List<UnitEffectivenessAgainst>();

@@ -151,5 +151,32 @@ namespace Tests.Battle
             Assert.Same(helper.position.Tile, near.target);
             Assert.Null(far.target);
         }
+
+        /// <summary>
+        /// A ranged unit of the lord's (that may not strike) goes for the weaker of two foes; that
+        /// foe falls; in the next turn it goes for the one still standing, not the fallen.
+        /// </summary>
+        [Fact]
+        public void TheSafePhaseOfALaterTurnForgetsAFallenFoe()
+        {
+            BattleUnit archer = Unit(true, 7, 0, ranged: true, movement: 4000);
+            archer.Stats.localFlags[(int)StatsLocalFlags.CannotAttack] = 1;
+            BattleUnit weak = Unit(false, 3, 13), strong = Unit(false, 11, 13);
+            weak.Stats.hitPoints = 1;
+            strong.Stats.hitPoints = 100;
+            SafePhase(0);
+            Assert.Same(archer.position.Tile, weak.target);
+
+            // The weak foe falls and leaves the field; the archer's next turn starts.
+            weak.Stats.hitPoints = 0;
+            weak.Stats.squadCount = 0;
+            weak.position.Tile.unit = null;
+            BattleUnitsMenager.defenderUnits.Remove(weak);
+            BattleUnitsMenager.defenderDefeatedUnits.Add(weak);
+            archer.CurrentMovementPoints = 4000;
+            SafePhase(0);
+
+            Assert.Same(archer.position.Tile, strong.target);
+        }
     }
 }
