@@ -607,13 +607,13 @@ public class AIAutoBattle {
 		int val = UnityEngine.Random.Range(-100, 100);
 		float sliderVal = (BattleGlobal.isCustomBattle) ? 0 : lord.AIStats.BaseSliders[AIBaseSliderType.ENCHANTMENTS_INSTANTS].value;
 		if(sliderVal < 0) {
-			if(val <= sliderVal) {
+			if(val >= sliderVal) {
 				EnchantmentSpellcasting(lord);
 			} else {
 				DamageSpellcasting(lord);
 			}
 		} else {
-			if(val >= sliderVal) {
+			if(val <= sliderVal) {
 				DamageSpellcasting(lord);
 			} else {
 				EnchantmentSpellcasting(lord);

@@ -118,6 +118,32 @@ namespace Tests.Battle
             Assert.Equal(5f, lord.battlemapMana);
         }
 
+        [Fact]
+        public void InAnAutomaticBattleThePositiveEndOfTheEnchantmentSliderCastsDamageAndTheNegativeEndEnchantments()
+        {
+            WorldCombatManager combat = Singleton<WorldCombatManager>.Me;
+            if (combat.tileTemplate == null) combat.tileTemplate = new GameObject("autoTile").AddComponent<BattleTile>().gameObject;
+            if (Constants.Other == null) Constants.Other = new OtherConsts();
+            if (Constants.Other.spellcraftDCModifier == 0) Constants.Other.spellcraftDCModifier = 10;
+            LearnFireBolt();
+            lord.tacticalSpellbook[1].descriptors = new[] { descriptorType.Damage, descriptorType.AutoCombat };
+            AIBaseSlider slider = new AIBaseSlider { type = AIBaseSliderType.ENCHANTMENTS_INSTANTS, value = 100 };
+            lord.AIStats = new AIFactionStats { baseSliders = new Dictionary<AIBaseSliderType, AIBaseSlider> { { slider.type, slider } } };
+            WorldUnitData own = Make.Unit(Make.Stats(), lord), foe = Make.Unit(Make.Stats(), BattleTurnControl.defenderFaction);
+            own.army.units.Add(own);
+            foe.army.units.Add(foe);
+            foe.army.Tile = new WorldTileData(new WorldTileData()) { plane = new WorldPlaneData() };
+            AIAutoBattle auto = new AIAutoBattle(own.army, foe.army, null, false, true, false);
+
+            auto.AutoSpellcasting(lord);
+            Assert.Equal(5f, lord.battlemapMana);
+
+            // The negative end goes for an enchantment, and the fire bolt is none.
+            slider.value = -100;
+            auto.AutoSpellcasting(lord);
+            Assert.Equal(5f, lord.battlemapMana);
+        }
+
         /// <summary>A unit of the side on the field's tile x,y, ready to walk.</summary>
         static BattleUnit Placed(WorldFaction side, int x, int y)
         {
