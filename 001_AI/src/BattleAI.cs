@@ -38,7 +38,7 @@ public class BattleAI : MonoBehaviour
                 if (me.x > 0 && t.x > me.x)
                     x = me.x - 1;
             }
-            else if (me.z == 0 && t.z > me.z || t.z == me.z)
+            else if ((me.z == 0 && t.z > me.z) || t.z == me.z)
             {
                 z = me.z;
                 if (me.x < 15 && t.x < me.x)
